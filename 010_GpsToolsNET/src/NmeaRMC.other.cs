@@ -1,0 +1,3 @@
+namespace GpsToolsNET
+{
+} // GpsToolsNET

@@ -1,0 +1,7 @@
+namespace mscapelibrary
+{
+    /// <summary>
+    /// Signature for handlers of removable drive events.
+    /// </summary>
+    public delegate void DriveDetectorEventHandler(object sender, DriveDetectorEventArgs e);
+}
