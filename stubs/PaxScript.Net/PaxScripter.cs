@@ -12,6 +12,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Reflection;
 using System.Text;
+using System.Text.RegularExpressions;
 using Microsoft.CSharp;
 
 namespace PaxScript.Net
@@ -547,14 +548,44 @@ namespace PaxScript.Net
 				Module module = FindModule(frame.GetFileName());
 				int line = module == null ? 0 : frame.GetFileLineNumber();
 				_callStack.Add(new CallStackRec(method.DeclaringType.Name + "." + method.Name, module == null ? "" : module.Name, line));
-				if (_callStack.Count == 1 && module != null)
+				if (_callStack.Count == 1)
 				{
-					error.ModuleName = module.Name;
-					error.LineNumber = line;
-					error.Line = LineOf(module.Text, line);
+					if (line > 0)
+					{
+						error.ModuleName = module.Name;
+						error.LineNumber = line;
+						error.Line = LineOf(module.Text, line);
+					}
+					else
+						LocateDeclaration(error, method.Name);
 				}
 			}
 			_errors.Add(error);
+		}
+
+		/// <summary>
+		/// Without symbols the failing line is unknown: the error points at the line that declares
+		/// the failing method, its first line such as "void Name(" that is no call.
+		/// </summary>
+		void LocateDeclaration(ScriptError error, string methodName)
+		{
+			Regex declaration = new Regex(@"\b([A-Za-z_][\w.]*(<[^()]*>)?(\[\])*\??)\s+" + Regex.Escape(methodName) + @"\s*(<[^()]*>)?\s*\(");
+			string[] notTypes = {"return", "new", "throw", "await", "else", "yield", "case", "goto", "in", "is", "as", "out", "ref"};
+			foreach (Module module in _modules)
+			{
+				string[] lines = module.Text.Split('\n');
+				for (int i = 0; i < lines.Length; i++)
+				{
+					Match match = declaration.Match(lines[i]);
+					if (match.Success && Array.IndexOf(notTypes, match.Groups[1].Value) < 0)
+					{
+						error.ModuleName = module.Name;
+						error.LineNumber = i + 1;
+						error.Line = lines[i].TrimEnd('\r');
+						return;
+					}
+				}
+			}
 		}
 
 		static void WriteBytes(BinaryWriter writer, byte[] bytes)
