@@ -26,8 +26,9 @@ namespace PaxScript.Net
 		const BindingFlags AllMethods = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance;
 
 		/// <summary>
-		/// Raised before each call of a script method made through Run, Invoke or ApplyDelegate,
-		/// and whenever the script calls a method of a registered instance.
+		/// Raised before each call of a script method made through Run, Invoke or ApplyDelegate
+		/// (owner: the script object, or null for a static method). Calls that the compiled script
+		/// makes itself are direct and not reported.
 		/// </summary>
 		public static event MethodInvoked OnMethodInvoked;
 
