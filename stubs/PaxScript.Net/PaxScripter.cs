@@ -27,8 +27,9 @@ namespace PaxScript.Net
 
 		/// <summary>
 		/// Raised before each call of a script method made through Run, Invoke or ApplyDelegate
-		/// (owner: the script object, or null for a static method). Calls that the compiled script
-		/// makes itself are direct and not reported.
+		/// (owner: the script object, or null for a static method), and before each call the
+		/// script makes, as "x.Name(...)", of a method that a registered object has (see
+		/// CallNotifier).
 		/// </summary>
 		public static event MethodInvoked OnMethodInvoked;
 
@@ -203,23 +204,14 @@ namespace PaxScript.Net
 		{
 			ClearMessages();
 			Unload();
-			List<string> sources = new List<string>();
 			using (CSharpCodeProvider provider = new CSharpCodeProvider())
 			{
-				sources.Add(GlobalsSource(provider));
-				foreach (Module module in _modules)
-				{
-					// The directive keeps the module's own line numbers and names it as the file.
-					sources.Add("using static " + GlobalsClass + ";\n#line 1 \"" + module.Name + "\"\n" + module.Text);
-				}
-				string output = Path.Combine(Path.GetTempPath(), "paxscript-" + Guid.NewGuid().ToString("N") + ".dll");
-				CompilerParameters options = new CompilerParameters();
-				options.OutputAssembly = output;
-				options.GenerateInMemory = false;
-				options.IncludeDebugInformation = true;
-				options.ReferencedAssemblies.AddRange(ReferencePaths());
-				CompilerResults results = provider.CompileAssemblyFromSource(options, sources.ToArray());
-				foreach (CompilerError error in results.Errors)
+				string globals = GlobalsSource(provider);
+				string[] references = ReferencePaths();
+				byte[] symbols;
+				CompilerErrorCollection errors;
+				byte[] image = Build(provider, globals, null, references, out symbols, out errors);
+				foreach (CompilerError error in errors)
 				{
 					Module module = FindModule(error.FileName);
 					string message = error.ErrorNumber == "" ? error.ErrorText : error.ErrorNumber + ". " + error.ErrorText;
@@ -230,20 +222,79 @@ namespace PaxScript.Net
 					else
 						_errors.Add(scriptError);
 				}
-				if (_errors.Count == 0 && File.Exists(output))
+				if (image == null)
+					return false;
+				// The copy that reports host calls runs instead, unless it won't compile: the
+				// calls on the lines where it fails are left unmarked, three times at most.
+				Dictionary<string, Type[]> methods = CallNotifier.Methods(_registeredInstances.Values);
+				Dictionary<Module, List<CallNotifier.Site>> sites = new Dictionary<Module, List<CallNotifier.Site>>();
+				foreach (Module module in _modules)
+					sites[module] = CallNotifier.FindSites(module.Text, methods, provider);
+				for (int round = 0; round < 3 && _modules.Exists(m => sites[m].Count > 0); round++)
 				{
-					string symbols = Path.ChangeExtension(output, ".pdb");
-					if (!File.Exists(symbols))
-						symbols = output + ".mdb";
-					Load(File.ReadAllBytes(output), File.Exists(symbols) ? File.ReadAllBytes(symbols) : null);
+					byte[] markedSymbols;
+					byte[] marked = Build(provider, globals, sites, references, out markedSymbols, out errors);
+					if (marked != null)
+					{
+						image = marked;
+						symbols = markedSymbols;
+						break;
+					}
+					int removed = 0;
+					foreach (CompilerError error in errors)
+					{
+						Module module = FindModule(error.FileName);
+						if (module != null && !error.IsWarning)
+							removed += sites[module].RemoveAll(site => site.FirstLine <= error.Line && error.Line <= site.LastLine);
+					}
+					if (removed == 0)
+						break;
 				}
-				foreach (string file in new string[] {output, Path.ChangeExtension(output, ".pdb"), output + ".mdb"})
-				{
-					if (File.Exists(file))
-						File.Delete(file);
-				}
+				Load(image, symbols);
 			}
-			return _compiled != null;
+			return true;
+		}
+
+		/// <summary>
+		/// Compiles the globals and the modules (with the sites' calls marked, when given) and
+		/// returns the assembly's bytes, or null when it has errors.
+		/// </summary>
+		byte[] Build(CSharpCodeProvider provider, string globals, Dictionary<Module, List<CallNotifier.Site>> sites,
+			string[] references, out byte[] symbols, out CompilerErrorCollection errors)
+		{
+			List<string> sources = new List<string> {globals, CallNotifier.Source};
+			foreach (Module module in _modules)
+			{
+				// The directive keeps the module's own line numbers and names it as the file.
+				string text = sites == null ? module.Text : CallNotifier.Apply(module.Text, sites[module]);
+				sources.Add("using static " + GlobalsClass + ";\n#line 1 \"" + module.Name + "\"\n" + text);
+			}
+			string output = Path.Combine(Path.GetTempPath(), "paxscript-" + Guid.NewGuid().ToString("N") + ".dll");
+			string[] files = {output, Path.ChangeExtension(output, ".pdb"), output + ".mdb"};
+			CompilerParameters options = new CompilerParameters();
+			options.OutputAssembly = output;
+			options.GenerateInMemory = false;
+			options.IncludeDebugInformation = true;
+			// mcs gives CS0219 for every variable assigned and never read, where the framework's
+			// csc gives it only for constants: hosts that generate "T me = (T)name;" lines would
+			// get a warning for each.
+			options.CompilerOptions = "/nowarn:219";
+			options.ReferencedAssemblies.AddRange(references);
+			CompilerResults results = provider.CompileAssemblyFromSource(options, sources.ToArray());
+			errors = results.Errors;
+			byte[] image = null;
+			symbols = null;
+			if (!errors.HasErrors && File.Exists(output))
+			{
+				image = File.ReadAllBytes(output);
+				symbols = File.Exists(files[1]) ? File.ReadAllBytes(files[1]) : File.Exists(files[2]) ? File.ReadAllBytes(files[2]) : null;
+			}
+			foreach (string file in files)
+			{
+				if (File.Exists(file))
+					File.Delete(file);
+			}
+			return image;
 		}
 
 		/// <summary>
@@ -378,6 +429,12 @@ namespace PaxScript.Net
 		/// <summary>Sets the globals class's fields to the registered objects.</summary>
 		void Bind()
 		{
+			Type calls = _compiled.GetType(CallNotifier.CallsClass);
+			if (calls != null)
+			{
+				calls.GetField("Note").SetValue(null, new Action<object, string, int>(CallNotifier.Note));
+				calls.GetField("Arg").SetValue(null, new Action<object>(CallNotifier.Arg));
+			}
 			Type globals = _compiled.GetType(GlobalsClass);
 			if (globals == null)
 				return;
@@ -486,7 +543,13 @@ namespace PaxScript.Net
 			return lines[lineNumber - 1].TrimEnd('\r');
 		}
 
-		static MethodInfo FindMethod(Type type, string name, object[] parameters)
+		internal static void RaiseMethodInvoked(object owner, MethodInfo method, object[] parameters)
+		{
+			if (OnMethodInvoked != null)
+				OnMethodInvoked(owner, method, parameters);
+		}
+
+		internal static MethodInfo FindMethod(Type type, string name, object[] parameters)
 		{
 			foreach (MethodInfo method in type.GetMethods(AllMethods))
 			{
@@ -521,8 +584,7 @@ namespace PaxScript.Net
 						_scriptObjects[method.DeclaringType] = target;
 					}
 				}
-				if (OnMethodInvoked != null)
-					OnMethodInvoked(target, method, parameters);
+				RaiseMethodInvoked(target, method, parameters);
 				return method.Invoke(target, parameters);
 			}
 			catch (TargetInvocationException ex)
