@@ -43,7 +43,8 @@ namespace PaxScript.Net
 		static Stack<Frame> _frames;
 
 		/// <summary>
-		/// "Name/count" of the public methods of the registered objects' types (not object's own),
+		/// "Name/count" of the public methods of the registered objects' types (not object's own
+		/// nor their overrides),
 		/// with their parameter types; null where two such methods differ in them or one can't be
 		/// marked (ref, out or hidden parameter types).
 		/// </summary>
@@ -56,7 +57,7 @@ namespace PaxScript.Net
 					continue;
 				foreach (MethodInfo method in instance.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance))
 				{
-					if (method.IsSpecialName || method.DeclaringType == typeof(object) || method.IsGenericMethodDefinition)
+					if (method.IsSpecialName || method.GetBaseDefinition().DeclaringType == typeof(object) || method.IsGenericMethodDefinition)
 						continue;
 					ParameterInfo[] parameters = method.GetParameters();
 					Type[] types = Array.ConvertAll(parameters, p => p.ParameterType);
