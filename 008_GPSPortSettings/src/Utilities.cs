@@ -53,7 +53,7 @@ namespace GPSPortSettings
                         }
 
                         string port_key = "" ;
-                        object port_key_object = Key.GetValue("key");
+                        object port_key_object = Key.GetValue("Key");
 
                         if (port_key_object != null)
                         {
@@ -98,13 +98,6 @@ namespace GPSPortSettings
                         isFind = true;
                         portget = p;
                     }
-                }
-                //Remove from the list.
-                if (isFind)
-                {
-                    // A found driver entry is removed here, so the loop adds an entry only for
-                    // numbers it did not find.
-                    port_list.Remove(portget);
                 }
                 if (!isFind)
                 {
