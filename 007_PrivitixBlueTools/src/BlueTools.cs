@@ -165,6 +165,11 @@ namespace Privitix.BlueTools
 	public enum ErrorCode
 	{
 		/// <summary>
+		/// No error.
+		/// </summary>
+		Success = 0,
+
+		/// <summary>
 		/// No valid license was detected. See full error description for details.
 		/// </summary>
 		InvalidLicense = 0x00000001,
@@ -252,7 +257,47 @@ namespace Privitix.BlueTools
         /// <summary>
         /// A method call specified an invalid SDP type.
         /// </summary>
-        InvalidSdpType = 150202
+        InvalidSdpType = 150202,
+
+        /// <summary>
+        /// A native object could not be created.
+        /// </summary>
+        InstanceCreationFailed = 150002,
+
+        /// <summary>
+        /// An event could not be dispatched.
+        /// </summary>
+        EventDispatchFailure = 150006,
+
+        /// <summary>
+        /// An argument was not valid.
+        /// </summary>
+        InvalidArgument = 150007,
+
+        /// <summary>
+        /// A required argument was null.
+        /// </summary>
+        NullReference = 150008,
+
+        /// <summary>
+        /// An index was outside the bounds of a list.
+        /// </summary>
+        ArrayRangeException = 150009,
+
+        /// <summary>
+        /// The connect attempt timed out.
+        /// </summary>
+        ConnectTimeout = 150057,
+
+        /// <summary>
+        /// A connect attempt is still pending.
+        /// </summary>
+        ConnectionPending = 150058,
+
+        /// <summary>
+        /// The stream is not open.
+        /// </summary>
+        NotOpen = 150103
 	}
 
     /// <summary>

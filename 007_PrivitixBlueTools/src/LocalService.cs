@@ -23,6 +23,9 @@ namespace Privitix.BlueTools
 		[DllImport("BlueTools.dll")]
 		static extern void LocalService_SetServiceID(IntPtr serviceId, byte[] data);
 
+		[DllImport("BlueTools.dll")]
+		static extern IntPtr LocalService_GetServiceClassIDList(IntPtr nativeService);
+
 
 		
 		// should only be called from the DLL
@@ -64,6 +67,20 @@ namespace Privitix.BlueTools
 				// The Guid goes to native code as its 16-byte array.
 				LocalService_SetServiceID(this.Handle, value.ToByteArray());
 				idHandle.Free();
+			}
+		}
+
+		/// <summary>
+		/// The service classes the service belongs to, as its SDP record lists them; changes go to
+		/// the record.
+		/// </summary>
+		public Privitix.BlueTools.SDP.ServiceClassIDList ServiceClassIDList
+		{
+			get
+			{
+				IntPtr nativeList = LocalService_GetServiceClassIDList(this.Handle);
+				Toolkit.PullExceptions(this.Handle);
+				return new Privitix.BlueTools.SDP.ServiceClassIDList(new List(nativeList));
 			}
 		}
 

@@ -281,10 +281,16 @@ namespace Privitix.BlueTools
 	public class ConnectionEventArgs : BlueToolsEventArgs
 	{
 		private Session session;
+		private ConnectionEventType connectionEventType;
 
 		internal ConnectionEventArgs(EventType eventType, ConnectionEventType connectionEventType, Session session) : base(eventType)
 		{
 			this.session = session;
+			this.connectionEventType = connectionEventType;
+		}
+
+		internal ConnectionEventType ConnectionEventType {
+			get { return connectionEventType; }
 		}
 
 		public Session Session {

@@ -63,7 +63,7 @@ namespace Privitix.BlueTools
 		{
 			// Throws InvalidCastException when obj is not a RemoteService.
 			RemoteService service = (RemoteService) obj;
-			return this.CompareTo(service.Name);
+			return this.Name.CompareTo(service.Name);
 		}
 
 

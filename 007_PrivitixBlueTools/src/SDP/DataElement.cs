@@ -482,6 +482,14 @@ namespace Privitix.BlueTools.SDP
 			}
 			set
 			{
+				List list = new List();
+				for (int i = 0; i < value.Length; i++)
+				{
+					DataElement de = new DataElement();
+					de.Value = value[i];
+					list.Add(de.Handle);
+				}
+				DataElement_SetAlternativeValue(nativeDataElement, list.Handle);
 			}
 		}
 

@@ -102,6 +102,7 @@ namespace Privitix.BlueTools.SDP
         /// <param name="uuid32">the uuid to add.</param>
         public void Add(uint uuid32)
         {
+            this.Add(new Guid((int)uuid32, (short) 0x0000, (short) 0x1000, 0x80, 0x00, 0x00, 0x80, 0x5F, 0x9B, 0x34, 0xFB));
         }
 
         /// <summary>
