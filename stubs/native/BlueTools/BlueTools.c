@@ -454,9 +454,11 @@ static List *discover(Network *n, int cls, int gps)
 	uuid16(serialPort, 0x1101);
 	for (i = 0; i < known->n; i++) {
 		Device *d = known->v[i];
-		match = (d->cls & cls) == cls;
+		/* the class filter's major and minor fields must be equal, its service bits all set */
+		match = (!(cls & 0x1F00) || (d->cls & 0x1F00) == (cls & 0x1F00)) && (!(cls & 0xFC) || (d->cls & 0xFC) == (cls & 0xFC))
+			&& (d->cls & cls & ~0x1FFF) == (cls & ~0x1FFF) && !gps;
+		/* a GPS receiver offers the serial port profile */
 		for (j = 0; gps && j < d->services->n; j++) match = match || record_holds(((Service *)d->services->v[j])->record, serialPort);
-		if (gps && !d->services->n) match = 0;
 		if (!match) continue;
 		list_add(found, d);
 		if (list_index(n->devices, d) < 0) list_add(n->devices, d);
