@@ -19,6 +19,12 @@ namespace GpsToolsNET
 			Init();
 		}
 		
+		private void Init()
+		{
+			InitLock();
+			m_handle = gtHandle.CreateNewHandle();
+		}
+		
 		public virtual void Close()
 		{
 		}
@@ -298,7 +304,7 @@ namespace GpsToolsNET
 			if (this.m_char_string == null)
 			{
 				int i, l = Len();
-				m_char_string = Module.@new((uint)l + 1);
+				m_char_string = (sbyte*)Module.@new((uint)l + 1);
 				m_char_string[l] = 0;
 				for (i = 0; i < l; i++)
 					m_char_string[i] = (sbyte)m_pString[i];

@@ -36,6 +36,12 @@ namespace GpsToolsNET
 	/// </summary>
 	unsafe class gtSatellites : gtObject
 	{
+		public gtSatellites()
+		{
+			this.m_list = new gtLinkedList();
+			this.m_next_message = 1;
+		}
+
 		private gtLinkedList m_list;
 		private int m_next_message;
 
@@ -140,8 +146,8 @@ namespace GpsToolsNET
 			}
 			else if (p_sentence.GetCmd()==5/*E_NMEA_CMD_GSA*/)
 			{
-				// GSA lists used satellites in fields 3 to 14; only PRNs not yet in the list are
-				// added and flagged as used.
+				// GSA lists used satellites in fields 3 to 14; PRNs not yet in the list are added, and
+				// every listed one is flagged as used.
 				int inx = 3/*FIELD_SATELLITE_USED_FIRST*/;
 				do
 				{
@@ -155,8 +161,9 @@ namespace GpsToolsNET
 						gtSatellite gtsatellite2 = ((gtSatellite)this.m_list.GetByHandle(prn));
 						if (gtsatellite2==null)
 						{
-							gtsatellite2 = new gtSatellite(); gtsatellite2.SetHandle(prn); gtsatellite2.SetUsedForFix(true); this.m_list.Insert(gtsatellite2);
+							gtsatellite2 = new gtSatellite(); gtsatellite2.SetHandle(prn); this.m_list.Insert(gtsatellite2);
 						}
+						gtsatellite2.SetUsedForFix(true);
 						if (gtsatellite2!=null&&gtsatellite2.ReleaseObject()==0) { gtsatellite2.__dtor(); }
 					}
 					inx = inx+1;

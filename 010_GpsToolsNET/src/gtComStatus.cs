@@ -9,6 +9,25 @@ namespace GpsToolsNET;
 /// </summary>
 internal class gtComStatus : gtObject
 {
+    public gtComStatus()
+    {
+    }
+
+    /// <summary>
+    /// A copy of v's values; null gives all zero.
+    /// </summary>
+    public gtComStatus(gtComStatus v)
+    {
+        if (v != null)
+        {
+            m_baud_rate = v.m_baud_rate;
+            m_com_port = v.m_com_port;
+            m_rtcm = v.m_rtcm;
+            m_valid_fix = v.m_valid_fix;
+            m_valid_nmea = v.m_valid_nmea;
+        }
+    }
+
     private int m_baud_rate;
 
     private short m_com_port;

@@ -5,6 +5,27 @@ namespace GpsToolsNET
 {
 	internal partial class gtCustomGrid : gtObject
 	{
+		public gtCustomGrid ()
+		{
+			m_datum_inx = 1;
+			m_algorithm = 3;
+			m_scale_factor = 1.0;
+		}
+
+		public gtCustomGrid (gtCustomGrid v)
+		{
+			m_datum_inx = v.m_datum_inx;
+			m_custom_datum = v.m_custom_datum != null ? new gtCustomDatum (v.m_custom_datum) : null;
+			m_algorithm = v.m_algorithm;
+			m_false_easting = v.m_false_easting;
+			m_false_northing = v.m_false_northing;
+			m_longitude_of_origin = v.m_longitude_of_origin;
+			m_latitude_of_origin = v.m_latitude_of_origin;
+			m_scale_factor = v.m_scale_factor;
+			m_latitude_sp1 = v.m_latitude_sp1;
+			m_latitude_sp2 = v.m_latitude_sp2;
+		}
+
 		short m_datum_inx;
 		gtCustomDatum m_custom_datum;
 		int m_algorithm;
@@ -277,10 +298,7 @@ namespace GpsToolsNET
 
 		public void __dtor()
 		{
-			// Finalization is suppressed first so the cleanup in Finalize runs once, here, and not
-			// again from the collector.
 			System.GC.SuppressFinalize(this);
-			Finalize();
 		}
 	}
 

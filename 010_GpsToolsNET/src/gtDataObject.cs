@@ -6,6 +6,21 @@ namespace GpsToolsNET
     /// </summary>
     class gtDataObject : gtObject
     {
+        public unsafe gtDataObject(sbyte* data, int len)
+        {
+            m_init_data(data, len, true);
+        }
+
+        /// <summary>
+        /// The bytes of str, which GetString hands back as it is.
+        /// </summary>
+        public unsafe gtDataObject(gtString str)
+        {
+            m_init_data(str.CharString(), str.Len(), true);
+            str.AddReference();
+            m_org_str = str;
+        }
+
         public unsafe void* GetData()
         {
             return m_data;

@@ -196,7 +196,6 @@ namespace GpsToolsNET
         public void __dtor ()
 		{
             System.GC.SuppressFinalize(this);
-			Finalize ();
 		}
 	}
 }

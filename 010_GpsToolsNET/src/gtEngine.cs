@@ -4,6 +4,48 @@ namespace GpsToolsNET
 	
 	class gtEngine : gtObject
 	{
+		/// <summary>
+		/// Starts the serial worker, which waits for the port to be enabled. Events run on the engine's
+		/// threads until a parent control is set; the GPS datum is WGS 84.
+		/// </summary>
+		public gtEngine()
+		{
+			m_nmea_serial = new gtNmeaSerial();
+			m_nmea_parser = new gtNmeaParser();
+			m_com_status = new gtComStatus();
+			m_form_sync = new gtFormSync();
+			m_end_serial_ev = new gtEvent();
+			m_open_serial_ev = new gtEvent();
+			m_close_serial_ev = new gtEvent();
+			m_confirm_serial_ev = new gtEvent();
+			m_datum_inx = (short)Datum.WGS_84;
+			m_baud_rate = 4800;
+			m_multi_enabled = true;
+			m_serial_thread = new gtThread();
+			m_serial_thread.Open(this);
+		}
+
+		/// <summary>
+		/// The least time in milliseconds between two events of a type (5 fix, 6 satellites, 7
+		/// movement, 8 quality, as in fetch mode); 0 sends every one and a negative interval none.
+		/// </summary>
+		public unsafe void EventInterval(int interval, int event_type)
+		{
+			if(m_err_num != 0)
+			{
+				m_clear_err0();
+			}
+
+			switch(event_type)
+			{
+			case 5: m_gpsfix_interval = interval; break;
+			case 6: m_satellites_interval = interval; break;
+			case 7: m_movement_interval = interval; break;
+			case 8: m_quality_interval = interval; break;
+			default: m_set_err(10003, Module.ERRMSG_INVALID_ARGUMENT); break;
+			}
+		}
+
 
 		public fpGeneric				CallbackGeneric;
 		public fpGGA					CallbackGGA;
@@ -623,7 +665,7 @@ namespace GpsToolsNET
 				return null;
 				
 			EnterLock();
-			gtMessage msg = m_ef_msg_list.Get();
+			gtMessage msg = (gtMessage)m_ef_msg_list.Get();
 			ExitLock();
 			
 			if(msg == null)
@@ -643,7 +685,7 @@ namespace GpsToolsNET
 						m_ef_new_ev.Reset();
 					
 						EnterLock();
-						msg = m_ef_msg_list.Get();
+						msg = (gtMessage)m_ef_msg_list.Get();
 						ExitLock();					
 					}
 					
@@ -1586,7 +1628,6 @@ namespace GpsToolsNET
 		public void __dtor()
 		{
 			GC.SuppressFinalize(this);
-			Finalize();
 		}
 	}
 }

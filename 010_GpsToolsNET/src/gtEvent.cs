@@ -9,6 +9,11 @@ namespace GpsToolsNET
     /// </summary>
     class gtEvent : gtObject
     {
+        public gtEvent()
+        {
+            m_init();
+        }
+
         public void Set()
         {
             m_event.Set();

@@ -7,6 +7,11 @@ namespace GpsToolsNET
 	/// </summary>
 	unsafe class gtEventList : gtObject
 	{
+		public gtEventList()
+		{
+			m_events = new gtLinkedList();
+		}
+
 		private gtLinkedList m_events;
 
 		public override void Close()

@@ -4,6 +4,11 @@ namespace GpsToolsNET
 {
     class gtFifoList : gtObject
     {
+        public gtFifoList()
+        {
+            m_linked_list = new gtLinkedList();
+        }
+
         /// <summary>
         /// Passes the calls through to a linked list, inserting at the tail and taking from the
         /// front.

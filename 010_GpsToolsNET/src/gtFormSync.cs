@@ -9,6 +9,14 @@ namespace GpsToolsNET
 	/// </summary>
 	unsafe class gtFormSync : gtObject
 	{
+		public gtFormSync()
+		{
+			m_sync_list = new gtLinkedList();
+			m_dummy_caller = new gtObject();
+			m_dummy_param = new gtObject();
+			m_is_opened = true;
+		}
+
 		private gtLinkedList m_sync_list;
 		private gtObject m_dummy_caller;
 		private gtObject m_dummy_param;
@@ -62,7 +70,7 @@ namespace GpsToolsNET
 			this.EnterLock();
 			if (this.m_sync_list!=null)
 			{
-				gtLinkedList gtlinkedlist = this.m_sync_list.First();
+				gtLinkedList gtlinkedlist = (gtLinkedList)this.m_sync_list.First();
 				if (gtlinkedlist!=null)
 				{
 					gtObject gtobject = ((gtObject)gtlinkedlist.GetByIndex(1));

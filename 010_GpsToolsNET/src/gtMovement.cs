@@ -4,6 +4,33 @@ namespace GpsToolsNET
 {
 class gtMovement : gtObject
 {
+/// <summary>
+/// Speed in knots, heading and variation from an RMC or VTG sentence; any other sentence leaves the
+/// movement invalid.
+/// </summary>
+public gtMovement( gtNmeaSentence sentence )
+{
+	m_init();
+	if (sentence != null && sentence.GetCmd() == 1)
+	{
+		gtNmeaRMC rmc = new gtNmeaRMC(sentence, 1);
+		m_ground_speed = rmc.GetGroundSpeed(0);
+		m_heading = rmc.GetHeading();
+		m_magnetic_variation = rmc.GetMagneticVariation();
+		m_valid = rmc.GetValid();
+		if (rmc.ReleaseObject() == 0) rmc.__dtor();
+	}
+	else if (sentence != null && sentence.GetCmd() == 6)
+	{
+		gtNmeaVTG vtg = new gtNmeaVTG(sentence);
+		m_ground_speed = vtg.GetGroundSpeed(0);
+		m_heading = vtg.GetHeading();
+		m_magnetic_variation = vtg.GetMagneticVariation();
+		m_valid = vtg.GetValid();
+		if (vtg.ReleaseObject() == 0) vtg.__dtor();
+	}
+}
+
 
    // Fields
 	double	m_ground_speed;
@@ -174,7 +201,6 @@ private void m_init(  )
 public void __dtor()
 {
 	System.GC.SuppressFinalize(this);
-	Finalize();
 }
 }
 }

@@ -9,6 +9,12 @@ namespace GpsToolsNET
 	/// </summary>
 	unsafe class gtNmeaGGA : gtObject
 	{
+		public gtNmeaGGA(gtNmeaSentence sentence, int datum_inx)
+		{
+			this.m_init();
+			this.SetSentence(sentence, datum_inx);
+		}
+
 		private bool m_valid;
 		private Int16 m_satellites_in_view;
 		private double m_hdop;

@@ -7,6 +7,12 @@ namespace GpsToolsNET
 	/// </summary>
 	unsafe class gtNmeaGLL : gtObject
 	{
+		public gtNmeaGLL(gtNmeaSentence sentence, int datum_inx)
+		{
+			this.m_init();
+			this.SetSentence(sentence, datum_inx);
+		}
+
 		private bool m_valid;
 		private gtPosition m_position;
 		private gtDateTime m_utc;

@@ -6,6 +6,28 @@ namespace GpsToolsNET
     /// </summary>
     internal class gtNmeaParser : gtObject
     {
+        public gtNmeaParser()
+        {
+            m_buf = new sbyte[BUF_LEN];
+        }
+
+        /// <summary>
+        /// The sentence found by the last successful Parse, without its CR LF; the caller releases it.
+        /// </summary>
+        public gtNmeaSentence ReadSentence()
+        {
+            short len = m_sentence_len();
+            char[] text = new char[len];
+            for (int i = 0; i < len; i++)
+                text[i] = (char)(byte)m_buf[(m_sentence_start + i) % BUF_LEN];
+
+            gtString str = new gtString(new string(text));
+            gtNmeaSentence sentence = new gtNmeaSentence(str);
+            if (str.ReleaseObject() == 0)
+                str.__dtor();
+            return sentence;
+        }
+
         public void Reset()
         {
             m_buf_end = 0;

@@ -9,6 +9,12 @@ namespace GpsToolsNET
 	/// </summary>
 	unsafe class gtNmeaRMC : gtObject
 	{
+		public gtNmeaRMC(gtNmeaSentence sentence, int datum_inx)
+		{
+			this.m_init();
+			this.SetSentence(sentence, datum_inx);
+		}
+
 		private double m_ground_speed;
 		private bool m_valid;
 		private double m_heading;
@@ -33,14 +39,14 @@ namespace GpsToolsNET
 		public double GetGroundSpeed(int frm)
 		{
 			// Converts from the stored unit to the requested one.
-			return Module.gw(this.m_ground_speed,0,frm);
+			return Module.ConvertSpeed(this.m_ground_speed,0,frm);
 		}
 
 		public void SetGroundSpeed(double speed, int frm)
 		{
 			if (this.m_err_num!=0) { this.m_clear_err0(); }
 			// Converts the input to the stored unit before keeping it.
-			this.m_ground_speed = Module.gw(speed,frm,0);
+			this.m_ground_speed = Module.ConvertSpeed(speed,frm,0);
 			this.m_sentence_dirty = true;
 		}
 

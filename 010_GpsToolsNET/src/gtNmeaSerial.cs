@@ -586,7 +586,6 @@ private void m_worker_thread()
 public void __dtor()
 {
 	System.GC.SuppressFinalize(this);
-	Finalize();
 }
 }
 }

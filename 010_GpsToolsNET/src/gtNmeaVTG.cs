@@ -4,6 +4,12 @@ namespace GpsToolsNET
 {
 	internal class gtNmeaVTG : gtObject
 	{
+		public gtNmeaVTG (gtNmeaSentence sentence)
+		{
+			m_init ();
+			SetSentence (sentence);
+		}
+
 		double m_ground_speed;
 		double m_heading;
 		double m_magnetic_variation;
@@ -32,13 +38,13 @@ namespace GpsToolsNET
 
 		public double  GetGroundSpeed (int frm)
 		{
-			return Module.gw (m_ground_speed, 0, frm);
+			return Module.ConvertSpeed(m_ground_speed, 0, frm);
 		}
 
 		public void  SetGroundSpeed (double speed, int frm)
 		{
 			// Speed is always stored in format 0 and converted on each get and set.
-			m_ground_speed = Module.gw (speed, frm, 0);
+			m_ground_speed = Module.ConvertSpeed(speed, frm, 0);
 			m_sentence_dirty = true;
 		}
 

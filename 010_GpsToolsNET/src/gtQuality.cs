@@ -5,6 +5,20 @@ namespace GpsToolsNET
 	/// </summary>
 	unsafe class gtQuality : gtObject
 	{
+		/// <summary>
+		/// The dilutions of precision of a GSA sentence; other sentences give zeros.
+		/// </summary>
+		public gtQuality(gtNmeaSentence sentence)
+		{
+			if (sentence != null && sentence.GetCmd() == 5/*E_NMEA_CMD_GSA*/)
+			{
+				gtString pdop = sentence.GetField(15), hdop = sentence.GetField(16), vdop = sentence.GetField(17);
+				m_PDOP = pdop != null ? pdop.ToDouble() : 0;
+				m_HDOP = hdop != null ? hdop.ToDouble() : 0;
+				m_VDOP = vdop != null ? vdop.ToDouble() : 0;
+			}
+		}
+
 		private double m_HDOP;
 		private double m_VDOP;
 		private double m_PDOP;

@@ -238,7 +238,7 @@ namespace GpsToolsNET
             {
                 gtString node;
 
-                node = reg_names.First();
+                node = (gtString)reg_names.First();
                 if (node != null)
                 {
                     do
@@ -254,7 +254,7 @@ namespace GpsToolsNET
                         if (node != null && node.ReleaseObject() == 0)
                             node.__dtor();
 
-                        node = reg_names.Next();
+                        node = (gtString)reg_names.Next();
 
                     } while (node != null);
                 }
@@ -278,7 +278,7 @@ namespace GpsToolsNET
                 {
                     gtString node;
 
-                    node = reg_names.First();
+                    node = (gtString)reg_names.First();
                     if (node != null)
                     {
                         do
@@ -300,7 +300,7 @@ namespace GpsToolsNET
                             if (node != null && node.ReleaseObject() == 0)
                                 node.__dtor();
 
-                            node = reg_names.Next();
+                            node = (gtString)reg_names.Next();
 
                         } while (node != null);
                     }

@@ -154,6 +154,11 @@ public override void Close(  )
 		m_stop_ev.Set();
 		m_thread.Close();
 	}
+	if (m_port_handle != 0)
+	{
+		Module.CloseHandle(m_port_handle);
+		m_port_handle = 0;
+	}
 	m_owner_read_ev.Reset();
 	m_written_ev.Reset();
 	m_error_ev.Reset();
@@ -583,7 +588,6 @@ private unsafe void m_init_overlapped( OVERLAPPED* overlapped )
 public void __dtor()
 {
 	System.GC.SuppressFinalize(this);
-	Finalize();
 }
 }
 }

@@ -9,6 +9,17 @@ namespace GpsToolsNET
 /// </summary>
 class gtSimple : gtObject
 {
+   public gtSimple()
+   {
+   	m_read_list = new gtFifoList();
+   	m_owner_read_ev = new gtEvent();
+   	m_error_ev = new gtEvent();
+   	m_stop_ev = new gtEvent();
+   	m_thread = new gtThread();
+   	m_simple_handle = Module.Simple_New();
+   	m_error_handle = Module.Simple_GetErrHandle(m_simple_handle);
+   }
+
 
    // Fields
 	gtFifoList m_read_list;
@@ -284,7 +295,7 @@ private void m_worker_func(  )
 /*
  * Check and set for error
  */
-private bool m_check_err(  )
+private unsafe bool m_check_err(  )
 {
 	/*
 	 * Check to the internal error object.
@@ -319,7 +330,6 @@ private bool m_check_err(  )
 public void __dtor()
 {
 	System.GC.SuppressFinalize(this);
-	Finalize();
 }
 }
 }

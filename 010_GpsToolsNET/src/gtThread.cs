@@ -31,6 +31,7 @@ namespace GpsToolsNET
                 
                 m_param = param;
                 m_native_thread = new System.Threading.Thread(m_thread_stub);
+                m_native_thread.IsBackground = true;
                 m_native_thread.Start();
             }
         }

@@ -6,6 +6,31 @@ namespace GpsToolsNET
     /// </summary>
     class gtVariant : gtObject
     {
+        public gtVariant()
+        {
+            m_init();
+        }
+
+        public gtVariant(int v) : this()
+        {
+            SetInt(v);
+        }
+
+        public gtVariant(gtString v) : this()
+        {
+            SetString(v);
+        }
+
+        public unsafe gtVariant(sbyte* v) : this()
+        {
+            SetString(v);
+        }
+
+        public gtVariant(gtDataObject v) : this()
+        {
+            SetDataObject(v);
+        }
+
         /// <summary>
         /// Releases the held string and data references and returns the variant to the none type.
         /// </summary>

@@ -9,6 +9,28 @@ namespace GpsToolsNET
 	/// </summary>
 	internal class gtCustomDatum : gtObject
 	{
+		/// <summary>
+		/// Starts as WGS 84 with no shift.
+		/// </summary>
+		public gtCustomDatum()
+		{
+			m_semi_major_axis = 6378137.0;
+			m_e2 = 0.0066943799901413165;
+		}
+
+		public gtCustomDatum(gtCustomDatum v)
+		{
+			m_semi_major_axis = v.m_semi_major_axis;
+			m_e2 = v.m_e2;
+			m_delta_x = v.m_delta_x;
+			m_delta_y = v.m_delta_y;
+			m_delta_z = v.m_delta_z;
+			m_rot_x = v.m_rot_x;
+			m_rot_y = v.m_rot_y;
+			m_rot_z = v.m_rot_z;
+			m_scale = v.m_scale;
+		}
+
 		[return: MarshalAs(UnmanagedType.U1)]
 		public bool Compare(gtCustomDatum v)
 		{

@@ -4,6 +4,29 @@ namespace GpsToolsNET
 {
 	internal partial class gtDateTime : gtObject
 	{
+		public gtDateTime(DateTime v)
+		{
+			m_date_time = v;
+		}
+
+		public gtDateTime(gtDateTime v)
+		{
+			m_date_time = v.m_date_time;
+		}
+
+		/// <summary>
+		/// From an NMEA time hhmmss.sss, on 1 January of year 1.
+		/// </summary>
+		public gtDateTime(gtString hhmmss)
+		{
+			m_set_date_time(null, hhmmss);
+		}
+
+		public gtDateTime(gtString ddmmyy, gtString hhmmss)
+		{
+			m_set_date_time(ddmmyy, hhmmss);
+		}
+
 		//Data Members
 		DateTime m_date_time;
 
@@ -188,7 +211,6 @@ namespace GpsToolsNET
 		public void __dtor()
 		{
 			GC.SuppressFinalize(this);
-			Finalize();
 		}
 	}
 }

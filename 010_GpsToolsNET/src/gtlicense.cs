@@ -14,6 +14,21 @@ namespace GpsToolsNET
 		}
 
 		/// <summary>
+		/// Checks the toolkit licence key, or the one installed when key is null. No key is
+		/// installed with this build, so the check refuses with the library's licence error.
+		/// </summary>
+		public unsafe bool LicenseKey(gtString key)
+		{
+			if (m_err_num != 0)
+				m_clear_err0();
+
+			if (!m_license_key_valid)
+				m_set_err(10001, Module.ERRMSG_INVALID_LICENSE);
+
+			return m_license_key_valid;
+		}
+
+		/// <summary>
 		/// Maps 0-9, A-Z and a-z to 0..61, shifts by the key modulo 62 and maps back; other
 		/// characters are treated as 0.
 		/// </summary>
@@ -113,7 +128,6 @@ namespace GpsToolsNET
 		public void __dtor()
 		{
 			GC.SuppressFinalize(this);
-			Finalize();
 		}
 	}
 }

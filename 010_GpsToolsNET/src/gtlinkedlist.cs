@@ -45,7 +45,7 @@ namespace GpsToolsNET
 					node.__dtor();
 					node = tmp;
 				}
-				while (tmp != null);
+				while (node != null);
 			}
 
 			// Resetting every field leaves the list empty and reusable after Close.
@@ -605,7 +605,6 @@ namespace GpsToolsNET
 		public void __dtor()
 		{
 			GC.SuppressFinalize(this);
-			Finalize();
 		}
 	}
 }

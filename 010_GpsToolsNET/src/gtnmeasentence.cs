@@ -288,7 +288,6 @@ namespace GpsToolsNET
 		public void __dtor()
 		{
 			GC.SuppressFinalize(this);
-			Finalize();
 		}
 	}
 }
