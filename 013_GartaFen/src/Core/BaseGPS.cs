@@ -684,8 +684,8 @@ namespace GartaFen.Core
                     double _elevation = 0.0;
 
                     _prn = Int32.Parse(objSentence.Fields(PrnIndex));
-                    _azimuth = double.Parse(objSentence.Fields((short)(PrnIndex + 1)));
-                    _elevation = double.Parse(objSentence.Fields((short)(PrnIndex + 2)));
+                    _elevation = double.Parse(objSentence.Fields((short)(PrnIndex + 1)));
+                    _azimuth = double.Parse(objSentence.Fields((short)(PrnIndex + 2)));
                     _snr = double.Parse(objSentence.Fields((short)(PrnIndex + 3)));
                     _detailedInfo.Add(new GpsSatInfo(_prn, _snr, _azimuth, _elevation));
                 }

@@ -100,7 +100,7 @@ namespace GartaFen.Core
 		/// <summary>
 		/// This method is called when the Handler is invoked.
 		/// </summary>
-		public void Invoke(IScriptObject ob, object[] parameters)
+		public void Invoke(IScriptObject ob, params object[] parameters)
 		{
 			if(BeforeInvoke != null)
 				BeforeInvoke(this, new HandlerInvokedEventArgs(ob, parameters));

@@ -1,5 +1,4 @@
 using System;
-using GartaFen.Core.Unmanaged;
 
 namespace GartaFen.Core
 {

@@ -459,7 +459,7 @@ namespace GartaFen.Core
 					// Compilation happens only in runnable modes; errors are reported but loading
 					// continues.
 					ScriptMessage.MessageTypes compileResult = _scriptingEngine.Compile();
-					if(compileResult != ScriptMessage.MessageTypes.OK)
+					if(compileResult != ScriptMessage.MessageTypes.Ok)
 						ShowScriptErrors();
 				}
 			}
@@ -511,9 +511,7 @@ namespace GartaFen.Core
 		/// </summary>
 		protected void ShowXmlErrors()
 		{
-			// Reports errors from this manager's own serializer instance, which may differ from
-			// the one Persistence.Load used.
-			foreach(XmlSerializer.XmlError err in _xmlSerializer.Errors)
+			foreach(XmlSerializer.XmlError err in Persistence.Errors)
 				EaselEvents.FatalErrorOccurred("Script Loading Error", string.Format(" Line: {0}.", err.LineNumber));
 
 		}

@@ -83,7 +83,7 @@ namespace GartaFen.Core
 		public PaxScriptingEngine()
 		{
 			InitFriendlyMessages();
-			PaxScripter.OnMethodInvoked += new MethodInvoked(PaxScripter_OnScriptMethod);
+			PaxScripter.OnMethodInvoked += new PaxScript.Net.MethodInvoked(PaxScripter_OnScriptMethod);
 			MediascapeManager.Closed += new MediascapeManager.MediascapeEventHandler(ScriptManager_ScriptClosed);
 		}
 
@@ -202,6 +202,17 @@ namespace GartaFen.Core
 			return tempCode.ToString();
 		}
         
+
+		/// <summary>
+		/// Compiles the handlers added since the last reset as one module.
+		/// </summary>
+		public ScriptMessage.MessageTypes Compile()
+		{
+			_scriptEngine.AddModule(_scriptModule);
+			_scriptEngine.AddCode(_scriptModule, GenerateCode());
+			_scriptEngine.Compile();
+			return DoErrors();
+		}
 
 		/// <summary>
 		/// Reset all code, but retain any registered objects.

@@ -2,7 +2,6 @@ using System.Runtime.InteropServices;
 using System.Threading;
 using System;
 using Microsoft.WindowsCE.Forms;
-using GartaFen.Core.Test;
 using Microsoft.Win32;
 
 namespace GartaFen.Core

@@ -13,7 +13,7 @@ namespace GartaFen.Core
 		/// identifier.
 		/// </summary>
 		[Browsable(true), XmlAttribute()]
-		public override string Name
+		public new virtual string Name
 		{
 			get
 			{

@@ -62,8 +62,7 @@ namespace GartaFen.Transactions
 			// the old parent must have this object...
 			if (_oldParent.Items.Contains(Item))
 			{
-				// Position at construction time, passed to handlers on Reverse; Reverse itself
-				// appends to the old parent rather than reinserting at this index.
+				// Position at construction time, where Reverse puts the item back.
 				_oldIndex = _oldParent.Items.IndexOf(Item);
 			}
 			else
@@ -158,8 +157,8 @@ namespace GartaFen.Transactions
 				// remove it from the new place
 				_newParent.Items.Remove(Item);
 
-				// add it back to the old one
-				_oldParent.Items.Add(Item);
+				// put it back at its old place
+				_oldParent.Items.Insert(_oldIndex, Item);
 			}
 			else
 			{

@@ -62,7 +62,7 @@ namespace GartaFen.Transactions
         {
             foreach (BaseEdit b in _edits)
             {
-                if (b is PropertyEdit)
+                if (b is PropertyEdit && ((PropertyEdit)b).PropertyName == propertyName)
                 {
                     PropertyEdit n = (PropertyEdit)b;
                     return n;

@@ -1,6 +1,5 @@
 using System.Windows.Forms;
 
-using PA.Script;
 
 namespace GartaFen.Core.Interfaces
 {

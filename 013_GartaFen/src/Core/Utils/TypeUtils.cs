@@ -632,12 +632,11 @@ namespace GartaFen.Core.Utils
             // The toolkit side is this assembly's own version in three parts, for example "2.4.1".
             string toolkitVersion = GetAssemblyVersion(Assembly.GetExecutingAssembly(), true);
             int check = SameMajorVersion(toolkitVersion, headerVersion);
-            // A positive result means the toolkit's major number is higher, yet it is reported as
-            // MuchOlderToolkit. Keep the branch order: major is checked before minor.
+            // Major is checked before minor.
             if (check > 0)
-                return VersionComparison.MuchOlderToolkit;
-            if (check < 0)
                 return VersionComparison.MuchYoungerToolkit;
+            if (check < 0)
+                return VersionComparison.MuchOlderToolkit;
             check = SameMinorVersion(toolkitVersion, headerVersion);
             if (check > 0)
                 return VersionComparison.SlightlyOlderToolkit;
@@ -721,7 +720,7 @@ namespace GartaFen.Core.Utils
             }
             catch (Exception e)
             {
-                Easel.Core.Tracer.Error("Failed to parse version numbers: " + e);
+                Tracer.Error("Failed to parse version numbers: " + e);
                 return 0;
             }
         }
@@ -755,7 +754,7 @@ namespace GartaFen.Core.Utils
             }
             catch (Exception e)
             {
-                Easel.Core.Tracer.Error("Failed to parse version numbers: " + e);
+                Tracer.Error("Failed to parse version numbers: " + e);
                 return 0;
             }
         }

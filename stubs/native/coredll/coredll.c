@@ -1,0 +1,119 @@
+/* Stand-in for coredll.dll of Windows CE, the calls GartaFen's core makes: events (create,
+   set/reset/pulse, wait for one or several), power notification message queues (the PC never
+   posts a power message, so a queue is never signalled) and LocalAlloc. Built into
+   libcoredll.so. */
+#include <stdlib.h>
+#include <string.h>
+#include <stdint.h>
+#include <pthread.h>
+#include <time.h>
+#include <errno.h>
+
+#define WAIT_OBJECT_0 0
+#define WAIT_TIMEOUT 0x102
+#define WAIT_FAILED 0xFFFFFFFF
+#define EVENT_PULSE 1
+#define EVENT_RESET 2
+#define EVENT_SET 3
+#define LMEM_ZEROINIT 0x40
+
+typedef struct object {
+	int manual, signaled;
+	unsigned long pulses;
+	char *name;
+	struct object *next;
+} object;
+
+static pthread_mutex_t lock = PTHREAD_MUTEX_INITIALIZER;
+static pthread_cond_t changed = PTHREAD_COND_INITIALIZER;
+static object *named;
+
+static object *create(const char *name, int manual, int initial)
+{
+	object *o;
+	pthread_mutex_lock(&lock);
+	for (o = named; name && o; o = o->next)
+		if (strcmp(o->name, name) == 0) { pthread_mutex_unlock(&lock); return o; }
+	o = calloc(1, sizeof *o);
+	o->manual = manual;
+	o->signaled = initial;
+	if (name) { o->name = strdup(name); o->next = named; named = o; }
+	pthread_mutex_unlock(&lock);
+	return o;
+}
+
+void *CreateEvent(void *attributes, int manualReset, int initialState, const char *name)
+{
+	return create(name, manualReset, initialState);
+}
+
+int EventModify(object *o, unsigned int func)
+{
+	if (o == NULL) return 0;
+	pthread_mutex_lock(&lock);
+	if (func == EVENT_SET) o->signaled = 1;
+	else if (func == EVENT_RESET) o->signaled = 0;
+	else if (func == EVENT_PULSE) { o->pulses++; o->signaled = 0; }
+	pthread_cond_broadcast(&changed);
+	pthread_mutex_unlock(&lock);
+	return 1;
+}
+
+/* Waits until one of the objects is signalled (or pulsed) and returns its index. */
+unsigned int WaitForMultipleObjects(unsigned int count, object **handles, int waitAll, int ms)
+{
+	unsigned long seen[64];
+	unsigned int i, result = WAIT_TIMEOUT;
+	struct timespec until;
+	if (count == 0 || count > 64) return WAIT_FAILED;
+	clock_gettime(CLOCK_REALTIME, &until);
+	until.tv_sec += ms / 1000;
+	until.tv_nsec += (long)(ms % 1000) * 1000000;
+	if (until.tv_nsec >= 1000000000) { until.tv_sec++; until.tv_nsec -= 1000000000; }
+	pthread_mutex_lock(&lock);
+	for (i = 0; i < count; i++) seen[i] = handles[i] ? handles[i]->pulses : 0;
+	for (;;)
+	{
+		for (i = 0; i < count && result == WAIT_TIMEOUT; i++)
+		{
+			object *o = handles[i];
+			if (o && (o->signaled || o->pulses != seen[i]))
+			{
+				if (!o->manual) o->signaled = 0;
+				result = WAIT_OBJECT_0 + i;
+			}
+		}
+		if (result != WAIT_TIMEOUT) break;
+		if (ms < 0) pthread_cond_wait(&changed, &lock);
+		else if (pthread_cond_timedwait(&changed, &lock, &until) == ETIMEDOUT) break;
+	}
+	pthread_mutex_unlock(&lock);
+	return result;
+}
+
+unsigned int WaitForSingleObject(object *handle, int ms)
+{
+	return WaitForMultipleObjects(1, &handle, 0, ms);
+}
+
+void *CreateMsgQueue(const char *name, void *options)
+{
+	return create(NULL, 0, 0);
+}
+
+/* Power notifications are asked for on the queue; none ever arrive on this system. */
+void *RequestPowerNotifications(void *queue, unsigned int flags)
+{
+	return queue;
+}
+
+int ReadMsgQueue(object *queue, void *buffer, unsigned int size, unsigned int *read, int timeout, unsigned int *flags)
+{
+	if (read) *read = 0;
+	return 0;
+}
+
+void *LocalAlloc(int flags, int size)
+{
+	return (flags & LMEM_ZEROINIT) ? calloc(1, size) : malloc(size);
+}
