@@ -1,7 +1,7 @@
 using System;
 using Microsoft.Win32;
 using GartaFen.Core;
-using GartaFen.Core.Mediascape ;
+using static GartaFen.Core.Mediascape ;
 using GartaFen.EditorLib.ActiveSync ;
 
 namespace GartaFen.EditorLib

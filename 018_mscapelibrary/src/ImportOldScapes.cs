@@ -4,7 +4,7 @@ using System.Linq;
 using GartaFen.Core;
 using GartaFen.Core.Utils;
 using GartaFen.Core.Compiler;
-using GartaFen.Core.Mediascape;
+using static GartaFen.Core.Mediascape;
 using GartaFen.PropertyEditors;
 using System.Windows.Forms;
 using GartaFen.EditorLib;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using System.IO;
 using System.Threading;
-using GartaFen.Core.Mediascape;
+using static GartaFen.Core.Mediascape;
 using mscapelibrary.Utilities;
 using GartaFen.Core;
 using System.Diagnostics.CodeAnalysis;

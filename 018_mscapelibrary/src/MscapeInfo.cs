@@ -1,5 +1,5 @@
 using System;
-using GartaFen.Core.Mediascape;
+using static GartaFen.Core.Mediascape;
 using GartaFen.Core.Utils;
 using GartaFen.EditorLib;
 using System.Windows.Forms;

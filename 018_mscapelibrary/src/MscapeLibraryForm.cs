@@ -12,7 +12,7 @@ using ICSharpCode.SharpZipLib.Zip;
 using GartaFen.Core;
 using GartaFen.Core.Hardware;
 using GartaFen.Core.Utils;
-using GartaFen.Core.Mediascape;
+using static GartaFen.Core.Mediascape;
 using GartaFen.EditorLib;
 using GartaFen.EditorLib.ActiveSync;
 using GartaFen.EditorLib.FileManagement;

@@ -11,7 +11,7 @@ using System.ComponentModel;
 using GartaFen.Core;
 using System.Diagnostics.CodeAnalysis;
 using EaselEditor.Editor;
-using GartaFen.Core.Mediascape;
+using static GartaFen.Core.Mediascape;
 using System.Windows.Forms;
 using GartaFen.Core.Utils;
 using mscapelibrary.Properties;

@@ -3,7 +3,7 @@ namespace EaselEditor.Code {
 	using System.Reflection;
 	using GartaFen.Core;
 	using GartaFen.Core.Interfaces;
-	using GartaFen.Core.Mediascape;
+	using static GartaFen.Core.Mediascape;
 
 	public class GeoCodeUtils {
 		//===============================================================

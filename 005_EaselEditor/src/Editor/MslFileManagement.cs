@@ -13,7 +13,7 @@ using System.Diagnostics;
 using System.Drawing;
 using System.Reflection;
 using EaselEditor.Code.Controls.StartPointControl;
-using GartaFen.Core.Mediascape;
+using static GartaFen.Core.Mediascape;
 using GartaFen.Core.Utils;
 
 namespace EaselEditor.Editor

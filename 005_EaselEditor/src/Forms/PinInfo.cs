@@ -4,7 +4,7 @@ namespace EaselEditor.Forms {
     using EaselEditor;
 	using GartaFen.Core;
 	using GartaFen.Core.Interfaces;
-	using GartaFen.Core.Mediascape;
+	using static GartaFen.Core.Mediascape;
 
     /// <summary>
     /// Display item for a pin: ToString returns Text so list controls show the label, while Name

@@ -10,7 +10,7 @@ using GartaFen.ClientLib.Graphics;
 using mScapePlayer;
 using GartaFen.Core;
 
-using GartaFen.Core.Mediascape;
+using static GartaFen.Core.Mediascape;
 using GartaFen.Core.Utils;
 
 #endregion Using Directives
