@@ -84,11 +84,17 @@ namespace GartaFenCoreTests
 			Manager.Load(SaveScape("item2.Count = me.Count + amount;"), false);
 			TestItem item1 = (TestItem)MediascapeManager.Mediascape.GetScriptObject("item1");
 
+			string called = "";
+			MethodInvoked onCall = (owner, method, parameters) => called += method.Name + " ";
+			MediascapeManager.OnMethodInvoked += onCall;
 			item1.OnPoke.Invoke(item1, 41);
+			MediascapeManager.OnMethodInvoked -= onCall;
 
 			Assert.Equal(42, ((TestItem)MediascapeManager.Mediascape.GetScriptObject("item2")).Count);
+			Assert.Contains("item1_OnPoke", called);
 			Assert.Equal(2, MediascapeManager.Mediascape.GetScriptObjectsOfType("TestItem").Length);
 			Assert.Single(MediascapeManager.Mediascape.GetScriptObjectsOfType(typeof(TestSection).FullName));
+			Assert.Equal("item11", MediascapeManager.Mediascape.GetValidUniqueName("item1"));
 		}
 
 		[Fact]
@@ -157,6 +163,14 @@ namespace GartaFenCoreTests
 			while (DateTime.Now < end && ticks < 2)
 				Application.DoEvents();
 			Assert.True(ticks >= 2);
+		}
+
+		[Fact]
+		public void AHeaderOfANewerMajorVersionMeansAnOlderToolkit()
+		{
+			string toolkit = GartaFen.Core.Utils.TypeUtils.GetAssemblyVersion(typeof(Mediascape).Assembly, true);
+			string newer = (int.Parse(toolkit.Split('.')[0]) + 1) + ".0.0";
+			Assert.Equal(GartaFen.Core.Utils.TypeUtils.VersionComparison.MuchOlderToolkit, GartaFen.Core.Utils.TypeUtils.DetmineVersionComparison(newer));
 		}
 
 		[Fact]
