@@ -161,6 +161,29 @@ namespace Tests
         }
 
         [Fact]
+        public void EveryProjectionRoundTrips()
+        {
+            // swisstopo's example for its formulas: 46°02'38.87"N 8°43'49.79"E is 700000 / 100000.
+            var swiss = new Position { Latitude = 46.044130, Longitude = 8.730497, Grid = Grid.SWISS_GRID };
+            Assert.Equal(700000, swiss.Easting, 0);
+            Assert.Equal(100000, swiss.Northing, 0);
+
+            var cases = new (Grid grid, double lat, double lon, string zone)[] {
+                (Grid.SWISS_GRID, 46.5, 9, null), (Grid.SWEDISH_GRID, 60, 16, null), (Grid.FRENCH_GRID_ZONE_2, 47, 2, null),
+                (Grid.FRENCH_GRID_RGF_93, 48.86, 2.35, null), (Grid.DUTCH_GRID, 52.1, 5.1, null), (Grid.NZMG, -41, 174, null),
+                (Grid.DHDN, 50, 9, null), (Grid.SPCS_83, 34, -118, "403") };
+            foreach (var c in cases)
+            {
+                var p = new Position { Latitude = c.lat, Longitude = c.lon, Grid = c.grid };
+                if (c.zone != null) p.Zone = c.zone;
+                var back = new Position { Grid = c.grid, Zone = p.Zone, Easting = p.Easting, Northing = p.Northing };
+                Assert.Equal(c.lat, back.Latitude, 7);
+                Assert.Equal(c.lon, back.Longitude, 7);
+            }
+            Assert.Equal("Unknown grid", Assert.Throws<Exception>(() => new Position { Grid = Grid.SYSTEM_34 }.Easting).Message);
+        }
+
+        [Fact]
         public void DistanceBearingAndMove()
         {
             var a = new Position();

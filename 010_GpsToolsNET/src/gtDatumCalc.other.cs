@@ -339,13 +339,33 @@ namespace GpsToolsNET
 			m_from_xyz(&el, x, y, z, out lat, out lon, out h);
 		}
 
+		/// <summary>
+		/// sign 1 applies the shift to WGS 84; sign -1 undoes it exactly.
+		/// </summary>
 		private static unsafe void m_helmert(gtDatum* d, int sign, ref double x, ref double y, ref double z)
 		{
-			double s = 1.0 + sign * d->scaleFactor * 1e-6, rx = sign * d->rotX, ry = sign * d->rotY, rz = sign * d->rotZ;
-			double x1 = sign * d->deltaX + s * (x - rz * y + ry * z);
-			double y1 = sign * d->deltaY + s * (rz * x + y - rx * z);
-			double z1 = sign * d->deltaZ + s * (-ry * x + rx * y + z);
-			x = x1; y = y1; z = z1;
+			double s = 1.0 + d->scaleFactor * 1e-6, rx = d->rotX, ry = d->rotY, rz = d->rotZ;
+			double[,] m = { { s, -s * rz, s * ry }, { s * rz, s, -s * rx }, { -s * ry, s * rx, s } };
+			if (sign > 0)
+			{
+				double x1 = d->deltaX + m[0, 0] * x + m[0, 1] * y + m[0, 2] * z;
+				double y1 = d->deltaY + m[1, 0] * x + m[1, 1] * y + m[1, 2] * z;
+				z = d->deltaZ + m[2, 0] * x + m[2, 1] * y + m[2, 2] * z;
+				x = x1; y = y1;
+				return;
+			}
+			// Cramer's rule on m v = p - delta.
+			double[] p = { x - d->deltaX, y - d->deltaY, z - d->deltaZ }, v = new double[3];
+			double det = m_det(m, null, -1);
+			for (int i = 0; i < 3; i++)
+				v[i] = m_det(m, p, i) / det;
+			x = v[0]; y = v[1]; z = v[2];
+		}
+
+		private static double m_det(double[,] m, double[] col, int c)
+		{
+			Func<int, int, double> a = (r, k) => k == c ? col[r] : m[r, k];
+			return a(0, 0) * (a(1, 1) * a(2, 2) - a(1, 2) * a(2, 1)) - a(0, 1) * (a(1, 0) * a(2, 2) - a(1, 2) * a(2, 0)) + a(0, 2) * (a(1, 0) * a(2, 1) - a(1, 1) * a(2, 0));
 		}
 
 		private static unsafe void m_to_xyz(gtEllipsoid* el, double lat, double lon, double h, out double x, out double y, out double z)
