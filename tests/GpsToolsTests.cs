@@ -226,6 +226,13 @@ namespace Tests
             Environment.SetEnvironmentVariable("GPSTOOLS_COM8", "/nonexistent");
             try
             {
+                // Port -1 is GpsGate, which never runs here.
+                new License().GateLicense("user@example.com", "key");
+                var gate = new gtNmeaSerial();
+                gate.SetPort(-1);
+                gate.Open();
+                Assert.Equal(1, gate.GetErrNum());
+
                 var missing = new gtNmeaSerial();
                 missing.SetPort(8);
                 missing.SetBaudRate(4800);
