@@ -255,6 +255,16 @@ namespace Tests
                 Assert.True(got.Wait(5000), "write");
                 Assert.Equal("$PGRMO,,2\r\n", Encoding.ASCII.GetString(buf, 0, got.Result));
                 serial.Close();
+
+                // With no baud rate set, the port's rate is found from the incoming NMEA.
+                var auto = new gtNmeaSerial();
+                auto.SetPort(7);
+                auto.Open();
+                for (int i = 0; i < 40 && !auto.GetReadEvent().WaitTimeout(250); i++)
+                    write(master, gga, gga.Length);
+                Assert.Equal(3, auto.ReadSentence().GetCmd());
+                Assert.Equal(4800, auto.GetBaudRate());
+                auto.Close();
             }
             finally
             {

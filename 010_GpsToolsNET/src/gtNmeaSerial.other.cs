@@ -16,7 +16,7 @@ static readonly int[] s_baud_rates = { 4800, 9600, 19200, 38400, 57600, 115200 }
 
 /// <summary>
 /// Tries each free port (or the one set) at each rate (or the one set) until NMEA comes in, and
-/// keeps that port open. Returns false only when stopped; true with no port found means try again.
+/// keeps that port open. Returns false once stopped; true with no port found means try again.
 /// </summary>
 private unsafe bool m_autodetect_serial()
 {
@@ -80,7 +80,7 @@ private unsafe bool m_autodetect_serial()
 	}
 	if (ports.ReleaseObject() == 0) ports.__dtor();
 
-	return found || !m_stop_ev.WaitTimeout(1000);
+	return found || !m_stopped(1000);
 }
 
 /// <summary>
@@ -95,7 +95,18 @@ private bool m_autodetect_gpsgate()
 		m_nmea_parser.SetChecksumMandatory(m_checksum_mandatory);
 		return true;
 	}
-	return !m_stop_ev.WaitTimeout(1000);
+	return !m_stopped(1000);
+}
+
+/// <summary>
+/// Waits up to timeout ms for the stop request and takes it, as m_read_sentence does.
+/// </summary>
+private bool m_stopped(int timeout)
+{
+	if (!m_stop_ev.WaitTimeout(timeout))
+		return false;
+	m_stop_ev.Reset();
+	return true;
 }
 }
 }
