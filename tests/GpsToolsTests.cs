@@ -153,10 +153,11 @@ namespace Tests
             Assert.Equal(151.21, again.Longitude, 8);
 
             var custom = new Position { Datum = Datum.OSGB_36 };
-            custom.CustomDatum = new CustomDatum { SemiMajorAxis = 6377563.396, E2 = 0.0066705397616, DeltaX = 446.448, DeltaY = -125.157, DeltaZ = 542.06, RotX = 0.15, RotY = 0.247, RotZ = 0.842, ScaleFactor = -20.489 };
+            var airy = new CustomDatum { SemiMajorAxis = 6377563.396, E2 = 0.0066705397616, DeltaX = 446.448, DeltaY = -125.157, DeltaZ = 542.06, RotX = 0.15, RotY = 0.247, RotZ = 0.842, ScaleFactor = -20.489 };
+            custom.CustomDatum = airy;
             custom.SetLatitudeDMS(52, 39, 27.2531, "N");
             custom.SetLongitudeDMS(1, 43, 4.5177, "E");
-            custom.CustomGrid = new CustomGrid { Datum = Datum.CUSTOM_DATUM, Algorithm = Algorithm.TRANSVERSE_MERCATOR, LatitudeOfOrigin = 49, LongitudeOfOrigin = -2, ScaleFactor = 0.9996012717, FalseEasting = 400000, FalseNorthing = -100000 };
+            custom.CustomGrid = new CustomGrid { CustomDatum = airy, Algorithm = Algorithm.TRANSVERSE_MERCATOR, LatitudeOfOrigin = 49, LongitudeOfOrigin = -2, ScaleFactor = 0.9996012717, FalseEasting = 400000, FalseNorthing = -100000 };
             Assert.Equal(651409.903, custom.Easting, 2);
         }
 

@@ -251,6 +251,9 @@ namespace GpsToolsNET
 				m_from_custom_grid(cg, g);
 				if (cg.ReleaseObject() == 0)
 					cg.__dtor();
+				// A custom grid on the custom datum uses its own one, here index 29.
+				if (g->datum_inx == (short)Datum.CUSTOM_DATUM)
+					g->datum_inx = 29;
 				return true;
 			}
 			if (gridInx < 1 || gridInx > 51 || gridInx == (short)Grid.SYSTEM_34 || gridInx == (short)Grid.SYSTEM_45 || gridInx == (short)Grid.SWEDEN_LINKOPING)
@@ -298,12 +301,15 @@ namespace GpsToolsNET
 
 		private unsafe void m_get_datum(short inx, gtEllipsoid* el, gtDatum* d)
 		{
-			if (inx == (short)Datum.CUSTOM_DATUM)
+			if (inx >= (short)Datum.CUSTOM_DATUM)
 			{
-				gtCustomDatum cd = GetCustomDatum();
+				gtCustomGrid cg = inx > (short)Datum.CUSTOM_DATUM ? GetCustomGrid() : null;
+				gtCustomDatum cd = cg != null ? cg.GetCustomDatum() : GetCustomDatum();
 				m_from_custom_datum(cd, el, d);
 				if (cd.ReleaseObject() == 0)
 					cd.__dtor();
+				if (cg != null && cg.ReleaseObject() == 0)
+					cg.__dtor();
 				return;
 			}
 			if (inx < 1 || inx > 27)
@@ -326,7 +332,7 @@ namespace GpsToolsNET
 		/// </summary>
 		private unsafe void m_shift(short from, short to, ref double lat, ref double lon, ref double h)
 		{
-			if (from == to && from != (short)Datum.CUSTOM_DATUM)
+			if (from == to && from < (short)Datum.CUSTOM_DATUM)
 				return;
 			gtEllipsoid el;
 			gtDatum d;

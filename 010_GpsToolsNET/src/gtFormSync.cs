@@ -14,7 +14,6 @@ namespace GpsToolsNET
 			m_sync_list = new gtLinkedList();
 			m_dummy_caller = new gtObject();
 			m_dummy_param = new gtObject();
-			m_is_opened = true;
 		}
 
 		private gtLinkedList m_sync_list;

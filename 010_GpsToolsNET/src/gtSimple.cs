@@ -9,16 +9,16 @@ namespace GpsToolsNET
 /// </summary>
 class gtSimple : gtObject
 {
-   public gtSimple()
-   {
-   	m_read_list = new gtFifoList();
-   	m_owner_read_ev = new gtEvent();
-   	m_error_ev = new gtEvent();
-   	m_stop_ev = new gtEvent();
-   	m_thread = new gtThread();
-   	m_simple_handle = Module.Simple_New();
-   	m_error_handle = Module.Simple_GetErrHandle(m_simple_handle);
-   }
+public gtSimple()
+{
+	m_read_list = new gtFifoList();
+	m_owner_read_ev = new gtEvent();
+	m_error_ev = new gtEvent();
+	m_stop_ev = new gtEvent();
+	m_thread = new gtThread();
+	m_simple_handle = Module.Simple_New();
+	m_error_handle = Module.Simple_GetErrHandle(m_simple_handle);
+}
 
 
    // Fields

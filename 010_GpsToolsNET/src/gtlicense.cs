@@ -14,8 +14,8 @@ namespace GpsToolsNET
 		}
 
 		/// <summary>
-		/// Checks the toolkit licence key, or the one installed when key is null. No key is
-		/// installed with this build, so the check refuses with the library's licence error.
+		/// The toolkit licence check. This build holds no licence key and decodes none, so it
+		/// refuses, with the library's licence error, whatever key is given.
 		/// </summary>
 		public unsafe bool LicenseKey(gtString key)
 		{
