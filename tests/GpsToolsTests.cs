@@ -56,14 +56,18 @@ namespace Tests
         [Fact]
         public void GgaAndRmcGiveFixAndMovement()
         {
-            var s = Parse(Nmea(RMC) + Nmea(GGA));
-            var rmcFix = new gtGpsFix(s[0], 1, null, null);
-            var fix = new GpsFix(new gtGpsFix(s[1], 1, null, rmcFix.GetUTC()));
+            var s = Parse(Nmea(RMC) + Nmea(GGA) + Nmea("GPGLL,4916.45,N,12311.12,W,225444,A"));
+            var gga = new gtGpsFix(s[1], 1, null, new gtGpsFix(s[0], 1, null, null).GetUTC());
+            var fix = new GpsFix(gga);
             Assert.Equal(1, fix.FixType);
             Assert.Equal(48.1173, fix.Position.Latitude, 6);
             Assert.Equal(11.516667, fix.Position.Longitude, 6);
             Assert.Equal(545.4, fix.Position.Altitude(0), 6);
-            Assert.Equal(new DateTime(1994, 3, 23, 12, 35, 19), new gtGpsFix(s[1], 1, null, rmcFix.GetUTC()).GetUTC().GetDateTimeNET());
+            // GGA has no date: it comes from the RMC before; GLL has no altitude: it comes from GGA.
+            Assert.Equal(new DateTime(1994, 3, 23, 12, 35, 19), gga.GetUTC().GetDateTimeNET());
+            var gll = new GpsFix(new gtGpsFix(s[2], 1, gga.GetPositionNoCopy(), null));
+            Assert.Equal(-123.185333, gll.Position.Longitude, 6);
+            Assert.Equal(545.4, gll.Position.Altitude(0), 6);
 
             var move = new Movement(new gtMovement(s[0]));
             Assert.Equal(22.4, move.Speed(0), 6);
