@@ -356,7 +356,7 @@ namespace Sysmon.Native
                 switch (request.GetCommand())
                 {
                     case "GetSysmonNativeVersionString":
-                        response.SetValue("Assembly", System.Reflection.Assembly.GetEntryAssembly().GetName().Version);
+                        response.SetValue("Assembly", System.Reflection.Assembly.GetEntryAssembly().GetName().Version.ToString());
                         response.SetStatus(StatusCode.ERROR_SUCCESS);
                         break;
 
@@ -404,6 +404,10 @@ namespace Sysmon.Native
 
                     case "ReadSmbiosValue":
                         SmbiosAccessInstance.ReadSmbiosValue(request, response);
+                        break;
+
+                    case "ShutdownSysmonNative":
+                        ShutdownSysmonNative(response);
                         break;
 
                     default:
