@@ -53,6 +53,11 @@ namespace Print2PDFConfig
 			InitializeComponent();
 		}
 
+		[STAThread]
+		static void Main() 
+		{
+			Application.Run(new Form1());
+		}
 
 
 		/// <summary>
@@ -218,17 +223,15 @@ namespace Print2PDFConfig
 			bool	retVal = false;
 
 			// make sure there is at least some name
-			if (-1 != tbPdfFile.Text.IndexOfAny(Path.GetInvalidPathChars()) || 
+			if (0 == tbPdfFile.Text.Trim().Length ||
+				-1 != tbPdfFile.Text.IndexOfAny(Path.GetInvalidPathChars()) || 
 				-1 != tbPdfFile.Text.IndexOfAny(new char[]{':', '\\'})) {
 				MessageBox.Show("Invalid File name", "Print2PDF Config");
 			} else {
 					string s = Path.Combine(tbPdfFolder.Text, tbPdfFile.Text);
-					// The name is accepted only when no file exists at that path. Otherwise focus
-					// returns with no message.
-					if (!File.Exists(s)) {
-						retVal = true;
-						this.pdfFileName = s;
-					}
+					// An existing file is accepted: each print writes over it.
+					retVal = true;
+					this.pdfFileName = s;
 			}
 			if (!retVal) {
 				tbPdfFile.Focus();
