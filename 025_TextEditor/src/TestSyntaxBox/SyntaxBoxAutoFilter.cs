@@ -16,10 +16,16 @@ namespace TestSyntaxBox
         public SyntaxBoxAutoFilter()
             : base()
         {
+            InitializeComponent();
             this.TextChanged += new EventHandler(SyntaxBoxAutoFilter_TextChanged);
         }
 
         #endregion Constructors 
+
+        /// <summary>
+        /// Every entry of the auto list, as it stood when the control loaded; null until then.
+        /// </summary>
+        private string[] _autoListWords;
 
         #region Properties (2) 
 
@@ -59,10 +65,19 @@ namespace TestSyntaxBox
         {
             // Drag and drop is only enabled once Load runs, not in the constructor.
             this.AllowDrop = true;
+            _autoListWords = this.AutoList.Items;
         }
 
         private void SyntaxBoxAutoFilter_TextChanged(object sender, EventArgs e)
         { 
+            // Keeps in the auto list only the entries that begin with the word typed up to the caret.
+            if (_autoListWords == null)
+                return;
+            string typed = this.Caret.CurrentWord.Text.Substring(0, this.Caret.Position.X - this.Caret.CurrentWord.Column);
+            this.AutoList.Clear();
+            foreach (string word in _autoListWords)
+                if (word.StartsWith(typed, StringComparison.OrdinalIgnoreCase))
+                    this.AutoList.Add(word);
         }
 
         #endregion Methods 
