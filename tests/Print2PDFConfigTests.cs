@@ -81,6 +81,37 @@ namespace Tests
         }
 
         [Fact]
+        public void BrowsePicksAFolderAndCancelSavesNothing()
+        {
+            Directory.CreateDirectory(dir);
+            using (var form = Open())
+            {
+                string opened = null;
+                var timer = new Timer { Interval = 50 };
+                timer.Tick += (s, e) =>
+                {
+                    var browser = Application.OpenForms.OfType<IXSANO.FolderBrowserForm>().FirstOrDefault();
+                    if (browser == null) return;
+                    timer.Stop();
+                    opened = browser.SelectedPath;
+                    browser.Controls.OfType<Button>().Single(b => b.Text == "New Folder").PerformClick();
+                    browser.Controls.OfType<Button>().Single(b => b.Text == "OK").PerformClick();
+                };
+                Get<TextBox>(form, "tbPdfFolder").Text = dir;
+                timer.Start();
+                Get<Button>(form, "bBrowseFolders").PerformClick();
+                timer.Dispose();
+                Assert.Equal(dir, opened);
+                Assert.Equal(Path.Combine(dir, "New Folder"), Get<TextBox>(form, "tbPdfFolder").Text);
+                Assert.True(Directory.Exists(Path.Combine(dir, "New Folder")));
+
+                Get<Button>(form, "bCancel").PerformClick();
+                Assert.False(form.Visible);
+                Assert.Null(Saved("PDF Output Folder"));
+            }
+        }
+
+        [Fact]
         public void EmptyFileNameIsRefusedAndAnExistingFileIsAccepted()
         {
             using (var form = Open())

@@ -24,6 +24,7 @@ namespace IXSANO
             tvFolders.SetBounds(8, 8, 284, 288);
             tvFolders.HideSelection = false;
             tvFolders.BeforeExpand += (s, e) => FillNode(e.Node);
+            tvFolders.AfterSelect += (s, e) => selectedPath = (string)e.Node.Tag;
             bNewFolder.SetBounds(8, 306, 90, 26);
             bNewFolder.Text = "New Folder";
             bNewFolder.Click += bNewFolder_Click;
@@ -40,8 +41,8 @@ namespace IXSANO
 
         public string SelectedPath
         {
-            get { return tvFolders.SelectedNode != null ? (string)tvFolders.SelectedNode.Tag : selectedPath; }
-            set { selectedPath = value ?? ""; tvFolders.SelectedNode = null; }
+            get { return selectedPath; }
+            set { selectedPath = value ?? ""; }
         }
 
         public bool ShowNewFolderButton
@@ -75,6 +76,7 @@ namespace IXSANO
                     if ((path + Path.DirectorySeparatorChar).StartsWith(nodePath, StringComparison.OrdinalIgnoreCase))
                     {
                         found = node;
+                        FillNode(node);
                         node.Expand();
                         nodes = node.Nodes;
                         more = true;
@@ -95,6 +97,8 @@ namespace IXSANO
 
         private void FillNode(TreeNode node)
         {
+            if (node.Nodes.Count != 1 || node.Nodes[0].Tag != null)
+                return;   // already read
             node.Nodes.Clear();
             try
             {
@@ -118,6 +122,8 @@ namespace IXSANO
             for (int i = 2; Directory.Exists(path); i++)
                 path = Path.Combine((string)parent.Tag, "New Folder (" + i + ")");
             Directory.CreateDirectory(path);
+            parent.Nodes.Clear();
+            parent.Nodes.Add("");
             FillNode(parent);
             parent.Expand();
             foreach (TreeNode node in parent.Nodes)
