@@ -13,11 +13,22 @@ namespace Tests
         const string Key = @"Printers\Fenlevio Automation Print2PDF";
         readonly string dir = Path.Combine(Path.GetTempPath(), "p2p-" + Guid.NewGuid().ToString("N"));
 
-        public Print2PDFConfigTests() { Registry.LocalMachine.CreateSubKey(Key).Close(); }
+        readonly (string name, object value, RegistryValueKind kind)[] before;   // the machine's own settings
+
+        public Print2PDFConfigTests()
+        {
+            using (var key = Registry.LocalMachine.OpenSubKey(Key))
+                before = key?.GetValueNames().Select(n => (n, key.GetValue(n), key.GetValueKind(n))).ToArray();
+            Registry.LocalMachine.DeleteSubKeyTree(Key, false);
+            Registry.LocalMachine.CreateSubKey(Key).Close();
+        }
 
         public void Dispose()
         {
             Registry.LocalMachine.DeleteSubKeyTree(Key, false);
+            if (before != null)
+                using (var key = Registry.LocalMachine.CreateSubKey(Key))
+                    foreach (var v in before) key.SetValue(v.name, v.value, v.kind);
             if (Directory.Exists(dir)) Directory.Delete(dir, true);
         }
 
