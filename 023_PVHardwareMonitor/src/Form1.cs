@@ -381,7 +381,7 @@ namespace PVHardwareMonitor {
 				al.Add(t);
 
 				// CPU, Logic Board, and Display Temps and States
-				if(m_system.SampleCpuTempAndState() != (uint) Form1.ETempState.TMP_DEVICESTATE_NOT_AVAILABLE)
+				if(nCpuTempItem != 0 && m_system.SampleCpuTempAndState() != (uint) Form1.ETempState.TMP_DEVICESTATE_NOT_AVAILABLE)
 				{
 					t		= m_taskList.GetItem(nCpuTempItem-1);
 					item    = (int) m_system.m_CpuTemp;
@@ -409,7 +409,7 @@ namespace PVHardwareMonitor {
 					al.Add(t);
 				}
 
-				if(m_system.SampleLogicBoardTempAndState() != (uint) Form1.ETempState.TMP_DEVICESTATE_NOT_AVAILABLE)
+				if(nLogBrdTempItem != 0 && m_system.SampleLogicBoardTempAndState() != (uint) Form1.ETempState.TMP_DEVICESTATE_NOT_AVAILABLE)
 				{
 					t		= m_taskList.GetItem(nLogBrdTempItem-1);
 					item    = (int) m_system.m_LogicBoardTemp;
@@ -435,7 +435,7 @@ namespace PVHardwareMonitor {
 					al.Add(t);
 				}
 
-				if(m_system.SampleDisplayTempAndState() != (uint) Form1.ETempState.TMP_DEVICESTATE_NOT_AVAILABLE)
+				if(nDisplayTempItem != 0 && m_system.SampleDisplayTempAndState() != (uint) Form1.ETempState.TMP_DEVICESTATE_NOT_AVAILABLE)
 				{
 					t		= m_taskList.GetItem(nDisplayTempItem-1);
 					item    = (int) m_system.m_DisplayTemp;
@@ -740,7 +740,7 @@ namespace PVHardwareMonitor {
 
 		private void dataGrid1_MouseDown(object sender, MouseEventArgs e) {
 			if (e.Button == MouseButtons.Right) {
-				dataGrid1.ContextMenu.Show(dataGrid1, new Point(e.X, e.Y));
+				((DataGrid) sender).ContextMenu.Show((DataGrid) sender, new Point(e.X, e.Y));
 			}
 		}
 
@@ -750,23 +750,12 @@ namespace PVHardwareMonitor {
 			}
 
 			MenuItem mi = (MenuItem) sender;
-			// Column 0 is the process name, and the PID is found by taking the first process with
-			// that name, so a name shared by several processes picks the first one in the list.
+			// Column 0 is the process name, and column 1 the row's PID as eight hex digits.
 			String process = (String) dataGrid1[dataGrid1.CurrentRowIndex, 0];
-			int id = -1;
-			ToolBoxLib.IProcess proc;
-
-			for (int i = 0; i < m_processList.Count; i++) {
-				proc = m_processList.Item(i);
-				if (proc.Name == process) {
-					id = proc.Pid;
-					break;
-				}
-			}
+			int id = Convert.ToInt32((String) dataGrid1[dataGrid1.CurrentRowIndex, 1], 16);
 
 			if (DialogResult.Yes == MessageBox.Show("Are you sure you want to terminate process '" + process + "'?", "End Process", MessageBoxButtons.YesNo, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button2)) {
-				// EndProcess is called even when no name matched and id is still -1; the grid is
-				// refreshed only when it reports success.
+				// The grid is refreshed only when EndProcess reports success.
 				if (m_system.EndProcess(id)) {
 					FillDataGrid();
 				}
@@ -883,6 +872,7 @@ namespace PVHardwareMonitor {
 
 		private void dataGrid2_ExportEventList_Click(object sender, System.EventArgs e) 
 		{
+			button3_Click(sender, e);
 		}
 		private void dataGrid2_ClearEventList_Click(object sender, System.EventArgs e) {
 			if (DialogResult.Yes == MessageBox.Show("Are you sure you want to clear the event list?", "Clear Event List", MessageBoxButtons.YesNo, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button2)) {
@@ -915,6 +905,7 @@ namespace PVHardwareMonitor {
 		private void Form1_Load(object sender, System.EventArgs e) {
 			CenterScreen(this);
 			LoadSystemEvents();
+			m_timer.Enabled = true;
 		}
 
 		private void button3_Click(object sender, System.EventArgs e) 
