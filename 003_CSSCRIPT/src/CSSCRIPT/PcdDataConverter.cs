@@ -43,7 +43,7 @@ namespace CSSCRIPT
         public string ToPCDStringFromIP(string sText, int iSize)
         {
 
-            Int64 IntVar = System.BitConverter.ToInt32(System.Net.IPAddress.Parse(sText).GetAddressBytes(), 0);
+            Int64 IntVar = System.BitConverter.ToUInt32(System.Net.IPAddress.Parse(sText).GetAddressBytes(), 0);
             string sVar = String.Format("{0:X" + (iSize * 2) + "}", IntVar);
             return sVar;
         }
@@ -103,7 +103,7 @@ namespace CSSCRIPT
                 tempArray[--i] = (byte)Convert.ToUInt32(sText.Substring(x, 2), 16);
             }
             iRetValue = BitConverter.ToInt32(tempArray, 0);
-            IPAddress x1 = new IPAddress(iRetValue);
+            IPAddress x1 = new IPAddress((uint)iRetValue);
             return x1.ToString();
         }
     }

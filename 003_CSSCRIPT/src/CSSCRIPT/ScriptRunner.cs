@@ -210,11 +210,11 @@ namespace CSSCRIPT
                     {
                         byte[] MD5Bin = reader.ReadBytes(16);
 
-                        string MD5CsAsText = System.Text.Encoding.Default.GetString(MD5Cs, 0, 16);
-                        string MD5BinAsText = System.Text.Encoding.Default.GetString(MD5Bin, 0, 16);
+                        string MD5CsAsText = BitConverter.ToString(MD5Cs, 0, 16);
+                        string MD5BinAsText = BitConverter.ToString(MD5Bin, 0, 16);
 
-                        // Both hashes are decoded with the same encoding, so equal bytes give
-                        // equal text. Any edit to the script changes the hash and forces a
+                        // Both hashes are written as hex, so only equal bytes give equal
+                        // text. Any edit to the script changes the hash and forces a
                         // recompile.
                         if (MD5CsAsText == MD5BinAsText)
                         {

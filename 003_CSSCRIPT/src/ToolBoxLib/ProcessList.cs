@@ -859,8 +859,8 @@ namespace ToolBoxLib
 
         public bool TestMonEnabled()
         {
-            // Returns true when the no-load bit is set. TestMonFlagsStatus maps a set bit to
-            // FLAG_UNSET, the reverse of what WriteTestMonFlags writes.
+            // Returns true when the no-load bit is clear, as StartTestMon leaves it.
+            // TestMonFlagsStatus maps a set bit to FLAG_SET, as WriteTestMonFlags writes it.
             return (TestMonFlagsStatus() == FLAG_UNSET) ? true : false;
         }
 
@@ -877,11 +877,11 @@ namespace ToolBoxLib
             nFlags &= DEVFLAGS_NOLOAD; // retrieve current flags setting
             if(DEVFLAGS_NOLOAD == nFlags)
             {
-                iRegStatus = FLAG_UNSET;
+                iRegStatus = FLAG_SET;
             }
             else
             {
-                iRegStatus = FLAG_SET;
+                iRegStatus = FLAG_UNSET;
             }
             key.Close();
 
