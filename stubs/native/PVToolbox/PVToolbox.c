@@ -58,7 +58,11 @@ int CpuLoadStart(void)
     return pthread_create(&cpu_thread, NULL, cpu_loop, NULL) == 0;
 }
 
-int CpuLoadStop(void) { running = 0; return 1; }
+int CpuLoadStop(void)
+{
+    if (running) { running = 0; pthread_join(cpu_thread, NULL); }
+    return 1;
+}
 
 static long status_value(const char *text, const char *key)
 {
