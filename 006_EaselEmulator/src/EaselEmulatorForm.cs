@@ -13,16 +13,13 @@ using GartaFen.Core;
 using GartaFen.EditorLib;
 using GartaFen.EditorLib.UserControls;
 using GartaFen.EditorLib.Controls;
-using GartaFen.EditorLib.EditorControls;
-using GartaFen.EditorLib.Credits;
 using GartaFen.Core.Interfaces;
 using GartaFen.Core.Utils;
 using EaselEmulator.UserControls;
 using EaselEmulator.Scripting;
 using EaselEmulator.Forms;
-using EaselEmulator.Configuration;
-using EaselEmulator.Events;
 using Dotnetrix.Controls;
+using Utils = GartaFen.Core.Utils;
 
 namespace EaselEmulator
 {
@@ -452,14 +449,14 @@ namespace EaselEmulator
 
 				if (args.Length > 1)
 				{
-					// The second argument is lower-cased, so a settings file path is stored in
-					// lower case.
+					// The second argument is compared in lower case; a settings file path is
+					// stored as given.
 					String optionalArgument2 = args[1].Trim().ToLowerInvariant();
 					// Any second argument containing ".xml" is taken as the settings file;
 					// "fullscreen" sets fullscreen mode instead.
 					if (optionalArgument2.Contains(".xml"))
 					{
-						options.SettingsFile = optionalArgument2;
+						options.SettingsFile = args[1].Trim();
 					}
 					if (optionalArgument2 == "fullscreen")
 					{
@@ -857,7 +854,7 @@ namespace EaselEmulator
 		public delegate void ShowScriptErrorDelegate(string message);
 		public void ShowScriptError(string message)
 		{
-			MessageBoxEx.Show("Error in Script", message, MessageBoxEx.Images.Exclamation, this);
+			MessageBoxEx.Show("Error in Script", message, MessageBoxEx.Images.Warning, this);
 		}
 
 		#region Menu Handlers

@@ -11,9 +11,9 @@ namespace EaselEmulator
 	public class EmulatorState
 	{
 		/// <summary>
-		/// Defaults to All, although the description advises Warning for normal use.
+		/// Defaults to VerboseDebug (all messages), although the description advises Warning for normal use.
 		/// </summary>
-		Tracer.Levels _traceLevel = Tracer.Levels.All;
+		Tracer.Levels _traceLevel = Tracer.Levels.VerboseDebug;
 		public EmulatorState()
 		{}
 

@@ -3,7 +3,7 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using GartaFen.Core;
-using GartaFen.Core.Handler;
+using static GartaFen.Core.Handler;
 using GartaFen.EditorLib;
 
 namespace EaselEmulator

@@ -556,13 +556,12 @@ namespace EaselEmulator.UserControls
         public void SetScreenSize(Size size)
         {
             bool found = false;
-            // The first control in Controls order whose tag matches wins. _uiFullScreen carries
-            // the same "640,480" tag as _UIScreenSize640X480 and is added to the grouper before
-            // it.
+            // The first control in Controls order whose tag matches wins. _uiFullScreen, which
+            // carries the same "640,480" tag as _UIScreenSize640X480, is no size and is skipped.
             foreach (Control ctrl in _UIGrouper.Controls)
             {
                 String tag = ctrl.Tag as String;
-                if (tag == null)
+                if (tag == null || ctrl == _uiFullScreen)
                     continue;
                 // Tags that do not parse as two integers are skipped silently.
                 try

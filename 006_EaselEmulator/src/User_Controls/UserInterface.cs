@@ -89,11 +89,11 @@ namespace EaselEmulator.User_Controls
 		}
 
 		/// <summary>
-		/// The menu button only shows a notice; it never opens a menu.
+		/// The menu button is the device's menu button: the screen on top gets it.
 		/// </summary>
 		private void Button_Menu(object sender, EventArgs e)
 		{
-			MessageBoxEx.Show("Non-Functional", "This button has no effect", MessageBoxEx.Images.Alert, GuiUtils.MainForm);
+			_uiGuiView.RightMenuButtonPressed();
 		}
 
 		public void ClearGUIDisplayers()
