@@ -157,7 +157,7 @@ namespace EaselEditor
 
 			// Visuals
 			System.Threading.Thread.CurrentThread.Name = "GUI Thread";
-			ColorTheme.Theme = ColorTheme.Themes.MSDN;
+			ColorTheme.Theme = ColorTheme.Themes.Blue;
 
 			Assembly assembly = Assembly.GetExecutingAssembly();
 			_title = string.Format("{0} {1}", Properties.Resources.AppName, TypeUtils.GetAssemblyVersionAndType(assembly, true));
@@ -304,7 +304,7 @@ namespace EaselEditor
 
         private void Transaction_Failed(string transactionDescription, string errorMessage)
         {
-            MessageBoxEx.Show(string.Format("{0} Failed", transactionDescription), errorMessage, MessageBoxEx.Images.Error, this);
+            MessageBoxEx.Show(string.Format("{0} Failed", transactionDescription), errorMessage, MessageBoxEx.Images.Cross, this);
         }
 
         private void EaselEvents_FatalError(string title, string message)
@@ -771,7 +771,7 @@ namespace EaselEditor
 				canContinue = MessageBoxQuestion.Show(result, 
 					acceptButtonText, 
 					cancelButtonText,
-					this) == MessageBoxQuestion.ButtonPressed.First;
+					this) == MessageBoxQuestion.ButtonPressed.Button1;
                 Application.DoEvents();
             }
 
@@ -797,7 +797,7 @@ namespace EaselEditor
             }
             catch (Exception)
             {
-                MessageBoxEx.Show("Error", "Can't find the map creation tool - reinstalling should fix this problem", MessageBoxEx.Images.OK, this);
+                MessageBoxEx.Show("Error", "Can't find the map creation tool - reinstalling should fix this problem", MessageBoxEx.Images.Cross, this);
             }
         }
 		
@@ -979,7 +979,7 @@ namespace EaselEditor
 					// The second button is Cancel; choosing it stops the run, while Continue
 					// starts another instance.
 					if (MessageBoxQuestion.Show("mscape tester is already running.\r\nClick Continue to open a new instance,\r\nor click Cancel, close mscape tester and try again",
-						"Continue", "Cancel", this) == MessageBoxQuestion.ButtonPressed.Second)
+						"Continue", "Cancel", this) == MessageBoxQuestion.ButtonPressed.Button2)
 					{
 						return;
 					}
@@ -1068,14 +1068,14 @@ namespace EaselEditor
                 {
                     MessageBoxEx.Show("Event Wizard", 
                         string.Format("You cannot drop {0} objects onto a {1}. Please choose another object and try again", mediaItem.GetType().Name, item.GetType().Name), 
-                        MessageBoxEx.Images.Information, 
+                        MessageBoxEx.Images.Info, 
                         this);
                     _eventWizardForm = null;
                 }
             }
             else
             {
-                MessageBoxEx.Show("Event Wizard", "The event wizard is already running. Please close it and try again", MessageBoxEx.Images.Information, this);
+                MessageBoxEx.Show("Event Wizard", "The event wizard is already running. Please close it and try again", MessageBoxEx.Images.Info, this);
             }
         }
 

@@ -224,12 +224,12 @@ namespace EaselEditor
 
 					// A cancel marks the copy as failed, but the loop still goes on with the
 					// remaining files.
-					if(result == SHFileOperationWrapper.Result.USER_CANCELLED)
+					if(result == SHFileOperationWrapper.Result.Cancelled)
 					{
 						Tracer.Error("Couldn't copy file " + destAbsoluteFile);
 						copySucceeded = false;
 					}
-					else if(result == SHFileOperationWrapper.Result.USER_CANCELLED_FROM_SPROT_DIALOG)
+					else if(result == SHFileOperationWrapper.Result.Skipped)
 					{
 						copySucceeded = true;
 					}

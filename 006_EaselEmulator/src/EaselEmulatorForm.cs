@@ -87,7 +87,7 @@ namespace EaselEmulator
 		{
 			Utils.GuiUtils.MainForm = this;
 			_startupOptions = options;
-			ColorTheme.Theme = ColorTheme.Themes.Emulator;
+			ColorTheme.Theme = ColorTheme.Themes.Green;
 			System.Threading.Thread.CurrentThread.Name = "GUI Thread";
 			//
 			// Required for Windows Form Designer support
@@ -857,7 +857,7 @@ namespace EaselEmulator
 		public delegate void ShowScriptErrorDelegate(string message);
 		public void ShowScriptError(string message)
 		{
-			MessageBoxEx.Show("Error in Script", message, MessageBoxEx.Images.Exclamation, this);
+			MessageBoxEx.Show("Error in Script", message, MessageBoxEx.Images.Warning, this);
 		}
 
 		#region Menu Handlers

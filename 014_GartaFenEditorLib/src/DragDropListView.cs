@@ -28,6 +28,7 @@ namespace GartaFen.EditorLib
             MouseDown += new MouseEventHandler(Control_MouseDown);
             MouseMove += new MouseEventHandler(Control_MouseMove);
             MouseUp += new MouseEventHandler(Control_MouseUp);
+            InitializeComponent();
 
             _imageListDrag.Owner = TopLevelControl;
         }

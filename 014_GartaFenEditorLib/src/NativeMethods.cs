@@ -36,6 +36,30 @@ namespace GartaFen.EditorLib
 		[DllImport("user32.dll")]
 		public static extern bool AnimateWindow( IntPtr hwnd, uint dwTime, uint dwFlags );
 
+		/// <summary>
+		/// The show commands that MenuTooltipper uses (SW_HIDE, SW_SHOWNOACTIVATE).
+		/// </summary>
+		public enum WindowShowStyle
+		{
+			Hide = 0,
+			ShowNoActivate = 4
+		}
+
+		[DllImport("user32")]
+		public static extern bool ShowWindow(IntPtr hWnd, WindowShowStyle nCmdShow);
+
+		[StructLayout(LayoutKind.Sequential)]
+		public struct RECT
+		{
+			public int Left;
+			public int Top;
+			public int Right;
+			public int Bottom;
+		}
+
+		[DllImport("user32.dll")]
+		public static extern bool GetMenuItemRect(IntPtr hWnd, IntPtr hMenu, uint uItem, out RECT lprcItem);
+
 		#endregion
 
 		/// <summary>

@@ -5,6 +5,7 @@ using System.IO;
 using System.Reflection;
 
 using GartaFen.Core;
+using GartaFen.Core.Interfaces;
 using GartaFen.Core.Utils;
 
 namespace GartaFen.EditorLib {

@@ -6,10 +6,7 @@ using System.Drawing;
 using System.Windows.Forms;
 
 using GartaFen.Core;
-using GartaFen.Core.CommandQueue;
 using GartaFen.Core.Interfaces;
-using GartaFen.Core.Parsers;
-using GartaFen.Core.Tool;
 
 namespace GartaFen.EditorLib {
   /// <summary>
@@ -104,13 +101,16 @@ namespace GartaFen.EditorLib {
     private void ShowContextMenuForObject(IScriptObject ob, Point pt) {
       // Items are rebuilt on every right-click so nothing from the previous node remains. When no
       // subscriber adds items, no menu is shown.
+      if(FillContextMenuCallback != null) {
+        FillContextMenuCallback(ob, pt);
+      }
       _contextMenu.Items.Clear();
       _contextMenu.Items.AddRange(MakeContextMenuItems(ob).ToArray());
       if(_contextMenu.Items.Count == 0) {
         _contextMenu.Close();
         return;
       }
-      _contextMenu.Show();
+      _contextMenu.Show(this, pt);
     }
 
 

@@ -267,9 +267,9 @@ namespace GartaFen.EditorLib
                         }
                         break;
                     case SHFileOperationWrapper.FO_Func.FO_DELETE:
-                        // UndoFailedAction and CopyDeleteMoveFolder catch only IOException, so
-                        // this leaves CopyDeleteMoveFolder as an ArgumentException.
-                        throw new ArgumentException("Can't undo a delete. Sorry");
+                        // The file was deleted outright (no undo), so it can't be brought back.
+                        Tracer.Warning("SHFileOperationWrapper.Reverse: Can't undo the delete of {0}", _srcPath);
+                        return false;
                     case SHFileOperationWrapper.FO_Func.FO_MOVE:
                     case SHFileOperationWrapper.FO_Func.FO_RENAME:
                         SHFileOperationWrapper.Result result = _shellFileAction.CopyMoveDeleteFile(_destPath, _srcPath, false, _action);

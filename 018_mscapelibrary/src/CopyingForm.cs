@@ -261,9 +261,7 @@ namespace mscapelibrary
           tn.EnsureVisible();
           break;
 
-        case BaseScriptCopier.MessageType.Info:
-        case BaseScriptCopier.MessageType.FileManager:
-        case BaseScriptCopier.MessageType.Progress:
+        case BaseScriptCopier.MessageType.Information:
           _uiStatusText.Text = message;
           break;
 
@@ -300,15 +298,14 @@ namespace mscapelibrary
               {
                 // These results count as complete, and the form closes by itself.
                 case BaseScriptCopier.SyncResult.Success:
-                case BaseScriptCopier.SyncResult.CancelledByPreference:
-                case BaseScriptCopier.SyncResult.NothingToDo:
+                case BaseScriptCopier.SyncResult.NoAction:
                   _uiStatusText.Text = Strings.CopyComplete;
                   Close();
                   break;
 
                 // The form stays open so the listed errors can be read, and Close replaces Cancel.
-                case BaseScriptCopier.SyncResult.Failed:
-                case BaseScriptCopier.SyncResult.CancelledByUser:
+                case BaseScriptCopier.SyncResult.Fail:
+                case BaseScriptCopier.SyncResult.Cancelled:
                   _uiStatusText.Text = Strings.CopyErrors;
                   _uiProgress.Text = String.Empty;
                   _uiPicture.Image = Resources.busyStopped;

@@ -44,7 +44,7 @@ namespace EaselEditor.Editor
             }
             else
             {
-                MessageBoxEx.Show("Help Missing", "Cannot find help file at " + helpFilePath, MessageBoxEx.Images.Error, mainForm);
+                MessageBoxEx.Show("Help Missing", "Cannot find help file at " + helpFilePath, MessageBoxEx.Images.Cross, mainForm);
             }
         }
 
@@ -63,7 +63,7 @@ namespace EaselEditor.Editor
             }
             else
             {
-                MessageBoxEx.Show("Help Missing", "Cannot find help file at " + helpFilePath, MessageBoxEx.Images.Error, mainForm);
+                MessageBoxEx.Show("Help Missing", "Cannot find help file at " + helpFilePath, MessageBoxEx.Images.Cross, mainForm);
             }
         }
     }

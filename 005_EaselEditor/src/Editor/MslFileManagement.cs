@@ -85,7 +85,7 @@ namespace EaselEditor.Editor
             // absorb any errors in reading templates.
             catch (System.ArgumentException e)
             {
-                MessageBoxEx.Show("Reading templates failed", e.Message, MessageBoxEx.Images.Error, this._mainForm);
+                MessageBoxEx.Show("Reading templates failed", e.Message, MessageBoxEx.Images.Cross, this._mainForm);
             }
         }
 
@@ -111,7 +111,7 @@ namespace EaselEditor.Editor
                 if (fileExtension == ".esl")
                 {
                     if (MessageBoxQuestion.Show("The selected mediascape is in an older format and must be converted to continue.",
-            "Continue", "Cancel", GuiUtils.MainForm) == MessageBoxQuestion.ButtonPressed.Yes)
+            "Continue", "Cancel", GuiUtils.MainForm) == MessageBoxQuestion.ButtonPressed.Button1)
                     {
                         ScriptConverterForm scf = new ScriptConverterForm();
                         scf.ScriptFile = ofd.FileName;
@@ -168,7 +168,7 @@ namespace EaselEditor.Editor
                 if (fileExtension == ".esl")
                 {
                     if (MessageBoxQuestion.Show("The selected mediascape is in an older format and must be converted to continue.",
-            "Continue", "Cancel", GuiUtils.MainForm) == MessageBoxQuestion.ButtonPressed.Yes)
+            "Continue", "Cancel", GuiUtils.MainForm) == MessageBoxQuestion.ButtonPressed.Button1)
                     {
                         ScriptConverterForm scf = new ScriptConverterForm();
                         scf.ScriptFile = ofd.FileName;
@@ -209,7 +209,7 @@ namespace EaselEditor.Editor
         {
             if (!File.Exists(name))
             {
-                MessageBoxEx.Show("Can't Load Project", String.Format("The file {0} could not be found\r\n It may have been deleted, moved, or renamed. ", name), MessageBoxEx.Images.Error, _mainForm);
+                MessageBoxEx.Show("Can't Load Project", String.Format("The file {0} could not be found\r\n It may have been deleted, moved, or renamed. ", name), MessageBoxEx.Images.Cross, _mainForm);
                 return false;
             }
 
@@ -259,12 +259,12 @@ namespace EaselEditor.Editor
             }
             catch (FileNotFoundException)
             {
-                MessageBoxEx.Show("Mediascape could not be loaded", "The file does not exist", MessageBoxEx.Images.Error, _mainForm);
+                MessageBoxEx.Show("Mediascape could not be loaded", "The file does not exist", MessageBoxEx.Images.Cross, _mainForm);
                 return false;
             }
             catch (System.IO.IOException)
             {
-                MessageBoxEx.Show("Mediascape could not be loaded", "There were problems reading the file", MessageBoxEx.Images.Error, _mainForm);
+                MessageBoxEx.Show("Mediascape could not be loaded", "There were problems reading the file", MessageBoxEx.Images.Cross, _mainForm);
                 return false;
             }
             finally
@@ -291,7 +291,7 @@ namespace EaselEditor.Editor
                 if (!CheckDriveStillExists())
                 {
                    
-                        MessageBoxEx.Show("Error Saving Mediascape", "Cannot save the mediascape as the drive no longer exists. \r\nHas your mediascape been saved to a missing removable drive?", MessageBoxEx.Images.Error, _mainForm);
+                        MessageBoxEx.Show("Error Saving Mediascape", "Cannot save the mediascape as the drive no longer exists. \r\nHas your mediascape been saved to a missing removable drive?", MessageBoxEx.Images.Cross, _mainForm);
                         return;
                   
                 }
@@ -326,7 +326,7 @@ namespace EaselEditor.Editor
             if (!CheckDriveStillExists())
             {
 
-                MessageBoxEx.Show("Error Saving Mediascape", "Cannot save the mediascape as the drive no longer exists. \r\nHas your mediascape been saved to a missing removable drive?", MessageBoxEx.Images.Error, _mainForm);
+                MessageBoxEx.Show("Error Saving Mediascape", "Cannot save the mediascape as the drive no longer exists. \r\nHas your mediascape been saved to a missing removable drive?", MessageBoxEx.Images.Cross, _mainForm);
                 return;
 
             }
@@ -403,7 +403,7 @@ namespace EaselEditor.Editor
                 if (!CheckDriveStillExists())
                 {
 
-                    MessageBoxEx.Show("Error Saving Mediascape", "Cannot save the mediascape as the drive no longer exists. \r\nHas your mediascape been saved to a missing removable drive?", MessageBoxEx.Images.Error, _mainForm);
+                    MessageBoxEx.Show("Error Saving Mediascape", "Cannot save the mediascape as the drive no longer exists. \r\nHas your mediascape been saved to a missing removable drive?", MessageBoxEx.Images.Cross, _mainForm);
                     return;
 
                 }
@@ -463,7 +463,7 @@ namespace EaselEditor.Editor
             catch (Exception ex)
             {
                 _busyForm.Hide();
-                MessageBoxEx.Show("Error Saving To Library", ex.Message, MessageBoxEx.Images.Information, _mainForm);
+                MessageBoxEx.Show("Error Saving To Library", ex.Message, MessageBoxEx.Images.Info, _mainForm);
             }
 
         }
@@ -496,10 +496,10 @@ namespace EaselEditor.Editor
                     MessageBoxQuestion.ButtonPressed response = MessageBoxQuestion.Show("Mediascape has been modified\r\nWould you like to save before closing?", "Save", "Don't Save", "Cancel", _mainForm);
                     switch (response)
                     {
-                        case MessageBoxQuestion.ButtonPressed.Yes:
+                        case MessageBoxQuestion.ButtonPressed.Button1:
                             SaveProject();
                             break;
-                        case MessageBoxQuestion.ButtonPressed.Cancel:
+                        case MessageBoxQuestion.ButtonPressed.Button3:
                             return false;
                     }
                 }
@@ -577,7 +577,7 @@ namespace EaselEditor.Editor
 
             //if we got to here then load template failed
             Tracer.Warning("Can't load template. \r\nMessage: ");
-            MessageBoxEx.Show(failMessage, failDetails + "\r\nA default template has been created", MessageBoxEx.Images.Error, _mainForm);
+            MessageBoxEx.Show(failMessage, failDetails + "\r\nA default template has been created", MessageBoxEx.Images.Cross, _mainForm);
             // The blank script needs the same event wiring as LoadProject performs, or
             // modifications would not raise ScriptNeedsSaving.
             _scriptManager.CreateBlankScript(_temporaryFolder);
@@ -753,7 +753,7 @@ namespace EaselEditor.Editor
                 if (fileExtension == ".mbw")
                 {
                     if (MessageBoxQuestion.Show("Mediascapes in the Mobile Bristol format will be converted and the original files saved in an archive folder. Some manual recoding of event handlers may be necessary. See Help for further details. ",
-            "Continue", "Cancel", GuiUtils.MainForm) == MessageBoxQuestion.ButtonPressed.Yes)
+            "Continue", "Cancel", GuiUtils.MainForm) == MessageBoxQuestion.ButtonPressed.Button1)
                     {
                         ScriptConverterForm scf = new ScriptConverterForm();
                         scf.ScriptFile = ofd.FileName;
@@ -784,7 +784,7 @@ namespace EaselEditor.Editor
              }
              catch (Exception e)
              {
-                 MessageBoxEx.Show("Can't open content folder", e.Message, MessageBoxEx.Images.Error, _mainForm);
+                 MessageBoxEx.Show("Can't open content folder", e.Message, MessageBoxEx.Images.Cross, _mainForm);
              }
             
         }

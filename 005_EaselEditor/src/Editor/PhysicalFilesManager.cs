@@ -69,7 +69,7 @@ namespace EaselEditor.Editor
 				}
 				catch ( IOException e )
 				{
-					MessageBoxEx.Show("Can't delete folder", string.Format("The folder could not be deleted - a file in the folder may be open in another application. {0}", e.Message), MessageBoxEx.Images.Error, _mainForm );
+					MessageBoxEx.Show("Can't delete folder", string.Format("The folder could not be deleted - a file in the folder may be open in another application. {0}", e.Message), MessageBoxEx.Images.Cross, _mainForm );
 					throw new IOException( "The folder couldn't be deleted");
 				}
 			}
@@ -199,9 +199,9 @@ namespace EaselEditor.Editor
 				{
 					case SHFileOperationWrapper.Result.Success:
 						break;
-					case SHFileOperationWrapper.Result.UserCancelled:
+					case SHFileOperationWrapper.Result.Cancelled:
 						throw new UserCancelledException( "Moving the file was cancelled by the user" );
-					case SHFileOperationWrapper.Result.UnknownError:
+					case SHFileOperationWrapper.Result.Failure:
 						throw new IOException( "Couldn't move the file. It may be open in another application" );
 					default:
 						// Outcomes not handled above, including a skipped overwrite, return as if
@@ -250,19 +250,17 @@ namespace EaselEditor.Editor
 				{
 					case SHFileOperationWrapper.Result.Success:
 						break;
-					case (SHFileOperationWrapper.Result.UserCancelled):
+					case (SHFileOperationWrapper.Result.Cancelled):
 						throw new UserCancelledException( "Copying the file was cancelled by the user" );
-					case SHFileOperationWrapper.Result.UnknownError:
+					case SHFileOperationWrapper.Result.Failure:
 						throw new IOException( "Couldn't copy the file. The file is locked, or no disk space available" );
-					case SHFileOperationWrapper.Result.CancelledByUserSettings:
+					case SHFileOperationWrapper.Result.Skipped:
 						// A skipped overwrite is a failure only on request. Otherwise the existing
 						// destination is kept as the copy.
 						if (failIfSkipped)
 							throw new UserCancelledException( "The user didn't want to overwrite the file" );
 						else
 							break; // if failIfSkipped == false, still return so we save our reference to it (if we're doing that)
-					case SHFileOperationWrapper.Result.UnknownSuccess:
-						break;
 					default:
 						break;
 				}

@@ -217,7 +217,7 @@ namespace EaselEditor.Forms
 				{
 					// If starting throws, the error is shown and the form closes without a
 					// Finished result.
-					MessageBoxEx.Show("Error while syncronizing files", ex.Message, MessageBoxEx.Images.Error, GuiUtils.MainForm);
+					MessageBoxEx.Show("Error while syncronizing files", ex.Message, MessageBoxEx.Images.Cross, GuiUtils.MainForm);
 					this.Close();
 				}
 			}
@@ -270,13 +270,11 @@ namespace EaselEditor.Forms
 				case BaseScriptCopier.SyncResult.Cancelled:
 					DoMessage("Cancelled", BaseScriptCopier.MessageType.Information);
 					break;
-				case BaseScriptCopier.SyncResult.Error:
-				// Error and Failed read alike. NotNeeded counts as success, and success never
-				// resets once set.
-				case BaseScriptCopier.SyncResult.Failed:
+				// NoAction counts as success, and success never resets once set.
+				case BaseScriptCopier.SyncResult.Fail:
 					DoMessage("Failed", BaseScriptCopier.MessageType.Error);
 					break;
-				case BaseScriptCopier.SyncResult.NotNeeded:
+				case BaseScriptCopier.SyncResult.NoAction:
 					DoMessage("No action needed", BaseScriptCopier.MessageType.Success);
 					_success = true;
 					break;

@@ -123,7 +123,7 @@ namespace EaselEditor.Forms
 					}
 					catch (Exception ex)
 					{
-                        MessageBoxEx.Show("Error importing map", "Could not download maplib file. " + ex.Message, MessageBoxEx.Images.Error, this);
+                        MessageBoxEx.Show("Error importing map", "Could not download maplib file. " + ex.Message, MessageBoxEx.Images.Cross, this);
                         this.DialogResult = DialogResult.Cancel;
 					}
 					// The navigation is cancelled after success and after failure alike, so the

@@ -177,7 +177,7 @@ namespace EaselEditor.Forms
 		{
 			if(e.StatusGood)
 			{
-				DoMessage(e.Message, BaseScriptCopier.MessageType.Info);
+				DoMessage(e.Message, BaseScriptCopier.MessageType.Information);
 			}
 			else
 			{
@@ -251,7 +251,7 @@ namespace EaselEditor.Forms
 
 					if(_success == true)
 					{
-						DoMessage("Success! Press the Close button to continue loading", BaseScriptCopier.MessageType.Done);
+						DoMessage("Success! Press the Close button to continue loading", BaseScriptCopier.MessageType.Success);
 					}
 					else
 					{
@@ -295,11 +295,11 @@ namespace EaselEditor.Forms
 					t.ForeColor = Color.Red;
 					t.ImageIndex = 1;
 					break;
-				case BaseScriptCopier.MessageType.Comment:
+				case BaseScriptCopier.MessageType.Information:
 					t.ForeColor = Color.Blue;
 					t.ImageIndex = 2;
 					break;
-				case BaseScriptCopier.MessageType.Done:
+				case BaseScriptCopier.MessageType.Success:
 					t.ForeColor = Color.Green;
 					t.ImageIndex = 3;
 					break;

@@ -100,7 +100,7 @@ namespace EaselEditor.Forms
         {
           GartaFen.EditorLib.MessageBoxEx.Show("Error Loading Image", 
             "Couldn't load the image. Please choose another",
-            GartaFen.EditorLib.MessageBoxEx.Images.Error,
+            GartaFen.EditorLib.MessageBoxEx.Images.Cross,
             this);
         }
       }

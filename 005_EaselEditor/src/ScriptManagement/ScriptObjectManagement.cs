@@ -814,7 +814,7 @@ namespace EaselEditor.ScriptManagement
 			{
 				string message = string.Format("Can't create an object of type '{0}'\nError 1: {1}\nError 2: {2}", 
 					type.FullName, ex.Message, ex.InnerException != null ? ex.InnerException.Message : string.Empty);
-				MessageBoxEx.Show("Can't Add Object", message, MessageBoxEx.Images.Information, 
+				MessageBoxEx.Show("Can't Add Object", message, MessageBoxEx.Images.Info, 
 					GartaFen.Core.Utils.GuiUtils.MainForm);
 				return null;
 			}
@@ -834,7 +834,7 @@ namespace EaselEditor.ScriptManagement
 			{
 				MessageBoxEx.Show("Can't Add Object", 
                     string.Format("Cannot create two instances of the {0} object", ob.Name), 
-                    MessageBoxEx.Images.Information, 
+                    MessageBoxEx.Images.Info, 
 					GartaFen.Core.Utils.GuiUtils.MainForm);
 				// The created instance is disposed when it is rejected, so it is not leaked.
 				TypeUtils.DisposeIfNeeded(ob);
@@ -883,7 +883,7 @@ namespace EaselEditor.ScriptManagement
 							if (!serviceForm.ServiceAvailable()) 
 							{
 								string errorMsg = "Cannot access map service. If you are behind a firewall, please check your Internet Explorer proxy.";
-								MessageBoxEx.Show(errorMsg, serviceForm.Error, MessageBoxEx.Images.Error, _mainForm);
+								MessageBoxEx.Show(errorMsg, serviceForm.Error, MessageBoxEx.Images.Cross, _mainForm);
 								// Abort is returned, so the caller stops without showing the file
 								// dialog.
 								result = DialogResult.Abort;
@@ -900,7 +900,7 @@ namespace EaselEditor.ScriptManagement
 										result = DialogResult.Cancel;
 										break;
 									case DialogResult.Abort:
-										MessageBoxEx.Show("Error message", serviceForm.Error, MessageBoxEx.Images.Error, _mainForm);
+										MessageBoxEx.Show("Error message", serviceForm.Error, MessageBoxEx.Images.Cross, _mainForm);
 										result = DialogResult.Abort;
 										break;
 									// Any other dialog result leaves the result as Ignore, so the
@@ -982,7 +982,7 @@ namespace EaselEditor.ScriptManagement
 					// Spaces are replaced silently before validation, so a name whose only problem
 					// was spaces passes.
 					NameUtils.RenameObject(ob, ob.Name.Replace(' ', '_'));
-					MessageBoxEx.Show("Invalid Object Name", "Names of objects can't have spaces. Spaces have been replaced with underlines.", MessageBoxEx.Images.Information, mainForm);
+					MessageBoxEx.Show("Invalid Object Name", "Names of objects can't have spaces. Spaces have been replaced with underlines.", MessageBoxEx.Images.Info, mainForm);
 				}
 
 				if (NameUtils.ValidateScriptObjectName(ob.Name))

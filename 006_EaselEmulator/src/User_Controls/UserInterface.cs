@@ -93,7 +93,7 @@ namespace EaselEmulator.User_Controls
 		/// </summary>
 		private void Button_Menu(object sender, EventArgs e)
 		{
-			MessageBoxEx.Show("Non-Functional", "This button has no effect", MessageBoxEx.Images.Alert, GuiUtils.MainForm);
+			MessageBoxEx.Show("Non-Functional", "This button has no effect", MessageBoxEx.Images.Warning, GuiUtils.MainForm);
 		}
 
 		public void ClearGUIDisplayers()

@@ -809,10 +809,10 @@ namespace GartaFen.Location
 
 				res = MessageBoxQuestion.Show(s, "Leave coordinates alone", "Change coordinates", GuiUtils.MainForm);
 
-				// OK is the "Leave coordinates alone" button, but this branch is the one that
-				// moves objects: take off the old center, then add the new one. For example, old
-				// (1000,2000) and new (5000,7000) move an object at (1010,2005) to (5010,7005).
-				if (res == MessageBoxQuestion.ButtonPressed.OK)
+				// "Change coordinates" moves the objects: take off the old center, then add the new
+				// one. For example, old (1000,2000) and new (5000,7000) move an object at
+				// (1010,2005) to (5010,7005).
+				if (res == MessageBoxQuestion.ButtonPressed.Button2)
 				{
 					_mapZoomer.Map = _map;
 					_mapZoomer.Init(false);

@@ -2,7 +2,6 @@ using System;
 using System.Windows.Forms;
 using System.IO;
 using System.Runtime.InteropServices;
-using EaselEditor.Editor;
 using OpenNETCF.Desktop.Communication;
 using GartaFen.Core;
 using GartaFen.EditorLib.FileManagement;
@@ -123,9 +122,9 @@ namespace GartaFen.EditorLib.ActiveSync
 				}
 				else
 				{
-					DoMessage( string.Format(Easel.EditorLib.Properties.Strings.ErrorRemotePathNotFound1, _files.RootDestinationDirectory ), MessageType.Error );
-					DoMessage( Easel.EditorLib.Properties.Strings.ErrorRemotePathNotFound2, MessageType.Error );
-					DoMessage( Easel.EditorLib.Properties.Strings.ErrorRemotePathNotFound3, MessageType.Error );
+					DoMessage( string.Format(GartaFen.EditorLib.Properties.Strings.ErrorRemotePathNotFound1, _files.RootDestinationDirectory ), MessageType.Error );
+					DoMessage( GartaFen.EditorLib.Properties.Strings.ErrorRemotePathNotFound2, MessageType.Error );
+					DoMessage( GartaFen.EditorLib.Properties.Strings.ErrorRemotePathNotFound3, MessageType.Error );
 					return false ;
 				}
 			}
@@ -140,7 +139,7 @@ namespace GartaFen.EditorLib.ActiveSync
 		{
 			if ( !_rapi.Connected )
 			{
-				DoMessage( Easel.EditorLib.Properties.Strings.PleaseConnectToActiveSync, MessageType.Error );
+				DoMessage( GartaFen.EditorLib.Properties.Strings.PleaseConnectToActiveSync, MessageType.Error );
 				return false ;
 			}else
 			{
@@ -234,7 +233,7 @@ namespace GartaFen.EditorLib.ActiveSync
 						FileInfo fileInfo = new FileInfo( srcPath ) ;
                         if (fileInfo.Length >= _largeFile)
 						{
-							DoMessage( String.Format( Easel.EditorLib.Properties.Strings.CopyingFile, Path.GetFileName(destPath)), MessageType.Information );
+							DoMessage( String.Format( GartaFen.EditorLib.Properties.Strings.CopyingFile, Path.GetFileName(destPath)), MessageType.Information );
 						}
                         _rapi.CopyFileToDevice(fakePath, destPath, true);
 						
@@ -256,11 +255,11 @@ namespace GartaFen.EditorLib.ActiveSync
                         // Stamps the remote file with the local write time, so the next run finds
                         // the two within 2 seconds and skips it.
                         _rapi.SetDeviceFileTime(destPath, RAPI.RAPIFileTime.LastWriteTime,sourceDate) ;
-                        DoMessage( string.Format( Easel.EditorLib.Properties.Strings.CopiedFile,Path.GetFileName(srcPath)), MessageType.Information );
+                        DoMessage( string.Format( GartaFen.EditorLib.Properties.Strings.CopiedFile,Path.GetFileName(srcPath)), MessageType.Information );
 					}
 					else
 					{
-						DoMessage( string.Format( Easel.EditorLib.Properties.Strings.FileUpToDate,Path.GetFileName(destPath)), MessageType.Information );
+						DoMessage( string.Format( GartaFen.EditorLib.Properties.Strings.FileUpToDate,Path.GetFileName(destPath)), MessageType.Information );
 					}
 
 					return SyncResult.Success ;
@@ -318,11 +317,11 @@ namespace GartaFen.EditorLib.ActiveSync
 				try
 				{
 					_rapi.CreateDeviceDirectory(dir);
-					DoMessage( string.Format( Easel.EditorLib.Properties.Strings.FileCreatedRemoteDirectory, dir), MessageType.Information ) ;
+					DoMessage( string.Format( GartaFen.EditorLib.Properties.Strings.FileCreatedRemoteDirectory, dir), MessageType.Information ) ;
 				}
 				catch( RAPIException e )
 				{
-					DoMessage( string.Format( Easel.EditorLib.Properties.Strings.ErrorCantCreateDirectory, dir, e.Message),MessageType.Error );
+					DoMessage( string.Format( GartaFen.EditorLib.Properties.Strings.ErrorCantCreateDirectory, dir, e.Message),MessageType.Error );
 				}
 			}
 			// Always returns true. Creation errors are reported only as messages.

@@ -204,9 +204,15 @@ namespace GartaFen.EditorLib.FileManagement
 		/// filename, asset id, and asset type.</param>
 		public virtual void SyncronizeObjects(object[] objects )
 		{
-			this._stop = false ;
-			this._isRunning = true ;
-			ThreadPool.QueueUserWorkItem( new WaitCallback( Thread_Sync ), objects ) ;
+			// Each object is { source filename, asset id, asset type }: the file keeps its name,
+			// relative to the destination.
+			ProjectFile[] files = new ProjectFile[objects.Length] ;
+			for ( int i=0 ; i<objects.Length ; i++)
+			{
+				string source = (string)((object[])objects[i])[0] ;
+				files[i] = new ProjectFile( source, System.IO.Path.GetFileName( source ) ) ;
+			}
+			SyncronizeFiles( new ProjectFilesInfo( files, string.Empty ) ) ;
 		}
 
 

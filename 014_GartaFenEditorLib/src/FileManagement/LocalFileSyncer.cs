@@ -57,7 +57,7 @@ namespace GartaFen.EditorLib.FileManagement
                 {
                     // Only IOException is caught here; any other exception from CreateDirectory
                     // reaches the caller.
-                    DoMessage(string.Format(Strings.ErrorCantCreateDirectory, Path.GetDirectoryName(destDir), string.Empty), MessageType.Error);
+                    DoMessage(string.Format(Strings.ErrorCantCreateDirectory, destDir, string.Empty), MessageType.Error);
                     return SyncResult.Abort;
                 }
             }
@@ -88,12 +88,12 @@ namespace GartaFen.EditorLib.FileManagement
                     }
                     else if (diff > 40000000)// dest is newer
                     {
-                        DoMessage(string.Format(Strings.FileDestinationNewer, Path.GetFileName(destPath)), MessageType.Information);
+                        DoMessage(string.Format(Strings.FileDestinationNewer, Path.GetFileName(destPath), DateTime.FromFileTime(srcModifiedFileTime), DateTime.FromFileTime(destModifiedFileTime)), MessageType.Information);
                         needsCopy = false;
                     }
                     else // src is newer
                     {
-                        DoMessage(string.Format(Strings.FileCopyingNewer, Path.GetFileName(destPath)), MessageType.Information);
+                        DoMessage(string.Format(Strings.FileCopyingNewer, Path.GetFileName(destPath), DateTime.FromFileTime(srcModifiedFileTime)), MessageType.Information);
                         needsCopy = true;
                     }
                 }

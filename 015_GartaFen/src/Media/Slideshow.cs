@@ -583,7 +583,7 @@ namespace GartaFen.Media{using System;
 				MessageBoxQuestion.ButtonPressed pressed = MessageBoxQuestion.Show(string.Format("The object '{0}' is used in the Slideshow '{1}'. Continuing will remove the object from the slideshow and delete it",item.Name,Name) ,
 					"Remove","Don't Remove",GuiUtils.MainForm);
 
-				if(pressed == MessageBoxQuestion.ButtonPressed.Second)
+				if(pressed == MessageBoxQuestion.ButtonPressed.Button2)
 				{
 					throw new TransactionCancelledException(string.Format("Object {0} is being used in slideshow {1} and so is not being deleted.",item.Name,Name));
 				}

@@ -440,7 +440,7 @@ namespace GartaFen.Media
 			if(_dirty) {
 				// Any answer other than Yes discards the edits. The list is reloaded the next time
 				// FillList runs.
-				if(MessageBoxQuestion.Show("Do you want to save changes to this sequence?", "Save Changes", "Abandon Changes", Owner) == MessageBoxQuestion.ButtonPressed.Yes) {
+				if(MessageBoxQuestion.Show("Do you want to save changes to this sequence?", "Save Changes", "Abandon Changes", Owner) == MessageBoxQuestion.ButtonPressed.Button1) {
 					if(!SaveChanges()) {
 						return false;	// Can't close since didn't save
 					}
@@ -583,7 +583,7 @@ namespace GartaFen.Media
 			if(!VisualObject.IsVisualObject(ob)) {
 				// This forces a repaint before we bring up the message box
 				Application.DoEvents();
-				MessageBoxEx.Show("Invalid Object", "Please drag an image or video object to this list", MessageBoxEx.Images.Exclamation, this);
+				MessageBoxEx.Show("Invalid Object", "Please drag an image or video object to this list", MessageBoxEx.Images.Warning, this);
 				return;
 			}
 			// A slideshow can itself count as a visual object, so this check stops it being added
@@ -591,7 +591,7 @@ namespace GartaFen.Media
 			if(ob==(IScriptObject)_slideshow) {
 				// This forces a repaint before we bring up the message box
 				Application.DoEvents();
-				MessageBoxEx.Show("Invalid Object", "You can't add a slideshow to itself", MessageBoxEx.Images.Error, this);
+				MessageBoxEx.Show("Invalid Object", "You can't add a slideshow to itself", MessageBoxEx.Images.Cross, this);
 				return;
 			}
 

@@ -40,7 +40,7 @@ namespace GartaFen.Tools
 			{
 				// Process.Start opens the file with its associated program, so a missing
 				// association shows this message.
-				MessageBoxEx.Show("Could not preview file", "Error opening file for preview. Please check your file associations for this type of image.",MessageBoxEx.Images.Error,System.Windows.Forms.Form.ActiveForm);
+				MessageBoxEx.Show("Could not preview file", "Error opening file for preview. Please check your file associations for this type of image.",MessageBoxEx.Images.Cross,System.Windows.Forms.Form.ActiveForm);
 			}
 		}
 

@@ -1,6 +1,7 @@
 /* Stand-in for coredll.dll of Windows CE, the calls GartaFen's core makes: events (create,
    set/reset/pulse, wait for one or several), power notification message queues (the PC never
-   posts a power message, so a queue is never signalled) and LocalAlloc. Built into
+   posts a power message, so a queue is never signalled), LocalAlloc, and hotkeys (registered
+   per window and id; the PC has no hardware buttons, so no WM_HOTKEY ever comes). Built into
    libcoredll.so. */
 #include <stdlib.h>
 #include <string.h>
@@ -116,4 +117,40 @@ int ReadMsgQueue(object *queue, void *buffer, unsigned int size, unsigned int *r
 void *LocalAlloc(int flags, int size)
 {
 	return (flags & LMEM_ZEROINIT) ? calloc(1, size) : malloc(size);
+}
+
+#define HOTKEYS 64
+static struct { void *hwnd; int id; } hotkeys[HOTKEYS];
+static int hotkey_count;
+
+int RegisterHotKey(void *hwnd, int id, unsigned int modifiers, int key)
+{
+	int i, ok = 0;
+	pthread_mutex_lock(&lock);
+	for (i = 0; i < hotkey_count; i++)
+		if (hotkeys[i].hwnd == hwnd && hotkeys[i].id == id)
+			break;
+	if (i == hotkey_count && hotkey_count < HOTKEYS) {
+		hotkeys[hotkey_count].hwnd = hwnd;
+		hotkeys[hotkey_count].id = id;
+		hotkey_count++;
+		ok = 1;
+	}
+	pthread_mutex_unlock(&lock);
+	return ok;
+}
+
+int UnregisterHotKey(void *hwnd, int id)
+{
+	int i, ok = 0;
+	pthread_mutex_lock(&lock);
+	for (i = 0; i < hotkey_count; i++) {
+		if (hotkeys[i].hwnd == hwnd && hotkeys[i].id == id) {
+			hotkeys[i] = hotkeys[--hotkey_count];
+			ok = 1;
+			break;
+		}
+	}
+	pthread_mutex_unlock(&lock);
+	return ok;
 }

@@ -1202,11 +1202,11 @@ namespace GartaFen.Location.Controls
 								t.AddEdit(new PropertyEdit(s, "AudioName", filename));
 								t.Send();
 								EaselEvents.SelectScriptObjects(s);
-								MessageBoxEx.Show("", "The speaker will play audio '" + filename + "'", MessageBoxEx.Images.Information, Form.ActiveForm);
+								MessageBoxEx.Show("", "The speaker will play audio '" + filename + "'", MessageBoxEx.Images.Info, Form.ActiveForm);
 							}
 							else
 							{
-								MessageBoxEx.Show("Warning", "You can only drop audio onto a speaker", MessageBoxEx.Images.Error, Form.ActiveForm);
+								MessageBoxEx.Show("Warning", "You can only drop audio onto a speaker", MessageBoxEx.Images.Cross, Form.ActiveForm);
 							}
 						}
 					}

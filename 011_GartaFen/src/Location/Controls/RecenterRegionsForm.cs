@@ -349,7 +349,7 @@ namespace GartaFen.Location.Controls
 			}
 			catch (Exception)
 			{
-				MessageBoxEx.Show("Invalid Coordinates", "Please enter a valid coordinate e.g. 32000", MessageBoxEx.Images.Error, this);
+				MessageBoxEx.Show("Invalid Coordinates", "Please enter a valid coordinate e.g. 32000", MessageBoxEx.Images.Cross, this);
 			}
 		}
 
