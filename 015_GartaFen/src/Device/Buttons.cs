@@ -2,16 +2,11 @@ using System;
 using System.ComponentModel;
 using GartaFen.Core;
 using GartaFen.Core.Interfaces;
-using GartaFen.Attributes.Editor;
 using System.Windows.Forms;
-using GartaFen.Core.Properties;
-using GartaFen.LocationSystem;
 using System.Xml.Serialization;
 using GartaFen.Core.Hardware;
 using System.Drawing.Design;
 using GartaFen.Attributes.Type;
-using GartaFen.Core.ScriptNames;
-using GartaFen.EditorLib.DesignSupport;
 
 namespace GartaFen.Device
 {
@@ -57,6 +52,13 @@ namespace GartaFen.Device
             _onRight.Description = "Called when the right button is pressed";
             _onCenter = new Handler("OnCenter");
             _onCenter.Description = "Called when the central cursor button is pressed";
+            MediascapeManager.Loaded += new MediascapeManager.MediascapeEventHandler(MediascapeManager_Loaded);
+        }
+
+        private void MediascapeManager_Loaded(Mediascape scape)
+        {
+            MediascapeManager.Loaded -= new MediascapeManager.MediascapeEventHandler(MediascapeManager_Loaded);
+            RegisterButtons();
         }
 
 
@@ -67,7 +69,7 @@ namespace GartaFen.Device
                 new PlayerObjectAccess.ButtonDescription(DownDescription, PlayerObjectAccess.ButtonPosition.Down),
                 new PlayerObjectAccess.ButtonDescription(LeftDescription, PlayerObjectAccess.ButtonPosition.Left),
                 new PlayerObjectAccess.ButtonDescription(RightDescription, PlayerObjectAccess.ButtonPosition.Right),
-                new PlayerObjectAccess.ButtonDescription(CenterDescription, PlayerObjectAccess.ButtonPosition.Center) });
+                new PlayerObjectAccess.ButtonDescription(CenterDescription, PlayerObjectAccess.ButtonPosition.Centre) });
 
             // Subscribes with +=, so calling this twice would run each handler twice per press.
             PlayerObjectAccess.ButtonPressedEvent += PlayerObjectAccess_ButtonPressedEvent;
@@ -105,7 +107,7 @@ namespace GartaFen.Device
                         OnRight.Invoke(this);
                         break;
                     }
-                case PlayerObjectAccess.ButtonPosition.Center:
+                case PlayerObjectAccess.ButtonPosition.Centre:
                     {
                         // The centre button is debounced: a second press within about 100 ms of
                         // the last accepted one is dropped; the other directions are not.

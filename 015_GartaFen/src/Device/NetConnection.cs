@@ -8,7 +8,6 @@ using GartaFen.Core.Interfaces;
 using GartaFen.Core.Hardware;
 using System.Windows.Forms;
 using System.Threading;
-using GartaFen.Attributes.Editor;
 using GartaFen.EditorLib;
 using System.Xml.Serialization;
 using GartaFen.Attributes.Type;
@@ -126,7 +125,7 @@ namespace GartaFen.Device
                 _enabled = value;
 
                 // if we are not in the player, start or stop the timer
-                if (_started && (MediascapeManager.EaselMode != ToolkitMode.Player))
+                if (_started && (MediascapeManager.EaselMode != ToolkitMode.Client))
                 {
                     // if turning it on, then do the test right away
                     if (value && !_timer.Enabled) PingTest(this);

@@ -8,7 +8,6 @@ using GartaFen.Attributes.Type;
 using GartaFen.Location.Controls;
 using GartaFen.EditorLib;
 using GartaFen.Sections.Location.Controls;
-using GartaFen.Messages;
 using GartaFen.ScriptUtils;
 
 namespace GartaFen.Location
@@ -44,7 +43,7 @@ namespace GartaFen.Location
 			if(!_disposed)
 			{
 				_disposed = true;
-				if(MediascapeManager.EaselMode == ToolkitMode.Edit || MediascapeManager.EaselMode == ToolkitMode.Run)
+				if(MediascapeManager.EaselMode == ToolkitMode.Editor || MediascapeManager.EaselMode == ToolkitMode.Emulator)
 				{
 					MediascapeManager.Loaded -= new MediascapeManager.MediascapeEventHandler(Script_Loaded);
 					if(_userMapViewControl != null)

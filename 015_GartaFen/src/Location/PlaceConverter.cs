@@ -1,6 +1,7 @@
 using System.ComponentModel;
 using System.Collections;
 using GartaFen.ScriptUtils;
+using GartaFen.Core.Interfaces;
 using GartaFen.Location;
 using GartaFen.Core;
 

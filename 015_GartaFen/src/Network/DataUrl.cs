@@ -5,12 +5,10 @@ using System.Windows.Forms;
 using GartaFen.Core;
 using GartaFen.Core.Utils;
 using GartaFen.State;
-using GartaFen.Actions;
 using System.Xml.Serialization;
 using System.Xml;
 using GartaFen.Core.Collections;
 
-using IXVEVO; 
 
 
 namespace GartaFen.Network

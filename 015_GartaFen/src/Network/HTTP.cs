@@ -5,7 +5,6 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using System.Text;
 using System.Xml;
-using GartaFen.InnerSections;
 using GartaFen.Core;
 using GartaFen.Core.Hardware;
 using GartaFen.Core.Utils;
@@ -96,7 +95,7 @@ namespace GartaFen.Network
       }
       // The server never runs in edit mode and never runs without at least one IHttpServer item,
       // even after the scape has loaded.
-      if (anyServers && MediascapeManager.EaselMode != ToolkitMode.EditMode)
+      if (anyServers && MediascapeManager.EaselMode != ToolkitMode.Editor)
       {
         miniServer.Run();
       }

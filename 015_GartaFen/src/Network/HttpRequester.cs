@@ -11,7 +11,6 @@ using GartaFen.Core.Interfaces;
 using GartaFen.Attributes.Type;
 using GartaFen.State;
 
-using IXVEVO;
 
 namespace GartaFen.Network
 {

@@ -1,9 +1,7 @@
 using System;
 using System.Text;
 using GartaFen.Core;
-using GartaFen.Core.Utility;
 using GartaFen.Core.Hardware;
-using GartaFen.Core.WSIWhereApi;
 
 namespace GartaFen.Sections
 {

@@ -41,9 +41,9 @@ namespace GartaFen.State
 			_filename = "Store" + _persistentIndex.ToString("00");
 			_persistentIndex += 1;
 
-			// In Publish mode the group never hooks the load and close events, so AutoSave has no
+			// In the Editor the group never hooks the load and close events, so AutoSave has no
 			// effect there and only explicit Load and Save calls touch the disk.
-			if( MediascapeManager.EaselMode != ToolkitMode.Publish )
+			if( MediascapeManager.EaselMode != ToolkitMode.Editor )
 			{
 				MediascapeManager.Loaded	+= new MediascapeManager.MediascapeEventHandler(ScriptManager_ScriptLoaded);
 				MediascapeManager.Closing	+= new MediascapeManager.MediascapeEventHandler(ScriptManager_ScriptClosing);

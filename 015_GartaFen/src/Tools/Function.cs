@@ -3,23 +3,14 @@ using System.Linq;
 using System.Windows.Forms;
 using System.ComponentModel;
 using GartaFen.Core;
-using GartaFen.Core.ScriptNames;
 using GartaFen.Core.Interfaces;
 using GartaFen.Attributes.Type;
 using GartaFen.Media;
 using System.Xml.Serialization;
-using GartaFen.LocationSystem;
-using GartaFen.Control.Panels;
-using GartaFen.Helper;
-using GartaFen.Attributes.Editor;
 using GartaFen.EditorLib;
 using GartaFen.Core.Utils;
 using GartaFen.State;
-using GartaFen.Attributes.Data;
-using GartaFen.Project;
-using GartaFen.Core.Properties;
 using GartaFen.Tools;
-using GartaFen.EditorLib.Widgets;
 
 namespace GartaFen.Tools
 {

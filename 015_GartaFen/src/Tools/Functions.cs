@@ -4,9 +4,7 @@ using GartaFen.Core.Interfaces;
 using GartaFen.Attributes.Type;
 using System.Drawing.Design;
 using System.ComponentModel;
-using GartaFen.Compiler;
 
-using IXVEVO; 
 
 namespace GartaFen.Tools
 {

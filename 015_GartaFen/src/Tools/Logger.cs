@@ -10,15 +10,12 @@ using System.Reflection;
 
 using System.Drawing.Design;
 
-using GartaFen.Utils;
 using GartaFen.Core;
 using GartaFen.Core.Utils;
 using GartaFen.Core.Interfaces;
-using GartaFen.Core.Assets;
 using GartaFen.Core.Hardware;
 using GartaFen.Editor;
 using GartaFen.Transactions;
-using GartaFen.Visuals;
 using GartaFen.Attributes.Type;
 
 /// Allows your script to incorporate a logger feature to permit you to check its behaviour
@@ -151,8 +148,8 @@ namespace GartaFen.Tools
                 Tracer.Error("Error: can't log this line as we are in the wrong thread: " + data);
             }
 
-            // only works in Designer or Studio!
-            if (MediascapeManager.EaselMode != ToolkitMode.Designer && MediascapeManager.EaselMode != ToolkitMode.Studio)
+            // only works in the Editor or the Emulator!
+            if (MediascapeManager.EaselMode != ToolkitMode.Editor && MediascapeManager.EaselMode != ToolkitMode.Emulator)
                 return;
 
             // The file is opened lazily on the first write and kept open; changing Filename closes

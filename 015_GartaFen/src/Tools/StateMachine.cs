@@ -4,16 +4,13 @@ using System.Xml.Serialization;
 using System.ComponentModel;
 using System.Windows.Forms;
 
-using GartaFen.Utils;
 using GartaFen.Core;
 using GartaFen.Core.Collections;
 using GartaFen.Core.Utils;
 using GartaFen.Core.Interfaces;
-using GartaFen.Core.Assets;
 using GartaFen.Core.Hardware;
 using GartaFen.Editor;
 using GartaFen.Transactions;
-using GartaFen.Visuals;
 using GartaFen.Attributes.Type;
 
 

@@ -10,10 +10,7 @@ using GartaFen.Media;
 using GartaFen.Library;
 using GartaFen.EditorLib;
 using GartaFen.Editor;
-using GartaFen.Scripting;
 using GartaFen.Attributes.Type;
-using GartaFen.Core.Attributes;
-using GartaFen.Core.Editor;
 using GartaFen.Core.Utils;
 
 namespace GartaFen.Tools

@@ -124,7 +124,7 @@ namespace GartaFen.Media.Flash {
 			FlashMovies player = GetPlayer();
 			if (player != null) {
 				if (player.CurrentMovie == this) {
-					player.RunFunction(name);
+					player.RunFunction(name, new object[0]);
 				}
 				else {
 					Tracer.Warning("FlashMovie {0} is not loaded, RunActionScript ignored", Name);

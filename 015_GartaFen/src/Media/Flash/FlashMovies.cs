@@ -12,7 +12,6 @@ using GartaFen.Attributes.Type;
 using GartaFen.Core;
 using GartaFen.Core.Interfaces;
 using GartaFen.Core.Utils;
-using GartaFen.Core.Actions;
 
 using GartaFen.Core.Collections;
 
@@ -481,7 +480,7 @@ namespace GartaFen.Media.Flash
                 }
 
                 // Simple command version
-                this._currentFlashMovie.OnFSCommand(this._currentFlashMovie, new Object[] { command, args });
+                this._currentFlashMovie.OnFSCommand.Invoke(this._currentFlashMovie, new Object[] { command, args });
             }
 
             return;

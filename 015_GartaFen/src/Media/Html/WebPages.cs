@@ -31,7 +31,7 @@ namespace GartaFen.Media.Html
 		Handler _onUrlLoaded, _onLinkClicked, _onFormPosted;
 		bool _explicitLoading;
 		bool _disposed;
-		DisplaySettings _displaySettings = DisplaySettings.SetTextAndShow;
+		DisplaySettings _displaySettings = DisplaySettings.WhenLoaded;
 		bool _allowCaching = true;
 		string _loadingUrl = "";
 		/// <summary>
@@ -127,9 +127,9 @@ namespace GartaFen.Media.Html
 			if (Visible && _currentPage != null)
 				_currentPage.VisibilityStatusChanged(true);
 
-			// SetTextAndDontShow still shows the view after an explicit load; only SetTextAndShow
-			// also shows it when any navigation completes.
-			if (this._displaySettings == DisplaySettings.SetTextAndDontShow)
+			// Immediate shows the view on an explicit load; WhenLoaded shows it when any
+			// navigation completes.
+			if (this._displaySettings == DisplaySettings.Immediate)
 				Show();
 		}
 
@@ -152,7 +152,7 @@ namespace GartaFen.Media.Html
 			else
 				NavigateComplete(_currentUrl);
 
-			if (this._displaySettings == DisplaySettings.SetTextAndDontShow)
+			if (this._displaySettings == DisplaySettings.Immediate)
 				Show();
 		}
 
@@ -288,7 +288,7 @@ namespace GartaFen.Media.Html
 			_onUrlLoaded.Invoke(this, url);
 			if (current != null)
 				current.NavigateComplete();
-			if (this._displaySettings == DisplaySettings.SetTextAndShow)
+			if (this._displaySettings == DisplaySettings.WhenLoaded)
 				this.Show();
 		}
 		
