@@ -66,6 +66,8 @@ namespace GartaFen.Network
       miniServer = new MiniServ();
       miniServer.GET += new MiniServ.CommandEventHandler(this.DoGet);
       miniServer.POST += new MiniServ.PostEventHandler(this.DoPost);
+      miniServer.PUT += new MiniServ.PostEventHandler(this.DoPost);
+      miniServer.DELETE += new MiniServ.CommandEventHandler(this.DoGet);
 
       MediascapeManager.Loaded += new MediascapeManager.MediascapeEventHandler(MediascapeManager_Loaded);
     }
@@ -309,7 +311,7 @@ namespace GartaFen.Network
       {
         sentFormat = ReceiveFormat.xml;
       }
-      if (content.StartsWith("<xml") && sentFormat == ReceiveFormat.unknown)
+      if (content.StartsWith("<?xml") && sentFormat == ReceiveFormat.unknown)
       {
         sentFormat = ReceiveFormat.xml;
       }

@@ -396,8 +396,9 @@ namespace GartaFen.Network
                             catch (Exception e)
                             {
                                 Tracer.Warning("failed to read from file download: " + e);
-                                // Returning -1 stops the loop without calling Finished, so
-                                // subscribers are not told about a failed file write.
+                                // Returning -1 stops the loop; Finished reports the failed file
+                                // write to the subscribers.
+                                myRequestObject.Finished(false, e.Message);
                                 return -1;
                             }
                         default:

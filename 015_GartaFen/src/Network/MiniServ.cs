@@ -125,7 +125,7 @@ namespace GartaFen.Network
 									Tracer.Warning("Couldn't parse the content length ({0})", lenString);
 								}
 
-								if (contentLength > thisCon.payload.Length)
+								if (contentLength > Encoding.UTF8.GetByteCount(thisCon.payload))
 								{
 									wantToReceiveMore = true;
 								}
@@ -239,7 +239,7 @@ namespace GartaFen.Network
 					int separatorIndex = header.IndexOf(":");
 					if (separatorIndex > 0)
 					{
-						thisCon.parameters.Add(header.Substring(0, separatorIndex).Trim(), header.Substring(separatorIndex + 1).Trim());
+						thisCon.parameters[header.Substring(0, separatorIndex).Trim()] = header.Substring(separatorIndex + 1).Trim();
 					}
 				}
 			}
@@ -332,7 +332,8 @@ namespace GartaFen.Network
             sendString($"Date:{DateTime.Now}\r\n");
             sendString($"Server:{ourServerID}\r\n");
             sendString("Content-Type: text/html; charset=utf-8\r\n");
-            sendString("Connection: close\r\n");
+            sendString("Content-Length: 0\r\n");
+            sendString("Connection: close\r\n\r\n");
         }
 
 		public void sendOk(string contentType)

@@ -212,6 +212,10 @@ namespace GartaFen.Network
 					deepCopyItems((NotifyArrayList)_itemLists[_index], Items, false, false);
 				}
 			}
+			else if (index < _index)						// the current entry has moved up one place
+			{
+				_index--;
+			}
 			// Reassigning the index clamps it to the shortened list and reloads the items when it
 			// changed.
 			Index = Index;

@@ -268,7 +268,7 @@ namespace GartaFen.State
 						}
 					}
 					else
-						MessageBox.Show("type: " + de.Value.GetType().FullName);
+						Tracer.Warning("Loaded store has an item of type {0} that can't be restored.", de.Value.GetType().FullName);
 				}
 				// Success is set once the file was read, even when some variables could not be
 				// matched or copied.

@@ -414,7 +414,7 @@ namespace GartaFen.Tools
             {
                 // Only objects of this type name are listed; "Not Logged" is always the first
                 // choice.
-                IScriptObject[] logger = mediascape.GetScriptObjectsOfType("GartaFen.AuthorTools.AutoLogger");
+                IScriptObject[] logger = mediascape.GetScriptObjectsOfType(typeof(Logger).FullName);
 
                 foreach (IScriptObject i in logger)
                 {

@@ -191,8 +191,8 @@ namespace GartaFen.Tools
         {
             set
             {
-                // Every StateMachine constructor overwrites this, so all states share the machine
-                // built last.
+                // Every StateMachine constructor overwrites this: the machine built last, used only
+                // for a state outside any machine.
                 _stateMachine = value;
             }
         }
@@ -228,9 +228,12 @@ namespace GartaFen.Tools
         [Description("Enter this state")]
         public void Enter()
         {
-            // This throws if no StateMachine has been built yet, since the static owner is still
-            // null.
-            _stateMachine.Enter(this);
+            // The state's own machine is the nearest StateMachine above it; the machine built last
+            // stands in for a state outside any machine (it throws if none has been built yet).
+            StateMachine machine = _stateMachine;
+            for (IScriptObject o = Parent; o != null; o = o.Parent)
+                if (o is StateMachine) { machine = (StateMachine)o; break; }
+            machine.Enter(this);
 
         }
 

@@ -25,7 +25,7 @@ namespace GartaFen.Tools
 		CommandEntry[] _commands;
 		public WordList()
 		{
-			_commands = new CommandEntry[0];
+			_commands = new CommandEntry[] { new CommandEntry("Preview", new EventHandler(Command_Preview), "Preview this word list", "note.gif", this) };
 		}
 
 		void Command_Preview(object sender, EventArgs e)

@@ -556,8 +556,6 @@ namespace GartaFen.Media.Html
 				url = System.IO.Path.Combine(this.AbsolutePath, url);
 			if (url.IndexOf("://") == -1)
 				url = "file://" + url;
-			if (url.ToLower().StartsWith("file:///"))
-				url = url.Remove(6, 1);
 			return url;
 		}
 
