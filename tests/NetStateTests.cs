@@ -1,0 +1,172 @@
+using System;
+using System.IO;
+using System.Reflection;
+using System.Windows.Forms;
+using GartaFen.Core;
+using GartaFen.Core.Hardware;
+using GartaFen.Network;
+using GartaFen.State;
+using GartaFen.Tools;
+using Xunit;
+
+namespace NetStateTests
+{
+	/// <summary>
+	/// 015's jobs in a mediascape loaded by the core tests' MediascapeManager (the manager and the
+	/// handlers use static events, so the process has one), with its handlers' code compiled and run.
+	/// </summary>
+	public class NetStateTests
+	{
+		static readonly MediascapeManager Manager = (MediascapeManager)typeof(GartaFenCoreTests.GartaFenCoreTests)
+			.GetField("Manager", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+		readonly string _dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "net" + Guid.NewGuid().ToString("N"))).FullName;
+
+		public NetStateTests()
+		{
+			Control main = new Control();
+			main.CreateControl();
+			MainThreadControl.Instance.Control = main;
+		}
+
+		/// <summary>Saves a mediascape with a State and a Tools section holding these objects, and loads it.</summary>
+		Mediascape Load(object[] state, params object[] tools)
+		{
+			Mediascape scape = new Mediascape();
+			GartaFen.State.State stateSection = new GartaFen.State.State();
+			Tools toolsSection = new Tools();
+			scape.Items.Add(stateSection);
+			scape.Items.Add(toolsSection);
+			foreach (object o in state) stateSection.Items.Add(o);
+			foreach (object o in tools) toolsSection.Items.Add(o);
+			string file = Path.Combine(_dir, "scape.msl");
+			scape.Save(file);
+			return Manager.Load(file, false);
+		}
+
+		static T Get<T>(string name) { return (T)MediascapeManager.Mediascape.GetScriptObject(name); }
+
+		static void PumpUntil(Func<bool> done, double seconds)
+		{
+			DateTime end = DateTime.Now.AddSeconds(seconds);
+			while (!done() && DateTime.Now < end)
+				Application.DoEvents();
+		}
+
+		[Fact]
+		public void StateGroupIsSavedAndLoadedBack()
+		{
+			StateGroup store = new StateGroup { Name = "store", Filename = "prefs" };
+			store.Items.Add(new Number { Name = "score" });
+			store.Items.Add(new Text { Name = "player" });
+			Load(new object[] { store });
+			store = Get<StateGroup>("store");
+			Get<Number>("score").Value = 12;
+			Get<Text>("player").Value = "Ann";
+			store.Save();
+			Assert.Equal(StateGroup.StoreStatus.SaveSuccess, store.Status);
+
+			Get<Number>("score").Value = 0;
+			Get<Text>("player").Value = "";
+			store.Load();
+			Assert.Equal(StateGroup.StoreStatus.LoadSuccess, store.Status);
+			Assert.Equal(12, Get<Number>("score").Value);
+			Assert.Equal("Ann", Get<Text>("player").Value);
+		}
+
+		[Fact]
+		public void StateListAddAndRemoveKeepTheCurrentEntry()
+		{
+			StateList list = new StateList { Name = "list" };
+			list.Items.Add(new Text { Name = "word" });
+			Load(new object[] { list });
+			list = Get<StateList>("list");
+			Text word = Get<Text>("word");
+			foreach (string w in new[] { "a", "b", "c" })
+			{
+				list.Add();
+				word.Value = w;
+			}
+			list.Index = 1;
+			Assert.Equal("b", word.Value);
+
+			list.RemoveAt(0);
+			Assert.Equal(0, list.Index);
+			Assert.Equal("b", word.Value);
+			list.Index = 1;
+			Assert.Equal("c", word.Value);
+			list.RemoveAt(1);
+			Assert.Equal(1, list.Length);
+			Assert.Equal("b", word.Value);
+		}
+
+		[Fact]
+		public void StateMachineEntersStatesAndRunsTheirHandlers()
+		{
+			Text log = new Text { Name = "log" };
+			StateMachine machine = new StateMachine();
+			Mstate a = new Mstate { Name = "a" }, b = new Mstate { Name = "b" };
+			machine.Items.Add(a);
+			machine.Items.Add(b);
+			a.OnLeave.Code = "log.Value += \"leave a;\";";
+			b.OnEnter.Code = "log.Value += \"enter b from \" + LastStateName + \";\";";
+			Load(new object[] { log }, machine);
+			new StateMachine();
+
+			Get<Mstate>("a").Enter();
+			Get<Mstate>("b").Enter();
+			Assert.Equal("b", Get<StateMachine>("StateMachine").ActiveState);
+			Assert.True(Get<Mstate>("b").Active);
+			Assert.False(Get<Mstate>("a").Active);
+			Assert.Equal("leave a;enter b from a;", Get<Text>("log").Value);
+		}
+
+		[Fact]
+		public void AlarmRingsOnceAndStops()
+		{
+			Number rings = new Number { Name = "rings" };
+			GartaFen.Tools.Timer timer = new GartaFen.Tools.Timer();
+			Alarm alarm = new Alarm { Name = "alarm", Period = 1 };
+			alarm.OnRing.Code = "rings.Value = rings.Value + 1;";
+			timer.Items.Add(alarm);
+			Load(new object[] { rings }, timer);
+
+			Get<Alarm>("alarm").Start();
+			Assert.True(Get<Alarm>("alarm").Running);
+			PumpUntil(() => Get<Number>("rings").Value > 0, 3);
+			PumpUntil(() => false, 1.2);
+			Assert.Equal(1, Get<Number>("rings").Value);
+			Assert.False(Get<Alarm>("alarm").Running);
+		}
+
+		[Fact]
+		public void LoggerWritesItsFile()
+		{
+			Logger logger = new Logger();
+			logger.Filename = "walk";
+			Load(new object[0], logger);
+
+			Get<Logger>("Logger").LogToFile("started");
+			Get<Logger>("Logger").WriteHeader("Door", 3);
+			Get<Logger>("Logger").Dispose();
+
+			string[] lines = File.ReadAllLines(Path.Combine(_dir, "_Logger", "walk.txt"));
+			Assert.Matches(@"^\d\d:\d\d:\d\d,started$", lines[0]);
+			Assert.EndsWith(",HEADER,Door,3", lines[1]);
+		}
+
+		[Fact]
+		public void WordListFindsAWord()
+		{
+			File.WriteAllLines(Path.Combine(_dir, "words.txt"), new[] { "apple", "pear", "apple" });
+			WordList words = new WordList { Name = "words", Datafile = "words.txt" };
+			Load(new object[0], words);
+
+			words = Get<WordList>("words");
+			words.Load();
+			Assert.True(words.WordExists("pear"));
+			Assert.False(words.WordExists("Pear"));
+			Assert.Equal(2, words.ListLength);
+			Assert.Single(words.Commands);
+		}
+	}
+}
