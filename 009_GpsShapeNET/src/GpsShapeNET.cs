@@ -51,7 +51,7 @@ namespace GpsShapeNET {
 		static extern void ShapeFile_GetBoundingBox(Int32 handle,
 			out double Xmin, out double Xmax, out double Ymin, out double Ymax,
 			out double Zmin, out double Zmax, out double Mmin, out double Mmax);
-		[DllImport("GpsLibCE", EntryPoint = "ShapeFile_SelectByBoundingBox")]
+		[DllImport("GpsLibCE", EntryPoint = "ShapeFile_SelectByBoundingBox2")]
 		static extern void ShapeFile_SelectByBoundingBox(Int32 handle,
 			Int32 pos1, Int32 pos2);
 		[DllImport("GpsLibCE", EntryPoint = "ShapeFile_SelectByBoundingBox")]
@@ -100,6 +100,7 @@ namespace GpsShapeNET {
 			// a missing DLL, and the original exception is dropped.
 			try {
 				m_handle = ShapeFile_New();
+				Positions.Register();
 			} catch(System.Exception) {
 				throw new System.Exception("GpsLibCE.dll is missing! " +
 					"Visit vendor.example/gpslib for instructions on how to install it.");

@@ -262,6 +262,7 @@ namespace GpsShapeNET {
 			// exception are lost.
 			try {
 				m_handle = Shape_New();
+				Positions.Register();
 			} catch (System.Exception) {
                 throw new System.Exception("GpsLibCE.dll is missing! Visit privitix.com/gpstools for instructions on how to install it.");
 			}
