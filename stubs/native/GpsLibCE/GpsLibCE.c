@@ -529,8 +529,11 @@ static Shape *copy(Shape *s, int start, int stop)
 	hold(s->tmpl, &c->tmpl);
 	if (start >= 0) {
 		Part *p = cur_part(s);
-		for (int i = start; i <= stop; i++)
-			add_node(c, -1, p->nodes[i].x, p->nodes[i].y, p->nodes[i].z, p->nodes[i].m), c->parts[0].nodes[i - start].id = p->nodes[i].id;
+		for (int i = start; i <= stop; i++) {
+			Node *n = &p->nodes[i];
+			add_node(c, -1, n->x, n->y, n->z, n->m);
+			c->parts[0].nodes[i - start].id = n->id;
+		}
 		c->node = 0;
 	} else {
 		clear_parts(c);
@@ -900,6 +903,10 @@ void ShapeFile_Write(int h, int shape)
 					put(&b, &s->parts[i].nodes[j].x + (k > 1 ? k : 0), k > 1 ? 8 : 16);
 		}
 	}
+	if (!z)
+		box[4] = box[5] = 0;
+	if (!m)
+		box[6] = box[7] = 0;
 	for (int k = 0; total && k < 8; k++)
 		if (!f->boxed || (k % 2 ? box[k] > f->box[k] : box[k] < f->box[k]))
 			f->box[k] = box[k];
