@@ -98,10 +98,11 @@ static int make_position(int tmpl, double x, double y)
 
 static void hold(int pos, int *slot)
 {
+	double x = 0, y = 0;
 	if (pos && position_call)
-		position_call(POS_HOLD, pos, 0, 0, 0);
+		position_call(POS_HOLD, pos, 0, &x, &y);
 	if (*slot && position_call)
-		position_call(POS_RELEASE, *slot, 0, 0, 0);
+		position_call(POS_RELEASE, *slot, 0, &x, &y);
 	*slot = pos;
 }
 
