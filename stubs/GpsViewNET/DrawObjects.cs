@@ -17,6 +17,7 @@ namespace GpsViewNET
 	{
 		public int X;
 		public int Y;
+		public Point() { }
 		public Point(int x, int y) { X = x; Y = y; }
 	}
 

@@ -48,11 +48,11 @@ namespace GartaFen.Basic
     {
       get
       {
-        return this._dashStyle;
+        return this.dashstyle;
       }
       set
       {
-        this._dashStyle = value;
+        this.dashstyle = value;
       }
     }
 

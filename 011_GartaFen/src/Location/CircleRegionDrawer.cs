@@ -2,7 +2,6 @@ using GpsShapeNET;
 using GpsViewNET;
 using GartaFen.Core;
 using GartaFen.Core.Interfaces;
-using GartaFen.Management;
 using GartaFen.Sections;
 using GartaFen.Transactions;
 using System;

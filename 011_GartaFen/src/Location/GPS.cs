@@ -1,11 +1,8 @@
 using System;
 using GartaFen.Core;
-using GartaFen.Core.Attributes;
-using GartaFen.Core.Attributes.Ownership;
 using GartaFen.Core.Collections;
 using GartaFen.Core.Interfaces;
 using GartaFen.Core.Utils;
-using GartaFen.Core.Utils.OS;
 using System.Drawing.Design;
 using System.Windows.Forms;
 using System.Xml.Serialization;
@@ -99,7 +96,7 @@ namespace GartaFen.Location
 				
 			// In standalone mode the sensor reports itself as connected from the start, without
 			// waiting for any NMEA data.
-			if (Core.MediascapeManager.EaselMode == ToolkitMode.Standalone)
+			if (Core.MediascapeManager.EaselMode == ToolkitMode.Emulator)
 				_connected = true;
 			}
 

@@ -6,7 +6,6 @@ using GartaFen.Core.Interfaces;
 
 using GartaFen.EditorLib;
 using GartaFen.Location;
-using GpsViewNET;
 using GartaFen.Core;
 using GartaFen.Core.Utils;
 

@@ -3,7 +3,6 @@ using System.Windows.Forms;
 using System.Xml.Serialization;
 using GartaFen.Core;
 using GartaFen.Core.Collections;
-using GartaFen.Core.Attributes;
 
 using GpsToolsNET;
 using GpsViewNET;
@@ -23,7 +22,7 @@ namespace GartaFen.Location
             {
                 return 0;
             }
-            else if (pos.Grid == Grid.WGS84)
+            else if (pos.Grid == Grid.NO_GRID)
             {
                 return (pos.Latitude);
             }
@@ -39,7 +38,7 @@ namespace GartaFen.Location
             {
                 return 0;
             }
-            else if (pos.Grid == Grid.WGS84)
+            else if (pos.Grid == Grid.NO_GRID)
             {
                 return (pos.Longitude);
             }
@@ -68,7 +67,7 @@ namespace GartaFen.Location
         public static Position CoordinateToPosition(Coordinate point, Map map)
         {
             Position p = map.Point2Position(new Point(0, 0));
-            if (p.Grid == Grid.WGS84)
+            if (p.Grid == Grid.NO_GRID)
             {
                 p.Latitude = point.X;
                 p.Longitude = point.Y;
@@ -96,7 +95,7 @@ namespace GartaFen.Location
             Point pos0 = map.Position2Point(map.Position);
             Point pos1 = new Point(pos0.X + pixels, pos0.Y);
             Position p1 = map.Point2Position(pos1);
-            return p1.Distance(map.Position, DistanceMethod.Euclidean);
+            return p1.Distance(map.Position, DistanceMethod.PYTHAGORAS);
         }
 
         /// <summary>

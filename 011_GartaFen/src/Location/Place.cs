@@ -14,14 +14,12 @@ using GartaFen.Core;
 using GartaFen.Core.Utils;
 using GartaFen.Editor;
 using GartaFen.Transactions;
-using GartaFen.Management;
 using GartaFen.Attributes.Type;
 using GartaFen.EditorLib;
-using GartaFen.EditorLib.DatafileEditors;
 using GartaFen.Core.Interfaces;
-using FmodAPI = FmodAPINET.API;
-using FmodMicroWindows;
 using GartaFen.Core.Collections;
+using GartaFen.Location.Controls;
+using OrderedPropertyGrid = GartaFen.EditorLib.OrderedPropertyGrid;
 
 
 using GpsViewNET;

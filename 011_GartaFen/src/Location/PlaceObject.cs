@@ -18,6 +18,30 @@ namespace GartaFen.Location
 		}
 
 		/// <summary>
+		/// The Place the object is in, through any MapGroups; null once it is removed.
+		/// </summary>
+		[Browsable(false)]
+		public Place Place
+		{
+			get
+			{
+				for (IScriptCollection p = Parent; p != null; p = ((IScriptObject)p).Parent)
+					if (p is Place)
+						return (Place)p;
+				return null;
+			}
+		}
+
+		/// <summary>
+		/// False when the MapGroup the object is in is hidden.
+		/// </summary>
+		[Browsable(false)]
+		public bool Visible
+		{
+			get { return !(Parent is MapGroup) || ((MapGroup)Parent).Visible; }
+		}
+
+		/// <summary>
 		/// Tells the views that the object has changed, so its drawing is redone.
 		/// </summary>
 		protected virtual void Refresh()

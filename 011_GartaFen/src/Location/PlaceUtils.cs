@@ -1,6 +1,5 @@
 using System;
 using GartaFen.Core;
-using GartaFen.Core.Attributes;
 using GartaFen.Core.Interfaces;
 
 using GartaFen.Location;

@@ -2,7 +2,6 @@ using GpsShapeNET;
 using GpsViewNET;
 using GartaFen.Core;
 using GartaFen.Core.Interfaces;
-using GartaFen.Management;
 using GartaFen.Sections;
 using GartaFen.Transactions;
 using System;
@@ -157,8 +156,8 @@ namespace GartaFen.Location
                 Position tempcenter = map.Point2Position(tempcenterpos);
                 Position tempposEnd = map.Point2Position(currentPoint);
 
-                double anglestart = tempcenter.Bearing(tempposStart, DistanceMethod.Cartesian);
-                double angleend = tempcenter.Bearing(tempposEnd, DistanceMethod.Cartesian);
+                double anglestart = tempcenter.Bearing(tempposStart, DistanceMethod.PYTHAGORAS);
+                double angleend = tempcenter.Bearing(tempposEnd, DistanceMethod.PYTHAGORAS);
 
                 Matrix matFinal = new Matrix();
 

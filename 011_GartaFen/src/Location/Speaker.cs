@@ -185,8 +185,8 @@ namespace GartaFen.Location {
           _range = System.Math.Abs(value); 
           Refresh();
 
-          if ( Core.MediascapeManager.EaselMode == GartaFen.Core.ToolkitMode.VirtualShow ||  
-            Core.MediascapeManager.EaselMode == GartaFen.Core.ToolkitMode.TestShow ) {
+          if ( Core.MediascapeManager.EaselMode == GartaFen.Core.ToolkitMode.Emulator ||  
+            Core.MediascapeManager.EaselMode == GartaFen.Core.ToolkitMode.Client ) {
             // Replaying the last location re-evaluates in-range state and volume against the new
             // radius, but only while a show is running.
             UpdateLocation(_lastLocation); // update related fields etc.    
@@ -212,10 +212,10 @@ namespace GartaFen.Location {
     /// Gets whether or not we are currently within range of this speaker.
     /// </summary>
     [System.ComponentModel.Description("Is the user currently within the range of this speaker?")]
-    [System.ComponentModel.TypeConverter(typeof(Easel.EditorLib.BoolConverter))]
+    [System.ComponentModel.TypeConverter(typeof(GartaFen.EditorLib.BoolConverter))]
     [System.ComponentModel.Category("Status")]
     [System.Xml.Serialization.XmlIgnore]
-    [System.ComponentModel.Editor(typeof(Easel.EditorLib.CheckBoxBoolEditor), typeof(System.Drawing.Design.UITypeEditor))]
+    [System.ComponentModel.Editor(typeof(GartaFen.EditorLib.CheckBoxBoolEditor), typeof(System.Drawing.Design.UITypeEditor))]
     public bool IsInRange {
       get { return _inRange; }
     }
@@ -252,11 +252,11 @@ namespace GartaFen.Location {
     /// <summary>
     /// Gets or sets the AutoResume flag
     /// </summary>
-    [System.ComponentModel.TypeConverter(typeof(Easel.EditorLib.BoolConverter))]
+    [System.ComponentModel.TypeConverter(typeof(GartaFen.EditorLib.BoolConverter))]
     [System.Xml.Serialization.XmlAttribute]
     [System.ComponentModel.Category("AutoPlay")]
     [System.ComponentModel.Description("This property only applies if AutoPlay is true. If Resume is true the audio is paused when the user exits the range of this speaker. When the user re-enters the audio will be resumed where it left off.")]
-    [System.ComponentModel.Editor(typeof(Easel.EditorLib.CheckBoxBoolEditor), typeof(System.Drawing.Design.UITypeEditor))]
+    [System.ComponentModel.Editor(typeof(GartaFen.EditorLib.CheckBoxBoolEditor), typeof(System.Drawing.Design.UITypeEditor))]
     public bool Resume {
       get { return _resume; }
       set { _resume = value; }
@@ -268,9 +268,9 @@ namespace GartaFen.Location {
     /// </summary>
     [System.ComponentModel.Category("AutoPlay")]
     [System.Xml.Serialization.XmlAttribute]
-    [System.ComponentModel.TypeConverter(typeof(Easel.EditorLib.BoolConverter))]
+    [System.ComponentModel.TypeConverter(typeof(GartaFen.EditorLib.BoolConverter))]
     [System.ComponentModel.Description("This property only applies if AutoPlay is true.  If Fade is true the audio is faded in and out when the user enters and exits the active range of the speaker.")]
-    [System.ComponentModel.Editor(typeof(Easel.EditorLib.CheckBoxBoolEditor), typeof(System.Drawing.Design.UITypeEditor))]
+    [System.ComponentModel.Editor(typeof(GartaFen.EditorLib.CheckBoxBoolEditor), typeof(System.Drawing.Design.UITypeEditor))]
     public bool Fade {
       get { return _fade; }
       set { _fade = value; }
@@ -501,9 +501,9 @@ namespace GartaFen.Location {
     /// Gets or sets the AutoPlay flag.
     /// </summary>
     [System.ComponentModel.Category("AutoPlay")]
-    [System.ComponentModel.Editor(typeof(Easel.EditorLib.CheckBoxBoolEditor), typeof(System.Drawing.Design.UITypeEditor))]
+    [System.ComponentModel.Editor(typeof(GartaFen.EditorLib.CheckBoxBoolEditor), typeof(System.Drawing.Design.UITypeEditor))]
     [System.ComponentModel.Description("If true, the audio whose name is entered in the AudioName property will be played automatically when the user enters the area covered by the speaker.")]
-    [System.ComponentModel.TypeConverter(typeof(Easel.EditorLib.BoolConverter))]
+    [System.ComponentModel.TypeConverter(typeof(GartaFen.EditorLib.BoolConverter))]
     [System.Xml.Serialization.XmlAttribute]
     public bool AutoPlay {
       get { return _autoPlay; }

@@ -1,11 +1,11 @@
 using System;
 
 using GpsViewNET;
+using GpsToolsNET;
 
 using GartaFen.Core;
 using GartaFen.Sections;
 using GartaFen.Transactions;
-using GartaFen.Sections.EditorCommands;
 
 namespace GartaFen.Location
 {

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Xml.Serialization;
 using FmodManaged;
 using FmodManaged.FSOUND.Enums;
+using FSOUND = FmodManaged.FSOUND;
 using GartaFen.Core;
 using GartaFen.Core.Interfaces;
 using GartaFen.ScriptUtils;
@@ -12,7 +13,6 @@ using GartaFen.Attributes.Type;
 using GpsToolsNET;
 using System.Threading;
 using Microsoft.Win32;
-using GartaFen.Core.Visitors;
 
 namespace GartaFen.Media {
     #region AudioEngine

@@ -53,6 +53,11 @@ namespace GartaFen.Transactions
 			get { return _property.Name; }
 		}
 
+		public object OldValue
+		{
+			get { return _oldValue; }
+		}
+
 		public object NewValue
 		{
 			get { return _newValue; }

@@ -13,9 +13,7 @@ using GartaFen.Media;
 using GartaFen.Core.Utils;
 using GartaFen.ScriptUtils;
 using GartaFen.Core.Collections;
-using GartaFen.Core.Base;
 using GartaFen.Transactions;
-using GartaFen.Utils;
 using GartaFen.Sections;
 using Point = GpsViewNET.Point;
 
@@ -481,7 +479,7 @@ namespace GartaFen.Location.Controls
 				else
 				{
 					Tracer.VerboseDebug("placeView:SetPlaceActive Not adding a control as there's no maplib yet");
-					Label l = new Label();
+					System.Windows.Forms.Label l = new System.Windows.Forms.Label();
 					l.BackColor = System.Drawing.Color.Transparent;
 					l.Text = "The map is missing or not valid. Please replace the map file";
 					l.TextAlign = ContentAlignment.MiddleCenter;

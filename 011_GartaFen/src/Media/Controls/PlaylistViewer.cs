@@ -213,7 +213,7 @@ namespace GartaFen.Media.Controls {
 				System.Reflection.PropertyInfo onFinishedInfo =  toSkip.GetType().GetProperty( "OnFinished" );
 				if( onFinishedInfo != null ) {
 					Core.Handler h = ( Core.Handler )onFinishedInfo.GetValue( toSkip, null );
-					if( h != null )h( toSkip );
+					if( h != null )h.Invoke( toSkip );
 				}
 				// Marked played and the handler run before Skip, so the skipped item's finish
 				// logic runs before the queue moves on.
