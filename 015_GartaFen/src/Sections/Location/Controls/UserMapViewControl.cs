@@ -7,6 +7,8 @@ using System.Reflection;
 
 using GpsViewNET;
 using GpsToolsNET;
+using Label = System.Windows.Forms.Label;
+using Point = System.Drawing.Point;
 
 using GartaFen.Attributes;
 using GartaFen.Core;
