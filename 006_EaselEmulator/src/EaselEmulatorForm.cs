@@ -84,7 +84,7 @@ namespace EaselEmulator
 		{
 			Utils.GuiUtils.MainForm = this;
 			_startupOptions = options;
-			ColorTheme.Theme = ColorTheme.Themes.Emulator;
+			ColorTheme.Theme = ColorTheme.Themes.Green;
 			System.Threading.Thread.CurrentThread.Name = "GUI Thread";
 			//
 			// Required for Windows Form Designer support
