@@ -1,0 +1,69 @@
+using System;
+using System.IO;
+using System.Windows.Forms;
+using EaselEmulator;
+using EaselEmulator.UserControls;
+using GartaFen.Core;
+using GartaFen.EditorLib;
+using GartaFen.Tools;
+using Xunit;
+
+namespace EmulatorTests
+{
+	/// <summary>The emulator's jobs through its own form, as EaselEmulator.exe starts it.</summary>
+	public class EmulatorTests
+	{
+		readonly string _dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "emul" + Guid.NewGuid().ToString("N"))).FullName;
+
+		[Fact]
+		public void LoadsAMediascapeRunsATestEventAndSavesTheStateOnClosing()
+		{
+			// The state goes to this test's own folder, not the machine's.
+			Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", _dir);
+			string file = Path.Combine(_dir, "walk.msl");
+			File.WriteAllText(file, "<Mediascape><Header><Title>Walk</Title><ScreenOrientation>Landscape</ScreenOrientation></Header><Items><Tools><Items><Timer><TimerObjects>"
+				+ "<Alarm Name=\"swap\" Period=\"1\"><OnRing><Code>swap.Period = swap.Period + 4;</Code></OnRing></Alarm></TimerObjects></Timer></Items></Tools></Items></Mediascape>");
+			EaselEmulatorForm form = new EaselEmulatorForm(new EaselEmulatorForm.StartupOptions { FileToLoad = file });
+			form.Show();
+
+			Alarm swap = (Alarm)MediascapeManager.Mediascape.GetScriptObject("swap");
+			EmulatorUtils.RunHandler(swap.OnRing, swap, "Test 'OnRing' event");
+			Assert.Equal(5, swap.Period);
+			Assert.StartsWith("walk - mscape tester", form.Text);
+
+			form.Close();
+			string state = File.ReadAllText(Path.Combine(ConfigFiles.WritableDirectory, "EmulatorState.xml"));
+			Assert.Contains("<ScreenWidth>320</ScreenWidth>", state);
+			Assert.StartsWith(_dir, ConfigFiles.WritableDirectory);
+		}
+
+		[Fact]
+		public void ScreenSize640x480IsTheLandscapePresetNotFullScreen()
+		{
+			UserInterfaceSelectSizeForm sizes = new UserInterfaceSelectSizeForm();
+			string raised = "";
+			sizes.ScreenSizeChanged += (x, y) => raised += x + "x" + y + " ";
+			bool fullScreen = false;
+			sizes.GoFullScreen += (s, e) => fullScreen = true;
+			sizes.SetScreenSize(new System.Drawing.Size(640, 480));
+			Assert.EndsWith("640x480 ", raised);
+			Assert.False(fullScreen);
+			sizes.Dispose();
+		}
+
+		[Fact]
+		public void TheParametersFormHandsTheGridsValuesToTheAction()
+		{
+			ParametersForm form = new ParametersForm(new[] { new Handler.Parameter("count", typeof(int), "How many"), new Handler.Parameter("name", typeof(string), "") }, "Run");
+			form.Show();
+			PropertyGrid grid = null;
+			foreach (Control c in form.Controls)
+				if (c is PropertyGrid)
+					grid = (PropertyGrid)c;
+			System.ComponentModel.TypeDescriptor.GetProperties(grid.SelectedObject)["count"].SetValue(grid.SelectedObject, 7);
+			((Button)form.AcceptButton).PerformClick();
+			Assert.Equal(new object[] { 7, "" }, form.Results);
+			Assert.Equal(DialogResult.OK, form.DialogResult);
+		}
+	}
+}
