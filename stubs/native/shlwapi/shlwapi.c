@@ -1,6 +1,7 @@
 /* Stand-in for shlwapi.dll's PathCompactPathEx (Mono passes CharSet.Auto strings as UTF-8 bytes
-   off Windows, so the lengths are in bytes): shortens a path to fit max - 1 characters by putting "..." in place of the folders
-   before its file name, as the shell does. Built into libshlwapi.so. */
+   off Windows, so the lengths are in bytes): shortens a path to fit max - 1 characters by
+   putting "..." in place of the folders before its file name, as the shell does. Built into
+   libshlwapi.so. */
 #include <stdint.h>
 #include <string.h>
 
