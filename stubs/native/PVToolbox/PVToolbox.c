@@ -14,7 +14,7 @@
 
 typedef void (*cpu_load_cb)(int);
 static cpu_load_cb callback;
-static volatile int running;
+static volatile int running, generation;
 static pthread_t cpu_thread;
 
 typedef struct { char name[256]; int pid, threads, base, heap, vm, committed, reserved; } proc_t;
@@ -34,17 +34,19 @@ static void read_cpu(unsigned long long *busy, unsigned long long *total)
     fclose(f);
 }
 
-/* Measures the load once a second and hands it to the registered callback. */
+/* Measures the load once a second and hands it to the registered callback, until it is stopped
+   (a later start makes a new generation, so an old loop that wakes after a restart ends too). */
 static void *cpu_loop(void *arg)
 {
+    int mine = (int)(long)arg;
     unsigned long long b0, t0, b1, t1;
     read_cpu(&b0, &t0);
-    while (running) {
+    while (running && generation == mine) {
         sleep(1);
         read_cpu(&b1, &t1);
         int load = t1 > t0 ? (int)((b1 - b0) * 100 / (t1 - t0)) : 0;
         b0 = b1; t0 = t1;
-        if (running && callback) callback(load);
+        if (running && generation == mine && callback) callback(load);
     }
     return NULL;
 }
@@ -55,12 +57,15 @@ int CpuLoadStart(void)
 {
     if (running) return 1;
     running = 1;
-    return pthread_create(&cpu_thread, NULL, cpu_loop, NULL) == 0;
+    if (pthread_create(&cpu_thread, NULL, cpu_loop, (void *)(long)++generation) != 0) return 0;
+    pthread_detach(cpu_thread);
+    return 1;
 }
 
 int CpuLoadStop(void)
 {
-    if (running) { running = 0; pthread_join(cpu_thread, NULL); }
+    /* No join: the loop may be inside the managed callback, waiting on the caller's thread. */
+    running = 0;
     return 1;
 }
 
