@@ -218,7 +218,7 @@ namespace GartaFen.Location
         }
 
         [Browsable(false)]
-        public Handler onNewSpeed
+        public Handler OnNewSpeed
         {
             get { return _onNewSpeed; }
             set { _onNewSpeed.Code = value.Code; }
@@ -571,10 +571,7 @@ namespace GartaFen.Location
 
             foreach (ILocationConsumer consumer in Items)
             {
-                // Consumers receive single-precision values, which hold roughly seven significant
-                // digits. Script handlers and the Latitude and Longitude properties keep the full
-                // double values.
-                consumer.UpdateLocation((float)position.Latitude, (float)position.Longitude);
+                consumer.UpdateLocation(position.Latitude, position.Longitude);
             }
         }
 

@@ -155,9 +155,7 @@ namespace GartaFen.Location
                 _placeObjectToDrawInfo.Clear();
                 _placeObjectToDrawInfo = null;
                 _placeObjectToSelectionInfo.Clear();
-                _placeObjectToDrawInfo = null;
-                _placeObjectTypeToDrawer.Clear();
-                _placeObjectToDrawInfo = null;
+                _placeObjectToSelectionInfo = null;
             }
         }
         

@@ -346,15 +346,12 @@ namespace GartaFen.Location {
 
       // The square test is a cheap reject; a point inside the square but in its corners still
       // fails the distance check below, so only points within the circle count as in range.
-      if (System.Math.Abs(point.X - _x) <= _range && System.Math.Abs(point.Y - _y) <= _range)
-      {
         double squared_X = System.Math.Abs(_x - point.X) * System.Math.Abs(_x - point.X);
         double squared_Y = System.Math.Abs(_y - point.Y) * System.Math.Abs(_y - point.Y);
-
-        // Only updated when the point is inside the square, so outside it this keeps the last
-        // nearer value (initially float.MaxValue) rather than the true distance.
         _distanceFromCenter = (double)System.Math.Sqrt(squared_X + squared_Y);        
 
+      if (System.Math.Abs(point.X - _x) <= _range && System.Math.Abs(point.Y - _y) <= _range)
+      {
 
         // A distance exactly equal to Range still counts as in range, giving a volume of 0 at the
         // edge.

@@ -42,6 +42,8 @@ namespace GartaFen.Media {
 
             // we are interested in the AudioEnded event
             _audioEventCatcher.AudioEnded += new AudioEventCatcher.AudioEndedEventHandler(_audioEventCatcher_AudioEnded);
+            if (StaticPowerNotifier.EventCatcher != null)
+                StaticPowerNotifier.EventCatcher.PowerOn += new EventHandler(RecoverFromPowerOff);
         }
 
         /// <summary>
@@ -92,6 +94,8 @@ namespace GartaFen.Media {
                     _audioEventCatcher.AudioEnded -= new AudioEventCatcher.AudioEndedEventHandler(_audioEventCatcher_AudioEnded);
                     _audioEventCatcher = null;
                 }
+                if (StaticPowerNotifier.EventCatcher != null)
+                    StaticPowerNotifier.EventCatcher.PowerOn -= new EventHandler(RecoverFromPowerOff);
 
                 IScriptObject[] childObjects = ScriptObjectUtils.GetChildObjectsRecursive(this);
 

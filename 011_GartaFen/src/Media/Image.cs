@@ -141,7 +141,7 @@ namespace GartaFen.Media
                 }
                 catch (Exception e)
                 {
-                    Tracer.Warning("Hotspot '{0}' is an invalid shape. " + e.Message);
+                    Tracer.Warning("Hotspot '{0}' is an invalid shape. " + e.Message, hotspot.Name);
                 }
             }
         }

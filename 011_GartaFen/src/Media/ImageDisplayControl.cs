@@ -328,6 +328,7 @@ namespace GartaFen.Media
                     //one is done we won't have to spend the load time
                     string thisfilename = NextFile;
                     Bitmap bmp = null;
+                    success = true;
                     lock (this)
                     {
                         // The previous bitmap is released before the load so two full images are

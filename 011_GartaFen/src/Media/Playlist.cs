@@ -57,7 +57,7 @@ namespace GartaFen.Media
 			this._onFinished = new Handler("OnFinished");
 			this._onFinished.Description = "Triggered when the Now Playing item completes and there are no items left in the queue";
 
-			this._onStarting = new Handler("OnStarting");
+			this._onStarting = new Handler("OnStarted");
 			this._onStarting.Description = "Triggered when the playlist has finished and something is added";
 		}
 
@@ -178,8 +178,6 @@ namespace GartaFen.Media
 			[Browsable(false)]
 			public Handler OnStarted
 			{
-				// The property is named OnStarted while the handler is named OnStarting; the
-				// property name is used when invoking it in Add.
 				get { return this._onStarting; }
 				set { this._onStarting.Code = value.Code; }
 			}

@@ -8,7 +8,7 @@ namespace GartaFen.Core
 {
 	public class Security
 	{
-		private static string _securityRegex = ("[" + System.IO.Path.DirectorySeparatorChar + System.IO.Path.AltDirectorySeparatorChar + "]");
+		private static string _securityRegex = ("[" + Regex.Escape(System.IO.Path.DirectorySeparatorChar.ToString() + System.IO.Path.AltDirectorySeparatorChar) + "]");
 		private static Regex _securityCheck = new Regex(_securityRegex, RegexOptions.Compiled);
 
 		/// <summary>

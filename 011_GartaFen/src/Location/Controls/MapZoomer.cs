@@ -295,9 +295,8 @@ namespace GartaFen.Location.Controls
                             y = position.Northing;
                         }
 
-                        // A zero minX is taken as "no point yet". An object at X = 0 therefore
-                        // resets the bounds again.
-                        if (minX == 0)
+                        // The first object starts the bounds.
+                        if (obj == po[0])
                         {
                             minX = maxX = x;
                             minY = maxY = y;

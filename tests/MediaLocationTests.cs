@@ -1,0 +1,169 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Reflection;
+using System.Windows.Forms;
+using GartaFen.Core;
+using GartaFen.Core.Interfaces;
+using GartaFen.Location;
+using GartaFen.Media;
+using GartaFen.Transactions;
+using Xunit;
+
+namespace MediaLocationTests
+{
+	/// <summary>
+	/// 011's jobs in a blank mediascape of an emulator-mode manager: the GPS in Sensors hands
+	/// positions to a Place, as the place view's GPS emulation does; audio goes through the FMOD
+	/// stand-in. Handlers are seen through Handler.Invoked, where the manager runs their code.
+	/// </summary>
+	public class MediaLocationTests : IDisposable
+	{
+		static readonly MediascapeManager Manager = new MediascapeManager(new Control(), ToolkitMode.Emulator, new PaxScriptingEngine());
+		readonly string _dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "media" + Guid.NewGuid().ToString("N"))).FullName;
+		readonly List<string> _fired = new List<string>();
+		readonly Mediascape _scape;
+
+		public MediaLocationTests()
+		{
+			_scape = Manager.CreateBlankScript(_dir);
+			Handler.Invoked += Record;
+		}
+
+		public void Dispose()
+		{
+			Handler.Invoked -= Record;
+			Manager.Unload();
+		}
+
+		void Record(object sender, EventArgs e)
+		{
+			_fired.Add(((Handler.HandlerInvokedEventArgs)e).Owner.Name + "." + ((Handler)sender).Name);
+		}
+
+		T Section<T>() where T : class
+		{
+			foreach (object o in _scape.Items)
+				if (o is T) return (T)o;
+			return null;
+		}
+
+		string File(string name, int w = 100, int h = 100)
+		{
+			string file = Path.Combine(_dir, name);
+			using (Bitmap b = new Bitmap(w, h))
+				b.Save(file, System.Drawing.Imaging.ImageFormat.Png);
+			return file;
+		}
+
+		/// <summary>A Place in a GPS, on a map whose pixel (x, y) is latitude 60 - y / 10, longitude x / 10 - 10.</summary>
+		Place NewPlace(GPS gps)
+		{
+			System.IO.File.WriteAllText(Path.Combine(_dir, "m.maplib"), "map m " + Path.GetFileName(File("m.png")) + " NO_GRID -10 60 0.1\n");
+			GpsViewNET.Map map = new GpsViewNET.Map();
+			map.Open(Path.Combine(_dir, "m.maplib"));
+			Place place = new Place { Name = "place" };
+			place.MapLib = map;
+			Section<GartaFen.Sensors.Sensors>().Items.Add(gps);
+			gps.Items.Add(place);
+			return place;
+		}
+
+		static void Move(GPS gps, double lat, double lon)
+		{
+			gps.RaiseOnLocation(new GpsToolsNET.Position { Latitude = lat, Longitude = lon });
+		}
+
+		Audio NewAudio(Audios audios, string name)
+		{
+			Audio a = new Audio { Name = name };
+			a.Datafile = name + ".mp3";
+			audios.Items.Add(a);
+			Directory.CreateDirectory(Path.GetDirectoryName(a.Datafile.GetAbsolutePath(a)));
+			System.IO.File.WriteAllText(a.Datafile.GetAbsolutePath(a), "");
+			return a;
+		}
+
+		[Fact]
+		public void BlankMediascapeHasMediaAndSensors()
+		{
+			Assert.NotNull(Section<Media>());
+			Assert.NotNull(Section<GartaFen.Sensors.Sensors>());
+		}
+
+		[Fact]
+		public void RegionsFireEnterAndLeaveAsThePositionCrossesThem()
+		{
+			GPS gps = new GPS();
+			Place place = NewPlace(gps);
+			place.Items.Add(new Pin { Name = "pin", X = 55, Y = -5 });
+			CircleRegion circle = new CircleRegion { Name = "circle", X = 55, Y = -5, Radius = 1 };
+			place.Items.Add(circle);
+			MapGroup group = new MapGroup { Name = "group" };
+			place.Items.Add(group);
+			PolygonRegion poly = new PolygonRegion { Name = "poly" };
+			poly.Points = new CoordinateCollection { new Coordinate(54, -4), new Coordinate(56, -4), new Coordinate(55, -2) };
+			group.Items.Add(poly);
+
+			Move(gps, 55, -8);
+			Move(gps, 55.5, -5.5);
+			Move(gps, 55, -4.5);
+			Move(gps, 55, -3.5);
+			Move(gps, 55, -1);
+			Assert.Equal(new[] { "circle.OnEnter", "circle.OnLeave", "poly.OnEnter", "poly.OnLeave" },
+				_fired.FindAll(s => s.Contains(".OnEnter") || s.Contains(".OnLeave")));
+			Assert.Equal(1, circle.EnteredCount);
+
+			group.Enabled = false;
+			Move(gps, 55, -3.5);
+			Assert.False(poly.IsInside);
+			place.Reset();
+			Assert.Equal(0, circle.EnteredCount);
+		}
+
+		[Fact]
+		public void SpeakerVolumeFollowsDistance()
+		{
+			Audios audios = new Audios();
+			Section<Media>().Items.Add(audios);
+			Audio sound = NewAudio(audios, "sound");
+			GPS gps = new GPS();
+			Place place = NewPlace(gps);
+			Speaker speaker = new Speaker { Name = "speaker", X = 55, Y = -5, Range = 1 };
+			place.Items.Add(speaker);
+			speaker.AudioName = "sound";
+
+			Move(gps, 55, -5.5);
+			Assert.True(sound.Playing);
+			Assert.Equal(0.5f, sound.Expression, 3);
+			Move(gps, 55.2, -5);
+			Assert.Equal(0.8f, sound.Expression, 3);
+			Move(gps, 55, -3);
+			Assert.False(sound.Playing);
+			Assert.Equal(2, speaker.DistanceFromCenter, 3);
+			Assert.Equal(new[] { "speaker.OnInRange", "speaker.OnOutOfRange" }, _fired.FindAll(s => s.StartsWith("speaker.")));
+		}
+
+		[Fact]
+		public void PlaylistPlaysSkipsAndStops()
+		{
+			Audios audios = new Audios();
+			Section<Media>().Items.Add(audios);
+			Audio first = NewAudio(audios, "first"), second = NewAudio(audios, "second");
+			Playlist playlist = new Playlist();
+
+			playlist.Add(first);
+			playlist.Add(second);
+			Assert.True(first.Playing);
+			Assert.Equal(1, playlist.ItemsInQueue);
+			playlist.Skip();
+			Assert.False(first.Playing);
+			Assert.True(second.Playing);
+			Assert.Same(second, playlist.NowPlaying);
+			playlist.Stop();
+			Assert.False(second.Playing);
+			Assert.Contains("Playlist.OnStarted", _fired);
+		}
+	}
+}
