@@ -165,5 +165,92 @@ namespace MediaLocationTests
 			Assert.False(second.Playing);
 			Assert.Contains("Playlist.OnStarted", _fired);
 		}
+		/// <summary>The editor's one undo system: the one already listening, or a new one.</summary>
+		static UndoSystem EditorUndo()
+		{
+			Delegate d = (Delegate)typeof(Transaction).GetField("SendTransactionEvent", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+			if (d != null)
+				foreach (Delegate h in d.GetInvocationList())
+					if (h.Target is UndoSystem) return (UndoSystem)h.Target;
+			return new UndoSystem();
+		}
+
+		GartaFen.Media.Image NewImage(Images images, string name, bool withFile)
+		{
+			GartaFen.Media.Image image = new GartaFen.Media.Image { Name = name };
+			image.Datafile = name + ".png";
+			images.Items.Add(image);
+			if (withFile)
+				System.IO.File.Copy(File("img.png", 200, 100), image.Datafile.GetAbsolutePath(image), true);
+			return image;
+		}
+
+		static void Mouse(Control c, string method, int x, int y)
+		{
+			typeof(Control).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance)
+				.Invoke(c, new object[] { new MouseEventArgs(MouseButtons.Left, 1, x, y, 0) });
+		}
+
+		static void WaitFor(Func<bool> done)
+		{
+			for (DateTime end = DateTime.Now.AddSeconds(10); !done() && DateTime.Now < end; )
+				Application.DoEvents();
+		}
+
+		[Fact]
+		public void ShownImageRunsTheTappedHotspotAfterAFailedLoad()
+		{
+			Images images = new Images();
+			Section<Media>().Items.Add(images);
+			GartaFen.Media.Image missing = NewImage(images, "missing", false), shown = NewImage(images, "shown", true);
+			shown.Items.Add(new Hotspot { Name = "hot", X = 20, Y = 20, Width = 50, Height = 30 });
+			images.CreateUserInterface();
+			using (Form form = new Form { ClientSize = new Size(200, 100) })
+			{
+				images.UserInterface.Dock = DockStyle.Fill;
+				form.Controls.Add(images.UserInterface);
+				form.Show();
+				int loads = 0;
+				missing.Loaded += delegate { loads++; };
+				shown.Loaded += delegate { loads++; };
+				missing.Show();
+				WaitFor(() => loads == 1);
+				shown.Show();
+				WaitFor(() => loads == 2);
+				Assert.Equal("shown", images.CurrentImageName);
+				Mouse(images.UserInterface, "OnMouseDown", 45, 35);
+				Mouse(images.UserInterface, "OnMouseDown", 150, 80);
+			}
+			Assert.Equal(new[] { "Images.OnImageTapped", "hot.OnTapped", "Images.OnImageTapped" },
+				_fired.FindAll(f => f.Contains("Tapped")));
+		}
+
+		[Fact]
+		public void HotspotDrawnInTheEditorIsUndone()
+		{
+			UndoSystem undo = EditorUndo();
+			Images images = new Images();
+			Section<Media>().Items.Add(images);
+			GartaFen.Media.Image image = NewImage(images, "picture", true);
+			using (GartaFen.Basic.HotspotEditorForm form = new GartaFen.Basic.HotspotEditorForm(image))
+			{
+				form.Show();
+				GartaFen.Basic.ShapeEditorControl editor = (GartaFen.Basic.ShapeEditorControl)typeof(GartaFen.Basic.HotspotEditorForm)
+					.GetField("_uiShapeControl", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+				editor.Option = GartaFen.Basic.ShapeOptions.DrawRectangle;
+				Mouse(editor, "OnMouseDown", 10, 10);
+				Mouse(editor, "OnMouseMove", 60, 40);
+				Mouse(editor, "OnMouseUp", 60, 40);
+
+				Hotspot hotspot = Assert.IsType<Hotspot>(Assert.Single(image.Items));
+				Assert.Equal(new[] { 10.0, 10, 50, 30 }, new[] { hotspot.X, hotspot.Y, hotspot.Width, hotspot.Height });
+				Assert.Equal(GartaFen.Basic.ShapeOptions.Select, editor.Option);
+				Assert.Single(editor.Shapes.List);
+
+				undo.Undo();
+				Assert.Empty(image.Items);
+				Assert.Empty(editor.Shapes.List);
+			}
+		}
 	}
 }
