@@ -165,16 +165,6 @@ namespace MediaLocationTests
 			Assert.False(second.Playing);
 			Assert.Contains("Playlist.OnStarted", _fired);
 		}
-		/// <summary>The editor's one undo system: the one already listening, or a new one.</summary>
-		static UndoSystem EditorUndo()
-		{
-			Delegate d = (Delegate)typeof(Transaction).GetField("SendTransactionEvent", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-			if (d != null)
-				foreach (Delegate h in d.GetInvocationList())
-					if (h.Target is UndoSystem) return (UndoSystem)h.Target;
-			return new UndoSystem();
-		}
-
 		GartaFen.Media.Image NewImage(Images images, string name, bool withFile)
 		{
 			GartaFen.Media.Image image = new GartaFen.Media.Image { Name = name };
@@ -228,29 +218,38 @@ namespace MediaLocationTests
 		[Fact]
 		public void HotspotDrawnInTheEditorIsUndone()
 		{
-			UndoSystem undo = EditorUndo();
+			// The editor's one undo system hears the transactions: others made by earlier tests are
+			// set aside meanwhile.
+			FieldInfo listeners = typeof(Transaction).GetField("SendTransactionEvent", BindingFlags.NonPublic | BindingFlags.Static);
+			object others = listeners.GetValue(null);
+			listeners.SetValue(null, null);
+			UndoSystem undo = new UndoSystem();
 			Images images = new Images();
 			Section<Media>().Items.Add(images);
 			GartaFen.Media.Image image = NewImage(images, "picture", true);
-			using (GartaFen.Basic.HotspotEditorForm form = new GartaFen.Basic.HotspotEditorForm(image))
+			try
 			{
-				form.Show();
-				GartaFen.Basic.ShapeEditorControl editor = (GartaFen.Basic.ShapeEditorControl)typeof(GartaFen.Basic.HotspotEditorForm)
-					.GetField("_uiShapeControl", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
-				editor.Option = GartaFen.Basic.ShapeOptions.DrawRectangle;
-				Mouse(editor, "OnMouseDown", 10, 10);
-				Mouse(editor, "OnMouseMove", 60, 40);
-				Mouse(editor, "OnMouseUp", 60, 40);
+				using (GartaFen.Basic.HotspotEditorForm form = new GartaFen.Basic.HotspotEditorForm(image))
+				{
+					form.Show();
+					GartaFen.Basic.ShapeEditorControl editor = (GartaFen.Basic.ShapeEditorControl)typeof(GartaFen.Basic.HotspotEditorForm)
+						.GetField("_uiShapeControl", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+					editor.Option = GartaFen.Basic.ShapeOptions.DrawRectangle;
+					Mouse(editor, "OnMouseDown", 10, 10);
+					Mouse(editor, "OnMouseMove", 60, 40);
+					Mouse(editor, "OnMouseUp", 60, 40);
 
-				Hotspot hotspot = Assert.IsType<Hotspot>(Assert.Single(image.Items));
-				Assert.Equal(new[] { 10.0, 10, 50, 30 }, new[] { hotspot.X, hotspot.Y, hotspot.Width, hotspot.Height });
-				Assert.Equal(GartaFen.Basic.ShapeOptions.Select, editor.Option);
-				Assert.Single(editor.Shapes.List);
+					Hotspot hotspot = Assert.IsType<Hotspot>(Assert.Single(image.Items));
+					Assert.Equal(new[] { 10.0, 10, 50, 30 }, new[] { hotspot.X, hotspot.Y, hotspot.Width, hotspot.Height });
+					Assert.Equal(GartaFen.Basic.ShapeOptions.Select, editor.Option);
+					Assert.Single(editor.Shapes.List);
 
-				undo.Undo();
-				Assert.Empty(image.Items);
-				Assert.Empty(editor.Shapes.List);
+					undo.Undo();
+					Assert.Empty(image.Items);
+					Assert.Empty(editor.Shapes.List);
+				}
 			}
+			finally { listeners.SetValue(null, others); }
 		}
 	}
 }
