@@ -1,6 +1,10 @@
 using System;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
+using System.Text;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using GartaFen.Core;
 using GartaFen.Core.Hardware;
@@ -40,6 +44,10 @@ namespace NetStateTests
 			foreach (object o in tools) toolsSection.Items.Add(o);
 			string file = Path.Combine(_dir, "scape.msl");
 			scape.Save(file);
+			// The objects built here hear the Loaded event too: emptied, their servers don't start.
+			foreach (object o in tools)
+				if (o is GartaFen.Core.Interfaces.IScriptCollection)
+					((GartaFen.Core.Interfaces.IScriptCollection)o).Items.Clear();
 			return Manager.Load(file, false);
 		}
 
@@ -167,6 +175,71 @@ namespace NetStateTests
 			Assert.False(words.WordExists("Pear"));
 			Assert.Equal(2, words.ListLength);
 			Assert.Single(words.Commands);
+		}
+		static int FreePort()
+		{
+			TcpListener l = new TcpListener(IPAddress.Loopback, 0);
+			l.Start();
+			int port = ((IPEndPoint)l.LocalEndpoint).Port;
+			l.Stop();
+			return port;
+		}
+
+		static string Pumped(Func<string> request)
+		{
+			Task<string> t = Task.Run(request);
+			PumpUntil(() => t.IsCompleted, 10);
+			return t.GetAwaiter().GetResult();
+		}
+
+		[Fact]
+		public void MiniServAnswersGetAndPostThroughAServersHandlers()
+		{
+			HTTP http = new HTTP();
+			http.Port = FreePort();
+			HttpServer server = new HttpServer { Name = "srv" };
+			server.OnGet.Code = "srv.Reply(\"hello \" + QueryArgs.GetValue(\"name\") + \" from \" + HostName);";
+			server.OnPost.Code = "srv.Reply(\"score \" + IncomingData.FindTextNamed(\"score\"));";
+			http.Items.Add(server);
+			Load(new object[0], http);
+			string url = "http://127.0.0.1:" + http.Port + "/mediascape/srv";
+
+			Assert.Equal("hello Ann from 127.0.0.1", Pumped(() => new WebClient().DownloadString(url + "?name=Ann")));
+			Assert.Equal("score 5", Pumped(() => { WebClient c = new WebClient(); c.Headers[HttpRequestHeader.ContentType] = "application/x-www-form-urlencoded"; return c.UploadString(url, "score=5"); }));
+			WebException missing = Assert.Throws<WebException>(() => Pumped(() => new WebClient().DownloadString(url + "x")));
+			Assert.Equal(HttpStatusCode.NotFound, ((HttpWebResponse)missing.Response).StatusCode);
+			Manager.Unload();
+		}
+
+		[Fact]
+		public void RequestFillsAStateGroupFromJson()
+		{
+			int port = FreePort();
+			HttpListener site = new HttpListener();
+			site.Prefixes.Add("http://127.0.0.1:" + port + "/");
+			site.Start();
+			site.BeginGetContext(ar => {
+				HttpListenerContext c = site.EndGetContext(ar);
+				byte[] body = Encoding.UTF8.GetBytes("{\"result\": {\"score\": 7, \"name\": \"Ann\"}}");
+				c.Response.ContentType = "application/json";
+				c.Response.OutputStream.Write(body, 0, body.Length);
+				c.Response.Close();
+			}, null);
+			StateGroup result = new StateGroup { Name = "result" };
+			result.Items.Add(new Number { Name = "score" });
+			result.Items.Add(new Text { Name = "name" });
+			HTTP http = new HTTP();
+			HttpRequester req = new HttpRequester { Name = "req" };
+			req.reply.Code = "IncomingData.ConvertDataTo(result);";
+			http.Items.Add(req);
+			Load(new object[] { result }, http);
+
+			Get<HttpRequester>("req").Get("http://127.0.0.1:" + port + "/score");
+			PumpUntil(() => !Get<HttpRequester>("req").RequestPending, 10);
+			site.Stop();
+			Assert.True(Get<HttpRequester>("req").LastRequestSucceeded);
+			Assert.Equal(7, Get<Number>("score").Value);
+			Assert.Equal("Ann", Get<Text>("name").Value);
 		}
 	}
 }
