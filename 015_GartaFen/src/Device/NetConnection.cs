@@ -28,17 +28,17 @@ namespace GartaFen.Device
         private Handler _connectionTypeChanged;
 
         // this is the timer used to ping on periodic basis
-        private static System.Windows.Forms.Timer _timer = null;
+        private System.Windows.Forms.Timer _timer = null;
         // the default amount of missed pings before lost connection event thrown
         private static int _maxBadPings = 2;
-        private static int _pingTimeout = (5 * 1000); // five seconds
+        private int _pingTimeout = (5 * 1000); // five seconds
         /// <summary>
         /// Starting at the limit means the first check counts as disconnected until a request
         /// succeeds.
         /// </summary>
-        private static int _badPings = _maxBadPings;
-        private static string _destinationURL = "http://www.connection-check.example/";
-        private static bool _connectedToDest = false;
+        private int _badPings = _maxBadPings;
+        private string _destinationURL = "http://www.connection-check.example/";
+        private bool _connectedToDest = false;
         private bool _started;
         private bool _enabled = true;
         private ConnectionType _connectionType = ConnectionType.other;

@@ -659,7 +659,7 @@ namespace GartaFen.Media{using System;
 			{
 				return true;
 			}
-			if(toTest.GetType().ToString()=="GartaFen.Media.Video")
+			if(toTest.GetType().ToString()=="GartaFen.Media.Flash.Video")
 			{
 				return true;
 			}

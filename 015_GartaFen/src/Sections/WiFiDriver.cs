@@ -207,10 +207,8 @@ namespace GartaFen.Sections
 		{
 			_currentIP = "0.0.0.0";
 			_currentMAC = null;
-			_currentAPMAC = null;
 			_currentSiganlStrengthDB = -100;
-			// _currentAPMAC was set to null just above, so this block is never entered and LostAP
-			// is never raised from here.
+			// A lost adaptor also loses its access point: LostAP is raised once, while one is set.
 			if (_currentAPMAC != null) 
 			{
 				_currentAPMAC = null;

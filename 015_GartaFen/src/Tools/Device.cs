@@ -62,6 +62,7 @@ namespace GartaFen.Tools
 			// Static events hold a reference to this instance until Dispose or the mediascape
 			// closing removes it.
 			EaselEvents.OnNewDeviceResolution += OnNewRes;
+			GartaFen.Core.Hardware.Heartbeat.Instance.OnHeartbeat1Minute += OnHeartbeat1Minute;
 		}
 
 		public void Dispose()
@@ -73,6 +74,7 @@ namespace GartaFen.Tools
 				_disposed = true;
 				MediascapeManager.Closing -= ScriptManager_ScriptClosing;
 				EaselEvents.OnNewDeviceResolution -= OnNewRes;
+				GartaFen.Core.Hardware.Heartbeat.Instance.OnHeartbeat1Minute -= OnHeartbeat1Minute;
 			}
 		}
 
@@ -302,7 +304,7 @@ namespace GartaFen.Tools
 			// The same removal happens in Dispose. Removing a delegate that is no longer attached
 			// does nothing, so the two paths can run in either order.
 			EaselEvents.OnNewDeviceResolution -= OnNewRes;
-
+			GartaFen.Core.Hardware.Heartbeat.Instance.OnHeartbeat1Minute -= OnHeartbeat1Minute;
 		}
 		#endregion
 	}

@@ -265,6 +265,12 @@ namespace GartaFen.Sections.Location.Controls
                 _uiZoomOut.MouseDown += (a, c) => { _uiZoomOut.Image = _uiZoomOutDown; };
                 _uiZoomOut.MouseUp += (a, c) => { _uiZoomOut.Image = _uiZoomOutUp; };
 
+                _uiHome = new Button();
+                _uiHome.Text = "Home";
+                _uiHome.Size = new System.Drawing.Size(40, 20);
+                _uiHome.Location = new Point(0, 20);
+                _uiHome.Click += Button_Home;
+
                 _uiEventButton = new Button();
                 _uiEventButton.Font = new Font("Verdana", 8f, FontStyle.Bold);
                 _uiEventButton.ForeColor = Color.Black;
@@ -292,7 +298,6 @@ namespace GartaFen.Sections.Location.Controls
 
                 Controls.Add(_uiZoomIn);
                 Controls.Add(_uiZoomOut);
-                // _uiHome is never created in this constructor, so this adds a null control.
                 Controls.Add(_uiHome);
                 Controls.Add(_uiEventButton);
             } catch (Exception) {
