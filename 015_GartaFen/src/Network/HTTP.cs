@@ -5,7 +5,6 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using System.Text;
 using System.Xml;
-using GartaFen.InnerSections;
 using GartaFen.Core;
 using GartaFen.Core.Hardware;
 using GartaFen.Core.Utils;
@@ -67,6 +66,8 @@ namespace GartaFen.Network
       miniServer = new MiniServ();
       miniServer.GET += new MiniServ.CommandEventHandler(this.DoGet);
       miniServer.POST += new MiniServ.PostEventHandler(this.DoPost);
+      miniServer.PUT += new MiniServ.PostEventHandler(this.DoPost);
+      miniServer.DELETE += new MiniServ.CommandEventHandler(this.DoGet);
 
       MediascapeManager.Loaded += new MediascapeManager.MediascapeEventHandler(MediascapeManager_Loaded);
     }
@@ -96,7 +97,7 @@ namespace GartaFen.Network
       }
       // The server never runs in edit mode and never runs without at least one IHttpServer item,
       // even after the scape has loaded.
-      if (anyServers && MediascapeManager.EaselMode != ToolkitMode.EditMode)
+      if (anyServers && MediascapeManager.EaselMode != ToolkitMode.Editor)
       {
         miniServer.Run();
       }
@@ -310,7 +311,7 @@ namespace GartaFen.Network
       {
         sentFormat = ReceiveFormat.xml;
       }
-      if (content.StartsWith("<xml") && sentFormat == ReceiveFormat.unknown)
+      if (content.StartsWith("<?xml") && sentFormat == ReceiveFormat.unknown)
       {
         sentFormat = ReceiveFormat.xml;
       }
