@@ -247,8 +247,7 @@ namespace GartaFen.Location.Controls
 			this._uiCombo.Padding = new System.Windows.Forms.Padding(10, 0, 0, 0);
 			this._uiCombo.Size = new System.Drawing.Size(130, 35);
 			this._uiCombo.SelectedIndexChanged += new System.EventHandler(this.Combo_SelectedIndexChanged);
-			this._uiCombo.DoubleClickEnabled = true;
-			this._uiCombo.DoubleClick += new System.EventHandler(this.Button_SelectedPlace);
+			this._uiCombo.ComboBox.DoubleClick += new System.EventHandler(this.Button_SelectedPlace);
 			// 
 			// _uiHome
 			// 
