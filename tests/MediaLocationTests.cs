@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using GartaFen.Core;
@@ -218,16 +219,10 @@ namespace MediaLocationTests
 		[Fact]
 		public void HotspotDrawnInTheEditorIsUndone()
 		{
-			// The editor's one undo system hears the transactions: others made by earlier tests are
-			// set aside meanwhile.
-			FieldInfo listeners = typeof(Transaction).GetField("SendTransactionEvent", BindingFlags.NonPublic | BindingFlags.Static);
-			object others = listeners.GetValue(null);
-			listeners.SetValue(null, null);
-			UndoSystem undo = new UndoSystem();
 			Images images = new Images();
 			Section<Media>().Items.Add(images);
 			GartaFen.Media.Image image = NewImage(images, "picture", true);
-			try
+			WithOwnUndo(undo =>
 			{
 				using (GartaFen.Basic.HotspotEditorForm form = new GartaFen.Basic.HotspotEditorForm(image))
 				{
@@ -248,8 +243,61 @@ namespace MediaLocationTests
 					Assert.Empty(image.Items);
 					Assert.Empty(editor.Shapes.List);
 				}
-			}
+			});
+		}
+
+		/// <summary>
+		/// Runs a job with the editor's one undo system hearing the transactions; undo systems of
+		/// earlier tests are set aside meanwhile.
+		/// </summary>
+		static void WithOwnUndo(Action<UndoSystem> job)
+		{
+			FieldInfo listeners = typeof(Transaction).GetField("SendTransactionEvent", BindingFlags.NonPublic | BindingFlags.Static);
+			object others = listeners.GetValue(null);
+			listeners.SetValue(null, null);
+			try { job(new UndoSystem()); }
 			finally { listeners.SetValue(null, others); }
+		}
+
+		[Fact]
+		public void PlaceEditorCreatesMovesAndChoosesPlaces()
+		{
+			GartaFen.EditorLib.ProjectIcons icons = GartaFen.EditorLib.ProjectIcons.Instance;
+			icons.ImageList = new ImageList();
+			icons.LoadScriptObjectIcons();
+			GPS gps = new GPS();
+			Place place = NewPlace(gps), other = new Place { Name = "other" };
+			gps.Items.Add(other);
+			CircleRegion circle = new CircleRegion { Name = "circle", X = 55, Y = -5, Radius = 1 };
+			place.Items.Add(circle);
+			WithOwnUndo(undo =>
+			{
+				using (Form form = new Form { ClientSize = new Size(200, 150) })
+				{
+					GartaFen.Location.Controls.PlaceViewControlDesktop view = (GartaFen.Location.Controls.PlaceViewControlDesktop)place.EditorControl;
+					view.Dock = DockStyle.Fill;
+					form.Controls.Add(view);
+					form.Show();
+					view.GetType().GetMethod("Place_FindAll", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(view, null);
+					foreach (ToolStripItem button in view.Controls.OfType<ToolStrip>().Single().Items)
+						if (button.Text == "Pin") button.PerformClick();
+					Assert.IsType<Pin>(place.Items[1]);
+
+					GpsViewNET.Map map = place.MapLib;
+					GpsViewNET.Point at = map.Position2Point(LocationUtils.CoordinateToPosition(circle.Center, map)), middle = map.Position2Point(map.Position);
+					int x = at.X - middle.X + map.Width / 2, y = at.Y - middle.Y + map.Height / 2;
+					Mouse(map, "OnMouseDown", x, y);
+					Mouse(map, "OnMouseMove", x + 5, y);
+					Mouse(map, "OnMouseMove", x + 10, y + 10);
+					Mouse(map, "OnMouseUp", x + 10, y + 10);
+					Assert.Equal(55 - 1 / map.Zoom, circle.X, 3);
+					Assert.Equal(-5 + 1 / map.Zoom, circle.Y, 3);
+
+					ToolStripComboBox places = (ToolStripComboBox)view.GetType().GetField("_uiCombo", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(view);
+					typeof(Control).GetMethod("OnDoubleClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(places.ComboBox, new object[] { EventArgs.Empty });
+					Assert.Same(other, places.SelectedItem);
+				}
+			});
 		}
 	}
 }
