@@ -1,11 +1,8 @@
 using System;
 using GartaFen.Core;
-using GartaFen.Core.Attributes;
-using GartaFen.Core.Attributes.Ownership;
 using GartaFen.Core.Collections;
 using GartaFen.Core.Interfaces;
 using GartaFen.Core.Utils;
-using GartaFen.Core.Utils.OS;
 using System.Drawing.Design;
 using System.Windows.Forms;
 using System.Xml.Serialization;
@@ -99,7 +96,7 @@ namespace GartaFen.Location
 				
 			// In standalone mode the sensor reports itself as connected from the start, without
 			// waiting for any NMEA data.
-			if (Core.MediascapeManager.EaselMode == ToolkitMode.Standalone)
+			if (Core.MediascapeManager.EaselMode == ToolkitMode.Emulator)
 				_connected = true;
 			}
 
@@ -221,7 +218,7 @@ namespace GartaFen.Location
         }
 
         [Browsable(false)]
-        public Handler onNewSpeed
+        public Handler OnNewSpeed
         {
             get { return _onNewSpeed; }
             set { _onNewSpeed.Code = value.Code; }
@@ -574,10 +571,7 @@ namespace GartaFen.Location
 
             foreach (ILocationConsumer consumer in Items)
             {
-                // Consumers receive single-precision values, which hold roughly seven significant
-                // digits. Script handlers and the Latitude and Longitude properties keep the full
-                // double values.
-                consumer.UpdateLocation((float)position.Latitude, (float)position.Longitude);
+                consumer.UpdateLocation(position.Latitude, position.Longitude);
             }
         }
 

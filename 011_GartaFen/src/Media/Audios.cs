@@ -3,6 +3,7 @@ using System.Collections;
 using System.Xml.Serialization;
 using FmodManaged;
 using FmodManaged.FSOUND.Enums;
+using FSOUND = FmodManaged.FSOUND;
 using GartaFen.Core;
 using GartaFen.Core.Interfaces;
 using GartaFen.ScriptUtils;
@@ -12,7 +13,6 @@ using GartaFen.Attributes.Type;
 using GpsToolsNET;
 using System.Threading;
 using Microsoft.Win32;
-using GartaFen.Core.Visitors;
 
 namespace GartaFen.Media {
     #region AudioEngine
@@ -42,6 +42,8 @@ namespace GartaFen.Media {
 
             // we are interested in the AudioEnded event
             _audioEventCatcher.AudioEnded += new AudioEventCatcher.AudioEndedEventHandler(_audioEventCatcher_AudioEnded);
+            if (StaticPowerNotifier.EventCatcher != null)
+                StaticPowerNotifier.EventCatcher.PowerOn += new EventHandler(RecoverFromPowerOff);
         }
 
         /// <summary>
@@ -92,6 +94,8 @@ namespace GartaFen.Media {
                     _audioEventCatcher.AudioEnded -= new AudioEventCatcher.AudioEndedEventHandler(_audioEventCatcher_AudioEnded);
                     _audioEventCatcher = null;
                 }
+                if (StaticPowerNotifier.EventCatcher != null)
+                    StaticPowerNotifier.EventCatcher.PowerOn -= new EventHandler(RecoverFromPowerOff);
 
                 IScriptObject[] childObjects = ScriptObjectUtils.GetChildObjectsRecursive(this);
 

@@ -6,10 +6,8 @@ using System.Xml.Serialization;
 using GartaFen;
 using GartaFen.Core;
 using GartaFen.Core.Collections;
-using GartaFen.Core.Attributes;
-using GartaFen.Core.Editors;
+using GartaFen.Core.Interfaces;
 using GartaFen.Core.Utils;
-using GartaFen.Core.TypeConverters;
 using GartaFen.Attributes.Type;
 using GartaFen.Basic;
 using GartaFen.Editor;
@@ -143,7 +141,7 @@ namespace GartaFen.Media
                 }
                 catch (Exception e)
                 {
-                    Tracer.Warning("Hotspot '{0}' is an invalid shape. " + e.Message);
+                    Tracer.Warning("Hotspot '{0}' is an invalid shape. " + e.Message, hotspot.Name);
                 }
             }
         }

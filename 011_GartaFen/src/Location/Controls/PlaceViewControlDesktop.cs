@@ -13,9 +13,7 @@ using GartaFen.Media;
 using GartaFen.Core.Utils;
 using GartaFen.ScriptUtils;
 using GartaFen.Core.Collections;
-using GartaFen.Core.Base;
 using GartaFen.Transactions;
-using GartaFen.Utils;
 using GartaFen.Sections;
 using Point = GpsViewNET.Point;
 
@@ -249,6 +247,7 @@ namespace GartaFen.Location.Controls
 			this._uiCombo.Padding = new System.Windows.Forms.Padding(10, 0, 0, 0);
 			this._uiCombo.Size = new System.Drawing.Size(130, 35);
 			this._uiCombo.SelectedIndexChanged += new System.EventHandler(this.Combo_SelectedIndexChanged);
+			this._uiCombo.ComboBox.DoubleClick += new System.EventHandler(this.Button_SelectedPlace);
 			// 
 			// _uiHome
 			// 
@@ -481,7 +480,7 @@ namespace GartaFen.Location.Controls
 				else
 				{
 					Tracer.VerboseDebug("placeView:SetPlaceActive Not adding a control as there's no maplib yet");
-					Label l = new Label();
+					System.Windows.Forms.Label l = new System.Windows.Forms.Label();
 					l.BackColor = System.Drawing.Color.Transparent;
 					l.Text = "The map is missing or not valid. Please replace the map file";
 					l.TextAlign = ContentAlignment.MiddleCenter;
