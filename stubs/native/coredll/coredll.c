@@ -154,3 +154,58 @@ int UnregisterHotKey(void *hwnd, int id)
 	pthread_mutex_unlock(&lock);
 	return ok;
 }
+
+/* GetSystemPowerStatusEx (015's Device): this machine's power supply from /sys/class/power_supply
+   (the first battery's capacity and whether a mains supply is online); a machine without a
+   battery reports mains power and an unknown charge (255), as Windows CE does. */
+typedef struct {
+	unsigned char ACLineStatus, BatteryFlag, BatteryLifePercent, Reserved1;
+	uint32_t BatteryLifeTime, BatteryFullLifeTime;
+	unsigned char Reserved2, BackupBatteryFlag, BackupBatteryLifePercent, Reserved3;
+	uint32_t BackupBatteryLifeTime, BackupBatteryFullLifeTime;
+} SYSTEM_POWER_STATUS_EX;
+
+#include <stdio.h>
+#include <dirent.h>
+
+static int read_supply(const char *supply, const char *file, char *out, int size)
+{
+	char path[512];
+	snprintf(path, sizeof path, "/sys/class/power_supply/%s/%s", supply, file);
+	FILE *f = fopen(path, "r");
+	if (!f)
+		return 0;
+	int ok = fgets(out, size, f) != NULL;
+	fclose(f);
+	return ok;
+}
+
+unsigned int GetSystemPowerStatusEx(SYSTEM_POWER_STATUS_EX *status, int update)
+{
+	char value[64];
+	int battery = -1, mains = 0, any_mains = 0;
+	DIR *dir = opendir("/sys/class/power_supply");
+	struct dirent *e;
+	while (dir && (e = readdir(dir)) != NULL) {
+		if (e->d_name[0] == '.' || !read_supply(e->d_name, "type", value, sizeof value))
+			continue;
+		if (strncmp(value, "Battery", 7) == 0 && battery < 0 && read_supply(e->d_name, "capacity", value, sizeof value))
+			battery = atoi(value);
+		else if (strncmp(value, "Mains", 5) == 0) {
+			any_mains = 1;
+			if (read_supply(e->d_name, "online", value, sizeof value) && atoi(value) == 1)
+				mains = 1;
+		}
+	}
+	if (dir)
+		closedir(dir);
+	memset(status, 0, sizeof *status);
+	status->ACLineStatus = (mains || !any_mains) ? 1 : 0;
+	status->BatteryFlag = battery < 0 ? 128 : 0;
+	status->BatteryLifePercent = battery < 0 ? 255 : (unsigned char)battery;
+	status->BatteryLifeTime = status->BatteryFullLifeTime = 0xFFFFFFFF;
+	status->BackupBatteryFlag = 128;
+	status->BackupBatteryLifePercent = 255;
+	status->BackupBatteryLifeTime = status->BackupBatteryFullLifeTime = 0xFFFFFFFF;
+	return 1;
+}
