@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using GartaFen.Core;
@@ -164,6 +165,139 @@ namespace MediaLocationTests
 			playlist.Stop();
 			Assert.False(second.Playing);
 			Assert.Contains("Playlist.OnStarted", _fired);
+		}
+		GartaFen.Media.Image NewImage(Images images, string name, bool withFile)
+		{
+			GartaFen.Media.Image image = new GartaFen.Media.Image { Name = name };
+			image.Datafile = name + ".png";
+			images.Items.Add(image);
+			if (withFile)
+				System.IO.File.Copy(File("img.png", 200, 100), image.Datafile.GetAbsolutePath(image), true);
+			return image;
+		}
+
+		static void Mouse(Control c, string method, int x, int y)
+		{
+			typeof(Control).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance)
+				.Invoke(c, new object[] { new MouseEventArgs(MouseButtons.Left, 1, x, y, 0) });
+		}
+
+		static void WaitFor(Func<bool> done)
+		{
+			for (DateTime end = DateTime.Now.AddSeconds(10); !done() && DateTime.Now < end; )
+				Application.DoEvents();
+		}
+
+		[Fact]
+		public void ShownImageRunsTheTappedHotspotAfterAFailedLoad()
+		{
+			Images images = new Images();
+			Section<Media>().Items.Add(images);
+			GartaFen.Media.Image missing = NewImage(images, "missing", false), shown = NewImage(images, "shown", true);
+			shown.Items.Add(new Hotspot { Name = "hot", X = 20, Y = 20, Width = 50, Height = 30 });
+			images.CreateUserInterface();
+			using (Form form = new Form { ClientSize = new Size(200, 100) })
+			{
+				images.UserInterface.Dock = DockStyle.Fill;
+				form.Controls.Add(images.UserInterface);
+				form.Show();
+				int loads = 0;
+				missing.Loaded += delegate { loads++; };
+				shown.Loaded += delegate { loads++; };
+				missing.Show();
+				WaitFor(() => loads == 1);
+				shown.Show();
+				WaitFor(() => loads == 2);
+				Assert.Equal("shown", images.CurrentImageName);
+				Mouse(images.UserInterface, "OnMouseDown", 45, 35);
+				Mouse(images.UserInterface, "OnMouseDown", 150, 80);
+			}
+			Assert.Equal(new[] { "Images.OnImageTapped", "hot.OnTapped", "Images.OnImageTapped" },
+				_fired.FindAll(f => f.Contains("Tapped")));
+		}
+
+		[Fact]
+		public void HotspotDrawnInTheEditorIsUndone()
+		{
+			Images images = new Images();
+			Section<Media>().Items.Add(images);
+			GartaFen.Media.Image image = NewImage(images, "picture", true);
+			WithOwnUndo(undo =>
+			{
+				using (GartaFen.Basic.HotspotEditorForm form = new GartaFen.Basic.HotspotEditorForm(image))
+				{
+					form.Show();
+					GartaFen.Basic.ShapeEditorControl editor = (GartaFen.Basic.ShapeEditorControl)typeof(GartaFen.Basic.HotspotEditorForm)
+						.GetField("_uiShapeControl", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+					editor.Option = GartaFen.Basic.ShapeOptions.DrawRectangle;
+					Mouse(editor, "OnMouseDown", 10, 10);
+					Mouse(editor, "OnMouseMove", 60, 40);
+					Mouse(editor, "OnMouseUp", 60, 40);
+
+					Hotspot hotspot = Assert.IsType<Hotspot>(Assert.Single(image.Items));
+					Assert.Equal(new[] { 10.0, 10, 50, 30 }, new[] { hotspot.X, hotspot.Y, hotspot.Width, hotspot.Height });
+					Assert.Equal(GartaFen.Basic.ShapeOptions.Select, editor.Option);
+					Assert.Single(editor.Shapes.List);
+
+					undo.Undo();
+					Assert.Empty(image.Items);
+					Assert.Empty(editor.Shapes.List);
+				}
+			});
+		}
+
+		/// <summary>
+		/// Runs a job with the editor's one undo system hearing the transactions; undo systems of
+		/// earlier tests are set aside meanwhile.
+		/// </summary>
+		static void WithOwnUndo(Action<UndoSystem> job)
+		{
+			FieldInfo listeners = typeof(Transaction).GetField("SendTransactionEvent", BindingFlags.NonPublic | BindingFlags.Static);
+			object others = listeners.GetValue(null);
+			listeners.SetValue(null, null);
+			try { job(new UndoSystem()); }
+			finally { listeners.SetValue(null, others); }
+		}
+
+		[Fact]
+		public void PlaceEditorCreatesMovesAndChoosesPlaces()
+		{
+			GartaFen.EditorLib.ProjectIcons icons = GartaFen.EditorLib.ProjectIcons.Instance;
+			icons.ImageList = new ImageList();
+			icons.LoadScriptObjectIcons();
+			GPS gps = new GPS();
+			Place place = NewPlace(gps), other = new Place { Name = "other" };
+			gps.Items.Add(other);
+			CircleRegion circle = new CircleRegion { Name = "circle", X = 55, Y = -5, Radius = 1 };
+			place.Items.Add(circle);
+			WithOwnUndo(undo =>
+			{
+				using (Form form = new Form { ClientSize = new Size(200, 150) })
+				{
+					GartaFen.Location.Controls.PlaceViewControlDesktop view = (GartaFen.Location.Controls.PlaceViewControlDesktop)place.EditorControl;
+					view.Dock = DockStyle.Fill;
+					form.Controls.Add(view);
+					form.Show();
+					view.GetType().GetMethod("Place_FindAll", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(view, null);
+					foreach (ToolStripItem button in view.Controls.OfType<ToolStrip>().Single().Items)
+						if (button.Text == "Pin") button.PerformClick();
+					Assert.IsType<Pin>(place.Items[1]);
+
+					GpsViewNET.Map map = place.MapLib;
+					GpsViewNET.Point at = map.Position2Point(LocationUtils.CoordinateToPosition(circle.Center, map)), middle = map.Position2Point(map.Position);
+					int x = at.X - middle.X + map.Width / 2, y = at.Y - middle.Y + map.Height / 2;
+					Mouse(map, "OnMouseDown", x, y);
+					Mouse(map, "OnMouseMove", x + 5, y);
+					Mouse(map, "OnMouseMove", x + 10, y + 10);
+					Mouse(map, "OnMouseUp", x + 10, y + 10);
+					Assert.Equal(55 - 1 / map.Zoom, circle.X, 3);
+					Assert.Equal(-5 + 1 / map.Zoom, circle.Y, 3);
+
+					ToolStripComboBox places = (ToolStripComboBox)view.GetType().GetField("_uiCombo", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(view);
+					typeof(Control).GetMethod("OnDoubleClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(places.ComboBox, new object[] { EventArgs.Empty });
+					Assert.Same(other, places.SelectedItem);
+				}
+			});
 		}
 	}
 }
