@@ -231,8 +231,9 @@ namespace NetStateTests
 			HTTP http = new HTTP();
 			HttpRequester req = new HttpRequester { Name = "req" };
 			req.reply.Code = "IncomingData.ConvertDataTo(result);";
+			req.replyFailed.Code = "failure.Value = Reason;";
 			http.Items.Add(req);
-			Load(new object[] { result }, http);
+			Load(new object[] { result, new Text { Name = "failure" } }, http);
 
 			Get<HttpRequester>("req").Get("http://127.0.0.1:" + port + "/score");
 			PumpUntil(() => !Get<HttpRequester>("req").RequestPending, 10);
@@ -240,6 +241,11 @@ namespace NetStateTests
 			Assert.True(Get<HttpRequester>("req").LastRequestSucceeded);
 			Assert.Equal(7, Get<Number>("score").Value);
 			Assert.Equal("Ann", Get<Text>("name").Value);
+
+			Get<HttpRequester>("req").Get("http://127.0.0.1:" + FreePort() + "/score");
+			PumpUntil(() => !Get<HttpRequester>("req").RequestPending, 10);
+			Assert.False(Get<HttpRequester>("req").LastRequestSucceeded);
+			Assert.NotEqual("", Get<Text>("failure").Value);
 		}
 	}
 }
