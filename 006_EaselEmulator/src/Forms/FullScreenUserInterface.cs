@@ -17,9 +17,10 @@ namespace EaselEmulator.Forms
         public FullScreenUserInterface()
         {
             FormBorderStyle = FormBorderStyle.None;
-            WindowState = FormWindowState.Maximized;
+            // The screen's own bounds, so no window manager is needed to maximise it.
+            StartPosition = FormStartPosition.Manual;
+            Bounds = Screen.PrimaryScreen.Bounds;
             BackColor = Color.Black;
-            KeyPreview = true;
             Text = "mscape tester";
         }
 
@@ -30,11 +31,14 @@ namespace EaselEmulator.Forms
             Controls.Add(_view);
         }
 
-        protected override void OnKeyDown(KeyEventArgs e)
+        protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
         {
-            base.OnKeyDown(e);
-            if (e.KeyCode == Keys.Escape)
+            if (keyData == Keys.Escape)
+            {
                 Close();
+                return true;
+            }
+            return base.ProcessCmdKey(ref msg, keyData);
         }
 
         protected override void OnClosed(EventArgs e)
