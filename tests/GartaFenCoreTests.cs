@@ -98,6 +98,24 @@ namespace GartaFenCoreTests
 		}
 
 		[Fact]
+		public void AnObjectNamedLikeATypeIsReachedByItsName()
+		{
+			Mediascape scape = new Mediascape();
+			TestSection section = new TestSection();
+			scape.Items.Add(section);
+			TestItem item = new TestItem { Name = "TestItem" };
+			item.OnPoke.Code = "TestItem.Count = amount;";
+			section.Items.Add(item);
+			string file = Path.Combine(_dir, "named.msl");
+			scape.Save(file);
+
+			Manager.Load(file, false);
+			TestItem loaded = (TestItem)MediascapeManager.Mediascape.GetScriptObject("TestItem");
+			loaded.OnPoke.Invoke(loaded, 7);
+			Assert.Equal(7, loaded.Count);
+		}
+
+		[Fact]
 		public void CompileErrorGetsTheFriendlyMessage()
 		{
 			string reported = null;

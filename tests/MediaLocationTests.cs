@@ -262,6 +262,8 @@ namespace MediaLocationTests
 		[Fact]
 		public void PlaceEditorCreatesMovesAndChoosesPlaces()
 		{
+			// A fresh icon table: another test's window may have left its own (disposed) list in it.
+			typeof(GartaFen.EditorLib.ProjectIcons).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 			GartaFen.EditorLib.ProjectIcons icons = GartaFen.EditorLib.ProjectIcons.Instance;
 			icons.ImageList = new ImageList();
 			icons.LoadScriptObjectIcons();

@@ -1,8 +1,8 @@
 // Stands in for PaxScript.Net's scripting engine, PaxScripter. Instead of interpreting the script,
 // it compiles the modules' C# with the framework's own compiler (System.CodeDom's
 // CSharpCodeProvider; mcs under Mono) and runs the compiled code. Registered instances and event
-// handlers are static fields of a generated class that every module imports ("using static"), so
-// the script names them as plain identifiers.
+// handlers are static fields of a generated class that every module imports ("using static") and
+// that the modules' classes with no base inherit, so the script names them as plain identifiers.
 using System;
 using System.CodeDom;
 using System.CodeDom.Compiler;
@@ -23,6 +23,7 @@ namespace PaxScript.Net
 	public class PaxScripter
 	{
 		const string GlobalsClass = "PaxScriptGlobals";
+		static readonly Regex PlainClass = new Regex(@"(?<!\bstatic\s+(?:\w+\s+)*)\bclass\s+(\w+)(\s*)\{");
 		const BindingFlags AllMethods = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance;
 
 		/// <summary>
@@ -267,6 +268,9 @@ namespace PaxScript.Net
 			{
 				// The directive keeps the module's own line numbers and names it as the file.
 				string text = sites == null ? module.Text : CallNotifier.Apply(module.Text, sites[module]);
+				// Classes with no base of their own take the globals as their base as well, so that
+				// an instance's name comes before a type of the same name that the module imports.
+				text = PlainClass.Replace(text, "class $1 : " + GlobalsClass + "$2{");
 				sources.Add("using static " + GlobalsClass + ";\n#line 1 \"" + module.Name + "\"\n" + text);
 			}
 			string output = Path.Combine(Path.GetTempPath(), "paxscript-" + Guid.NewGuid().ToString("N") + ".dll");
@@ -456,7 +460,7 @@ namespace PaxScript.Net
 		string GlobalsSource(CSharpCodeProvider provider)
 		{
 			StringBuilder code = new StringBuilder();
-			code.Append("public static class " + GlobalsClass + "\n{\n");
+			code.Append("public class " + GlobalsClass + "\n{\n");
 			foreach (DictionaryEntry entry in _registeredInstances)
 			{
 				AddField(code, provider, entry.Key as string, entry.Value == null ? typeof(object) : entry.Value.GetType());
