@@ -1,6 +1,5 @@
 using System.ComponentModel;
 using GartaFen.Core;
-using GartaFen.Core.Interfaces;
 
 namespace GartaFen.Location
 {
@@ -23,13 +22,7 @@ namespace GartaFen.Location
 		[Browsable(false)]
 		public Place Place
 		{
-			get
-			{
-				for (IScriptCollection p = Parent; p != null; p = ((IScriptObject)p).Parent)
-					if (p is Place)
-						return (Place)p;
-				return null;
-			}
+			get { return Parent is MapGroup ? ((MapGroup)Parent).Place : Parent as Place; }
 		}
 
 		/// <summary>
