@@ -13,7 +13,7 @@ public class SysmonTests
 
     static Process Start(string args = "", string registry = null, string eventLog = null)
     {
-        var info = new ProcessStartInfo("mono", "\"" + Exe + "\" " + args) { UseShellExecute = false };
+        var info = new ProcessStartInfo(Path.ChangeExtension(Exe, null), "\"" + Exe + "\" " + args) { UseShellExecute = false };
         info.EnvironmentVariables["SMBIOS_7"] = "HW-0815";
         info.EnvironmentVariables["MONO_REGISTRY_PATH"] = registry ?? Temp();
         info.EnvironmentVariables["MONO_EVENTLOG_TYPE"] = "local:" + (eventLog ?? Temp());
@@ -81,7 +81,7 @@ public class SysmonTests
     }
 
     [Fact]
-    public void ServiceRunsAloneAndReconnectsWhenTheAppServiceCloses()
+    public void ServiceRunsAloneReconnectsWhenTheAppServiceClosesAndStopEndsIt()
     {
         WithNative((connection, listener, native) =>
         {
@@ -92,6 +92,9 @@ public class SysmonTests
             }
             connection.Dispose();
             Assert.Equal("again", Ask(Accept(listener), "Command", "NativePing", "PingText", "again")["PongText"]);
+            using (var stop = Start("Command=Stop"))
+                Assert.True(stop.WaitForExit(15000));
+            Assert.True(native.WaitForExit(15000));
         });
     }
 

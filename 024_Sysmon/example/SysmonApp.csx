@@ -7,7 +7,7 @@ using Windows.Foundation.Collections;
 using ValueSetExtensions;
 
 var listener = new AppServiceListener("SysmonServiceApp-uwp_atzjsz9qesb3m", "com.ab.sysmon");
-var native = Process.Start(new ProcessStartInfo("mono", "024_Sysmon/bin/Debug/Sysmon.Native.exe") { UseShellExecute = false });
+var native = Process.Start(new ProcessStartInfo("024_Sysmon/bin/Debug/Sysmon.Native", "024_Sysmon/bin/Debug/Sysmon.Native.exe") { UseShellExecute = false });
 var connection = listener.AcceptAsync().Result;
 connection.RequestReceived += (sender, args) =>
 {
