@@ -172,6 +172,10 @@ namespace Tests
             var swiss = new Position { Latitude = 46.044130, Longitude = 8.730497, Grid = Grid.SWISS_GRID };
             Assert.Equal(700000, swiss.Easting, 0);
             Assert.Equal(100000, swiss.Northing, 0);
+            // NAD 83 North Carolina (zone 3200), as EPSG:32119 gives it.
+            var carolina = new Position { Datum = Datum.NAD_83, Latitude = 35.5, Longitude = -79, Grid = Grid.SPCS_83, Zone = "3200" };
+            Assert.Equal(609601.22, carolina.Easting, 1);
+            Assert.Equal(194128.33, carolina.Northing, 1);
 
             var cases = new (Grid grid, double lat, double lon, string zone)[] {
                 (Grid.SWISS_GRID, 46.5, 9, null), (Grid.SWEDISH_GRID, 60, 16, null), (Grid.FRENCH_GRID_ZONE_2, 47, 2, null),
