@@ -41,7 +41,9 @@ namespace NetStateTests
 			scape.Items.Add(stateSection);
 			scape.Items.Add(toolsSection);
 			foreach (object o in state) stateSection.Items.Add(o);
-			foreach (object o in tools) toolsSection.Items.Add(o);
+			GartaFen.Sensors.Sensors sensors = new GartaFen.Sensors.Sensors();
+			scape.Items.Add(sensors);
+			foreach (object o in tools) (o is GartaFen.Core.Interfaces.ISensor ? sensors.Items : toolsSection.Items).Add(o);
 			string file = Path.Combine(_dir, "scape.msl");
 			scape.Save(file);
 			// The objects built here hear the Loaded event too: emptied, their servers don't start.
@@ -144,6 +146,32 @@ namespace NetStateTests
 			PumpUntil(() => false, 1.2);
 			Assert.Equal(1, Get<Number>("rings").Value);
 			Assert.False(Get<Alarm>("alarm").Running);
+		}
+
+		[Fact]
+		public void WiFiBaseStationsAreFoundAndLost()
+		{
+			// The stand-in board's wireless adapter reads the access points in range from this folder.
+			Environment.SetEnvironmentVariable("WINCE_DEVICE", _dir);
+			string inRange = Path.Combine(_dir, "accesspoints.txt");
+			File.WriteAllText(inRange, "00:11:22:33:44:55 -60 lab\n0A:0B:0C:0D:0E:0F -85 hall\n");
+			Text seen = new Text { Name = "seen" };
+			GartaFen.Device.WiFiBaseStations built = new GartaFen.Device.WiFiBaseStations();
+			built.FoundNewAP.Code = "seen.Value += \"+\" + SSID;";
+			built.LostAp.Code = "seen.Value += \"-\" + MAC;";
+			built.OnScan.Code = "seen.Value += APsFound.Count;";
+			Load(new object[] { seen }, built);
+			built.Dispose();
+			GartaFen.Device.WiFiBaseStations wifi = Get<GartaFen.Device.WiFiBaseStations>(built.Name);
+			wifi.ScanInterval = 3;
+			wifi.WiFiEnabled = true;
+
+			PumpUntil(() => Get<Text>("seen").Value.Length > 0, 5);
+			Assert.Equal("+lab+hall2", Get<Text>("seen").Value);
+			File.WriteAllText(inRange, "00:11:22:33:44:55 -60 lab\n");
+			PumpUntil(() => Get<Text>("seen").Value.Length > 10, 5);
+			Assert.Equal("+lab+hall2-0A:0B:0C:0D:0E:0F1", Get<Text>("seen").Value);
+			wifi.Dispose();
 		}
 
 		[Fact]

@@ -94,6 +94,9 @@ namespace GartaFen.Device
             set
             {
                 _wiFiEnabled = value;
+                // Scanning runs once the mediascape has loaded, outside the editor.
+                if (_loaded && MediascapeManager.EaselMode != ToolkitMode.Editor)
+                    _wifiDriver.EnableDriver = _wifiDriver.ScanAPs = value;
             }
         }
 
@@ -178,7 +181,17 @@ namespace GartaFen.Device
 
         private void _wifiDriver_NewAPList(object sender, EventArgs e)
         {
-
+            // A base station is found when it first shows in a scan and lost when a scan no longer
+            // has it; OnScan hands on every scan's list.
+            List<AccessPointInfo> found = _wifiDriver.AccessPoints;
+            foreach (AccessPointInfo ap in found)
+                if (!_currentAPs.Exists(c => c.mac == ap.mac))
+                    _foundAP.Invoke(this, ap.ssid, ap.mac);
+            foreach (AccessPointInfo ap in _currentAPs)
+                if (!found.Exists(f => f.mac == ap.mac))
+                    _lostAP.Invoke(this, ap.ssid, ap.mac);
+            _currentAPs = found;
+            _onScan.Invoke(this, new ScanList(found));
         }
 
     }

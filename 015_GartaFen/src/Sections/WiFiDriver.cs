@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.Text;
 using GartaFen.Core;
 using GartaFen.Core.Hardware;
+using GartaFen.Device;
 
 namespace GartaFen.Sections
 {
@@ -29,6 +31,7 @@ namespace GartaFen.Sections
 		private WiFiDriver()
 		{
 			_heartbeat = Heartbeat.Instance;
+			_heartbeat.OnHeartbeat1Second += new EventHandler(_heartbeat_OnHeartbeat1Second);
 			// Starts the driver with no adapter: the addresses are cleared and the signal is set
 			// to -100 dB.
 			LostAdaptor();
@@ -159,6 +162,43 @@ namespace GartaFen.Sections
 
 		public event EventHandler NewAPList;
 		public event EventHandler LostAP;
+
+		// The access points found by the last scan.
+		private List<AccessPointInfo> _accessPoints = new List<AccessPointInfo>();
+		private int _secondsSinceScan;
+		internal List<AccessPointInfo> AccessPoints
+		{
+			get { lock(_threadSync) { return _accessPoints; } }
+		}
+
+		// Scans the access points in range every scanAPsInterval seconds while the driver and
+		// scanning are on; a board without a wireless adapter finds none.
+		private void _heartbeat_OnHeartbeat1Second(object sender, EventArgs e)
+		{
+			if (!_enabled || !_scanAPs || ++_secondsSinceScan < _scanAPsInterval)
+			{
+				return;
+			}
+			_secondsSinceScan = 0;
+			List<OpenNETCF.Net.AccessPoint> scan = OpenNETCF.Net.WirelessAdapter.Scan();
+			if (scan == null)
+			{
+				LostAdaptor();
+			}
+			List<AccessPointInfo> found = new List<AccessPointInfo>();
+			foreach (OpenNETCF.Net.AccessPoint ap in scan ?? new List<OpenNETCF.Net.AccessPoint>())
+			{
+				found.Add(new AccessPointInfo(ap.Mac, ap.Ssid, ap.SignalDb));
+			}
+			lock(_threadSync)
+			{
+				_accessPoints = found;
+			}
+			if (NewAPList != null)
+			{
+				NewAPList(this, EventArgs.Empty);
+			}
+		}
 
 		// SetSSID
 		private string _SSID = "";
