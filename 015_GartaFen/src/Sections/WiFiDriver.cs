@@ -168,11 +168,12 @@ namespace GartaFen.Sections
 		private int _secondsSinceScan;
 		internal List<AccessPointInfo> AccessPoints
 		{
-			get { lock(_threadSync) { return _accessPoints; } }
+			get { return _accessPoints; }
 		}
 
 		// Scans the access points in range every scanAPsInterval seconds while the driver and
-		// scanning are on; a board without a wireless adapter finds none.
+		// scanning are on; a board without a wireless adapter finds none. The heartbeat ticks on the
+		// UI thread, where the list is read too.
 		private void _heartbeat_OnHeartbeat1Second(object sender, EventArgs e)
 		{
 			if (!_enabled || !_scanAPs || ++_secondsSinceScan < _scanAPsInterval)
@@ -190,10 +191,7 @@ namespace GartaFen.Sections
 			{
 				found.Add(new AccessPointInfo(ap.Mac, ap.Ssid, ap.SignalDb));
 			}
-			lock(_threadSync)
-			{
-				_accessPoints = found;
-			}
+			_accessPoints = found;
 			if (NewAPList != null)
 			{
 				NewAPList(this, EventArgs.Empty);
