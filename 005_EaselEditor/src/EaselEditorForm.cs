@@ -8,7 +8,6 @@ using System.Drawing;
 using System.Collections;
 using GartaFen.EditorLib;
 using GartaFen.EditorLib.ColorToolbar;
-using GartaFen.EditorLib.ColorToolbar.Enums;
 using GartaFen.EditorLib.Controls;
 using GartaFen.EditorLib.UserControls;
 using GartaFen.Core;
@@ -141,6 +140,17 @@ namespace EaselEditor
         private Label _uiSearchForObjectLabel;
         private PictureBox _uiSearchImage;
         #endregion
+
+		[STAThread]
+		static void Main(string[] args)
+		{
+			StartupOptions options = new StartupOptions();
+			if (args.Length > 0)
+				options.FileToLoad = args[0];
+			if (args.Length > 1)
+				options.SettingsFile = args[1];
+			Application.Run(new EaselEditorForm(options));
+		}
 
 		/// <summary>
 		/// Initializes a new instance of the <see cref="EaselEditorForm"/> class.

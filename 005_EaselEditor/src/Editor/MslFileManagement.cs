@@ -12,7 +12,6 @@ using GartaFen.EditorLib.Win32;
 using System.Diagnostics;
 using System.Drawing;
 using System.Reflection;
-using EaselEditor.Code.Controls.StartPointControl;
 using static GartaFen.Core.Mediascape;
 using GartaFen.Core.Utils;
 

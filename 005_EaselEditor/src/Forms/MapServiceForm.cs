@@ -161,7 +161,7 @@ namespace EaselEditor.Forms
 		public bool ServiceAvailable()
 		{
 			BusyForm b = new BusyForm();
-			b.Owner = Utils.GuiUtils.MainForm;
+			b.Owner = GartaFen.Core.Utils.GuiUtils.MainForm;
 			b.Text = "Connecting...";
 			b.Show();
             Application.DoEvents();

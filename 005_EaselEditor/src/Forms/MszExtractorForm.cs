@@ -174,7 +174,7 @@ namespace EaselEditor.Forms
         {
             try
             {
-                MszExtract.Extract( _mszPath, _libraryPath, new ProcessFileDelegate( this.ProcessFile ), new FileFailureDelegate( this.FileFailure ) );
+                MszExtract.Extract( _mszPath, _libraryPath, new ProcessFileHandler( this.ProcessFile ), new FileFailureHandler( this.FileFailure ) );
             }
             catch(Exception ex)
             {

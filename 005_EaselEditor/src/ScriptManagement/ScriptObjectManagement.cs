@@ -5,20 +5,14 @@ using System.Diagnostics;
 using System.Collections;
 using System.ComponentModel;
 
-using GartaFen.Configuration;
 using GartaFen.ScriptUtils;
 using GartaFen.EditorLib;
 using GartaFen.Core;
 using GartaFen.Core.Interfaces;
-using GartaFen.Core.Attributes;
-using GartaFen.Core.Config;
 using GartaFen.Core.Utils;
 using GartaFen.Transactions;
 using GartaFen.Attributes.Type;
-using GartaFen.Attributes.Property;
-using GartaFen.ExceptionBuilder.CoreExceptions;
 
-using Maplib;
 
 namespace EaselEditor.ScriptManagement
 {
@@ -941,6 +935,14 @@ namespace EaselEditor.ScriptManagement
 			}
 
 			return result;
+		}
+
+		/// <summary>
+		/// Shows what a kind of object is for (its description) as help for it.
+		/// </summary>
+		public void ShowHelpForObject(Type type)
+		{
+			MessageBoxEx.Show(TypeUtils.MakeFriendlyName(type.Name), TypeUtils.GetDescription(type), MessageBoxEx.Images.Info, _mainForm);
 		}
 
 		/// <summary>

@@ -10,7 +10,6 @@ using GartaFen.Core.Interfaces;
 using GartaFen.Core.Utils;
 using GartaFen.Transactions;
 using Dotnetrix.Controls;
-using Puzzle.SyntaxBox;
 
 namespace EaselEditor.UserControls
 {

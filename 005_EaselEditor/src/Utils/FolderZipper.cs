@@ -9,7 +9,7 @@ namespace EaselEditor.Utils {
 
         public void Zip(string sourceDir, string destinationFile) {
             FastZipEvents evt = new FastZipEvents();
-            evt.ProcessFile += new ProcessFileDelegate(Zip_ProcessFile);
+            evt.ProcessFile += new ProcessFileHandler(Zip_ProcessFile);
 
             FastZip zip = new FastZip(evt);
             // True recurses into subfolders, and the ".*" filter regex matches every file name.

@@ -26,5 +26,20 @@ namespace GartaFen.Editor
 		{
 			get { return _action; }
 		}
+
+		public string Name
+		{
+			get { return _name; }
+		}
+
+		public string Description
+		{
+			get { return _description; }
+		}
+
+		public string IconFilename
+		{
+			get { return _iconFilename; }
+		}
 	}
 }
