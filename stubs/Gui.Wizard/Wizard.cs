@@ -42,6 +42,7 @@ namespace Gui.Wizard
 		protected override void InsertItem(int index, WizardPage page)
 		{
 			base.InsertItem(index, page);
+			page.Dock = DockStyle.Fill;
 			page.Visible = page == _wizard.Page;
 			if (!_wizard.Controls.Contains(page))
 				_wizard.Controls.Add(page);
