@@ -1,8 +1,10 @@
 // Stand-in for Microsoft.WindowsCE.Forms of the Windows Mobile device: a MessageWindow is a
 // handle that messages can be posted or sent to; they reach its WndProc on the thread that
 // created it (through its synchronization context), or on a pool thread where it has none.
+// Messages the device sends (a hotkey's WM_HOTKEY from the coredll stand-in) come the same way.
 using System;
 using System.Collections.Generic;
+using System.Runtime.InteropServices;
 using System.Threading;
 
 namespace Microsoft.WindowsCE.Forms
@@ -22,6 +24,30 @@ namespace Microsoft.WindowsCE.Forms
 		private static int _lastHandle;
 		private readonly IntPtr _hwnd;
 		private readonly SynchronizationContext _context;
+
+		private delegate void MessageSink(IntPtr hwnd, int msg, IntPtr wParam, IntPtr lParam);
+		private static readonly MessageSink _sink = Send;
+
+		[DllImport("coredll.dll")]
+		private static extern void SetMessageSink(MessageSink sink);
+
+		static MessageWindow()
+		{
+			try
+			{
+				SetMessageSink(_sink);
+			}
+			catch (DllNotFoundException)
+			{
+				// Without the coredll stand-in beside it, no device message comes.
+			}
+		}
+
+		private static void Send(IntPtr hwnd, int msg, IntPtr wParam, IntPtr lParam)
+		{
+			Message m = new Message { HWnd = hwnd, Msg = msg, WParam = wParam, LParam = lParam };
+			PostMessage(ref m);
+		}
 
 		public MessageWindow()
 		{

@@ -6,9 +6,6 @@ using System.Drawing;
 using GartaFen.ClientLib;
 using GartaFen.Core;
 using GartaFen.Core.Utils;
-using GartaFen.UICore;
-using GartaFen.Core.MScape;
-using GartaFen.Core.Schema.MScapeV2;
 
 namespace mScapePlayer
 {

@@ -1,4 +1,5 @@
 using System;
+using static mScapePlayer.mScapePlayer;
 namespace mScapePlayer
 {
 	/// <summary>

@@ -2,8 +2,7 @@ using System.Text;
 using System.Drawing;
 using System.Windows.Forms;
 using GartaFen.Core;
-using GartaFen.Core.MScape.Schema;
-using GartaFen.UICore;
+using static mScapePlayer.mScapePlayer;
 
 namespace mScapePlayer
 {

@@ -3,6 +3,7 @@ using System.Drawing;
 using System.ComponentModel;
 using System.Windows.Forms;
 using System.Drawing.Imaging;
+using static mScapePlayer.mScapePlayer;
 
 namespace mScapePlayer
 {

@@ -5,10 +5,8 @@ using System.Drawing;
 using System.Windows.Forms;
 
 using GartaFen.ClientLib;
-using GartaFen.ClientLib.Graphics;
 using GartaFen.Core;
 using GartaFen.Device;
-using GartaFen.Device.Utility;
 
 #endregion Using Directives
 

@@ -3,6 +3,7 @@ using System.Windows.Forms;
 using GartaFen.Core;
 using GartaFen.Core.Interfaces;
 using System.Drawing;
+using static mScapePlayer.mScapePlayer;
 
 namespace mScapePlayer
 {
@@ -146,13 +147,13 @@ namespace mScapePlayer
             // Any other state leaves the previous image in place.
             switch (state)
             {
-                case GpsState.Fix:
+                case GpsState.HasFix:
                     _menuButton.Image = SkinEngine.MenuButtonFix;
                     break;
                 case GpsState.NoFix:
                     _menuButton.Image = SkinEngine.MenuButtonNoFix;
                     break;
-                case GpsState.NoGpsFound:
+                case GpsState.NotConnected:
                     _menuButton.Image = SkinEngine.MenuButtonNoConnection;
                     break;
             }
@@ -177,7 +178,7 @@ namespace mScapePlayer
             }
             else
             {
-                UpdateMenuButton(GpsState.NoGpsFound);
+                UpdateMenuButton(GpsState.NotConnected);
             }
 
             // Soft buttons

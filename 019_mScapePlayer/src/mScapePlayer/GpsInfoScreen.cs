@@ -5,7 +5,7 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using GartaFen.Core;
 using System.Reflection;
-using GartaFen.UICore;
+using static mScapePlayer.mScapePlayer;
 
 namespace mScapePlayer
 {

@@ -6,10 +6,10 @@ using System.Collections;
 using System.Reflection;
 using System.Windows.Forms;
 using System.Drawing;
-using GartaFen.UICore;
 using GartaFen.ClientLib;
 using GartaFen.Core;
 using System.Globalization;
+using static mScapePlayer.mScapePlayer;
 
 namespace mScapePlayer
 {

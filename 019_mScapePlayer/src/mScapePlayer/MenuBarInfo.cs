@@ -330,8 +330,9 @@ namespace mScapePlayer
 			GartaFen.Core.Utils.TypeUtils.VersionComparison versComparison = TypeUtils.DetmineVersionComparison(header.PlatformVersion);
 			// Only a current or newer platform version gets the play button; older scripts get the
 			// warning button but can still be loaded.
-			if (versComparison == TypeUtils.VersionComparison.Current ||
-				versComparison == TypeUtils.VersionComparison.Newer)
+			if (versComparison == TypeUtils.VersionComparison.Same ||
+				versComparison == TypeUtils.VersionComparison.MuchOlderToolkit ||
+				versComparison == TypeUtils.VersionComparison.SlightlyOlderToolkit)
 			{
 				RightDetail = SkinEngine.PlayButton;
 				RightDetailDown = SkinEngine.PlayButtonDown;

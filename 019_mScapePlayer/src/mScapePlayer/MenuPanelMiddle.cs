@@ -332,7 +332,8 @@ namespace mScapePlayer
                 c.MouseMove += new MouseEventHandler(nextBar_MouseMove);
                 c.MouseUp += new MouseEventHandler(nextBar_MouseUp);
                 c.OnNiceBarTapped +=new NiceBarTappedEventHandler(menuBar_OnNiceBarTapped);
-                c.Dock = System.Windows.Forms.DockStyle.Top;
+                // Docked bars stack from the last child: bottom-docked, the first bar is the top one.
+                c.Dock = System.Windows.Forms.DockStyle.Bottom;
                 this.Controls.Add(c);
             }
             // Resizing always returns to the first page, because the old _topMenu may not be a

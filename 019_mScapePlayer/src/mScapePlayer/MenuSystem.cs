@@ -13,6 +13,7 @@ using GartaFen.Core.Utils;
 using GartaFen.Core.Interfaces;
 using mScapePlayer;
 
+using static mScapePlayer.mScapePlayer;
 
 namespace mScapePlayer
 {
@@ -967,18 +968,18 @@ namespace mScapePlayer
             }
             switch (mScapePlayer.ThePlayer.GpsCore.State)
             {
-                case GpsState.HavePosition:
+                case GpsState.HasFix:
                     icon = SkinEngine.GPSFix;
                     info = LanguageEngine.GetString("You have a fix") + "\r\n" + String.Format(LanguageEngine.GetString("Satellites in use."),
                                                                                                 mScapePlayer.ThePlayer.GpsCore.
                                                                                                     SatsInUse);
                     break;
-                case GpsState.FindingPosition:
+                case GpsState.NoFix:
                     icon = SkinEngine.GPSNoFix;
                     info = LanguageEngine.GetString("You don't have a fix") + "\r\n" +
                            String.Format(LanguageEngine.GetString("Satellites found."), mScapePlayer.ThePlayer.GpsCore.SatsInUse);
                     break;
-                case GpsState.Disconnected:
+                case GpsState.NotConnected:
                     icon = SkinEngine.GPSNotConnected;
                     info = LanguageEngine.GetString("You are not connected to GPS");
                     break;
@@ -1053,7 +1054,7 @@ namespace mScapePlayer
         { 
             if (name == "GPS")  //GPS has it's own settings class       
             {       
-                if (mScapePlayer.ThePlayer.GpsCore.State == GpsState.Disconnected)
+                if (mScapePlayer.ThePlayer.GpsCore.State == GpsState.NotConnected)
                 {
                     mScapePlayer.ThePlayer.PushNewState(PlayerStateEnum.FindingGPS);	
                 }
@@ -1101,7 +1102,7 @@ namespace mScapePlayer
             {
                 return;
             }
-            mScapePlayer.ThePlayer.settingsAndConf.addStoredPort(_portChooser.SensorName, _portChooser.SelectedPortNumber);
+            mScapePlayer.ThePlayer.settingsAndConf.addStoredPort(_portChooser.SensorName, _portChooser.SelectedPort);
 
             // disconnect current if there are any
             if (MediascapeManager.Mediascape != null)
@@ -1116,10 +1117,10 @@ namespace mScapePlayer
                         if (ic != null)
                         {
                             ic.Disconnect();
-                            ic.Port = _portChooser.SelectedPortNumber;
+                            ic.Port = _portChooser.SelectedPort;
                             // Port 0 or below means unassigned: the sensor is left disconnected,
                             // and the entry shows a warning.
-                            if (_portChooser.SelectedPortNumber > 0)
+                            if (_portChooser.SelectedPort > 0)
                             {
                                 ic.Connect();
                             }
@@ -1129,11 +1130,9 @@ namespace mScapePlayer
             }
             Cursor.Current = Cursors.Default;
 
-            if (_portChooser.SelectedPortNumber > 0)
+            if (_portChooser.SelectedPort > 0)
             {
-                // The port number is appended directly after the localised text with no separator
-                // added.
-                _middlePanel.UpDateInfo(_portChooser.SensorName, LanguageEngine.GetString("Currently assigned to") + _portChooser.SelectedPortNumber, SkinEngine.SensorIcon);
+                _middlePanel.UpDateInfo(_portChooser.SensorName, string.Format(LanguageEngine.GetString("Currently assigned to"), _portChooser.SelectedPort), SkinEngine.SensorIcon);
             }
             else
             {

@@ -3,6 +3,7 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.ComponentModel;
 using System.Windows.Forms;
+using static mScapePlayer.mScapePlayer;
 
 namespace mScapePlayer
 {

@@ -3,7 +3,6 @@ namespace mScapePlayer
     using System;
     using System.Collections.Generic;
     using System.Drawing;
-    using mScapePlayer;
     using System.Windows.Forms;
     using GartaFen.Core;
     using GartaFen.Player;
@@ -347,6 +346,15 @@ namespace mScapePlayer
                 // the description text, so it should be set before layout.
                 this._description = String.Format(LanguageEngine.GetString("port select"), value);
             }
+        }
+
+        /// <summary>
+        /// The COM number of the selected entry (0 for "Disabled"); SelectedPortNumber is its
+        /// place in the list.
+        /// </summary>
+        public int SelectedPort
+        {
+            get { return this._portsList[this._selectedPort].PortNumber; }
         }
 
         public int SelectedPortNumber

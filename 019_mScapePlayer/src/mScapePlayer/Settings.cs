@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Windows.Forms;
 using GartaFen.Core;
-using GartaFen.Core.ClientLib;
 
 namespace mScapePlayer
 {
@@ -19,7 +18,7 @@ namespace mScapePlayer
         private bool _preventSuspend = true;
         private bool _designerTools;
         private bool _lockButtons;
-        private Tracer.Levels _traceLevel = Tracer.Levels.Info;
+        private Tracer.Levels _traceLevel = Tracer.Levels.Information;
         private string _defaultCulture = string.Empty;
         private KioskSettings _kioskSettings;
 

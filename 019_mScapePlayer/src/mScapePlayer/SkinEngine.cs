@@ -1081,34 +1081,11 @@ namespace mScapePlayer
         /// <returns></returns>
         static private Font MakeNiceFont(bool large, bool bold)
         {
-            Microsoft.WindowsCE.Forms.LogFont logfont = new Microsoft.WindowsCE.Forms.LogFont();
-            if (large)
-            {
-                // The heights come from the FixedSizes table, so _fixedSizes must already exist
-                // when this runs.
-                logfont.Height = _fixedSizes.LargeFontHeight;
-            }
-            else
-            {
-                logfont.Height = _fixedSizes.FontHeight;
-            }
-            // A width of 0 lets the font mapper choose a width that matches the height.
-            logfont.Width = 0;
-            logfont.CharSet = Microsoft.WindowsCE.Forms.LogFontCharSet.Default;
-            logfont.OutPrecision = Microsoft.WindowsCE.Forms.LogFontPrecision.Default;
-            logfont.ClipPrecision = Microsoft.WindowsCE.Forms.LogFontClipPrecision.Default;
-            logfont.PitchAndFamily = 0;
-            // The face is the device's generic sans-serif family, so the actual font can differ
-            // from one device to another.
-            logfont.FaceName = FontFamily.GenericSansSerif.Name;
-            // ClearType is requested in the LogFont; what is actually used is decided by the
-            // platform.
-            logfont.Quality = Microsoft.WindowsCE.Forms.LogFontQuality.ClearType;
-            if (bold)
-            {
-                logfont.Weight = Microsoft.WindowsCE.Forms.LogFontWeight.Bold;
-            }
-            Font screenFont = Font.FromLogFont(logfont);
+            // The height in pixels from the FixedSizes table (so _fixedSizes must already exist
+            // when this runs), in the generic sans-serif family; the desktop way of the device's
+            // LogFont, which Font.FromLogFont can't make under Mono.
+            int height = large ? _fixedSizes.LargeFontHeight : _fixedSizes.FontHeight;
+            Font screenFont = new Font(FontFamily.GenericSansSerif, height, bold ? FontStyle.Bold : FontStyle.Regular, GraphicsUnit.Pixel);
             return screenFont;
         }
         #endregion

@@ -9,26 +9,10 @@ using System.IO;
 using GartaFen.ClientLib;
 using GartaFen.Core;
 using GartaFen.Core.Utils;
+using static mScapePlayer.mScapePlayer;
 
 namespace mScapePlayer
 {
-	public interface ICustomControl
-	{
-		//Paint the control
-		void OnPaint(Bitmap fullScreen);
-		//Respond to mouse events
-		void OnMouseDown(MouseEventArgs e);
-		void OnMouseUp(MouseEventArgs e);
-		void OnMouseMove(MouseEventArgs e);
-		//Gotfocus/lostfocus events
-		Rectangle ClientRectangle {get;}
-		bool Focused{get;set;}
-		void OnGotFocus();
-		void OnLostFocus();
-		//Update layout
-		void OnResize(Control e);
-   }
-
 	public class SliderControl:AbstractCustomControl, ICustomControl
 	{
 		public const bool Editable = true;

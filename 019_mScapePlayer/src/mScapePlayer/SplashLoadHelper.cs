@@ -8,7 +8,6 @@ using GartaFen.ClientLib;
 using System.Text;
 using System.Drawing;
 using System.Drawing.Imaging;
-using GartaFen.Interactivity;
 using Microsoft.Win32;
 
 

@@ -14,12 +14,6 @@ using GartaFen.Core;
 using GartaFen.Core.Hardware;
 using GartaFen.Core.Interfaces;
 using GartaFen.Core.Utils;
-using GartaFen.Core.ScriptObjects;
-using GartaFen.Core.ScriptObjects.ActiveContent;
-using GartaFen.Core.ScriptObjects.UIObjects;
-using GartaFen.Core.ScriptObjects.InputObjects;
-using GartaFen.Core.ScriptObjects.ComPortObjects;
-using GartaFen.Core.ScriptObjects.Mediascape_Viewable_Objects;
 using GartaFen.Attributes.Assembly;
 using GartaFen.ClientLib;
 using GartaFen.Device;
@@ -360,7 +354,7 @@ namespace mScapePlayer
 		/// </summary>
 		private void RXGpsUpgrade()
 		{
-			string path = Path.Combine(Utils.FileUtils.ProgramDirectory, @"Firmware\FWUpdate.exe");
+			string path = Path.Combine(FileUtils.ProgramDirectory, @"Firmware\FWUpdate.exe");
 			if (File.Exists(path))
 			{
 				string model = iPAQUtil.ModelName;
@@ -491,10 +485,14 @@ namespace mScapePlayer
 
 			_guiForm = new GUIForm();
 			_guiForm.PreloadForm();
+			_guiForm.TopLevel = false;
+			_guiForm.FormBorderStyle = FormBorderStyle.None;
 			this.Controls.Add(_guiForm);
 
 			_menuForm = new MenuSystem();
 			_menuForm.PreloadForm();
+			_menuForm.TopLevel = false;
+			_menuForm.FormBorderStyle = FormBorderStyle.None;
 			this.Controls.Add(_menuForm);
 
 			_GPS = new BaseGPS();
@@ -541,12 +539,12 @@ namespace mScapePlayer
 			SplashManager.SetText(LanguageEngine.GetString("Loading extensions"));
 			
 			_systemLoader = new SystemLoader();
-			_systemLoader.LoadExtensionModules(Utils.FileUtils.ProgramDirectory + @"\Extensions");
+			_systemLoader.LoadExtensionModules(FileUtils.ProgramDirectory + @"\Extensions");
 			
 			_systemLoader.AddTypesFromAllAssemblies();
 			
 			_mediaScapeManager = new MediascapeManager(
-				this, ToolkitMode.CompleteApplication, new PaxScriptingEngine());
+				this, ToolkitMode.Client, new PaxScriptingEngine());
 
 			MediascapeManager.Loaded += 
 				new MediascapeManager.MediascapeEventHandler(ScriptManager_ScriptLoaded);
@@ -592,7 +590,7 @@ namespace mScapePlayer
 		/// </summary>
 		private void _GPS_OnStateChanged(object sender, EventArgs e)
 		{
-			if( _GPS.State != GpsState.noGPSConnection &&
+			if( _GPS.State != GpsState.NotConnected &&
 				CurrentState == PlayerStateEnum.FindingGPS )
 			{
 				SplashManager.HideSplash();
@@ -640,7 +638,7 @@ namespace mScapePlayer
 				return false;
 			}
 
-			if( _GPS.State != GpsState.noGPSConnection )
+			if( _GPS.State != GpsState.NotConnected )
 				PopLastState();
 
 			return true;
@@ -662,7 +660,7 @@ namespace mScapePlayer
 
 			_chooseGPSPort.IgnoreInputs = true;
 
-			if (_chooseGPSPort.SelectedPortNumber == 0)
+			if (_chooseGPSPort.SelectedPort == 0)
 			{
 				_GPS.Disconnect();
 				PopLastState();
@@ -672,7 +670,7 @@ namespace mScapePlayer
 			Cursor.Current = Cursors.WaitCursor;
 
 			//I know we might have the same port as before, but when state changes, a new port is set
-			this.TryToConnectToGps(_chooseGPSPort.SelectedPortNumber);
+			this.TryToConnectToGps(_chooseGPSPort.SelectedPort);
 		}
 
 
@@ -742,7 +740,7 @@ namespace mScapePlayer
 			int port = _settingsAndConf.GpsPort;
 			if (_chooseGPSPort != null)
 			{
-				port = _chooseGPSPort.SelectedPortNumber;
+				port = _chooseGPSPort.SelectedPort;
 			}
 
 			PopUpBox ask = new PopUpBox(false);
@@ -822,7 +820,7 @@ namespace mScapePlayer
 				// Leaving FindingGPS always removes the chooser. Whether the port is kept depends
 				// on whether a connection exists at that moment.
 				case PlayerStateEnum.FindingGPS:
-					if (_GPS.State != GpsState.noGPSConnection)
+					if (_GPS.State != GpsState.NotConnected)
 					{
 						HideAndDisposeGpsChooser(true);
 					}
@@ -998,13 +996,12 @@ namespace mScapePlayer
 		/// <returns>true if the mediascape is suitable, false otherwise</returns>
 		private bool CheckSuitable(Mediascape.ScriptHeader header)
 		{
-			// A newer build or revision is refused outright. A newer minor version may run after
+			// A newer major version is refused outright. A newer minor version may run after
 			// the user confirms. All other results pass.
 			TypeUtils.VersionComparison versionComparison = TypeUtils.DetmineVersionComparison (header.PlatformVersion);
 			switch (versionComparison)
 			{
-				case (TypeUtils.VersionComparison.NewerBuild):
-				case (TypeUtils.VersionComparison.NewerRevision):
+				case (TypeUtils.VersionComparison.MuchOlderToolkit):
 					{
 						PopUpBox ask = new PopUpBox(false);
 						ask.Info = string.Format(LanguageEngine.GetString("Mediascape unplayable"), LanguageEngine.GetString("Different version toolkit"));
@@ -1012,7 +1009,7 @@ namespace mScapePlayer
 						ask.ShowDialog();
 						return false;
 					}
-				case (TypeUtils.VersionComparison.NewerMinor):
+				case (TypeUtils.VersionComparison.SlightlyOlderToolkit):
 					{
 						PopUpBox ask = new PopUpBox(false);
 						ask.Info = string.Format(LanguageEngine.GetString("Problem with Mediascape"), LanguageEngine.GetString("Newer toolkit."))
@@ -1032,7 +1029,7 @@ namespace mScapePlayer
 			PlatformTypes platformType = TypeUtils.GetAssemblyPlatformType(System.Reflection.Assembly.GetExecutingAssembly());
 			// A commercial player runs an experimental mediascape only when the user picks
 			// Continue. Dismissing the box in any other way cancels.
-			if (platformType == PlatformTypes.commercial && header.PlatformType == PlatformTypes.experimental)
+			if (platformType == PlatformTypes.Public && header.PlatformType == PlatformTypes.Experimental)
 			{
 				PopUpBox ask;
 
@@ -1066,7 +1063,7 @@ namespace mScapePlayer
 			// set orientation
 			switch (header.ScreenOrientation)
 			{
-				case Mediascape.ScreenOrientations.portrait:
+				case Mediascape.ScreenOrientations.Portrait:
 					{
 						Rectangle rect = Screen.PrimaryScreen.Bounds;
 						if (rect.Width == Screen.PrimaryScreen.Bounds.Height)
@@ -1091,7 +1088,7 @@ namespace mScapePlayer
 						}
 					}
 					break;
-				case Mediascape.ScreenOrientations.landscape:
+				case Mediascape.ScreenOrientations.Landscape:
 					{
 						Rectangle rect = Screen.PrimaryScreen.Bounds;
 						if (rect.Width == Screen.PrimaryScreen.Bounds.Height)
@@ -1116,7 +1113,7 @@ namespace mScapePlayer
 						}
 					}
 					break;
-				case Mediascape.ScreenOrientations.square:
+				case Mediascape.ScreenOrientations.Square:
 					{
 						Rectangle rect = Screen.PrimaryScreen.Bounds;
 						if (rect.Width != Screen.PrimaryScreen.Bounds.Height)
@@ -1266,6 +1263,8 @@ namespace mScapePlayer
 				Cursor.Current = Cursors.WaitCursor;
 				_debugForm = new DebugForm();
 				_debugForm.OnBack += delegate { this.PopLastState(); };
+				_debugForm.TopLevel = false;
+				_debugForm.FormBorderStyle = FormBorderStyle.None;
 				this.Controls.Add(_debugForm);
 			}
 			PopulateDebugForm();
@@ -1385,7 +1384,7 @@ namespace mScapePlayer
 					{
 						
 						if( MediascapeManager.Mediascape.Header.ScreenOrientation !=
-							GartaFen.Core.Mediascape.ScreenOrientations.dontCare )
+							GartaFen.Core.Mediascape.ScreenOrientations.Any )
 							SystemSettings.ScreenOrientation = _currentScreenOrientation;
 					}
 				}
@@ -1456,6 +1455,8 @@ namespace mScapePlayer
 						if (value)
 						{
 							this.WindowState = FormWindowState.Maximized;
+							// Nothing maximises without a window manager: the screen's bounds.
+							this.Bounds = Screen.PrimaryScreen.Bounds;
 							FullScreenHelper.HideTaskBar(true);
 							this.Invalidate();
 						}
@@ -1653,15 +1654,15 @@ namespace mScapePlayer
 			else
 			{
 				HardwareButtons.Capture.RegisterHardwareButton((int)Keys.D2,
-					KeyModifiers.KeyUp);
+					KeyModifiers.Modkeyup);
 				HardwareButtons.Capture.RegisterHardwareButton((int)Keys.D8,
-					KeyModifiers.KeyUp);
+					KeyModifiers.Modkeyup);
 				HardwareButtons.Capture.RegisterHardwareButton((int)Keys.D4,
-					KeyModifiers.KeyUp);
+					KeyModifiers.Modkeyup);
 				HardwareButtons.Capture.RegisterHardwareButton((int)Keys.D6,
-					KeyModifiers.KeyUp);
+					KeyModifiers.Modkeyup);
 				HardwareButtons.Capture.RegisterHardwareButton((int)Keys.D5,
-					KeyModifiers.KeyUp);
+					KeyModifiers.Modkeyup);
 			}
 			// We want to deal with the buttons being pressed
 			HardwareButtons.Capture.RegisteredButtonPressed +=
@@ -1670,7 +1671,7 @@ namespace mScapePlayer
 
 		private void Capture_RegisteredButtonPressed(int KeyCode)
 		{
-			PlayerObjectAccess.ButtonPosition pos = PlayerObjectAccess.ButtonPosition.None;
+			PlayerObjectAccess.ButtonPosition pos = PlayerObjectAccess.ButtonPosition.Ignore;
 			if (IsTouchScreen)
 			{
 				switch ((Keys)KeyCode)
@@ -1688,7 +1689,7 @@ namespace mScapePlayer
 						pos = PlayerObjectAccess.ButtonPosition.Right;
 						break;
 					case Keys.Enter:
-						pos = PlayerObjectAccess.ButtonPosition.Center;
+						pos = PlayerObjectAccess.ButtonPosition.Centre;
 						break;
 				}
 			}
@@ -1716,7 +1717,7 @@ namespace mScapePlayer
 						break;
 					case Keys.D5:
 					case Keys.NumPad5:
-						pos = PlayerObjectAccess.ButtonPosition.Center;
+						pos = PlayerObjectAccess.ButtonPosition.Centre;
 						break;
 				}
 			}

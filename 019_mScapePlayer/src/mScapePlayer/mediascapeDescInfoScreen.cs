@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using System.IO;
 
 using GartaFen.ClientLib;
-using GartaFen.ClientLib.Graphics;
 using mScapePlayer;
 using GartaFen.Core;
 
@@ -63,8 +62,9 @@ namespace mScapePlayer
 			GartaFen.Core.Utils.TypeUtils.VersionComparison engineCompare = GartaFen.Core.Utils.TypeUtils.DetmineVersionComparison(header.PlatformVersion);
 			// Content built for this engine version or an older one gets the normal play button; a
 			// newer platform version gets the warning button instead.
-			if (engineCompare == GartaFen.Core.Utils.TypeUtils.VersionComparison.LessThanCurrent  ||
-				engineCompare == GartaFen.Core.Utils.TypeUtils.VersionComparison.Equal)
+			if (engineCompare == GartaFen.Core.Utils.TypeUtils.VersionComparison.MuchYoungerToolkit  ||
+				engineCompare == GartaFen.Core.Utils.TypeUtils.VersionComparison.SlightlyYoungerToolkit  ||
+				engineCompare == GartaFen.Core.Utils.TypeUtils.VersionComparison.Same)
 				_playButton = SkinEngine.PlayButtonFlat;
 			else
 				_playButton = SkinEngine.WarningButton;

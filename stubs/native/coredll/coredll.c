@@ -1,8 +1,9 @@
 /* Stand-in for coredll.dll of Windows CE, the calls GartaFen's core makes: events (create,
    set/reset/pulse, wait for one or several), power notification message queues (the PC never
    posts a power message, so a queue is never signalled), LocalAlloc, and hotkeys (registered
-   per window and id; the PC has no hardware buttons, so no WM_HOTKEY ever comes). Built into
-   libcoredll.so. */
+   per window and id; a key the device's buttons send through keybd_event reaches the window
+   that registered it as WM_HOTKEY), and the player's calls (shell windows, platform type, key
+   state, wave volume) below. Built into libcoredll.so. */
 #include <stdlib.h>
 #include <string.h>
 #include <stdint.h>
@@ -120,7 +121,7 @@ void *LocalAlloc(int flags, int size)
 }
 
 #define HOTKEYS 64
-static struct { void *hwnd; int id; } hotkeys[HOTKEYS];
+static struct { void *hwnd; int id; unsigned int modifiers; int key; } hotkeys[HOTKEYS];
 static int hotkey_count;
 
 int RegisterHotKey(void *hwnd, int id, unsigned int modifiers, int key)
@@ -133,6 +134,8 @@ int RegisterHotKey(void *hwnd, int id, unsigned int modifiers, int key)
 	if (i == hotkey_count && hotkey_count < HOTKEYS) {
 		hotkeys[hotkey_count].hwnd = hwnd;
 		hotkeys[hotkey_count].id = id;
+		hotkeys[hotkey_count].modifiers = modifiers;
+		hotkeys[hotkey_count].key = key;
 		hotkey_count++;
 		ok = 1;
 	}
@@ -208,4 +211,125 @@ unsigned int GetSystemPowerStatusEx(SYSTEM_POWER_STATUS_EX *status, int update)
 	status->BackupBatteryLifePercent = 255;
 	status->BackupBatteryLifeTime = status->BackupBatteryFullLifeTime = 0xFFFFFFFF;
 	return 1;
+}
+
+/* The player's calls. Windows: the device shell's task bar ("HHTaskBar", at the top of the
+   screen) and the program's own window (the foreground window, found by its title and the
+   Compact Framework's window class); MoveWindow
+   and ShowWindow keep their place and state (Mono's windows are not these). */
+#define WM_HOTKEY 0x0312
+#define KEYEVENTF_KEYUP 2
+#define MOD_KEYUP 0x1000
+
+typedef struct { const char *cls; int x, y, w, h, cmd; } window;
+static window windows[] = { { "HHTaskBar", 0, 0, 240, 26, 5 }, { "#NETCF_AGL_BASE_", 0, 0, 240, 320, 5 } };
+#define TASKBAR ((void *)1)
+#define PROGRAM ((void *)2)
+
+static window *find(void *hwnd)
+{
+	return (hwnd == TASKBAR || hwnd == PROGRAM) ? &windows[(intptr_t)hwnd - 1] : NULL;
+}
+
+void *FindWindow(const char *className, const char *windowName)
+{
+	if (className && strcmp(className, windows[0].cls) == 0)
+		return TASKBAR;
+	return (!className || strcmp(className, windows[1].cls) == 0) && windowName ? PROGRAM : NULL;
+}
+
+void *GetForegroundWindow(void)
+{
+	return PROGRAM;
+}
+
+int GetClassName(void *hwnd, char *className, int maxCount)
+{
+	window *w = find(hwnd);
+	if (!w || maxCount <= 0)
+		return 0;
+	strncpy(className, w->cls, maxCount - 1);
+	className[maxCount - 1] = 0;
+	return strlen(className);
+}
+
+int MoveWindow(void *hwnd, int x, int y, int width, int height, int repaint)
+{
+	window *w = find(hwnd);
+	if (!w)
+		return 0;
+	w->x = x; w->y = y; w->w = width; w->h = height;
+	return 1;
+}
+
+int ShowWindow(void *hwnd, int cmd)
+{
+	window *w = find(hwnd);
+	int was = w && w->cmd != 0;
+	if (w)
+		w->cmd = cmd;
+	return was;
+}
+
+/* SPI_GETPLATFORMTYPE: "PocketPC" (the touch player), or what WINCE_PLATFORM names
+   ("SmartPhone" for the keypad one). */
+int SystemParametersInfo(unsigned int action, unsigned int param, char *value, unsigned int winIni)
+{
+	const char *platform = getenv("WINCE_PLATFORM");
+	if (action != 257 || !value || param == 0)
+		return 0;
+	strncpy(value, platform && *platform ? platform : "PocketPC", param - 1);
+	value[param - 1] = 0;
+	return 1;
+}
+
+/* Keys: keybd_event presses and releases a key, as the device's buttons do; a key registered
+   as a hotkey goes to its window as WM_HOTKEY (on release when registered with MOD_KEYUP), through
+   the sink that the Microsoft.WindowsCE.Forms stand-in's MessageWindow gives here. */
+typedef void (*message_sink)(void *hwnd, int msg, intptr_t wParam, intptr_t lParam);
+static message_sink sink;
+static unsigned char down[256];
+
+void SetMessageSink(message_sink s)
+{
+	sink = s;
+}
+
+void keybd_event(unsigned char vk, unsigned char scan, int flags, int extra)
+{
+	int i, up = (flags & KEYEVENTF_KEYUP) != 0;
+	void *hwnd = NULL;
+	intptr_t id = 0, lParam = 0;
+	pthread_mutex_lock(&lock);
+	down[vk] = !up;
+	for (i = 0; i < hotkey_count && !hwnd; i++)
+		if (hotkeys[i].key == vk && up == ((hotkeys[i].modifiers & MOD_KEYUP) != 0)) {
+			hwnd = hotkeys[i].hwnd;
+			id = hotkeys[i].id;
+			lParam = (intptr_t)((hotkeys[i].modifiers & 0xFFFF) | ((unsigned int)vk << 16));
+		}
+	pthread_mutex_unlock(&lock);
+	if (hwnd && sink)
+		sink(hwnd, WM_HOTKEY, id, lParam);
+}
+
+/* The high bit while the key is down (Windows CE keeps no "pressed since" bit). */
+short GetAsyncKeyState(int vk)
+{
+	return (vk >= 0 && vk < 256 && down[vk]) ? (short)0x8000 : 0;
+}
+
+/* The wave device's volume (left in the low word, right in the high word), kept here. */
+static uint32_t volume = 0xFFFFFFFF;
+
+unsigned int waveOutGetVolume(void *device, uint32_t *value)
+{
+	*value = volume;
+	return 0;
+}
+
+unsigned int waveOutSetVolume(void *device, uint32_t value)
+{
+	volume = value;
+	return 0;
 }

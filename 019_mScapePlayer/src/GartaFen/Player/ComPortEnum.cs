@@ -54,11 +54,11 @@ namespace GartaFen.Player
 							MessageBox.Show(LanguageEngine.GetString("Parse better"));
 						}
 	
-						// The "key" value points at the driver's own registry key, where the
+						// The "Key" value points at the driver's own registry key, where the
 						// friendly name is looked up.
 						string key = "";
 						//retrieve the friendly name
-						object val = driver.GetValue("key");
+						object val = driver.GetValue("Key");
 						if (val != null)
 						{
 							key = val.ToString();
