@@ -98,14 +98,15 @@ namespace mScapePlayer
 
             int i = 0;
             // Bars are filled in order from _topMenu; the first bar without an entry ends this
-            // loop and the rest are blanked below.
+            // loop and the rest are blanked below. Top-docked bars stack from the last child
+            // down, so bar i is child Count - 1 - i.
             for (; i < Controls.Count; i++)
             {
                 if ((i + _topMenu) < _menuEntries.Count)
                 {
                     MenuBarInfo info = (MenuBarInfo)_menuEntries[i + _topMenu];
-                    NiceBar nicebar = Controls[i] as NiceBar;
-                    IMenuBar menubar = (IMenuBar)Controls[i];
+                    NiceBar nicebar = Controls[Controls.Count - 1 - i] as NiceBar;
+                    IMenuBar menubar = (IMenuBar)Controls[Controls.Count - 1 - i];
 
                     // The last filled entry's backgrounds are kept so empty bars below it match
                     // it; with no entries the skin's default menu base is used.
@@ -136,8 +137,8 @@ namespace mScapePlayer
             }
             for (; i < Controls.Count; i++)
             {
-                NiceBar nicebar = Controls[i] as NiceBar;
-                IMenuBar menubar = (IMenuBar)Controls[i];
+                NiceBar nicebar = Controls[Controls.Count - 1 - i] as NiceBar;
+                IMenuBar menubar = (IMenuBar)Controls[Controls.Count - 1 - i];
                 menubar.Background = defaultBackground;
                 menubar.BackgroundDown = defaultBackgroundDown;
                 if (nicebar != null)
@@ -287,7 +288,7 @@ namespace mScapePlayer
                 }
                 for (int i = 0; i < Controls.Count; i ++)
                 {
-                    IMenuBar bar = (IMenuBar)Controls[i];
+                    IMenuBar bar = (IMenuBar)Controls[Controls.Count - 1 - i];
                     // Only the bar showing the selected entry is drawn pressed; all others are
                     // drawn up.
                     if (i == (_selectedEntry - _topMenu))
@@ -298,7 +299,7 @@ namespace mScapePlayer
                     {
                         bar.barStateGraphical = BarState.Up;
                     }
-                    Controls[i].Invalidate();
+                    Controls[Controls.Count - 1 - i].Invalidate();
                 }
             }
         }
@@ -332,8 +333,7 @@ namespace mScapePlayer
                 c.MouseMove += new MouseEventHandler(nextBar_MouseMove);
                 c.MouseUp += new MouseEventHandler(nextBar_MouseUp);
                 c.OnNiceBarTapped +=new NiceBarTappedEventHandler(menuBar_OnNiceBarTapped);
-                // Docked bars stack from the last child: bottom-docked, the first bar is the top one.
-                c.Dock = System.Windows.Forms.DockStyle.Bottom;
+                c.Dock = System.Windows.Forms.DockStyle.Top;
                 this.Controls.Add(c);
             }
             // Resizing always returns to the first page, because the old _topMenu may not be a

@@ -19,17 +19,16 @@ namespace mScapePlayer
 			try { 
 				string hostname="";
 
-				// The first argument is taken as the host, even when it is "/kiosk".
-				if(args.Length>0)
-					hostname=args[0];
-				
 				bool kiosk = false;
 
-				// "/kiosk" in any position and any letter case turns kiosk mode on.
+				// "/kiosk" in any position and any letter case turns kiosk mode on; the first
+				// other argument is the file.
 				foreach(string arg in args)
 				{
 					if(arg.ToLower() == "/kiosk")
 						kiosk = true;
+					else if(hostname == "")
+						hostname=arg;
 				}
 				Application.Run(new mScapePlayer(hostname, kiosk));
 			} catch (Exception) {

@@ -639,9 +639,9 @@ namespace GartaFen.Core.Utils
                 return VersionComparison.MuchOlderToolkit;
             check = SameMinorVersion(toolkitVersion, headerVersion);
             if (check > 0)
-                return VersionComparison.SlightlyOlderToolkit;
-            if (check < 0)
                 return VersionComparison.SlightlyYoungerToolkit;
+            if (check < 0)
+                return VersionComparison.SlightlyOlderToolkit;
             return VersionComparison.Same;
         }
 
@@ -741,9 +741,9 @@ namespace GartaFen.Core.Utils
             string[] version1components = version1.Split('.');
             string[] version2components = version2.Split('.');
 
-            // The majors are compared as text first, and any difference is returned before the
-            // minors are looked at.
-            int retcode = string.Compare(version1components[0], version2components[0]);
+            // The majors are compared first, and any difference is returned before the minors
+            // are looked at.
+            int retcode = SameMajorVersion(version1, version2);
             if (retcode != 0)
                 return retcode;
             try
