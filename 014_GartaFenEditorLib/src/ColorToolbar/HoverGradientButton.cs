@@ -1,13 +1,14 @@
 using System;
 using System.Drawing;
 using System.Drawing.Drawing2D;
+using System.Drawing.Text;
 using System.Windows.Forms;
 
 namespace GartaFen.EditorLib.ColorToolbar
 {
 	/// <summary>
-	/// A toolbar button painted with its Style's gradient; under the mouse the gradient turns
-	/// over and a frame is drawn, and while pressed it is drawn darker.
+	/// A toolbar button painted with its Style: its normal, hover, pressed and selected (focused)
+	/// gradients, frames and text colour.
 	/// </summary>
 	public class HoverGradientButton : Button
 	{
@@ -45,13 +46,36 @@ namespace GartaFen.EditorLib.ColorToolbar
 			if (r.Width <= 0 || r.Height <= 0)
 				return;
 			bool pressed = _hover && (Control.MouseButtons & MouseButtons.Left) != 0;
-			Color top = _hover ? _style.BackColor2 : _style.BackColor1;
-			Color bottom = _hover ? _style.BackColor1 : _style.BackColor2;
+			bool selected = Focused;
+			Color first = _style.BackColor1, second = _style.BackColor2;
+			bool border = _style.BorderNormal;
+			Color borderColor = _style.BorderNormalColor;
 			if (pressed)
 			{
-				top = ControlPaint.Dark(top);
+				first = _style.ClickColor1;
+				second = _style.ClickColor2;
 			}
-			using (LinearGradientBrush brush = new LinearGradientBrush(r, top, bottom, 90f))
+			else if (selected)
+			{
+				first = _hover ? _style.SelectedHoverColor1 : _style.SelectedColor1;
+				second = _hover ? _style.SelectedHoverColor2 : _style.SelectedColor2;
+			}
+			else if (_hover)
+			{
+				first = _style.HoverColor1;
+				second = _style.HoverColor2;
+			}
+			if (selected && _style.BorderSelected)
+			{
+				border = true;
+				borderColor = _style.BorderSelectedColor;
+			}
+			else if (_hover && _style.BorderHover)
+			{
+				border = true;
+				borderColor = _style.BorderHoverColor;
+			}
+			using (LinearGradientBrush brush = new LinearGradientBrush(r, first, second, _style.GradientMode))
 			{
 				e.Graphics.FillRectangle(brush, r);
 			}
@@ -63,11 +87,17 @@ namespace GartaFen.EditorLib.ColorToolbar
 				else
 					ControlPaint.DrawImageDisabled(e.Graphics, Image, imageRect.X, imageRect.Y, BackColor);
 			}
-			TextRenderer.DrawText(e.Graphics, Text, Font, r, Enabled ? ForeColor : ThemedSystemColors.GrayText,
-				TextFormatFlags.HorizontalCenter | TextFormatFlags.Bottom | TextFormatFlags.SingleLine);
-			if (_hover)
+			e.Graphics.TextRenderingHint = _style.TextQuality == Enums.TextRendering.Antialias ? TextRenderingHint.AntiAliasGridFit
+				: _style.TextQuality == Enums.TextRendering.ClearType ? TextRenderingHint.ClearTypeGridFit : TextRenderingHint.SystemDefault;
+			Color textColor = !Enabled ? ThemedSystemColors.GrayText : _hover ? _style.HoverForeColor : ForeColor;
+			using (SolidBrush textBrush = new SolidBrush(textColor))
+			using (StringFormat format = new StringFormat { Alignment = StringAlignment.Center, LineAlignment = StringAlignment.Far, FormatFlags = StringFormatFlags.NoWrap })
 			{
-				using (Pen pen = new Pen(ThemedSystemColors.ControlDark))
+				e.Graphics.DrawString(Text, Font, textBrush, r, format);
+			}
+			if (border)
+			{
+				using (Pen pen = new Pen(borderColor))
 				{
 					e.Graphics.DrawRectangle(pen, 0, 0, r.Width - 1, r.Height - 1);
 				}
