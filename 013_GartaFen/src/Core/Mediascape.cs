@@ -159,16 +159,23 @@ namespace GartaFen.Core
 		}
 
 		/// <summary>
-		/// Reads only the header of a mediascape file, without creating its objects.
+		/// Reads only the header of a mediascape file, without creating its objects; null when the
+		/// file has none or is no XML (the player's load menu skips such files).
 		/// </summary>
 		public static ScriptHeader LoadScriptHeader(string filename)
 		{
 			using (XmlTextReader reader = new XmlTextReader(filename))
 			{
-				while (reader.Read())
+				try
 				{
-					if (reader.NodeType == XmlNodeType.Element && reader.Name == "Header" && reader.Depth == 1)
-						return new XmlSerializer(typeof(ScriptHeader)).Deserialize(reader, typeof(ScriptHeader)) as ScriptHeader;
+					while (reader.Read())
+					{
+						if (reader.NodeType == XmlNodeType.Element && reader.Name == "Header" && reader.Depth == 1)
+							return new XmlSerializer(typeof(ScriptHeader)).Deserialize(reader, typeof(ScriptHeader)) as ScriptHeader;
+					}
+				}
+				catch (XmlException)
+				{
 				}
 			}
 			return null;

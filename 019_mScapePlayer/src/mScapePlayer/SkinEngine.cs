@@ -1081,11 +1081,13 @@ namespace mScapePlayer
         /// <returns></returns>
         static private Font MakeNiceFont(bool large, bool bold)
         {
-            // The height in pixels from the FixedSizes table (so _fixedSizes must already exist
-            // when this runs), in the generic sans-serif family; the desktop way of the device's
-            // LogFont, which Font.FromLogFont can't make under Mono.
+            // The cell height in pixels from the FixedSizes table (so _fixedSizes must already
+            // exist when this runs), in the generic sans-serif family: the desktop way of the
+            // device's LogFont, which Font.FromLogFont can't make under Mono.
             int height = large ? _fixedSizes.LargeFontHeight : _fixedSizes.FontHeight;
-            Font screenFont = new Font(FontFamily.GenericSansSerif, height, bold ? FontStyle.Bold : FontStyle.Regular, GraphicsUnit.Pixel);
+            FontStyle style = bold ? FontStyle.Bold : FontStyle.Regular;
+            FontFamily family = FontFamily.GenericSansSerif;
+            Font screenFont = new Font(family, height * family.GetEmHeight(style) / (float)family.GetLineSpacing(style), style, GraphicsUnit.Pixel);
             return screenFont;
         }
         #endregion
