@@ -1,5 +1,5 @@
 // Stand-in for OpenNETCF.Desktop.Communication's CERegistry and CERegistryKey, the device's
-// registry read over RAPI: keys are folders under ".registry" in the device folder (Device.cs),
+// registry read and written over RAPI: keys are folders under ".registry" in the device folder (Device.cs),
 // values are files whose text is the value.
 using System;
 using System.Collections.Generic;
@@ -40,6 +40,11 @@ namespace OpenNETCF.Desktop.Communication
         {
             string file = Device.Local(_devicePath + "\\" + name);
             return File.Exists(file) ? File.ReadAllText(file).Trim() : null;
+        }
+
+        public void SetValue(string name, object value)
+        {
+            File.WriteAllText(Device.Local(_devicePath + "\\" + name), value.ToString());
         }
 
         public string[] GetValueNames()

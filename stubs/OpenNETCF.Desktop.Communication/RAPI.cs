@@ -1,7 +1,11 @@
 // Stand-in for OpenNETCF.Desktop.Communication.RAPI, the desktop's Remote API connection to a
-// Windows Mobile device over ActiveSync; the device is the folder of Device.cs.
+// Windows Mobile device over ActiveSync; the device is the folder of Device.cs. Once Connect has
+// been called, a device folder that appears or goes raises RAPIConnected or RAPIDisconnected (on a
+// pool thread, as ActiveSync does), until Disconnect.
 using System;
 using System.IO;
+using System.Text.RegularExpressions;
+using System.Threading;
 
 namespace OpenNETCF.Desktop.Communication
 {
@@ -53,6 +57,7 @@ namespace OpenNETCF.Desktop.Communication
         public event RAPIFileCopyProgressHandler OnRAPIFileCopyProgress;
 
         private bool _connected;
+        private Timer _watch;
 
         public bool Connected
         {
@@ -71,24 +76,42 @@ namespace OpenNETCF.Desktop.Communication
             {
                 if (waitForConnect)
                     throw new RAPIException("Timeout waiting for device connection");
-                return;
             }
-            _connected = true;
-            if (RAPIConnected != null)
-                RAPIConnected();
+            else
+            {
+                _connected = true;
+                if (RAPIConnected != null)
+                    RAPIConnected();
+            }
+            if (_watch == null)
+                _watch = new Timer(Watch, null, 500, 500);
+        }
+
+        /// <summary>Raises the events of a device connected or removed since the last look.</summary>
+        private void Watch(object state)
+        {
+            bool present = Device.Present;
+            if (present == _connected)
+                return;
+            _connected = present;
+            RAPIConnectedHandler handler = present ? RAPIConnected : RAPIDisconnected;
+            if (handler != null)
+                handler();
         }
 
         public void Disconnect()
         {
-            if (!_connected)
-                return;
-            _connected = false;
-            if (RAPIDisconnected != null)
+            bool connected = _connected;
+            Dispose();
+            if (connected && RAPIDisconnected != null)
                 RAPIDisconnected();
         }
 
         public void Dispose()
         {
+            if (_watch != null)
+                _watch.Dispose();
+            _watch = null;
             _connected = false;
         }
 
@@ -183,6 +206,34 @@ namespace OpenNETCF.Desktop.Communication
                 throw new RAPIException("Could not create process");
         }
 
+        /// <summary>
+        /// As CreateProcess(fileName), but the CAB installer (wceload.exe) does its work: the CAB its
+        /// command line names is installed by its name (the key HKLM\Software\Apps\&lt;CAB name&gt; with
+        /// Instl = 1 in the device's registry) and then deleted, unless /nodelete is given.
+        /// </summary>
+        public void CreateProcess(string fileName, string commandLine)
+        {
+            CreateProcess(fileName);
+            if (!string.Equals(Path.GetFileName(fileName.Replace('\\', '/')), "wceload.exe", StringComparison.OrdinalIgnoreCase))
+                return;
+            string cab = null;
+            bool keep = false;
+            foreach (Match m in Regex.Matches(commandLine ?? string.Empty, "\"([^\"]*)\"|(\\S+)"))
+            {
+                if (m.Value.StartsWith("/"))
+                    keep |= string.Equals(m.Value, "/nodelete", StringComparison.OrdinalIgnoreCase);
+                else
+                    cab = m.Groups[1].Success ? m.Groups[1].Value : m.Value;
+            }
+            if (cab == null || !File.Exists(Local(cab)))
+                return;
+            string app = Local("\\.registry\\HKEY_LOCAL_MACHINE\\Software\\Apps\\" + Path.GetFileNameWithoutExtension(cab.Replace('\\', '/')));
+            Directory.CreateDirectory(app);
+            File.WriteAllText(Path.Combine(app, "Instl"), "1");
+            if (!keep)
+                File.Delete(Local(cab));
+        }
+
         public void SetDeviceFileTime(string fileName, RAPIFileTime desiredTime, DateTime newTime)
         {
             string local = Local(fileName);
@@ -213,7 +264,7 @@ namespace OpenNETCF.Desktop.Communication
                 FileInformation info = new FileInformation();
                 info.FileName = entry.Name;
                 info.FileAttributes = (int)entry.Attributes;
-                if (root && entry is DirectoryInfo && entry.Name.IndexOf("Card", StringComparison.OrdinalIgnoreCase) >= 0)
+                if (root && entry is DirectoryInfo && Device.IsCard(entry.Name))
                     info.FileAttributes |= (int)FileAttributes.Temporary;
                 info.FileSize = entry is FileInfo ? ((FileInfo)entry).Length : 0;
                 list.Add(info);
@@ -233,22 +284,29 @@ namespace OpenNETCF.Desktop.Communication
             version.dwPlatformId = 3;
         }
 
-        /// <summary>The size and free space of the file system that holds the device folder.</summary>
+        /// <summary>The size and free space of the device's own store (Device.Space).</summary>
         public void GetDeviceStoreInformation(out STORE_INFORMATION store)
         {
-            string root = Path.GetFullPath(Local("\\"));
-            DriveInfo best = null;
-            foreach (DriveInfo d in DriveInfo.GetDrives())
-            {
-                if (d.IsReady && root.StartsWith(d.Name) && (best == null || d.Name.Length > best.Name.Length))
-                    best = d;
-            }
+            long size, free;
+            Device.Space(Local("\\"), out size, out free);
             store = new STORE_INFORMATION();
-            if (best != null)
-            {
-                store.dwStoreSize = (int)Math.Min(int.MaxValue, best.TotalSize);
-                store.dwFreeSize = (int)Math.Min(int.MaxValue, best.AvailableFreeSpace);
-            }
+            store.dwStoreSize = (int)Math.Min(int.MaxValue, size);
+            store.dwFreeSize = (int)Math.Min(int.MaxValue, free);
+        }
+
+        /// <summary>The free bytes of the store that holds a device path: its storage card, else the device's own store.</summary>
+        public long GetDeviceDiskFreeSpace(string path)
+        {
+            long size, free;
+            Device.Space(Local(path), out size, out free);
+            return free;
+        }
+
+        /// <summary>The device's platform type, as the device's SystemParametersInfo gives it: RAPI_DEVICE_PLATFORM, else PocketPC.</summary>
+        public string GetDevicePlatformType()
+        {
+            Local("\\");
+            return Environment.GetEnvironmentVariable("RAPI_DEVICE_PLATFORM") ?? "PocketPC";
         }
     }
 }

@@ -30,7 +30,7 @@ namespace PlayerInstaller
 		private System.Windows.Forms.Label m_uiIntroText2;
 		private System.Windows.Forms.Label m_uiClickNext;
 		private string m_flashCabPath = "";
-		private string m_flashCabName = "fp7_ppc_en.cab";
+		private string m_flashCabName = Strings.FlashCABFilename;
 
 
 
@@ -306,8 +306,8 @@ namespace PlayerInstaller
 				Application.DoEvents();	// draw the form before doing the copy 
 
 				// With the default directory the target is C:\Program
-				// Files\mscape\cabs\fp7_ppc_en.cab; the copy always lands under this fixed name,
-				// whatever name the user picked.
+				// Files\mscape\cabs\Flash7.CAB, the name the installer looks for; the copy always
+				// lands under this fixed name, whatever name the user picked.
 				try
 				{
 					// set it to the default install directory (set above)

@@ -10,7 +10,7 @@ namespace PlayerInstaller
 	/// </summary>
 	public class PlayerInstallerForm : System.Windows.Forms.Form
 	{
-        SimplePlayerInstaller _installer;
+        PlayerInstallation _installer;
         System.Threading.Thread _thread;
         RAPI _rapi;
 
@@ -33,8 +33,8 @@ namespace PlayerInstaller
         {
             InitializeComponent();
 
-            _installer = new SimplePlayerInstaller(rapi);
-            _installer.Message += new SimplePlayerInstaller.MessageEventHandler(Thread_Message);
+            _installer = new PlayerInstallation(rapi);
+            _installer.Message += new PlayerInstallation.MessageEventHandler(Thread_Message);
             _installer.Completed += new EventHandler(Thread_Completed);
             
             _rapi = rapi;
@@ -197,7 +197,7 @@ namespace PlayerInstaller
 	        {
 		        // BeginInvoke throws once the form's handle is gone, so messages arriving after
 		        // close are dropped.
-		        this.BeginInvoke(new SimplePlayerInstaller.MessageEventHandler(this.ReceivedMessage), message);
+		        this.BeginInvoke(new PlayerInstallation.MessageEventHandler(this.ReceivedMessage), message);
 	        }
 	        catch (Exception)
 	        {

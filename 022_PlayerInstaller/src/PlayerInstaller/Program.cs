@@ -7,8 +7,9 @@ namespace PlayerInstaller {
         [STAThread]
         static void Main() {
             // The connection object is made before any form exists and handed to the installer
-            // form.
+            // form. Connect without waiting: RAPIConnected comes when the device is there.
             RAPI rapi = new RAPI();
+            rapi.Connect(false, -1);
 
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);

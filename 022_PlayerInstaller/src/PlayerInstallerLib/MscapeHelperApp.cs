@@ -34,7 +34,7 @@ namespace PlayerInstaller
                 {
                     // If the folder cannot be created, the copy falls back to the device root.
                     // This changes the static path for all later calls.
-                    _helperAppRemotePath = "/";
+                    _helperAppRemotePath = "\\" + Resources.InstallHelperAppName;
                 }
 
                 // Delete any previous file

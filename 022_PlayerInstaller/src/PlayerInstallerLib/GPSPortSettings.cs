@@ -17,9 +17,9 @@ namespace PlayerInstaller {
                         rapi.CreateDeviceDirectory(dir);
                     }
                 } catch (Exception) {
-                    // If the device folder can't be checked or created, the target becomes "/" and
-                    // this static field keeps that value for every later call in the process.
-                    _gpsPortRemotePath = "/";
+                    // If the device folder can't be checked or created, the target becomes the device
+                    // root and this static field keeps that value for every later call in the process.
+                    _gpsPortRemotePath = "\\" + PlayerInstallerLib.Properties.Resources.GPSPortSettings;
                 }
 
                 // delete the old copy of the GPSPortSettings.exe

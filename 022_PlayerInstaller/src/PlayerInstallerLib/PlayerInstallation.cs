@@ -10,9 +10,10 @@ namespace PlayerInstaller
 {
     /// <summary>
     /// Installs the chosen CABs on the connected device and reports progress through Message, then
-    /// raises Completed once Start has finished, whether the run succeeded or failed.
+    /// raises Completed once Start has finished, whether the run succeeded or failed. The installer
+    /// and the library manager both install the player through it.
     /// </summary>
-    class SimplePlayerInstaller
+    public class PlayerInstallation
     {
         public delegate void MessageEventHandler(string message);
         public event MessageEventHandler Message;
@@ -22,11 +23,35 @@ namespace PlayerInstaller
 
         private string _cabFolder;
         private bool _failed;
+        private object _rapiLock = new object();
 
-        public SimplePlayerInstaller(RAPI _rapi)
+        public PlayerInstallation(RAPI _rapi)
         {
             _cabFolder = Path.Combine(GartaFen.EditorLib.Win32.MscapeRegistry.InstallDirectory, "cabs");
             this._rapi = _rapi;
+        }
+
+        /// <summary>rapiLock is held while the installation uses the connection.</summary>
+        public PlayerInstallation(RAPI _rapi, object rapiLock) : this(_rapi)
+        {
+            _rapiLock = rapiLock;
+        }
+
+        /// <summary>True when the player's CAB is installed on the device (its entry under Software\Apps).</summary>
+        public bool PlayerInstalled
+        {
+            get
+            {
+                lock (_rapiLock)
+                    return CERegistry.LocalMachine.OpenSubKey(@"Software\Apps\" + Path.GetFileNameWithoutExtension(Resources.MscapePlayerCABName)) != null;
+            }
+        }
+
+        /// <summary>Installs the CABs that GetCabs chooses.</summary>
+        public void Install()
+        {
+            lock (_rapiLock)
+                Start(GetCabs());
         }
 
         private bool CompatibleFlashPlayerInstalled
@@ -143,6 +168,7 @@ namespace PlayerInstaller
         public void Start(CABInfo[] cabs)
         {
             bool secRelaxed = false;
+            _failed = false;
 
             try
             {
@@ -180,12 +206,14 @@ namespace PlayerInstaller
                 string destDir = Path.DirectorySeparatorChar + string.Empty;
 
                 bool foundStore = false;
+                long mostFree;
 
                 STORE_INFORMATION storeInfo;
                 _rapi.GetDeviceStoreInformation(out storeInfo);
 
                 // Every CAB has to fit on one store, because all of them share one destDir. A card
                 // is used only if it can hold the full total by itself.
+                mostFree = storeInfo.dwFreeSize;
                 if (storeInfo.dwFreeSize >= bytesNeeded)
                     foundStore = true;
                 else
@@ -193,7 +221,9 @@ namespace PlayerInstaller
                     List<string> storageCards = ActiveSyncUtils.FindStorageCards(_rapi);
                     foreach (string storage in storageCards)
                     {
-                        if (MscapeRapi.GetStorageCardBytesFree(storage, _rapi) >= bytesNeeded)
+                        long cardFree = MscapeRapi.GetStorageCardBytesFree(storage, _rapi);
+                        mostFree = Math.Max(mostFree, cardFree);
+                        if (cardFree >= bytesNeeded)
                         {
                             destDir = storage;
                             foundStore = true;
@@ -204,7 +234,7 @@ namespace PlayerInstaller
 
                 if (!foundStore)
                 {
-                    DoMessage(Strings.ErrorNotEnoughSpace);
+                    DoMessage(string.Format(Strings.ErrorNotEnoughSpace, bytesNeeded / 1024, mostFree / 1024));
                     _failed = true;
                     return;
                 }
@@ -319,7 +349,7 @@ namespace PlayerInstaller
         }
     }
 
-    class CABInfo
+    public class CABInfo
     {
         string _localPath = string.Empty;
         string _remotePath = string.Empty;
