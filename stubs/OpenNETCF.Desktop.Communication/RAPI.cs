@@ -122,10 +122,11 @@ namespace OpenNETCF.Desktop.Communication
             return Device.Local(devicePath);
         }
 
+        /// <summary>An empty name names no file.</summary>
         public bool DeviceFileExists(string remoteFileName)
         {
             string local = Local(remoteFileName);
-            return File.Exists(local) || Directory.Exists(local);
+            return remoteFileName.Length > 0 && (File.Exists(local) || Directory.Exists(local));
         }
 
         public void CopyFileToDevice(string localFileName, string remoteFileName)

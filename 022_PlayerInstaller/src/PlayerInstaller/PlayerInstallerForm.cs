@@ -183,7 +183,7 @@ namespace PlayerInstaller
 		        {
 		        _installer.Start(_installer.GetCabs());
 		        }
-		        catch(Exception e)
+		        catch(Exception e) when (!(e is System.Threading.ThreadAbortException))
 		        {
 			        MessageBox.Show(e.Message, PlayerInstallerLib.Properties.Strings.ErrorInstallFailed);
 		        }
