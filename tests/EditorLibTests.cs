@@ -114,6 +114,12 @@ namespace EditorLibTests
 			Assert.Contains("Information: File 'a.txt' is up to date.", messages);
 			Assert.Contains(messages, m => m.StartsWith("Error") && m.Contains("gone.txt"));
 			Assert.Equal(new[] { "\\My Documents" }, ActiveSyncUtils.FindStorageCardsAndMyDocuments(rapi));
+
+			// A device without the root folder aborts the run, naming the folder.
+			Directory.Delete(Path.Combine(device, "My Documents"), true);
+			messages.Clear();
+			Assert.Equal(BaseScriptCopier.SyncResult.Abort, Sync(new ToActiveSyncCopier(parent) { Rapi = rapi }, messages, file));
+			Assert.Equal(new[] { "Error: Remote path '\\My Documents' was not found." }, messages);
 			parent.Dispose();
 		}
 

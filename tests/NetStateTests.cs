@@ -138,7 +138,8 @@ namespace NetStateTests
 			Alarm alarm = new Alarm { Name = "alarm", Period = 1 };
 			alarm.OnRing.Code = "rings.Value = rings.Value + 1;";
 			timer.Items.Add(alarm);
-			Load(new object[] { rings }, timer);
+			// The GPS's types add a second "using System" to the script, which must not stop it.
+			Load(new object[] { rings }, timer, new GartaFen.Location.GPS());
 
 			Get<Alarm>("alarm").Start();
 			Assert.True(Get<Alarm>("alarm").Running);
@@ -232,7 +233,7 @@ namespace NetStateTests
 			Load(new object[0], http);
 			string url = "http://127.0.0.1:" + http.Port + "/mediascape/srv";
 
-			Assert.Equal("hello Ann from 127.0.0.1", Pumped(() => new WebClient().DownloadString(url + "?name=Ann")));
+			Assert.Equal("hello Ann Lee from 127.0.0.1", Pumped(() => new WebClient().DownloadString(url + "?name=Ann%20Lee")));
 			Assert.Equal("score 5", Pumped(() => { WebClient c = new WebClient(); c.Headers[HttpRequestHeader.ContentType] = "application/x-www-form-urlencoded"; return c.UploadString(url, "score=5"); }));
 			WebException missing = Assert.Throws<WebException>(() => Pumped(() => new WebClient().DownloadString(url + "x")));
 			Assert.Equal(HttpStatusCode.NotFound, ((HttpWebResponse)missing.Response).StatusCode);

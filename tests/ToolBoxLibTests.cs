@@ -74,6 +74,7 @@ namespace Tests
             Assert.False(passed);
             Assert.True(tux.Reset());
             tux.Disconnect();
+            Assert.True(((Thread)typeof(TuxClass).GetField("thread", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(tux)).Join(2000));
             Assert.True(tux.StopTestMon());
             Assert.False(tux.TestMonActive());
             Assert.False(tux.TestMonEnabled());

@@ -797,8 +797,8 @@ namespace EaselEmulator
 			else
 			{
 				// Cancelling the dialog closes the main form, both at startup and from the Load
-				// menu item.
-				Close();
+				// menu item; posted, as Mono's form can't be closed inside its own Load.
+				BeginInvoke(new MethodInvoker(Close));
 			}
 		}
 		private void ScreenSizeForm_ScreenSizeChanged(int x, int y)

@@ -281,8 +281,9 @@ namespace PaxScript.Net
 			options.IncludeDebugInformation = true;
 			// mcs gives CS0219 for every variable assigned and never read, where the framework's
 			// csc gives it only for constants: hosts that generate "T me = (T)name;" lines would
-			// get a warning for each.
-			options.CompilerOptions = "/nowarn:219";
+			// get a warning for each. A namespace used twice (CS0105: hosts put a using per registered
+			// type's namespace after their own "using System") is no warning of the scripting library.
+			options.CompilerOptions = "/nowarn:219,105";
 			options.ReferencedAssemblies.AddRange(references);
 			CompilerResults results = provider.CompileAssemblyFromSource(options, sources.ToArray());
 			errors = results.Errors;

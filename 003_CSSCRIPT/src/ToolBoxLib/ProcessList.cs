@@ -621,6 +621,8 @@ namespace ToolBoxLib
             {
                // Perform disconnect
                 socket.Shutdown(System.Net.Sockets.SocketShutdown.Both);
+                // Closed, so the telnet thread, which never reads the end of the stream, sees it.
+                socket.Close();
             }
         }
 

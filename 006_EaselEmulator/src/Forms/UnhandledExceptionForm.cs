@@ -33,7 +33,8 @@ namespace EaselEmulator.Forms
             Button quitButton = new Button();
             quitButton.Text = "Quit";
             quitButton.DialogResult = DialogResult.Abort;
-            quitButton.Click += delegate { Application.Exit(); };
+            // Posted: the error may come from inside the main form's Load, where Mono can't close it.
+            quitButton.Click += delegate { System.Threading.SynchronizationContext.Current.Post(x => Application.Exit(), null); };
             FlowLayoutPanel buttons = new FlowLayoutPanel();
             buttons.FlowDirection = FlowDirection.RightToLeft;
             buttons.Dock = DockStyle.Bottom;

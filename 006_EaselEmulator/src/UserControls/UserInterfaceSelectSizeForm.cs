@@ -543,7 +543,10 @@ namespace EaselEmulator.UserControls
         private void Form_Closing(object sender, CancelEventArgs e)
         {
             // The form is hidden instead of closed, so one instance keeps its selection and can be
-            // shown again. Callers must not expect it to be disposed on close.
+            // shown again. Callers must not expect it to be disposed on close. A modal dialog is not
+            // disposed on close, and closing it is what gives its owner back (Mono).
+            if (Modal)
+                return;
             e.Cancel = true;
             Hide();
         }

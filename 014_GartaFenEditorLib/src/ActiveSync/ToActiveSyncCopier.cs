@@ -123,8 +123,6 @@ namespace GartaFen.EditorLib.ActiveSync
 				else
 				{
 					DoMessage( string.Format(GartaFen.EditorLib.Properties.Strings.ErrorRemotePathNotFound1, _files.RootDestinationDirectory ), MessageType.Error );
-					DoMessage( GartaFen.EditorLib.Properties.Strings.ErrorRemotePathNotFound2, MessageType.Error );
-					DoMessage( GartaFen.EditorLib.Properties.Strings.ErrorRemotePathNotFound3, MessageType.Error );
 					return false ;
 				}
 			}

@@ -435,18 +435,15 @@ namespace GartaFen.Network
     #region Support functions
 
     /// <summary>
-    /// Returns a two-element array of script path and query string. "/mediascape/a%3Fb?x=1
-    /// HTTP/1.1" decodes to "/mediascape/a?b?x=1 HTTP/1.1", which gives "/mediascape/a" and
-    /// "?b?x=1". A space ends the query, so any HTTP version text is dropped.
+    /// Returns a two-element array of script path and query string, each decoded after the split.
+    /// "/mediascape/a%3Fb?x=St%20Ives HTTP/1.1" gives "/mediascape/a?b" and "?x=St Ives". A space
+    /// ends the query, so any HTTP version text is dropped.
     /// </summary>
     protected string[] splitUrl(string argument)
     {
       string[] args = new string[2];
 
-      // decode the url for convenience.
-      argument = Uri.UnescapeDataString(argument);
-
-      // any decoded '?' is from a valid query string
+      // the first '?' starts the query string
       int index = argument.IndexOf('?');
 
       // if there is no '?', then we only need to split off an http version if one was given
@@ -458,18 +455,18 @@ namespace GartaFen.Network
       // no differentiation, entire argument is script name
       if (index == -1)
       {
-        args[0] = argument;
+        args[0] = Uri.UnescapeDataString(argument);
         args[1] = "";
       }
       else
       {
         // split script name and query string
-        args[0] = argument.Substring(0, index);
+        args[0] = Uri.UnescapeDataString(argument.Substring(0, index));
         // The query part keeps its leading '?'; urlArgs strips it later.
         string tmp = argument.Substring(index);
         index = tmp.IndexOf(' ');
         if (index > -1 && index < tmp.Length)
-          args[1] = tmp.Substring(0, index);
+          args[1] = Uri.UnescapeDataString(tmp.Substring(0, index));
         else
           args[1] = "";
       }
