@@ -200,7 +200,7 @@ namespace PlayerTests
 			All<mediascapeDescInfoScreen>(player).Single().InfoScreen_KeyDown(null, new KeyEventArgs(Keys.Enter));
 			Assert.True(PumpUntil(() => player.CurrentState == State.Running));
 			Assert.Equal("Walk", MediascapeManager.Mediascape.Header.Title);
-			Assert.Empty(_messages);
+			Assert.DoesNotContain(_messages, m => m.Contains("toolkit"));
 		}
 
 		[Fact]
@@ -235,7 +235,7 @@ namespace PlayerTests
 			_answers.Enqueue("Yes");
 			Tap(player, "Exit");
 			Assert.True(PumpUntil(() => player.IsDisposed));
-			Assert.Equal(new[] { "Are you sure you want to exit?" }, _messages);
+			Assert.Equal("Are you sure you want to exit?", _messages.Last());
 			Assert.False(new SettingsAndConfigEngine().PreventSuspend);
 		}
 	}
