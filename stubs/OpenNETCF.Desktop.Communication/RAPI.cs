@@ -200,21 +200,23 @@ namespace OpenNETCF.Desktop.Communication
             Directory.Delete(local, recurse);
         }
 
-        /// <summary>The device's programs can't run here: the program must exist, and is not started.</summary>
         public void CreateProcess(string fileName)
         {
-            if (!File.Exists(Local(fileName)))
-                throw new RAPIException("Could not create process");
+            CreateProcess(fileName, "");
         }
 
         /// <summary>
-        /// As CreateProcess(fileName), but the CAB installer (wceload.exe) does its work: the CAB its
-        /// command line names is installed by its name (the key HKLM\Software\Apps\&lt;CAB name&gt; with
-        /// Instl = 1 in the device's registry) and then deleted, unless /nodelete is given.
+        /// The device's programs can't run here: the program must exist, and its start is recorded,
+        /// not made, as a line "program command line" added to the file ".processes" in the device
+        /// folder. The CAB installer (wceload.exe) does its work: the CAB its command line names is
+        /// installed by its name (the key HKLM\Software\Apps\&lt;CAB name&gt; with Instl = 1 in the
+        /// device's registry) and then deleted, unless /nodelete is given.
         /// </summary>
         public void CreateProcess(string fileName, string commandLine)
         {
-            CreateProcess(fileName);
+            if (!File.Exists(Local(fileName)))
+                throw new RAPIException("Could not create process");
+            File.AppendAllText(Path.Combine(Device.Root, ".processes"), (fileName + " " + commandLine).Trim() + Environment.NewLine);
             if (!string.Equals(Path.GetFileName(fileName.Replace('\\', '/')), "wceload.exe", StringComparison.OrdinalIgnoreCase))
                 return;
             string cab = null;

@@ -59,7 +59,7 @@ namespace EaselEditor.Editor
 				using (OpenNETCF.Desktop.Communication.RAPI api = new OpenNETCF.Desktop.Communication.RAPI())
 				{
 					api.Connect();
-					api.CreateProcess(player);
+					api.CreateProcess(player, string.Format("\"{0}\\{1}.msl\"", publishPath.TrimEnd('\\'), MediascapeManager.ScriptName));
 				}
 				return true;
 			}

@@ -272,6 +272,7 @@ namespace EaselEditor.Forms
 					break;
 				// NoAction counts as success, and success never resets once set.
 				case BaseScriptCopier.SyncResult.Fail:
+				case BaseScriptCopier.SyncResult.Abort:
 					DoMessage("Failed", BaseScriptCopier.MessageType.Error);
 					break;
 				case BaseScriptCopier.SyncResult.NoAction:

@@ -224,6 +224,8 @@ namespace EaselEditor.Forms
 		/// </summary>
 		private void ScriptConverterForm_Activated(object sender, EventArgs e)
 		{
+			// Converts once, on the first activation.
+			Activated -= new EventHandler(ScriptConverterForm_Activated);
 			// Lets the form paint before the conversion blocks the UI thread.
 			Application.DoEvents();
 
