@@ -278,10 +278,10 @@ namespace MapAligner
 					_disposed = true;
 					if(_GpsParser != null) //make sure our objects are cleaned up. They need to be for the CF.
 					{
-						_GpsParser.PortEnabled = false;
+						// Without the toolkit's licence the parser refuses this too.
+						try { _GpsParser.PortEnabled = false; } catch(Exception) { }
 						_GpsParser.OnComStatus -= new GpsToolsNET.OnComStatus(this._theGPS_OnComStatus);
 						_GpsParser.OnGpsFix -= new OnGpsFix(this._theGPS_OnGpsFix);
-						_GpsParser.PortEnabled = false;
 						_GpsParser.Dispose();
 						_GpsParser = null;
 					}
@@ -630,12 +630,6 @@ namespace MapAligner
 			// We want to keep retrying if things are going badly, and quit if the user hits escape.
 			DialogResult retVal = DialogResult.Retry;
 			
-			// Make sure the port is de-activated before we go and change the port number.
-			_GpsParser.PortEnabled = false;
-
-			// Set the new port, and get the new status messages.
-			_GpsParser.ComPort = (short)_settings.PortNumber;
-
 			WaitingForGps temp = new WaitingForGps();
 
 			// Enable the port, and listen to the status. If the port doesn't open, ask the user if they want to retry.
@@ -643,12 +637,18 @@ namespace MapAligner
 			// and then the binding from the set would be activated again.
 			try
 			{
+				// Make sure the port is de-activated before we go and change the port number.
+				_GpsParser.PortEnabled = false;
+
+				// Set the new port, and get the new status messages.
+				_GpsParser.ComPort = (short)_settings.PortNumber;
+
 				_GpsParser.PortEnabled = true;
 			}
 			catch(Exception e)
 			{
-				// Create message string  
-				string message = "The port you specified in settings could not be opened. Press \"Retry\" to set a new port or \"Cancel\" to quit the application completely.";
+				// Create message string (the toolkit's reason first)
+				string message = e.Message + "\r\nThe port you specified in settings could not be opened. Press \"Retry\" to set a new port or \"Cancel\" to quit the application completely.";
 				
 				// Create caption for messagebox  
 				String caption = "Could not open COM port.";
@@ -839,6 +839,7 @@ namespace MapAligner
 			else if(_currentState == States.Screen5) // i.e, we have come back from the screen where we collected coordinates for the bitmap
 			{
 				this._coordTran.addAlignPoint(_currentPoint);
+				_coordTran.RemoveWorstPoint();
 				_currentPoint = null;
 				_currentState = States.Screen4;
 				// The fix handler is detached here because ShowScreen5 attaches a new one each
@@ -849,7 +850,6 @@ namespace MapAligner
 				this._saved = false;
 				
 			}
-			_coordTran.RemoveWorstPoint();
 
 		}
 
@@ -933,6 +933,14 @@ namespace MapAligner
 			//save our settings out.
 			XmlSerializer ser = new XmlSerializer(typeof(MapAlignmentDataFile));
 			ser.Serialize(saveFile, _settingsToSave);
+			foreach (XmlSerializer.XmlError err in ser.Errors)
+			{
+				MessageBox.Show(err.Message);
+			}
+			if (ser.Errors.Length > 0)
+			{
+				return;
+			}
 
 			// Ask the user if they have more points to add.
 			// Create message string  
@@ -957,93 +965,3 @@ namespace MapAligner
 	}
 }
 
-
-namespace GartaFen.Player
-{
-    using System;
-    using System.Runtime.InteropServices;
-    using System.Windows.Forms;
-
-    public class FullScreenHelper
-    {
-        
-        // for Win CE only
-        private const string formWindowClassName = "#NETCF_AGL_BASE_";
-        private static readonly int SHFS_SHOWTASKBAR = 0x0001;
-        private static readonly int SHFS_HIDETASKBAR = 0x0002;
-        private static readonly int SHFS_SHOWSIPBUTTON = 0x0004;
-        private static readonly int SHFS_HIDESIPBUTTON = 0x0008;
-
-		private static int _taskBarHeight = 0;  
-        
-        
-        [DllImport("aygshell.dll")]
-        private static extern int SHFullScreen(IntPtr hWnd, int dwState);
-
-        [DllImport("coredll.dll")]
-        private static extern IntPtr FindWindow(string className, string windowName);
-
-        [DllImport("coredll.dll")]
-        private static extern int GetClassName(IntPtr hWnd, System.Text.StringBuilder className, int maxCount);
-
-		[DllImport("Coredll.dll")]
-		public static extern UInt32 GetForegroundWindow();
-
-		[DllImport("CoreDll")]
-		public static extern bool MoveWindow( IntPtr hwnd, int X, int Y, int nWidth, int nHeight, bool bRepaint);
-
-        /// <summary>
-        /// This acts on the foreground window, not on f. It returns false when SHFullScreen returns
-        /// 0.
-        /// </summary>
-        public static bool ShowSIPButton( Form f, bool bShow)
-        {
-            int nCmd = bShow ? GartaFen.Player.FullScreenHelper.SHFS_SHOWSIPBUTTON : GartaFen.Player.FullScreenHelper.SHFS_HIDESIPBUTTON;
-            if (GartaFen.Player.FullScreenHelper.SHFullScreen((IntPtr)GetForegroundWindow(), nCmd) == 0) return false;
-            return true; 
-        }
-
-
-        public static void HideTaskBar( bool hide)
-        {
-			IntPtr hwnd = GartaFen.Player.FullScreenHelper.FindWindow("HHTaskBar", "");
-			
-
-			// The height is recorded only when the working area is smaller than the screen, so the
-			// last known height is kept while the bar is hidden and is used to restore it.
-			if ((System.Windows.Forms.Screen.PrimaryScreen.Bounds.Height - System.Windows.Forms.Screen.PrimaryScreen.WorkingArea.Height) > 0)
-			{
-				_taskBarHeight = (int)(System.Windows.Forms.Screen.PrimaryScreen.Bounds.Height -
-					System.Windows.Forms.Screen.PrimaryScreen.WorkingArea.Height);
-			}
-
-
-			if (hide)
-			{
-				// Hiding sizes the bar to nothing. Showing restores it across the full screen
-				// width at the recorded height.
-				GartaFen.Player.FullScreenHelper.MoveWindow(hwnd, 0, 
-					0,
-					0,
-					0, true);
-
-
-				GartaFen.Player.FullScreenHelper.SHFullScreen(hwnd, GartaFen.Player.FullScreenHelper.SHFS_HIDETASKBAR);
-			}
-			else
-			{
-				GartaFen.Player.FullScreenHelper.MoveWindow(hwnd, 0, 0, 
-					System.Windows.Forms.Screen.PrimaryScreen.Bounds.Width, _taskBarHeight, true);
-
-				GartaFen.Player.FullScreenHelper.SHFullScreen(hwnd, GartaFen.Player.FullScreenHelper.SHFS_SHOWTASKBAR);
-			}
-       }
-
-        
-        private static IntPtr GetWindowHandle( Form f)
-
-        {
-            return GartaFen.Player.FullScreenHelper.FindWindow(formWindowClassName, f.Text);
-        }
-    }
-}

@@ -219,7 +219,7 @@ namespace MapAligner
 		/// <param name="e"></param>
 		protected override void OnMouseMove(MouseEventArgs e)
 		{
-			if (!_editable)
+			if (!_editable || e.Button == MouseButtons.None)
 				return;
 
 			NewCurrentPoint(e);
@@ -304,6 +304,10 @@ namespace MapAligner
 					_pixelSpace_Zoomed_Width = this.Width;
 				}
 			}
+
+			// A control smaller than its scroll bars still gets a viewport of one pixel.
+			_pixelSpace_Zoomed_Width = Math.Max(1, _pixelSpace_Zoomed_Width);
+			_pixelSpace_Zoomed_Height = Math.Max(1, _pixelSpace_Zoomed_Height);
 
 			// alter the scrollbars if needed
 			if (showHbar)

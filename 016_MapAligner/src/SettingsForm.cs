@@ -53,7 +53,7 @@ namespace MapAligner
 			foreach (PortInfo a in _ports)
 			{
 				// Port combo index is one more than the index into _ports, since index 0 is the
-				// "Disabled" entry; PortNumber stores the combo index.
+				// "Disabled" entry (port number 0); PortNumber stores the port's COM number.
 				_UIGpsPort.Items.Add(a);
 			}
 		}
@@ -66,7 +66,7 @@ namespace MapAligner
 		{
 			if (_settings != null) 
 			{
-				_UIGpsPort.SelectedIndex = _settings.PortNumber;
+				_UIGpsPort.SelectedIndex = Array.FindIndex(_ports, p => p.PortNumber == _settings.PortNumber) + 1;
 				_UICurrentGrid.Text = _settings.MapGrid.ToString();
 				if (_settings.fromMad)
 				{
@@ -309,7 +309,7 @@ namespace MapAligner
 		{
 			if (_settings != null)
 			{
-				_settings.PortNumber = _UIGpsPort.SelectedIndex;
+				_settings.PortNumber = _UIGpsPort.SelectedIndex > 0 ? _ports[_UIGpsPort.SelectedIndex - 1].PortNumber : 0;
 			}
 		}
 

@@ -50,34 +50,34 @@ namespace MapAligner
 
 		/// <summary>
 		/// Keep "International" first, since index 0 is the not-found answer from GetCountryIndex.
-		/// Entries follow the same country order as countryAndGrids, so one index can fit both
-		/// lists.
+		/// Entries follow the same country order as countryAndGrids, which has no Denmark (no
+		/// Danish zone grid has a GpsToolsNET counterpart), so one index fits both lists only up
+		/// to Belgium.
 		/// </summary>
 		public static countryAndDatums[] BuildCountryList()
 		{
 			countrys = new ArrayList();
 
-			countrys.Add(new countryAndDatums("International", Datum.WGS84, Datum.OsGB36, Datum.TempleLLNAD27));
-			countrys.Add(new countryAndDatums("Australia", Datum.GDA94, Datum.AGD66));
-			countrys.Add(new countryAndDatums("Austria", Datum.BessselAustria));
-			countrys.Add(new countryAndDatums("Belgium", Datum.BelgiumEuropean1950));
-			// Europe1950 also appears under France and Germany. A lookup stops at the first entry
-			// listing it, so it always resolves to Denmark.
-			countrys.Add(new countryAndDatums("Denmark", Datum.ED50, Datum.Europe1950));
-			countrys.Add(new countryAndDatums("Finland", Datum.KKJ));
-			countrys.Add(new countryAndDatums("France", Datum.Europe1950, Datum.RGF93));
-			countrys.Add(new countryAndDatums("Germany", Datum.DHDN, Datum.Europe1950));
-			countrys.Add(new countryAndDatums("Great Britain", Datum.ED87));
-			countrys.Add(new countryAndDatums("Ireland", Datum.AM1975));
-			countrys.Add(new countryAndDatums("Italy", Datum.Roma1940));
-			countrys.Add(new countryAndDatums("Luxembourg", Datum.Luxembourg1930));
-			countrys.Add(new countryAndDatums("New Zealand", Datum.NZGD, Datum.NZGD2000));
-			countrys.Add(new countryAndDatums("The Netherlands", Datum.AmersfoortRD));
-			countrys.Add(new countryAndDatums("Norway", Datum.EuropeanDatum32));
-			countrys.Add(new countryAndDatums("Sweden", Datum.RT90));
-			countrys.Add(new countryAndDatums("Switzerland", Datum.Swiss1903LV03));
-			countrys.Add(new countryAndDatums("United States", Datum.NAD27, Datum.NAD83, Datum.HPGN, Datum.WGS00,
-				Datum.WGS72));
+			countrys.Add(new countryAndDatums("International", Datum.WGS_84, Datum.OSGB_36));
+			countrys.Add(new countryAndDatums("Australia", Datum.GDA_94));
+			countrys.Add(new countryAndDatums("Austria", Datum.MGI));
+			countrys.Add(new countryAndDatums("Belgium", Datum.ED_50));
+			// ED_50 also appears under Belgium, France, Germany and Norway. A lookup stops at the
+			// first entry listing it, so it always resolves to Belgium.
+			countrys.Add(new countryAndDatums("Denmark", Datum.ED_50_DENMARK, Datum.ED_50));
+			countrys.Add(new countryAndDatums("Finland", Datum.FINLAND_HAYFORD));
+			countrys.Add(new countryAndDatums("France", Datum.ED_50, Datum.ETRS_89));
+			countrys.Add(new countryAndDatums("Germany", Datum.DHDN_RAUENBERG, Datum.ED_50));
+			countrys.Add(new countryAndDatums("Great Britain"));
+			countrys.Add(new countryAndDatums("Ireland", Datum.IRELAND_65));
+			countrys.Add(new countryAndDatums("Italy", Datum.ROME_40));
+			countrys.Add(new countryAndDatums("Luxembourg", Datum.LUREF));
+			countrys.Add(new countryAndDatums("New Zealand", Datum.NZGD_49, Datum.NZGD_2000));
+			countrys.Add(new countryAndDatums("The Netherlands", Datum.AMERSFOORT));
+			countrys.Add(new countryAndDatums("Norway", Datum.ED_50));
+			countrys.Add(new countryAndDatums("Sweden", Datum.RT_90));
+			countrys.Add(new countryAndDatums("Switzerland", Datum.CH_1903_PLUS));
+			countrys.Add(new countryAndDatums("United States", Datum.NAD_27_US_CONUS, Datum.NAD_83, Datum.WGS_72));
 
 			return (countryAndDatums[])countrys.ToArray(typeof(countryAndDatums));
 		}

@@ -81,31 +81,27 @@ namespace MapAligner
 			// Order matters: positions here are the indexes GetCountryIndex returns, and the
 			// returned array keeps this order. "International" must stay first because index 0 is
 			// also the not-found answer.
-			countrys.Add(new countryAndGrids("International",
-				Grid.WGS84, Grid.Mercator, Grid.UtmRT38, Grid.UtmWGS84));
-			countrys.Add(new countryAndGrids("Australia", Grid.Australia, Grid.AustraliaAMG66));
-			countrys.Add(new countryAndGrids("Austria", Grid.AustrianM, Grid.AustrianMGI, Grid.AustrianGK,
-				Grid.MGRS, Grid.WGS84));
-			countrys.Add(new countryAndGrids("Belgium", Grid.Lambert72));
-			countrys.Add(new countryAndGrids("Denmark", Grid.DenmarkZone1, Grid.DenmarkZone2, Grid.DenmarkZone3));
-			countrys.Add(new countryAndGrids("Finland", Grid.Zone1, Grid.Zone2, Grid.Zone3, Grid.Zone4, Grid.UtmRT38));
-			countrys.Add(new countryAndGrids("France", Grid.CC42, Grid.CC43, Grid.CC44, Grid.CC45, Grid.CC46,
-				Grid.RGF93));
-			countrys.Add(new countryAndGrids("Germany", Grid.Gauss_Kruger, Grid.UtmWGS84, Grid.UtmRT38));
-			countrys.Add(new countryAndGrids("Great Britain", Grid.OsGB36, Grid.UtmWGS84));
-			countrys.Add(new countryAndGrids("Ireland", Grid.Irish65));
-			countrys.Add(new countryAndGrids("Italy", Grid.Monte_Mario_Zone1, Grid.Monte_Mario_Zone2, Grid.UtmWGS84,
-				Grid.UtmRT38));
-			countrys.Add(new countryAndGrids("Luxembourg", Grid.Luxembourg));
-			countrys.Add(new countryAndGrids("New Zealand", Grid.NzMapGrid, Grid.NzTopMapGrid));
-			countrys.Add(new countryAndGrids("The Netherlands", Grid.RD, Grid.UtmWGS84, Grid.UtmRT38));
-			countrys.Add(new countryAndGrids("Norway", Grid.NorwayZone32, Grid.NorwayZone33, Grid.NorwayZone34,
-				Grid.NorwayZone35, Grid.NorwayZone36, Grid.NorwayZone37, Grid.NorwayZone38, Grid.NorwayZone39,
-				Grid.UtmWGS84, Grid.WGS84));
-			countrys.Add(new countryAndGrids("Sweden", Grid.RT90));
-			countrys.Add(new countryAndGrids("Switzerland", Grid.Swiss21903, Grid.Swiss21904));
-			countrys.Add(new countryAndGrids("United States", Grid.USNGNAD27, Grid.USNGNAD83, Grid.USNGWGS84,
-				Grid.MGRS, Grid.WGS84));
+			countrys.Add(new countryAndGrids("International", Grid.UTM_NORTH));
+			countrys.Add(new countryAndGrids("Australia", Grid.UTM_MGA_94));
+			countrys.Add(new countryAndGrids("Austria", Grid.AUSTRIAN_GRID_M28, Grid.AUSTRIAN_GRID_M31, Grid.AUSTRIAN_GRID_M34,
+				Grid.UTM_NORTH));
+			countrys.Add(new countryAndGrids("Belgium", Grid.BELGIUM_GRID));
+			countrys.Add(new countryAndGrids("Finland", Grid.FINNISH_GRID_ZONE_1, Grid.FINNISH_GRID_ZONE_2, Grid.FINNISH_GRID_ZONE_3,
+				Grid.FINNISH_GRID_ZONE_4));
+			countrys.Add(new countryAndGrids("France", Grid.FRENCH_GRID_RGF_93));
+			countrys.Add(new countryAndGrids("Germany", Grid.DHDN, Grid.UTM_NORTH));
+			countrys.Add(new countryAndGrids("Great Britain", Grid.BRITISH_GRID, Grid.UTM_NORTH));
+			countrys.Add(new countryAndGrids("Ireland", Grid.IRISH_GRID));
+			countrys.Add(new countryAndGrids("Italy", Grid.ITALIAN_GRID_ZONE_1, Grid.ITALIAN_GRID_ZONE_2, Grid.UTM_NORTH));
+			countrys.Add(new countryAndGrids("Luxembourg", Grid.LUXEMBOURG_GRID));
+			countrys.Add(new countryAndGrids("New Zealand", Grid.NZMG, Grid.NZTM));
+			countrys.Add(new countryAndGrids("The Netherlands", Grid.DUTCH_GRID, Grid.UTM_NORTH));
+			countrys.Add(new countryAndGrids("Norway", Grid.NORWEGIAN_GRID_ZONE_1, Grid.NORWEGIAN_GRID_ZONE_2, Grid.NORWEGIAN_GRID_ZONE_3,
+				Grid.NORWEGIAN_GRID_ZONE_4, Grid.NORWEGIAN_GRID_ZONE_5, Grid.NORWEGIAN_GRID_ZONE_6, Grid.NORWEGIAN_GRID_ZONE_7, Grid.NORWEGIAN_GRID_ZONE_8,
+				Grid.UTM_NORTH));
+			countrys.Add(new countryAndGrids("Sweden", Grid.SWEDISH_GRID));
+			countrys.Add(new countryAndGrids("Switzerland", Grid.SWISS_GRID, Grid.SWISS_GRID_LV95));
+			countrys.Add(new countryAndGrids("United States", Grid.UTM_NAD_27, Grid.UTM_NAD_83, Grid.UTM_NORTH));
 
 			// The array has the same order as the static list, so an index from GetCountryIndex
 			// can select the matching entry in it.
