@@ -32,7 +32,7 @@ namespace Tests
 			Directory.CreateDirectory(dir);
 			map = Path.Combine(dir, "map.bmp");
 			using (var bmp = new Bitmap(400, 300)) bmp.Save(map, System.Drawing.Imaging.ImageFormat.Bmp);
-			Registry.LocalMachine.CreateSubKey(@"Drivers\Active\MapAlignerTest").SetValue("Name", "COM14:");
+			Registry.LocalMachine.CreateSubKey(@"Drivers\Active\MapAlignerTest").SetValue("Name", "COM27:");
 			File.Delete(settingsFile);
 		}
 
@@ -52,10 +52,12 @@ namespace Tests
 		void Answering(Func<Form, string> answer, Action action)
 		{
 			var done = new HashSet<Form>();
+			Exception failed = null;
 			var timer = new Timer { Interval = 50 };
 			timer.Tick += (s, e) =>
 			{
 				foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.Visible && !done.Contains(f)).ToList())
+				try
 				{
 					done.Add(f);
 					var text = f.GetType().GetField("msgbox_text", Private);
@@ -69,10 +71,17 @@ namespace Tests
 					var buttons = f.Controls.OfType<Button>();
 					(buttons.FirstOrDefault(b => b.Text.Replace("&", "") == (button ?? "Cancel")) ?? buttons.First()).PerformClick();
 				}
+				catch (Exception x)
+				{
+					// A failed answer closes the dialog, so the program goes on, and fails the test.
+					failed = failed ?? x;
+					f.Close();
+				}
 			};
 			timer.Start();
 			try { action(); }
 			finally { timer.Dispose(); }
+			if (failed != null) throw failed;
 		}
 
 		static object Get(object o, string field) => o.GetType().GetField(field, Private).GetValue(o);
@@ -94,7 +103,7 @@ namespace Tests
 				if (f is SettingsForm s)
 				{
 					var ports = (ComboBox)Get(s, "_UIGpsPort");
-					ports.SelectedItem = ports.Items.OfType<GartaFen.Player.PortInfo>().Single(p => p.PortNumber == 14);
+					ports.SelectedItem = ports.Items.OfType<GartaFen.Player.PortInfo>().Single(p => p.PortNumber == 27);
 					ButtonOf(s, "_UIAdvancedButton").PerformClick();
 					var countries = (ComboBox)Get(s, "_UICountry");
 					countries.SelectedItem = countries.Items.OfType<countryAndGrids>().Single(c => c.Country == "Great Britain");
@@ -104,7 +113,7 @@ namespace Tests
 				return f.Text == "Open" ? map : f.Text == "Exit application?" ? "OK" : "Cancel";
 			});
 			Assert.True(first.IsDisposed);
-			Assert.Contains("<PortNumber>14</PortNumber>", File.ReadAllText(settingsFile));
+			Assert.Contains("<PortNumber>27</PortNumber>", File.ReadAllText(settingsFile));
 			Assert.Contains("No valid GpsTools licence key", shown.Single(m => m.StartsWith("Could not open COM port.")));
 
 			// The next start shows the kept port (a COM number, not the list's index) and grid;
@@ -120,7 +129,7 @@ namespace Tests
 				if (f.Text == "Could not open COM port.") return seen.Count == 1 ? "Retry" : "Cancel";
 				return f.Text == "Open" ? map : f.Text == "Exit application?" ? "OK" : "Cancel";
 			});
-			Assert.Equal(new[] { "14: Not named BRITISH_GRID", "14: Not named BRITISH_GRID" }, seen);
+			Assert.Equal(new[] { "27: Not named BRITISH_GRID", "27: Not named BRITISH_GRID" }, seen);
 		}
 
 		// A GGA fix at the map's pixel (x, y), moved by (dx, dy) metres.
