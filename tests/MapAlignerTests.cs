@@ -292,5 +292,35 @@ namespace Tests
 			form.GetType().GetField("_saved", Private).SetValue(form, true);
 			form.Close();
 		}
+
+		[Fact]
+		public void WaitingForGpsClosesWhenTheGpsSendsNmea()
+		{
+			var status = new gtComStatus();
+			var waiting = new WaitingForGps();
+			var timer = new Timer { Interval = 50 };
+			timer.Tick += (s, e) =>
+			{
+				waiting._theGPS_OnComStatus(new ComStatus(status));
+				status.SetValidNmea(true);
+			};
+			timer.Start();
+			Assert.Equal(DialogResult.OK, waiting.ShowDialog());
+			timer.Dispose();
+			Assert.StartsWith("No GPS data on this port yet.", waiting.Controls.OfType<Label>().Single().Text);
+		}
+
+		[Fact]
+		public void AMapControlSmallerThanItsScrollBarsStillShowsTheMap()
+		{
+			using (var bmp = new Bitmap(map))
+			using (var form = new MapAligner.MapAligner())
+			using (var mapControl = new MapControl(bmp, form))
+			{
+				mapControl.Size = new Size(5, 5);
+				mapControl.Size = new Size(240, 215);
+				Assert.Equal(new Size(220, 195), ((Bitmap)Get(mapControl, "_zoomedImage")).Size);
+			}
+		}
 	}
 }
