@@ -11,6 +11,7 @@ using EaselEditor;
 using EaselEditor.Forms;
 using EaselEditor.Utils;
 using GartaFen.Core;
+using GartaFen.Core.Hardware;
 using GartaFen.EditorLib;
 using ICSharpCode.SharpZipLib.Zip;
 using Xunit;
@@ -42,13 +43,19 @@ namespace Tests
 
 		public void Dispose()
 		{
-			Environment.SetEnvironmentVariable("RAPI_DEVICE", null);
+			foreach (string name in new[] { "RAPI_DEVICE", "XDG_CONFIG_HOME" })
+				Environment.SetEnvironmentVariable(name, null);
 		}
 
 		// The editor names its GUI thread, so each test runs on a thread of its own; the dialogs that
 		// come up are answered in turn on a timer.
 		void Run(Action test)
 		{
+			// The editor's manager sets the process's toolkit mode and main thread control: the
+			// other test classes' are put back afterwards, on their thread.
+			FieldInfo mode = typeof(MediascapeManager).GetField("_mode", BindingFlags.NonPublic | BindingFlags.Static);
+			object modeBefore = mode.GetValue(null);
+			Control mainBefore = MainThreadControl.Instance.Control;
 			Exception failure = null;
 			Thread thread = new Thread(() =>
 			{
@@ -70,11 +77,15 @@ namespace Tests
 				}
 				Answer<MessageBoxQuestion>(f => Button(f, "Don't Save"));
 				_form?.Close();
+				Unhook(_form == null ? null : typeof(EaselEditorForm).GetField("_undoSystem", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(_form));
 				timer.Dispose();
 			});
 			thread.SetApartmentState(ApartmentState.STA);
 			thread.Start();
 			thread.Join();
+			mode.SetValue(null, modeBefore);
+			if (mainBefore != null)
+				MainThreadControl.Instance.Control = mainBefore;
 			if (failure != null)
 				throw new Exception(failure.Message, failure);
 		}
@@ -97,16 +108,16 @@ namespace Tests
 			return file;
 		}
 
-		// One editor runs per program: the handlers that earlier editors left on the core's static
-		// events are taken off before another starts.
-		static void Unhook()
+		// One editor runs per program: the handlers that an editor (and its undo system) leaves on the
+		// core's static events are taken off when it is closed (and any earlier editor's before one starts).
+		static void Unhook(object undoSystem = null)
 		{
 			foreach (Type type in new[] { typeof(EaselEvents), typeof(MediascapeManager), typeof(GartaFen.Transactions.Transaction), typeof(GartaFen.Transactions.AddRemoveEdit) })
 				foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.NonPublic).Where(f => typeof(Delegate).IsAssignableFrom(f.FieldType)))
 				{
 					Delegate handlers = (Delegate)field.GetValue(null);
 					foreach (Delegate h in handlers?.GetInvocationList() ?? new Delegate[0])
-						if (h.Target != null && h.Target.GetType().Assembly == typeof(EaselEditorForm).Assembly)
+						if (h.Target != null && (h.Target == undoSystem || h.Target.GetType().Assembly == typeof(EaselEditorForm).Assembly))
 							handlers = Delegate.Remove(handlers, h);
 					field.SetValue(null, handlers);
 				}
