@@ -3,8 +3,11 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
+using EaselEditor.Forms;
 using GartaFen.Core;
 using GartaFen.EditorLib;
 using GartaFen.EditorLib.ActiveSync;
@@ -191,6 +194,71 @@ namespace EditorLibTests
 			Assert.Equal(icons.GetImageIndexFromFilename("folder.gif"), icons.GetImageIndexForType(typeof(IconFolder)));
 			Assert.Equal(icons.GetLargeImageIndexFromFilename("folder32.gif"), icons.GetLargeImageIndexForType(typeof(IconFolder)));
 			Assert.Equal(-1, icons.GetImageIndexForType(typeof(string)));
+		}
+
+		[Fact]
+		public void AMszPackageIsUnpackedByTheExtractorForm()
+		{
+			// A package as Save for Web zips it: the .msl and its content folder.
+			Write("walk/walk.msl", "<Mediascape />");
+			Write("walk/images/a.png", "a");
+			Write("walk/images/b.png", "b");
+			string msz = Path.Combine(_dir, "walk.msz");
+			new EaselEditor.Utils.FolderZipper().Zip(Path.Combine(_dir, "walk"), msz);
+			string library = Directory.CreateDirectory(Path.Combine(_dir, "library")).FullName;
+			Write("library/images/a.png", "old");
+
+			using (MszExtractorForm form = new MszExtractorForm(msz, library))
+				form.ShowDialog();
+			Assert.Equal("<Mediascape />", File.ReadAllText(Path.Combine(library, "walk.msl")));
+			Assert.Equal("a", File.ReadAllText(Path.Combine(library, "images", "a.png")));
+			Assert.Equal("b", File.ReadAllText(Path.Combine(library, "images", "b.png")));
+		}
+
+		[Fact]
+		public void ConvertingAnEslOrMbwMediascapeSaysItsFormatCantBeRead()
+		{
+			foreach (string format in new[] { "Easel 1.0 (.esl)", "Mobile Bristol (.mbw)" })
+			{
+				string file = Write("old" + format.Substring(format.Length - 5, 4), "old");
+				using (ScriptConverterForm form = new ScriptConverterForm { ScriptFile = file })
+				{
+					// The form converts when activated; Xvfb, with no window manager, activates no window.
+					form.Show();
+					typeof(Form).GetMethod("OnActivated", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { EventArgs.Empty });
+					TreeView output = form.Controls.Cast<Control>().SelectMany(c => c.Controls.Cast<Control>()).OfType<TreeView>().Single();
+					Assert.Contains(output.Nodes.Cast<TreeNode>(), n => n.Text.StartsWith("The " + format + " format is not described") && n.ForeColor == Color.Red);
+					Assert.Equal("The conversion was not completed properly", output.Nodes[output.Nodes.Count - 1].Text);
+					Assert.False(form.Success);
+					Assert.False(File.Exists(Path.ChangeExtension(file, ".msl")));
+				}
+			}
+		}
+
+		[Fact]
+		public void FindUsagesRowsSortByLineNumberAsNumbers()
+		{
+			MediascapeManager manager = new MediascapeManager(new Control(), ToolkitMode.Editor, new PaxScriptingEngine());
+			Mediascape scape = manager.CreateBlankScript(_dir);
+			GartaFen.Tools.Timer timer = new GartaFen.Tools.Timer();
+			GartaFen.Tools.Alarm alarm = new GartaFen.Tools.Alarm { Name = "ring" };
+			alarm.OnRing.Code = "x = 0;\nswap.Show();\n" + string.Concat(Enumerable.Repeat("x = 1;\n", 7)) + "swap.Hide();";
+			timer.Items.Add(alarm);
+			((BaseScriptCollection)scape.GetScriptObjectsOfType("GartaFen.Tools.Tools")[0]).Items.Add(timer);
+			using (FindUsagesForm find = new FindUsagesForm { SearchTerm = "swap" })
+			{
+				find.Show();
+				find.StartSearch();
+				ListView list = find.Controls.OfType<ListView>().Single();
+				Func<string> lines = () => string.Join(",", list.Items.Cast<ListViewItem>().Select(i => i.SubItems[2].Text));
+				// A click on the "Line #" header, then another.
+				MethodInfo columnClick = typeof(ListView).GetMethod("OnColumnClick", BindingFlags.NonPublic | BindingFlags.Instance);
+				columnClick.Invoke(list, new object[] { new ColumnClickEventArgs(2) });
+				Assert.Equal("2,10", lines());
+				columnClick.Invoke(list, new object[] { new ColumnClickEventArgs(2) });
+				Assert.Equal("10,2", lines());
+			}
+			manager.Unload();
 		}
 	}
 }
