@@ -71,7 +71,7 @@ namespace mscapelibrary
                     // main form's thread.
                     if (_mainForm.InvokeRequired)
                     {
-                        DialogResult result = (DialogResult)_mainForm.Invoke(new MessgeShowDelegate(MessageBox.Show), toolkitUpdateTitle, toolkitUpdateText, MessageBoxButtons.YesNo, MessageBoxIcon.Question);
+                        DialogResult result = (DialogResult)_mainForm.Invoke(new MessgeShowDelegate(MessageBox.Show), toolkitUpdateText, toolkitUpdateTitle, MessageBoxButtons.YesNo, MessageBoxIcon.Question);
                         if (result == DialogResult.Yes)
                         {
                             OpenDownloadPage(installer.DownloadPage.Url);
@@ -79,13 +79,13 @@ namespace mscapelibrary
                     }
                     else
                     {
-                        if (MessageBox.Show(toolkitUpdateTitle, toolkitUpdateText, MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
+                        if (MessageBox.Show(toolkitUpdateText, toolkitUpdateTitle, MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
                         {
                             OpenDownloadPage(installer.DownloadPage.Url);
                         }
                     }
                     // This notice is shown on the calling thread whatever the user answered above.
-                    MessageBox.Show(languageUpdateTitle, languageUpdateText);
+                    MessageBox.Show(languageUpdateText, languageUpdateTitle);
                 }
             }
         }

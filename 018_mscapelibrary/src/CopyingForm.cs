@@ -305,6 +305,7 @@ namespace mscapelibrary
 
                 // The form stays open so the listed errors can be read, and Close replaces Cancel.
                 case BaseScriptCopier.SyncResult.Fail:
+                case BaseScriptCopier.SyncResult.Abort:
                 case BaseScriptCopier.SyncResult.Cancelled:
                   _uiStatusText.Text = Strings.CopyErrors;
                   _uiProgress.Text = String.Empty;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using GartaFen.Core.Utils;
 using GartaFen.EditorLib.ActiveSync;
-using GartaFen.EditorLib.FileManagement.BaseScriptCopier;
+using static GartaFen.EditorLib.FileManagement.BaseScriptCopier;
 using OpenNETCF.Desktop.Communication;
 
 namespace mscapelibrary

@@ -131,7 +131,9 @@ namespace mscapelibrary
                         continue;
                     }
 
-                    ScriptHeader scriptHeader = GartaFen.Core.Mediascape.LoadScriptHeader( scriptPath );
+                    ScriptHeader scriptHeader = null;
+                    try { scriptHeader = GartaFen.Core.Mediascape.LoadScriptHeader( scriptPath ); }
+                    catch (Exception ex) { Tracer.Error("Can't read the header of " + scriptPath + ". " + ex.Message); }
                     
                     // Scripts whose header cannot be read are left out silently.
                     if (scriptHeader != null)

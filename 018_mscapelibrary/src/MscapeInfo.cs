@@ -3,11 +3,9 @@ using static GartaFen.Core.Mediascape;
 using GartaFen.Core.Utils;
 using GartaFen.EditorLib;
 using System.Windows.Forms;
-using GartaFen.EditorLib.Dialogs;
 using GartaFen.EditorLib.Win32;
 using GartaFen.EditorLib.FileManagement;
 using ICSharpCode.SharpZipLib.Zip;
-using GartaFen.Core.Compiler;
 
 namespace mscapelibrary
 {

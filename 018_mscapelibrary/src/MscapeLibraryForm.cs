@@ -19,6 +19,7 @@ using GartaFen.EditorLib.FileManagement;
 using GartaFen.EditorLib.UserControls;
 using GartaFen.EditorLib.Win32;
 using OpenNETCF.Desktop.Communication;
+using EaselEditor.Forms;
 
 namespace mscapelibrary
 {
@@ -556,11 +557,11 @@ namespace mscapelibrary
                                 this._uiDevicesPanel.DeviceFolderRemoved(item);
                                 LibraryRefreshed();
                                 match = false;
-                                // After a difference is reported, the fresh list becomes the
-                                // remembered one, so the next poll compares against it.
-                                temppaths = deviceList;
                             }
                         }
+                        // After a difference is reported, the fresh list becomes the remembered
+                        // one, so the next poll compares against it.
+                        temppaths = deviceList;
                     }
 
                     if (temppaths.Length < deviceList.Length)// to add the device path
@@ -583,9 +584,9 @@ namespace mscapelibrary
                             {
                                 this._uiDevicesPanel.DeviceFolderAdded(item);
                                 match = false;
-                                temppaths = deviceList;
                             }
                         }
+                        temppaths = deviceList;
                     }
                 }
             }
@@ -862,9 +863,9 @@ namespace mscapelibrary
                 // Show the path
                 try
                 {
-                    // Column 3 shows the file path and makes sense only for local libraries. If
+                    // Column 4 shows the file path and makes sense only for local libraries. If
                     // the table has fewer columns, the exception is ignored.
-                    this._uiLibraryTable.XPTable.ColumnModel.Columns[3].Visible = true;
+                    this._uiLibraryTable.XPTable.ColumnModel.Columns[4].Visible = true;
                 }
                 catch (Exception) { }
             }
@@ -876,7 +877,7 @@ namespace mscapelibrary
                 // Hide the path
                 try
                 {
-                    this._uiLibraryTable.XPTable.ColumnModel.Columns[3].Visible = false;
+                    this._uiLibraryTable.XPTable.ColumnModel.Columns[4].Visible = false;
                 }
                 catch (Exception) { }
             }
@@ -1160,8 +1161,19 @@ namespace mscapelibrary
 
             // The RAPI connection is passed only when the source files are on the device. For a
             // local source it is null.
-            ok = LibraryUtils.CreateFileCopyList(path, items,
-                (sourceLibraryType == User_Controls.LibraryTypes.RemoteFolder) ? this._rapi : null);
+            try
+            {
+                ok = LibraryUtils.CreateFileCopyList(path, items,
+                    (sourceLibraryType == User_Controls.LibraryTypes.RemoteFolder) ? this._rapi : null);
+            }
+            catch (Exception ex)
+            {
+                // No copier runs, so the lock taken for a device copy is released here.
+                if (System.Threading.Monitor.IsEntered(_rapiLock))
+                    System.Threading.Monitor.Exit(_rapiLock);
+                mscapelibrary.Forms.MessageBox.Show(ex.Message, Properties.Strings.CopyErrors);
+                return;
+            }
 
             BaseScriptCopier.ProjectFilesInfo projectFilesInfo = new BaseScriptCopier.ProjectFilesInfo(ok.ToArray(), path);
 
@@ -1206,10 +1218,10 @@ namespace mscapelibrary
                     {
                         string maker = Path.Combine(FileUtils.ProgramDirectory, "mscape maker.exe");
 
-                        // Both the executable path and the file path are quoted because they can
-                        // contain spaces, and "mscape maker.exe" always does.
+                        // The file path is quoted because it can contain spaces; the program's
+                        // path is given as it is.
                         string filepath = "\"" + this._selectedMscapeInfo.LocalPath.ToString() + "\"";
-                        Process.Start("\"" + maker + "\"", filepath);
+                        Process.Start(maker, filepath);
                     }
                 }
                 catch (Exception ex)
@@ -1228,7 +1240,7 @@ namespace mscapelibrary
                     string tester = Path.Combine(FileUtils.ProgramDirectory, "mscape tester.exe");
                     var file = string.Format("\"{0}\"", this._selectedMscapeInfo.LocalPath);
 
-                    Process.Start(string.Format("\"{0}\"", tester), file);
+                    Process.Start(tester, file);
                 }
                 catch (Exception ex)
                 {

@@ -209,8 +209,9 @@ namespace mscapelibrary
                         }
                     }
 
-                    ScriptHeaderLoader reader = new ScriptHeaderLoader();
-                    ScriptHeader scriptHeader = reader.LoadHeader(localMslPath);
+                    ScriptHeader scriptHeader = null;
+                    try { scriptHeader = LoadScriptHeader(localMslPath); }
+                    catch (Exception ex) { Tracer.Error("Can't read the header of " + localMslPath + ". " + ex.Message); }
                     // A null header shows a warning and the script is not reported, but the scan
                     // goes on.
                     if (scriptHeader == null)

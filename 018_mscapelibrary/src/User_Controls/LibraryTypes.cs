@@ -1,10 +1,7 @@
 using GartaFen.Core;
 using System.Windows.Forms;
 using GartaFen.EditorLib;
-using GartaFen.UI;
-using GartaFen.EditorLib.ExceptionReport;
 using mscapelibrary.Forms;
-using mscapelibrary.Dialogs;
 
 namespace mscapelibrary.User_Controls
 {
