@@ -302,7 +302,8 @@ namespace mscapelibrary
 	    /// <summary>
 	    /// While a fill is running, this only asks it to stop and queues the new fill; the running
 	    /// fill's finally block hands the queue to _actionList.Execute on the UI thread. When idle,
-	    /// the fill starts at once on a thread-pool thread.
+	    /// the fill starts at once on a thread-pool thread, counted as running from here so that a
+	    /// later fill can't overtake it.
 	    /// </summary>
 	    public void ReplaceMscapes(Dictionary<string, MscapeInfo> mscapes)
 	    {
@@ -313,6 +314,7 @@ namespace mscapelibrary
 	        }
 	        else
 	        {
+	            _running = true;
 	            ThreadPool.QueueUserWorkItem(Thread_RedrawLibrary, mscapes);
 	        }
 	    }
