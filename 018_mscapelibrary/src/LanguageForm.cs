@@ -11,7 +11,7 @@ namespace mscapelibrary
 {
     /// <summary>
     /// The language packs window: the language cabs to install on the device, or the packs that
-    /// can be downloaded, in a LanguageTable.
+    /// can be downloaded, in a LanguageTable. Once they are copied, the cabs are looked up again.
     /// </summary>
     public class LanguageForm : GradientForm
     {
@@ -24,7 +24,7 @@ namespace mscapelibrary
             _uiLanguageTable = new LanguageTable(rapi);
             _uiLanguageTable.AutoSize = false;
             _uiLanguageTable.Dock = DockStyle.Fill;
-            _uiLanguageTable.OnComplete += delegate { Close(); };
+            _uiLanguageTable.OnComplete += delegate { GetLanguageCabs(); Close(); };
             Controls.Add(_uiLanguageTable);
             ClientSize = new Size(260, 300);
             FormBorderStyle = FormBorderStyle.FixedDialog;

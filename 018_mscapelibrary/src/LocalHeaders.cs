@@ -131,9 +131,7 @@ namespace mscapelibrary
                         continue;
                     }
 
-                    ScriptHeader scriptHeader = null;
-                    try { scriptHeader = GartaFen.Core.Mediascape.LoadScriptHeader( scriptPath ); }
-                    catch (Exception ex) { Tracer.Error("Can't read the header of " + scriptPath + ". " + ex.Message); }
+                    ScriptHeader scriptHeader = GartaFen.Core.Mediascape.LoadScriptHeader( scriptPath );
                     
                     // Scripts whose header cannot be read are left out silently.
                     if (scriptHeader != null)

@@ -20,6 +20,7 @@ using GartaFen.EditorLib.UserControls;
 using GartaFen.EditorLib.Win32;
 using OpenNETCF.Desktop.Communication;
 using EaselEditor.Forms;
+using PlayerInstaller;
 
 namespace mscapelibrary
 {

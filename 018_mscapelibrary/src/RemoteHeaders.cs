@@ -209,9 +209,7 @@ namespace mscapelibrary
                         }
                     }
 
-                    ScriptHeader scriptHeader = null;
-                    try { scriptHeader = LoadScriptHeader(localMslPath); }
-                    catch (Exception ex) { Tracer.Error("Can't read the header of " + localMslPath + ". " + ex.Message); }
+                    ScriptHeader scriptHeader = LoadScriptHeader(localMslPath);
                     // A null header shows a warning and the script is not reported, but the scan
                     // goes on.
                     if (scriptHeader == null)
