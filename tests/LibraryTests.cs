@@ -64,6 +64,8 @@ namespace LibraryTests
 				typeof(MscapeLibraryForm).GetField("_isDeviceConnected", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(_form, false);
 				typeof(MscapeLibraryForm).GetField("_rapi", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(_form, null);
 				typeof(MscapeLibraryForm).GetField("RefreshLibrary", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+				// The first-time form shows its owner when it closes: it goes first.
+				Wait(() => !Application.OpenForms.OfType<FirstTimeForm>().Any());
 				_form.Close();
 				_form.Dispose();
 				_answer.Dispose();
@@ -102,7 +104,7 @@ namespace LibraryTests
 			_answer.Tick += Answer;
 			_answer.Start();
 			_form.Show();
-			Wait(() => Titles().Length == scapes);
+			Wait(() => Titles().Length == scapes && _seen.Contains("first time"));
 		}
 
 		/// <summary>Answers the program's dialogs as a user would, noting what they said.</summary>
@@ -117,7 +119,7 @@ namespace LibraryTests
 					_seen.Add(box.Title + "|" + box.MessageText);
 					box.DialogResult = box.YesNo && _answerYes ? DialogResult.Yes : DialogResult.No;
 				}
-				else if (f is FirstTimeForm)
+				else if (f is FirstTimeForm && f.Enabled)
 				{
 					_seen.Add("first time");
 					f.Close();
@@ -209,7 +211,7 @@ namespace LibraryTests
 		{
 			Directory.CreateDirectory(_drive);
 			Start(3);
-			Wait(() => Libraries().Contains(_drive) && Libraries().Contains(@"\Storage Card") && _seen.Contains("first time"));
+			Wait(() => Libraries().Contains(_drive) && Libraries().Contains(@"\Storage Card"));
 			Assert.Equal(new[] { "Museum", "Park", "Walk" }, Titles());
 			Assert.Equal(new[] { _library, _drive, @"\My Documents", @"\Storage Card" }, Libraries());
 		}
