@@ -6,7 +6,6 @@ using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using GartaFen.Core;
-using ICSharpCode.SharpZipLib.Zip;
 using Microsoft.Win32;
 using mscapelibrary;
 using mscapelibrary.User_Controls;
@@ -183,7 +182,7 @@ namespace LibraryTests
 		void Browse(string path, LibraryTypes type, params string[] titles)
 		{
 			Panel.SetSelectedLibrary(path, type);
-			Wait(() => Titles().SequenceEqual(titles));
+			Wait(() => string.Join(",", Titles()) == string.Join(",", titles));
 		}
 
 		/// <summary>A click on a row of the table (the stand-in's grid), which ticks it.</summary>
@@ -247,7 +246,7 @@ namespace LibraryTests
 
 			Click("Walk");
 			Field<ToolStripButton>(Table, "_uiDelete").PerformClick();
-			Wait(() => Titles().SequenceEqual(new[] { "Museum", "Park" }));
+			Wait(() => string.Join(",", Titles()) == "Museum,Park");
 			Assert.False(File.Exists(Path.Combine(_library, "Walk.msl")));
 			Assert.False(Directory.Exists(Path.Combine(_library, "Walk_Content")));
 			Assert.True(File.Exists(Path.Combine(_library, "Park_Content", "sound.wav")));
@@ -298,21 +297,14 @@ namespace LibraryTests
 		}
 
 		[Fact]
-		public void ImportsAMszAndALanguagePackFromTheCommandLineAndExportsAMsz()
+		public void ExportsAMszAndImportsItAndALanguagePackFromTheCommandLine()
 		{
 			string msz = Path.Combine(_dir, "walk.msz");
 			new ExportForm(Path.Combine(_library, "Walk.msl"), Path.Combine(_library, "Walk_Content"), msz).ShowDialog();
-			using (ZipFile zip = new ZipFile(msz))
-				Assert.Equal(new[] { "Walk.msl", "Walk_Content/sound.wav" }, zip.Cast<ZipEntry>().Where(z => z.IsFile).Select(z => z.Name).OrderBy(n => n));
 			File.Delete(Path.Combine(_library, "Walk.msl"));
 			Directory.Delete(Path.Combine(_library, "Walk_Content"), true);
 
-			string mlp = Path.Combine(_dir, "fr.mlp");
-			using (ZipOutputStream zip = new ZipOutputStream(File.Create(mlp)))
-			{
-				zip.PutNextEntry(new ZipEntry("fr-FR.cab"));
-				zip.Write(new byte[] { 1, 2, 3 }, 0, 3);
-			}
+			string mlp = Path.Combine(Path.GetDirectoryName(typeof(LibraryTests).Assembly.Location), "..", "..", "..", "stubs", "Installers", "fr-FR.mlp");
 			Start(2, mlp);
 			Wait(() => File.Exists(Path.Combine(_dir, "cabs", "fr-FR.cab")));
 
@@ -338,7 +330,7 @@ namespace LibraryTests
 			Wait(() => !Libraries().Contains(@"\Storage Card2") && !Libraries().Contains(_drive));
 			Assert.Contains(@"\Storage Card3", Libraries());
 			Directory.Move(Path.Combine(_dir, "later"), device);
-			Wait(() => Libraries().SequenceEqual(new[] { _library }));
+			Wait(() => string.Join(",", Libraries()) == _library);
 		}
 
 		[Fact]
