@@ -51,10 +51,10 @@ namespace Tests
 		// come up are answered in turn on a timer.
 		void Run(Action test)
 		{
-			// The editor's manager sets the process's toolkit mode and main thread control: the
-			// other test classes' are put back afterwards, on their thread.
-			FieldInfo mode = typeof(MediascapeManager).GetField("_mode", BindingFlags.NonPublic | BindingFlags.Static);
-			object modeBefore = mode.GetValue(null);
+			// The editor's manager sets the process's toolkit mode, audio manager and main thread
+			// control: the other test classes' are put back afterwards, on their thread.
+			FieldInfo[] shared = { typeof(MediascapeManager).GetField("_mode", BindingFlags.NonPublic | BindingFlags.Static), typeof(MediascapeManager).GetField("_audio", BindingFlags.NonPublic | BindingFlags.Static) };
+			object[] sharedBefore = shared.Select(f => f.GetValue(null)).ToArray();
 			Control mainBefore = MainThreadControl.Instance.Control;
 			Exception failure = null;
 			Thread thread = new Thread(() =>
@@ -77,13 +77,20 @@ namespace Tests
 				}
 				Answer<MessageBoxQuestion>(f => Button(f, "Don't Save"));
 				_form?.Close();
-				Unhook(_form == null ? null : typeof(EaselEditorForm).GetField("_undoSystem", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(_form));
+				Unhook(_form == null ? null : Field(_form, "_undoSystem"));
+				// Its manager's and audio manager's finalizers would close the audio engine that all share.
+				if (_form != null)
+				{
+					GC.SuppressFinalize(Field(_form, "_scriptManager"));
+					GC.SuppressFinalize(MediascapeManager.Audio);
+				}
 				timer.Dispose();
 			});
 			thread.SetApartmentState(ApartmentState.STA);
 			thread.Start();
 			thread.Join();
-			mode.SetValue(null, modeBefore);
+			for (int i = 0; i < shared.Length; i++)
+				shared[i].SetValue(null, sharedBefore[i]);
 			if (mainBefore != null)
 				MainThreadControl.Instance.Control = mainBefore;
 			if (failure != null)
@@ -107,6 +114,8 @@ namespace Tests
 				.Replace("<MediaTypes> </MediaTypes>", "<MediaTypes><Images ShrinkToFit=\"true\" StretchToFit=\"true\" MaintainAspectRatio=\"true\"><ImageObjects><ImageFolder Name=\"pics\"><ImageObjects>" + images + "</ImageObjects></ImageFolder></ImageObjects></Images></MediaTypes>"));
 			return file;
 		}
+
+		static object Field(EaselEditorForm form, string name) => typeof(EaselEditorForm).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
 
 		// One editor runs per program: the handlers that an editor (and its undo system) leaves on the
 		// core's static events are taken off when it is closed (and any earlier editor's before one starts).
