@@ -515,9 +515,10 @@ namespace EaselEditor
             {
                 _mslFileManagement.LoadTemplate(_configFiles.EditorSettings.DefaultTemplatePath);
             }
-            else
+            else if (!_mslFileManagement.LoadProject(_startupOptions.FileToLoad, false))
             {
-                _mslFileManagement.LoadProject(_startupOptions.FileToLoad, false);
+                // A file that can't be loaded leaves the editor with the template, as Open does.
+                _mslFileManagement.LoadTemplate(_configFiles.EditorSettings.DefaultTemplatePath);
             }
 
             Cursor.Current = Cursors.Default;
@@ -818,7 +819,7 @@ namespace EaselEditor
 		
 		private void Menu_ShowOutput(object sender, System.EventArgs e)
 		{
-            _menuItemShowOutput.Checked = !_menuItemShowOutput.Checked;
+            // The item checks itself on click (CheckOnClick).
             if (_menuItemShowOutput.Checked)
 			{
                 _uiSplitterEvents.Visible = true;
@@ -1791,7 +1792,6 @@ namespace EaselEditor
 			this._menuItemShowOutput.Size = new System.Drawing.Size(223, 22);
 			this._menuItemShowOutput.Text = "Show Output &Window";
 			this._menuItemShowOutput.ToolTipText = "TEST";
-			this._menuItemShowOutput.Visible = false;
 			this._menuItemShowOutput.Click += new System.EventHandler(this.Menu_ShowOutput);
 			// 
 			// _menuItemRun

@@ -205,9 +205,9 @@ namespace EaselEditor
 			foreach(string filename in filesRelative)
 			{
 				// Drops the first path segment, the content folder name: "Content\img\a.jpg"
-				// becomes "img\a.jpg". With no separator, IndexOf gives -1, so the index is 0 and
-				// the whole name is kept.
-				separatorIndex = filename.IndexOf(Path.DirectorySeparatorChar) + 1;
+				// becomes "img\a.jpg". With no content folder (a new mediascape) the names have no
+				// such segment and are kept whole.
+				separatorIndex = string.IsNullOrEmpty(sourceContentFolderName) ? 0 : filename.IndexOf(Path.DirectorySeparatorChar) + 1;
 				nameWithoutContentFolder = filename.Substring(separatorIndex);
 				sourceAbsoluteFile = Path.Combine(sourceContentFull, nameWithoutContentFolder);
 				destAbsoluteFile = Path.Combine(destContentFull, nameWithoutContentFolder);

@@ -72,7 +72,7 @@ namespace EaselEditor.Code {
 							// Call helper on map
 							originLatLongCoord = convGridToLatLongMI.Invoke(
 								possibleMap,
-								new Object[] { new Coordinate(gridX, gridY) }
+								new Object[] { gridX, gridY }
 							) as Coordinate;
 
 							if (originLatLongCoord != null)

@@ -127,14 +127,13 @@ namespace EaselEditor.Code
 				ti.TemplateDescription = sh.Description;
 			}
 
-			// An empty author alone is taken to mean no usable header, and all three fields get
-			// placeholders, overwriting any title or description.
+			// Each empty field gets its placeholder.
 			if(ti.TemplateAuthor=="")
-			{
 				ti.TemplateAuthor = "<no author specified>";
+			if(ti.TemplateName=="")
 				ti.TemplateName = "<no title specifed>";
+			if(ti.TemplateDescription=="")
 				ti.TemplateDescription = "<no description specified>";
-			}
 		}
 
 		/// <summary>
@@ -160,7 +159,7 @@ namespace EaselEditor.Code
 				}
 				catch(Exception exc)
 				{
-					Tracer.Error("Opening Template File failed", "There was a problem copying the template file to the temporary directory. Message: "+exc.Message);
+					Tracer.Error("Opening Template File failed. There was a problem copying the template file to the temporary directory. Message: {0}", exc.Message);
 					return false;
 				}
 				

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 using GartaFen.Attributes.Type;
+using GartaFen.Core;
 using GartaFen.Core.Interfaces;
 using GartaFen.Core.Utils;
 using GartaFen.Editor;
@@ -44,7 +45,16 @@ namespace EaselEditor.Editor
 			IScriptCollection collection = ob as IScriptCollection;
 			if (collection != null && collection.ItemType != null)
 			{
-				foreach (Type type in TypeUtils.GetTypesOfClass(collection.ItemType, true))
+				List<Type> types = new List<Type>(collection.ItemType.IsInterface
+					? TypeUtils.GetTypesWithInterface(collection.ItemType, false, true)
+					: TypeUtils.GetTypesOfClass(collection.ItemType, true));
+				// A folder-holding collection adds its kind of folder too.
+				Type groupType = ob is IGroupCollection ? ((IGroupCollection)ob).GroupType : ob is Folder ? ((Folder)ob).GroupType : null;
+				if (groupType != null && !types.Contains(groupType))
+				{
+					types.Insert(0, groupType);
+				}
+				foreach (Type type in types)
 				{
 					Type t = type;
 					ImportFileAttribute import = TypeUtils.GetAttributeFromClass(t, typeof(ImportFileAttribute), true) as ImportFileAttribute;

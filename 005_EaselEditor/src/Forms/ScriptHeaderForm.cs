@@ -310,7 +310,7 @@ namespace EaselEditor.Forms
         _uiCategoryAnchored.Enabled = false;
         return;
       }
-      int index = _uiStartPoint.Items.IndexOf(startPointName);
+      int index = _uiStartPoint.FindStringExact(startPointName);
       if (index != -1)
       {
         _uiStartPoint.SelectedIndex = index;

@@ -1,0 +1,400 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using EaselEditor;
+using EaselEditor.Forms;
+using GartaFen.Core;
+using GartaFen.Core.Interfaces;
+using GartaFen.EditorLib;
+using GartaFen.EditorLib.UserControls;
+using Microsoft.Win32;
+using Xunit;
+
+namespace EditorTests
+{
+	/// <summary>The editor's file jobs through its own form, menus and dialogs, as EaselEditor.exe starts it.</summary>
+	public class EditorTests : IDisposable
+	{
+		const string Toolkit = @"SOFTWARE\MScape\Toolkit";
+		readonly string _dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "editor" + Guid.NewGuid().ToString("N"))).FullName;
+		readonly Queue<Func<Form, bool>> _answers = new Queue<Func<Form, bool>>();
+		readonly List<string> _messages = new List<string>();
+		EaselEditorForm _form;
+
+		public EditorTests()
+		{
+			// The state goes to this test's folder, the library too.
+			Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", _dir);
+			SetLibrary();
+		}
+
+		void SetLibrary()
+		{
+			using (RegistryKey toolkit = Registry.LocalMachine.CreateSubKey(Toolkit))
+				toolkit.SetValue("LibraryFolder", Directory.CreateDirectory(Path.Combine(_dir, "library")).FullName);
+		}
+
+		public void Dispose()
+		{
+			using (RegistryKey toolkit = Registry.LocalMachine.CreateSubKey(Toolkit))
+				toolkit.DeleteValue("LibraryFolder", false);
+		}
+
+		// Each test runs on a thread of its own, as the editor names its GUI thread once. The dialogs
+		// that come up are answered in turn, and the editor's own messages are kept.
+		// The editor's one message box (MessageBoxEx)
+		static readonly FieldInfo MessageBox = typeof(MessageBoxEx).GetField("_messageBox", BindingFlags.NonPublic | BindingFlags.Static);
+
+		// The editor's handlers of the library's static events are taken off again afterwards, as
+		// one editor runs in a process.
+		void Run(Action test)
+		{
+			var statics = new[] { typeof(MediascapeManager).Assembly, typeof(EaselEditorForm).Assembly }.SelectMany(a => a.GetTypes())
+				.SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+				.Where(f => typeof(Delegate).IsAssignableFrom(f.FieldType) && !f.IsLiteral && !f.IsInitOnly && !f.DeclaringType.ContainsGenericParameters)
+				.ToDictionary(f => f, f => f.GetValue(null));
+			Exception failure = null;
+			System.Threading.Thread thread = new System.Threading.Thread(() =>
+			{
+				Timer timer = new Timer { Interval = 100 };
+				timer.Tick += delegate
+				{
+					Collect();
+					foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f != _form && f.Visible).ToList())
+					{
+						if (_answers.Count > 0 && _answers.Peek()(f))
+							_answers.Dequeue();
+					}
+				};
+				timer.Start();
+				try
+				{
+					test();
+				}
+				catch (Exception e)
+				{
+					failure = e;
+				}
+				if (_form != null && !_form.IsDisposed)
+				{
+					Answer<MessageBoxQuestion>("Don't Save");
+					_form.Close();
+				}
+				timer.Dispose();
+				_answers.Clear();
+				// The shared message box belongs to this thread's windows: the next test makes its own.
+				((Form)MessageBox.GetValue(null))?.Dispose();
+				MessageBox.SetValue(null, null);
+			});
+			thread.SetApartmentState(System.Threading.ApartmentState.STA);
+			thread.Start();
+			thread.Join();
+			foreach (var field in statics)
+				field.Key.SetValue(null, field.Value);
+			typeof(EaselEditor.Editor.TransactionListener).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+			if (failure != null)
+				throw new Exception(failure.Message, failure);
+		}
+
+		// The template beside the program (the test's folder: the test host is the program here).
+		static readonly string Template = Path.Combine(Path.GetDirectoryName(typeof(EditorTests).Assembly.Location), "templates", "New Script", "New Script.msl");
+
+		EaselEditorForm Start(string file = "", string mapService = "")
+		{
+			string settings = Path.Combine(_dir, "settings.xml");
+			File.WriteAllText(settings, "<EditorSettings><DefaultTemplatePathRelative>" + Template + "</DefaultTemplatePathRelative><TemplateDirectoryRelative>"
+				+ Path.GetDirectoryName(Path.GetDirectoryName(Template)) + "</TemplateDirectoryRelative><MapServiceURL>" + mapService + "</MapServiceURL></EditorSettings>");
+			_form = new EaselEditorForm(new EaselEditorForm.StartupOptions { FileToLoad = file, SettingsFile = settings });
+			_form.Show();
+			Application.DoEvents();
+			return _form;
+		}
+
+		void Click(params string[] path)
+		{
+			ToolStripItemCollection items = _form.MainMenuStrip.Items;
+			ToolStripMenuItem item = null;
+			foreach (string text in path)
+			{
+				item = items.OfType<ToolStripMenuItem>().First(i => i.Text.Replace("&", "") == text);
+				items = item.DropDownItems;
+			}
+			item.PerformClick();
+			Application.DoEvents();
+		}
+
+		void Collect()
+		{
+			MessageBoxExInt box = (MessageBoxExInt)MessageBox.GetValue(null);
+			if (box != null && box.Visible && !_messages.Contains(box.Title + ": " + box.Text))
+				_messages.Add(box.Title + ": " + box.Text);
+		}
+
+		// Lets the windows work until the condition holds, 3 s at most.
+		void Wait(Func<bool> until)
+		{
+			for (int i = 0; i < 30 && !until(); i++)
+			{
+				System.Threading.Thread.Sleep(100);
+				Application.DoEvents();
+				Collect();
+			}
+		}
+
+		bool Press(Keys keys)
+		{
+			Message m = new Message();
+			object[] args = { m, keys };
+			return (bool)typeof(EaselEditorForm).GetMethod("ProcessCmdKey", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(_form, args);
+		}
+
+		// The next dialog of type T is closed with the button of that text.
+		void Answer<T>(string button) where T : Form
+		{
+			_answers.Enqueue(f =>
+			{
+				if (!(f is T)) return false;
+				Descendants(f).OfType<Button>().First(b => b.Text == button).PerformClick();
+				return true;
+			});
+		}
+
+		// The next file dialog is given this file, then (on a later tick, once Mono's file view has
+		// caught up with the name) its Open or Save button.
+		void AnswerFile(string path)
+		{
+			_answers.Enqueue(f =>
+			{
+				if (!f.GetType().FullName.Contains("DialogForm")) return false;
+				f.Controls.OfType<ComboBox>().Single(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = path;
+				return true;
+			});
+			_answers.Enqueue(f =>
+			{
+				if (!f.GetType().FullName.Contains("DialogForm")) return false;
+				f.Controls.OfType<Button>().First(b => b.Text == "Save" || b.Text == "Open").PerformClick();
+				return true;
+			});
+		}
+
+		// The next description dialog gets this title and OK.
+		void AnswerDescription(string title)
+		{
+			_answers.Enqueue(f =>
+			{
+				ScriptHeaderForm header = f as ScriptHeaderForm;
+				if (header == null) return false;
+				header.Title = title;
+				((Button)header.AcceptButton).PerformClick();
+				return true;
+			});
+		}
+
+		static IEnumerable<Control> Descendants(Control c)
+		{
+			foreach (Control child in c.Controls)
+			{
+				yield return child;
+				foreach (Control d in Descendants(child))
+					yield return d;
+			}
+		}
+
+		// Runs the item of the script tree's context menu for the object.
+		void ContextMenu(IScriptObject ob, string text)
+		{
+			ScriptTreeView tree = Descendants(_form).OfType<ScriptTreeView>().Single();
+			var items = (List<ToolStripItem>)typeof(ScriptTreeView).GetMethod("MakeContextMenuItems", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(tree, new object[] { ob });
+			ToolStripItem item = items.FirstOrDefault(i => i.Text == text);
+			if (item == null) throw new Exception(ob.Name + ": " + string.Join("|", items.Select(i => i.Text)));
+			item.PerformClick();
+			Application.DoEvents();
+		}
+
+		static IScriptCollection ImageFolder()
+		{
+			IScriptCollection images = (IScriptCollection)((IScriptCollection)MediascapeManager.Mediascape.GetScriptObject("Media")).Items[0];
+			return (IScriptCollection)images.Items[0];
+		}
+
+		// A mediascape saved by the editor: an image folder holding two images, and a state variable.
+		string MakeMediascape(string name)
+		{
+			Start();
+			IScriptCollection media = (IScriptCollection)MediascapeManager.Mediascape.GetScriptObject("Media");
+			ContextMenu(media, "Add Images");
+			ContextMenu((IScriptObject)media.Items[0], "Add Image Folder");
+			IScriptCollection folder = (IScriptCollection)((IScriptCollection)media.Items[0]).Items[0];
+			string images = Directory.CreateDirectory(Path.Combine(_dir, "pictures")).FullName;
+			foreach (string image in new[] { "red", "blue" })
+				using (Bitmap b = new Bitmap(8, 8))
+					b.Save(Path.Combine(images, image + ".png"));
+			AnswerFile("\"" + Path.Combine(images, "red.png") + "\" \"" + Path.Combine(images, "blue.png") + "\"");
+			ContextMenu(folder, "Import Image Files...");
+			ContextMenu(MediascapeManager.Mediascape.GetScriptObject("State"), "Add Number");
+			string file = Path.Combine(_dir, name + ".msl");
+			AnswerDescription(name);
+			AnswerFile(file);
+			Click("File", "Save As..");
+			return file;
+		}
+
+		[Fact]
+		public void StartsWithTheTemplateOrTheFileAndSettingsGiven()
+		{
+			Run(() =>
+			{
+				Start();
+				Assert.True(MediascapeManager.ScriptIsTemplate);
+				Assert.StartsWith("New Script - mscape maker", _form.Text);
+				Assert.Equal(File.ReadAllText(Template), File.ReadAllText(MediascapeManager.ScriptFilename));
+			});
+			Run(() =>
+			{
+				string file = Path.Combine(_dir, "walk.msl");
+				File.Copy(Template, file);
+				Start(file, "http://maps.test/");
+				Assert.Equal(file, MediascapeManager.ScriptFilename);
+				Assert.False(MediascapeManager.ScriptIsTemplate);
+				Assert.StartsWith("walk - mscape maker", _form.Text);
+				Assert.Equal("http://maps.test/", EaselEditorForm.ConfigFiles.EditorSettings.MapServiceURL);
+				Assert.Empty(_messages);
+			});
+		}
+
+		[Fact]
+		public void SaveAsCopiesTheContentSaveWritesAndSaveToLibrary() => Run(() =>
+		{
+			string file = MakeMediascape("Harbour Walk");
+			Assert.Equal(file, MediascapeManager.ScriptFilename);
+			Assert.Equal("Harbour Walk_Content", MediascapeManager.Header.ContentFolder);
+			string folder = ImageFolder().Name;
+			Assert.Equal(new[] { "blue.png", "red.png" }, Directory.GetFiles(Path.Combine(_dir, "Harbour Walk_Content", folder)).Select(Path.GetFileName).OrderBy(n => n));
+			Assert.Contains("<Title>Harbour Walk</Title>", File.ReadAllText(file));
+			Assert.StartsWith("Harbour Walk - mscape maker", _form.Text);
+
+			ContextMenu(MediascapeManager.Mediascape.GetScriptObject("State"), "Add Text");
+			Click("File", "Save");
+			Assert.Contains("Text01", File.ReadAllText(file));
+			Assert.DoesNotContain("*", _form.Text);
+
+			string inLibrary = Path.Combine(_dir, "library", "Harbour.msl");
+			SetLibrary();
+			AnswerDescription("Harbour");
+			AnswerFile(inLibrary);
+			Click("File", "Save to Library");
+			Assert.Equal(inLibrary, MediascapeManager.ScriptFilename);
+			Assert.Equal(2, Directory.GetFiles(Path.Combine(_dir, "library", "Harbour_Content", folder)).Length);
+			Assert.Empty(_messages);
+		});
+
+		[Fact]
+		public void NewStartsFromTheTemplate() => Run(() =>
+		{
+			string file = Path.Combine(_dir, "walk.msl");
+			File.Copy(Template, file);
+			Start(file);
+			Assert.True(Press(Keys.N | Keys.Control));
+			Assert.True(MediascapeManager.ScriptIsTemplate);
+			Assert.NotEqual(file, MediascapeManager.ScriptFilename);
+			Assert.Equal("", MediascapeManager.Header.Title);
+		});
+
+		[Fact]
+		public void OpensFromDiskTheLibraryAndRecentFiles()
+		{
+			string file = null;
+			Run(() => file = MakeMediascape("Park"));
+			Run(() =>
+			{
+				// A second start opens the saved file from the command line.
+				Start(file);
+				Assert.Equal(file, MediascapeManager.ScriptFilename);
+				Assert.Equal(2, ImageFolder().Items.Count);
+
+				Click("File", "New");
+				ToolStripMenuItem recent = (ToolStripMenuItem)((ToolStripMenuItem)_form.MainMenuStrip.Items[0]).DropDownItems.Cast<ToolStripItem>().First(i => i.Text == "Recent Mediascapes...");
+				recent.ShowDropDown();
+				recent.DropDownItems.Cast<ToolStripItem>().First(i => i.Text == "Park").PerformClick();
+				recent.HideDropDown();
+				Assert.Equal(file, MediascapeManager.ScriptFilename);
+
+				Click("File", "New");
+				AnswerFile(file);
+				Click("File", "Open");
+				Assert.Equal(file, MediascapeManager.ScriptFilename);
+
+				// The library dialog starts in the library folder: the name alone finds the file there.
+				string inLibrary = Path.Combine(_dir, "library", "Park.msl");
+				File.Copy(file, inLibrary);
+				SetLibrary();
+				AnswerFile("Park.msl");
+				Click("File", "Open From Library");
+				Assert.Equal(inLibrary, MediascapeManager.ScriptFilename);
+				Assert.Empty(_messages);
+			});
+		}
+
+		[Fact]
+		public void DescriptionUndoRedoOutputAboutAndHelp() => Run(() =>
+		{
+			Start();
+			AnswerDescription("Castle");
+			Click("Tools", "Edit Mediascape Description");
+			Assert.Equal("Castle", MediascapeManager.Header.Title);
+			Assert.True(_form.Text.EndsWith("*"), _form.Text);
+
+			IScriptCollection state = (IScriptCollection)MediascapeManager.Mediascape.GetScriptObject("State");
+			ContextMenu(state, "Add Number");
+			Assert.Single(state.Items);
+			Click("Edit", "Undo");
+			Assert.Empty(state.Items);
+			Assert.True(Press(Keys.Z | Keys.Shift | Keys.Control), "redo key");
+			Assert.Single(state.Items);
+
+			Click("Tools", "Show Output Window");
+			OutputWindow output = Descendants(_form).OfType<OutputWindow>().Single();
+			Assert.True(output.Visible, "output");
+			output.UpdateTraces();
+			Assert.Contains(output.Lines, l => l.Contains("Loaded template script"));
+
+			_answers.Enqueue(f => { if (!(f is AboutBox)) return false; Assert.StartsWith("mscape maker", ((AboutBox)f).CopyrightText); f.Close(); return true; });
+			Click("Help", "About");
+			Assert.Empty(_answers);
+			Click("Help", "Local Help");
+			Wait(() => _messages.Count > 0);
+			Assert.Contains(_messages, m => m.StartsWith("Help Missing: Cannot find help file"));
+		});
+
+		[Fact]
+		public void ClosingAsksWhenModifiedAndSavesTheState() => Run(() =>
+		{
+			Start();
+			ContextMenu(MediascapeManager.Mediascape.GetScriptObject("State"), "Add Number");
+			Answer<MessageBoxQuestion>("Cancel");
+			_form.Close();
+			Assert.False(_form.IsDisposed);
+			Answer<MessageBoxQuestion>("Don't Save");
+			_form.Close();
+			Assert.True(_form.IsDisposed);
+			Assert.Empty(_answers);
+			Assert.Contains("<ScriptViewWidth>", File.ReadAllText(Path.Combine(ConfigFiles.WritableDirectory, "EditorState.xml")));
+			Assert.StartsWith(_dir, ConfigFiles.WritableDirectory);
+		});
+
+		[Fact]
+		public void AFileThatIsNotAMediascapeGivesTheEditorsError() => Run(() =>
+		{
+			string file = Path.Combine(_dir, "notes.msl");
+			File.WriteAllText(file, "shopping: bread, milk");
+			Start(file);
+			Wait(() => _messages.Count > 0);
+			Assert.Contains(_messages, m => m.StartsWith("Script Loading Error"));
+			Assert.True(MediascapeManager.ScriptIsTemplate);
+		});
+	}
+}
