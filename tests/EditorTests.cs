@@ -49,14 +49,16 @@ namespace EditorTests
 		// The editor's one message box (MessageBoxEx)
 		static readonly FieldInfo MessageBox = typeof(MessageBoxEx).GetField("_messageBox", BindingFlags.NonPublic | BindingFlags.Static);
 
-		// The editor's handlers of the library's static events are taken off again afterwards, as
-		// one editor runs in a process.
+		// The editor's handlers of the library's static events, and the mediascape manager's mode,
+		// are put back afterwards, as one editor runs in a process.
 		void Run(Action test)
 		{
 			var statics = new[] { typeof(MediascapeManager).Assembly, typeof(EaselEditorForm).Assembly }.SelectMany(a => a.GetTypes())
 				.SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
-				.Where(f => typeof(Delegate).IsAssignableFrom(f.FieldType) && !f.IsLiteral && !f.IsInitOnly && !f.DeclaringType.ContainsGenericParameters)
+				.Where(f => (typeof(Delegate).IsAssignableFrom(f.FieldType) || f.DeclaringType == typeof(MediascapeManager) && f.Name == "_mode") && !f.IsLiteral && !f.IsInitOnly && !f.DeclaringType.ContainsGenericParameters)
 				.ToDictionary(f => f, f => f.GetValue(null));
+			// The editor's undo system is the one that does the edits.
+			typeof(GartaFen.Transactions.Transaction).GetField("SendTransactionEvent", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 			Exception failure = null;
 			System.Threading.Thread thread = new System.Threading.Thread(() =>
 			{
@@ -86,6 +88,9 @@ namespace EditorTests
 				}
 				timer.Dispose();
 				_answers.Clear();
+				// Its finalizer would dispose the audio of the mediascape manager that comes next.
+				if (_form != null)
+					GC.SuppressFinalize(typeof(EaselEditorForm).GetField("_scriptManager", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(_form));
 				// The shared message box belongs to this thread's windows: the next test makes its own.
 				((Form)MessageBox.GetValue(null))?.Dispose();
 				MessageBox.SetValue(null, null);
