@@ -49,16 +49,17 @@ namespace EditorTests
 		// The editor's one message box (MessageBoxEx)
 		static readonly FieldInfo MessageBox = typeof(MessageBoxEx).GetField("_messageBox", BindingFlags.NonPublic | BindingFlags.Static);
 
-		// The editor's handlers of the library's static events, and the mediascape manager's mode,
-		// are put back afterwards, as one editor runs in a process.
+		// The editor's handlers of the library's static events, the mediascape manager's state and
+		// main thread control are put back afterwards, as one editor runs in a process.
 		void Run(Action test)
 		{
 			var statics = new[] { typeof(MediascapeManager).Assembly, typeof(EaselEditorForm).Assembly }.SelectMany(a => a.GetTypes())
 				.SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
-				.Where(f => (typeof(Delegate).IsAssignableFrom(f.FieldType) || f.DeclaringType == typeof(MediascapeManager) && f.Name == "_mode") && !f.IsLiteral && !f.IsInitOnly && !f.DeclaringType.ContainsGenericParameters)
+				.Where(f => (typeof(Delegate).IsAssignableFrom(f.FieldType) || f.DeclaringType == typeof(MediascapeManager)) && !f.IsLiteral && !f.IsInitOnly && !f.DeclaringType.ContainsGenericParameters)
 				.ToDictionary(f => f, f => f.GetValue(null));
 			// The editor's undo system is the one that does the edits.
 			typeof(GartaFen.Transactions.Transaction).GetField("SendTransactionEvent", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+			Control mainThread = GartaFen.Core.Hardware.MainThreadControl.Instance.Control;
 			Exception failure = null;
 			System.Threading.Thread thread = new System.Threading.Thread(() =>
 			{
@@ -100,6 +101,7 @@ namespace EditorTests
 			thread.Join();
 			foreach (var field in statics)
 				field.Key.SetValue(null, field.Value);
+			GartaFen.Core.Hardware.MainThreadControl.Instance.Control = mainThread;
 			typeof(EaselEditor.Editor.TransactionListener).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 			if (failure != null)
 				throw new Exception(failure.Message, failure);
