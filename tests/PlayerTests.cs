@@ -24,7 +24,7 @@ namespace PlayerTests
 	/// taken off the static events before the next starts. Its program folder is the test host's,
 	/// so the skin engine is handed the skin assembly that the build puts beside the tests.
 	/// </summary>
-	public class PlayerTests : IDisposable
+	public partial class PlayerTests : IDisposable
 	{
 		const BindingFlags Any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
 		readonly string _docs = Directory.CreateDirectory(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "playertest" + Guid.NewGuid().ToString("N"))).FullName;

@@ -57,6 +57,7 @@ namespace mScapePlayer
 		public event EventHandler onOKButton;
 		public event EventHandler onHelpButton;
 		public event EventHandler onOkButton;
+		public event EventHandler onCustomButton;
 
 		public BottomBar()
 		{
@@ -435,11 +436,15 @@ namespace mScapePlayer
 			} 
 			else if( _rightButtonRect.Contains(point) )
 			{
-				// Help fires on any release over the right slot, with no matching press. The
-				// custom button raises no event here.
+				// Help (or the custom button) fires on any release over the right slot, with no
+				// matching press.
 				if( (onHelpButton != null) && (_helpEnabled) )
 				{
 					onHelpButton(this,EventArgs.Empty);
+				}
+				else if( (onCustomButton != null) && (_customEnabled) )
+				{
+					onCustomButton(this,EventArgs.Empty);
 				}
 			}
 

@@ -206,6 +206,7 @@ namespace mScapePlayer
             // The language is applied before popping the state, so the screen beneath redraws in
             // the new language.
             _langScreen_onOkButton(this, EventArgs.Empty);
+            EaselEvents.LanguageChanged();
             ThePlayer.PopLastState();
         }
         public void SoftOnePressed()

@@ -94,6 +94,7 @@ namespace mScapePlayer
                 _bottomBar.onDownButton += _bottomBar_onDownButton;
                 _bottomBar.onUpButton += _bottomBar_onUpButton;
                 _bottomBar.onOkButton += _bottomBar_onOkButton;
+                _bottomBar.onCustomButton += _bottomBar_onCustomButton;
                 Controls.Add(_bottomBar);
             }
             if (_middlePanel == null)
@@ -397,6 +398,17 @@ namespace mScapePlayer
             if (currentBaseInfoScreen is LanguageSettingsInfoScreen)
             {
                 _langScreen._langScreen_onOkButton(this, e);
+            }
+        }
+
+        /// <summary>
+        /// The custom button (Play, Retry) does what the second soft key does on the open screen.
+        /// </summary>
+        private void _bottomBar_onCustomButton(Object sender, EventArgs e)
+        {
+            if (currentBaseInfoScreen != null)
+            {
+                currentBaseInfoScreen.InfoScreen_KeyDown(sender, new KeyEventArgs(Keys.F2));
             }
         }
 

@@ -125,12 +125,9 @@ namespace GartaFen.Player
                 bool browsable = false;
                 foreach(object attr in prop.GetCustomAttributes(false))
                 {
-                    // The scan stops at the first CategoryAttribute, so a Browsable(false) that
-                    // comes after it is never seen and the property stays listed.
                     if (attr is CategoryAttribute)
                     {
                         category = (attr as CategoryAttribute).Category;
-                        break;
                     }
                     else if (attr is BrowsableAttribute)
                     {
@@ -359,12 +356,11 @@ namespace GartaFen.Player
                             {
                                 name        = sob.Name;
                             }
-                            // The value is applied right away; the PropertyEdit only records the
-                            // change for the transaction.
+                            // The PropertyEdit reads the old value before the new one is applied.
+                            PropertyEdit propertyEdit               = new PropertyEdit(sob, prop._propertyInfo.Name, newValue);
                             prop._propertyInfo.SetValue(_selectedObject, newValue, null);
                             Tracer.Information("Changed " + name + "." + prop._propertyInfo.Name 
                                 + " to " + newValue);  
-                            PropertyEdit propertyEdit               = new PropertyEdit(sob, prop._propertyInfo.Name, newValue);
                             parent.AddEdit(propertyEdit);
                         }
                     }

@@ -1,0 +1,99 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.InteropServices;
+using System.Windows.Forms;
+using GartaFen.Core;
+using GartaFen.Device;
+using Microsoft.Win32;
+using Microsoft.WindowsCE.Forms;
+using mScapePlayer;
+using Xunit;
+using Player = mScapePlayer.mScapePlayer;
+using State = mScapePlayer.mScapePlayer.PlayerStateEnum;
+
+namespace PlayerTests
+{
+	public partial class PlayerTests
+	{
+		/// <summary>
+		/// The player's device jobs (issue 26), started and driven as PlayerTests does: its
+		/// settings menu entries tapped, its screens' own handlers called as their controls do.
+		/// </summary>
+		public class PlayerDeviceTests : IDisposable
+		{
+			readonly PlayerTests _p = new PlayerTests();
+
+			public void Dispose()
+			{
+				_p.Dispose();
+			}
+
+			object Field(object o, string name)
+			{
+				return o.GetType().GetField(name, Any).GetValue(o);
+			}
+
+			void Call(object o, string name, params object[] args)
+			{
+				o.GetType().GetMethod(name, Any).Invoke(o, args);
+			}
+
+			/// <summary>Starts the sample without GPS, runs it and opens the settings menu.</summary>
+			Player Menu(string sample)
+			{
+				Player player = Start(sample == null ? "" : _p.Sample(sample));
+				ContinueWithoutGps(player);
+				if (sample != null)
+				{
+					Assert.True(PumpUntil(() => player.CurrentState == State.Running));
+					Key(player, Keys.F1);
+				}
+				return player;
+			}
+
+			[Fact]
+			public void DeviceSettingsSetTheVolumeAndKioskOptionsHoldAtTheNextStart()
+			{
+				Player player = Menu("Lamp");
+				Tap(player, "Device Settings");
+				DeviceSettingsInfoScreen screen = All<DeviceSettingsInfoScreen>(player).Single();
+				((SliderControl)Field(screen, "VolumeContr")).SliderValue = 40;
+				screen.VolumeContr_SliderValChange(null, EventArgs.Empty);
+				Assert.Equal(40, CoreDll.Volume);
+				((CheckBoxControl)Field(screen, "ChkPower")).Checked = false;
+				screen.Power_CheckValChange(null, EventArgs.Empty);
+				Call(screen, "KioskClicked", null, EventArgs.Empty);
+				((CheckBoxControl)Field(screen, "ChkHideMineuIcon")).Checked = true;
+				_p._answers.Enqueue("Yes");
+				screen.BackPressed();
+				Assert.Equal(State.Running, player.CurrentState);
+				Assert.True(player.LockAllButtons);
+				player.Close();
+				SettingsAndConfigEngine saved = new SettingsAndConfigEngine();
+				Assert.True(saved.SavedKioskSettings.HideMenuIcon && saved.LockAllButtons && !saved.PreventSuspend);
+			}
+
+			[Fact]
+			public void ButtonHelpListsTheButtonsTheMediascapeRegisters()
+			{
+				Player player = Menu("Lamp");
+				Assert.Contains("Switch the lamp", Entries(player).Single(e => e.Title == "Button Help").Description);
+				Tap(player, "Button Help");
+				Assert.Single(All<ButtonsInfoScreen>(player));
+			}
+
+			[Fact]
+			public void GpsScreenShowsTheStateAndReconnectStaysBehindTheLicence()
+			{
+				Player player = Menu("Lamp");
+				Tap(player, "GPS");
+				GpsInfoScreen screen = All<GpsInfoScreen>(player).Single();
+				screen.InfoScreen_KeyDown(null, new KeyEventArgs(Keys.F2));
+				Assert.True(PumpUntil(() => _p._messages.Count > 0));
+				Assert.Equal("Could not reconnect to the GPS.", _p._messages.Single());
+			}
+		}
+	}
+}
