@@ -25,6 +25,9 @@ namespace PlayerTests
 		{
 			readonly PlayerTests _p = new PlayerTests();
 
+			[DllImport("libc")]
+			static extern int kill(int pid, int signal);
+
 			public void Dispose()
 			{
 				_p.Dispose();
@@ -93,6 +96,78 @@ namespace PlayerTests
 				screen.InfoScreen_KeyDown(null, new KeyEventArgs(Keys.F2));
 				Assert.True(PumpUntil(() => _p._messages.Count > 0));
 				Assert.Equal("Could not reconnect to the GPS.", _p._messages.Single());
+			}
+			[Fact]
+			public void DesignerToolsOpenTheDebugScreenWithTheMediascapesObjects()
+			{
+				string lamp = _p.Sample("Lamp");
+				File.WriteAllText(lamp, File.ReadAllText(lamp).Replace("<AllowDebugging>false", "<AllowDebugging>true"));
+				Player player = Start(lamp);
+				ContinueWithoutGps(player);
+				Assert.True(PumpUntil(() => player.CurrentState == State.Running));
+				Key(player, Keys.F1);
+				Tap(player, "Designer Tools");
+				Assert.True(player.DebugEnabled);
+				Key(player, Keys.Escape);
+				GUIForm gui = All<GUIForm>(player).Single();
+				Call(gui, "_debugButton_MouseUp", null, new MouseEventArgs(MouseButtons.Left, 1, 1, 1, 0));
+				Assert.Equal(State.InDebugScreen, player.CurrentState);
+				GartaFen.Player.DebugView view = All<GartaFen.Player.DebugView>(player).Single();
+				Assert.True(view.Visible);
+				Assert.NotEmpty(view.UiTree.Nodes);
+			}
+
+			[Fact]
+			public void MinimiseLeavesFullScreen()
+			{
+				Player player = Menu("Lamp");
+				Tap(player, "Minimise");
+				Assert.Equal(FormWindowState.Normal, player.WindowState);
+			}
+
+			[Fact]
+			public void ResumeReconnectsTheGpsAndSaysWhenItCannot()
+			{
+				Player player = Menu("Lamp");
+				player.GpsCore.Port = 1;
+				kill(System.Diagnostics.Process.GetCurrentProcess().Id, 10);
+				Assert.True(PumpUntil(() => _p._messages.Count > 0));
+				Assert.Equal("Unable to reconnect to GPS", _p._messages.First());
+			}
+
+			[Fact]
+			public void FirmwareCheckOffersTheUpdateOnAnOldReceiverAndStartsTheUpdater()
+			{
+				string firmware = Directory.CreateDirectory(Path.Combine(Application.StartupPath, "Firmware")).FullName;
+				File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "FWUpdate.exe"), Path.Combine(firmware, "FWUpdate.exe"));
+				Registry.LocalMachine.CreateSubKey(@"Drivers\BuiltIn\Serial").SetValue("FirmwareVersion", "GSW3.2.1");
+				Environment.SetEnvironmentVariable("IPAQ_MODEL", "HP iPAQ rx5700");
+				try
+				{
+					_p._answers.Enqueue("Yes");
+					Start("");
+					Assert.Equal("GPS does not support pedestrian mode.\r\nDo you want to add it?", _p._messages.First());
+					Assert.NotNull(Registry.LocalMachine.OpenSubKey(@"Software\FWUpdate").GetValue("Started"));
+					Assert.False(Directory.Exists(firmware));
+				}
+				finally
+				{
+					Environment.SetEnvironmentVariable("IPAQ_MODEL", null);
+					Registry.LocalMachine.DeleteSubKeyTree(@"Drivers\BuiltIn\Serial", false);
+					Registry.LocalMachine.DeleteSubKeyTree(@"Software\FWUpdate", false);
+				}
+			}
+
+			[Fact]
+			public void LandscapeMediascapeTurnsTheScreen()
+			{
+				string lamp = _p.Sample("Lamp");
+				File.WriteAllText(lamp, File.ReadAllText(lamp).Replace("<ScreenOrientation>Any", "<ScreenOrientation>Landscape"));
+				SystemSettings.ScreenOrientation = ScreenOrientation.Angle0;
+				Player player = Start(lamp);
+				ContinueWithoutGps(player);
+				Assert.True(PumpUntil(() => player.CurrentState == State.Running));
+				Assert.Equal(ScreenOrientation.Angle90, SystemSettings.ScreenOrientation);
 			}
 		}
 	}

@@ -1080,11 +1080,11 @@ namespace mScapePlayer
 						}
 						else
 						if (this.IsTouchScreen &&
-							(SystemSettings.ScreenOrientation == ScreenOrientation.Angle0 ||
-							 SystemSettings.ScreenOrientation == ScreenOrientation.Angle180))
+							(SystemSettings.ScreenOrientation == ScreenOrientation.Angle270 ||
+							 SystemSettings.ScreenOrientation == ScreenOrientation.Angle90))
 						{
-							SystemSettings.ScreenOrientation = ScreenOrientation.Angle90;
-							_currentScreenOrientation = ScreenOrientation.Angle90;
+							SystemSettings.ScreenOrientation = ScreenOrientation.Angle0;
+							_currentScreenOrientation = ScreenOrientation.Angle0;
 						}
 					}
 					break;
@@ -1105,11 +1105,11 @@ namespace mScapePlayer
 						}
 						else
 						if (this.IsTouchScreen &&
-							(SystemSettings.ScreenOrientation == ScreenOrientation.Angle270 ||
-							SystemSettings.ScreenOrientation == ScreenOrientation.Angle90))
+							(SystemSettings.ScreenOrientation == ScreenOrientation.Angle0 ||
+							SystemSettings.ScreenOrientation == ScreenOrientation.Angle180))
 						{
-							SystemSettings.ScreenOrientation = ScreenOrientation.Angle0;
-							_currentScreenOrientation = ScreenOrientation.Angle0;
+							SystemSettings.ScreenOrientation = ScreenOrientation.Angle90;
+							_currentScreenOrientation = ScreenOrientation.Angle90;
 						}
 					}
 					break;

@@ -1,6 +1,7 @@
 /* Stand-in for coredll.dll of Windows CE, the calls GartaFen's core makes: events (create,
-   set/reset/pulse, wait for one or several), power notification message queues (the PC never
-   posts a power message, so a queue is never signalled), LocalAlloc, and hotkeys (registered
+   set/reset/pulse, wait for one or several), power notification message queues (the PC posts
+   no power message: a SIGUSR1 to the process stands for the device coming back on, and each
+   queue then gets the suspend transition it would read on waking), LocalAlloc, and hotkeys (registered
    per window and id; a key the device's buttons send through keybd_event reaches the window
    that registered it as WM_HOTKEY), and the player's calls (shell windows, platform type, key
    state, wave volume) below. Built into libcoredll.so. */
@@ -10,6 +11,8 @@
 #include <pthread.h>
 #include <time.h>
 #include <errno.h>
+#include <signal.h>
+#include <unistd.h>
 
 #define WAIT_OBJECT_0 0
 #define WAIT_TIMEOUT 0x102
@@ -20,7 +23,7 @@
 #define LMEM_ZEROINIT 0x40
 
 typedef struct object {
-	int manual, signaled;
+	int manual, signaled, pending;
 	unsigned long pulses;
 	char *name;
 	struct object *next;
@@ -98,21 +101,75 @@ unsigned int WaitForSingleObject(object *handle, int ms)
 	return WaitForMultipleObjects(1, &handle, 0, ms);
 }
 
+#define POWER_STATE_SUSPEND 0x00200000
+static object *queues; /* unnamed, so linked through next */
+static int wake[2] = { -1, -1 };
+
 void *CreateMsgQueue(const char *name, void *options)
 {
-	return create(NULL, 0, 0);
+	object *o = create(NULL, 0, 0);
+	pthread_mutex_lock(&lock);
+	o->next = queues;
+	queues = o;
+	pthread_mutex_unlock(&lock);
+	return o;
 }
 
-/* Power notifications are asked for on the queue; none ever arrive on this system. */
+static void on_resume(int signal)
+{
+	char c = 0;
+	if (write(wake[1], &c, 1) < 0) {}
+}
+
+/* Turns each SIGUSR1 (written to a pipe by the handler) into a message on every queue. */
+static void *resumes(void *unused)
+{
+	char c;
+	object *o;
+	while (read(wake[0], &c, 1) == 1) {
+		pthread_mutex_lock(&lock);
+		for (o = queues; o; o = o->next) {
+			o->pending++;
+			o->signaled = 1;
+		}
+		pthread_cond_broadcast(&changed);
+		pthread_mutex_unlock(&lock);
+	}
+	return NULL;
+}
+
 void *RequestPowerNotifications(void *queue, unsigned int flags)
 {
+	pthread_t thread;
+	struct sigaction action;
+	pthread_mutex_lock(&lock);
+	if (wake[0] < 0 && pipe(wake) == 0) {
+		pthread_create(&thread, NULL, resumes, NULL);
+		memset(&action, 0, sizeof action);
+		action.sa_handler = on_resume;
+		action.sa_flags = SA_RESTART;
+		sigaction(SIGUSR1, &action, NULL);
+	}
+	pthread_mutex_unlock(&lock);
 	return queue;
 }
 
+/* A POWER_BROADCAST: the transition (PBT_TRANSITION), the state's flags, no name. */
 int ReadMsgQueue(object *queue, void *buffer, unsigned int size, unsigned int *read, int timeout, unsigned int *flags)
 {
+	uint32_t message[3] = { 1, POWER_STATE_SUSPEND, 0 };
+	int ok = 0;
 	if (read) *read = 0;
-	return 0;
+	pthread_mutex_lock(&lock);
+	if (queue && queue->pending > 0 && size >= sizeof message) {
+		queue->pending--;
+		queue->signaled = queue->pending > 0;
+		memcpy(buffer, message, sizeof message);
+		if (read) *read = sizeof message;
+		ok = 1;
+	}
+	pthread_mutex_unlock(&lock);
+	return ok;
 }
 
 void *LocalAlloc(int flags, int size)
