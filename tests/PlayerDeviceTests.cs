@@ -31,6 +31,11 @@ namespace PlayerTests
 			public void Dispose()
 			{
 				_p.Dispose();
+				typeof(SettingsManager).GetField("_settingsAndConf", Any).SetValue(null, null);
+				// The hardware buttons' message window posts to the thread that made it: the next test's makes its own.
+				FieldInfo capture = typeof(HardwareButtons).GetField("_hbuttons", Any);
+				((IDisposable)capture.GetValue(null))?.Dispose();
+				capture.SetValue(null, null);
 			}
 
 			object Field(object o, string name)
@@ -59,7 +64,7 @@ namespace PlayerTests
 			[Fact]
 			public void DeviceSettingsSetTheVolumeAndKioskOptionsHoldAtTheNextStart()
 			{
-				Player player = Menu("Lamp");
+				Player player = Menu("Walk");
 				Tap(player, "Device Settings");
 				DeviceSettingsInfoScreen screen = All<DeviceSettingsInfoScreen>(player).Single();
 				((SliderControl)Field(screen, "VolumeContr")).SliderValue = 40;
@@ -74,8 +79,10 @@ namespace PlayerTests
 				Assert.Equal(State.Running, player.CurrentState);
 				Assert.True(player.LockAllButtons);
 				player.Close();
-				SettingsAndConfigEngine saved = new SettingsAndConfigEngine();
-				Assert.True(saved.SavedKioskSettings.HideMenuIcon && saved.LockAllButtons && !saved.PreventSuspend);
+				typeof(SettingsManager).GetField("_settingsAndConf", Any).SetValue(null, null);
+				Player next = Start("");
+				Assert.Equal(new[] { true, true, false }, new[] { next.KioskMode.HideMenuIcon, next.LockAllButtons, next.PreventSuspend });
+				next.Close();
 			}
 
 			[Fact]
@@ -90,7 +97,7 @@ namespace PlayerTests
 			[Fact]
 			public void GpsScreenShowsTheStateAndReconnectStaysBehindTheLicence()
 			{
-				Player player = Menu("Lamp");
+				Player player = Menu("Walk");
 				Tap(player, "GPS");
 				GpsInfoScreen screen = All<GpsInfoScreen>(player).Single();
 				screen.InfoScreen_KeyDown(null, new KeyEventArgs(Keys.F2));
@@ -120,7 +127,7 @@ namespace PlayerTests
 			[Fact]
 			public void MinimiseLeavesFullScreen()
 			{
-				Player player = Menu("Lamp");
+				Player player = Menu("Walk");
 				Tap(player, "Minimise");
 				Assert.Equal(FormWindowState.Normal, player.WindowState);
 			}
@@ -128,7 +135,7 @@ namespace PlayerTests
 			[Fact]
 			public void ResumeReconnectsTheGpsAndSaysWhenItCannot()
 			{
-				Player player = Menu("Lamp");
+				Player player = Menu("Walk");
 				player.GpsCore.Port = 1;
 				kill(System.Diagnostics.Process.GetCurrentProcess().Id, 10);
 				Assert.True(PumpUntil(() => _p._messages.Count > 0));

@@ -259,6 +259,8 @@ namespace GartaFen.Device
 
         private void Unregister()
         {
+            PlayerObjectAccess.ButtonPressedEvent -= PlayerObjectAccess_ButtonPressedEvent;
+            PlayerObjectAccess.UnregisterButtons();
         }
 
         private void Timer_Tick(object sender, EventArgs e)

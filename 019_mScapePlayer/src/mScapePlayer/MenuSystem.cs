@@ -467,7 +467,9 @@ namespace mScapePlayer
         {
             _middlePanel.ClearMenus();
 
-            foreach (DictionaryEntry de in _headers)
+            // A copy: a scan's result can be added while the entries are made (Mono runs a
+            // pending Invoke when a control is made).
+            foreach (DictionaryEntry de in (Hashtable)_headers.Clone())
             {
                 _middlePanel.AddMenuBarInfo(new MenuBarInfoLoadmScape((String)de.Key, (GartaFen.Core.Mediascape.ScriptHeader)de.Value));
             }
