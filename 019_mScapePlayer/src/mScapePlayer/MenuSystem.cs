@@ -94,6 +94,7 @@ namespace mScapePlayer
                 _bottomBar.onDownButton += _bottomBar_onDownButton;
                 _bottomBar.onUpButton += _bottomBar_onUpButton;
                 _bottomBar.onOkButton += _bottomBar_onOkButton;
+                _bottomBar.onCustomButton += _bottomBar_onCustomButton;
                 Controls.Add(_bottomBar);
             }
             if (_middlePanel == null)
@@ -400,6 +401,17 @@ namespace mScapePlayer
             }
         }
 
+        /// <summary>
+        /// The custom button (Play, Retry) does what the second soft key does on the open screen.
+        /// </summary>
+        private void _bottomBar_onCustomButton(Object sender, EventArgs e)
+        {
+            if (currentBaseInfoScreen != null)
+            {
+                currentBaseInfoScreen.InfoScreen_KeyDown(sender, new KeyEventArgs(Keys.F2));
+            }
+        }
+
         #region Select Mediascape Screen Section
 
         /// <summary>
@@ -455,7 +467,9 @@ namespace mScapePlayer
         {
             _middlePanel.ClearMenus();
 
-            foreach (DictionaryEntry de in _headers)
+            // A copy: a scan's result can be added while the entries are made (Mono runs a
+            // pending Invoke when a control is made).
+            foreach (DictionaryEntry de in (Hashtable)_headers.Clone())
             {
                 _middlePanel.AddMenuBarInfo(new MenuBarInfoLoadmScape((String)de.Key, (GartaFen.Core.Mediascape.ScriptHeader)de.Value));
             }
