@@ -91,7 +91,10 @@ namespace EditorTests
 				_answers.Clear();
 				// Its finalizer would dispose the audio of the mediascape manager that comes next.
 				if (_form != null)
+				{
 					GC.SuppressFinalize(typeof(EaselEditorForm).GetField("_scriptManager", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(_form));
+					GC.SuppressFinalize(GartaFen.Core.MediascapeManager.Audio);
+				}
 				// The shared message box belongs to this thread's windows: the next test makes its own.
 				((Form)MessageBox.GetValue(null))?.Dispose();
 				MessageBox.SetValue(null, null);

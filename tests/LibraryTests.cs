@@ -85,7 +85,12 @@ namespace LibraryTests
 		/// <summary>A mediascape as the editor saves it: its content in the folder "name_Content".</summary>
 		static void Save(string folder, string name)
 		{
+			// The manager's mode and audio are the whole process's: they are put back for the other test classes.
+			FieldInfo[] shared = { typeof(MediascapeManager).GetField("_mode", BindingFlags.NonPublic | BindingFlags.Static), typeof(MediascapeManager).GetField("_audio", BindingFlags.NonPublic | BindingFlags.Static) };
+			object[] before = Array.ConvertAll(shared, f => f.GetValue(null));
 			var manager = new MediascapeManager(new Control(), ToolkitMode.Editor, new PaxScriptingEngine());
+			GC.SuppressFinalize(manager);
+			GC.SuppressFinalize(MediascapeManager.Audio);
 			Mediascape scape = manager.CreateBlankScript(folder);
 			scape.Header.Title = name;
 			scape.Header.Description = "About " + name;
@@ -93,6 +98,8 @@ namespace LibraryTests
 			Directory.CreateDirectory(Path.Combine(folder, scape.Header.ContentFolder));
 			File.WriteAllBytes(Path.Combine(folder, scape.Header.ContentFolder, "sound.wav"), new byte[2000]);
 			scape.Save(Path.Combine(folder, name + ".msl"));
+			for (int i = 0; i < shared.Length; i++)
+				shared[i].SetValue(null, before[i]);
 		}
 
 		void Start(int scapes, params string[] args)
