@@ -1,10 +1,12 @@
 using System;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using GartaFen.Core;
+using GartaFen.Core.Interfaces;
 using GartaFen.Device;
 using Microsoft.Win32;
 using Microsoft.WindowsCE.Forms;
@@ -162,6 +164,89 @@ namespace PlayerTests
 					Environment.SetEnvironmentVariable("IPAQ_MODEL", null);
 					Registry.LocalMachine.DeleteSubKeyTree(@"Drivers\BuiltIn\Serial", false);
 					Registry.LocalMachine.DeleteSubKeyTree(@"Software\FWUpdate", false);
+				}
+			}
+
+			[Fact]
+			public void ChosenLanguageShowsThePlayersTextFromItsCultureFolder()
+			{
+				// A culture folder as a language pack installs it: the player's strings in a satellite assembly. The player
+				// lists the folders of its program folder (the test host's); Mono looks for the satellite beside its assembly.
+				string folder = Directory.CreateDirectory(Path.Combine(Application.StartupPath, "fi")).FullName;
+				string satelliteFolder = Directory.CreateDirectory(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "fi")).FullName;
+				string strings = Path.Combine(_p._docs, "mScapePlayer.regions.region.fi.resources");
+				using (System.Resources.ResourceWriter writer = new System.Resources.ResourceWriter(strings))
+					writer.AddResource("About Player", "Tietoja");
+				System.CodeDom.Compiler.CompilerParameters satellite = new System.CodeDom.Compiler.CompilerParameters { OutputAssembly = Path.Combine(satelliteFolder, "mScapePlayer.resources.dll") };
+				satellite.EmbeddedResources.Add(strings);
+				Assert.False(new Microsoft.CSharp.CSharpCodeProvider().CompileAssemblyFromSource(satellite, "[assembly: System.Reflection.AssemblyCulture(\"fi\")]").Errors.HasErrors);
+				File.Copy(satellite.OutputAssembly, Path.Combine(folder, "mScapePlayer.resources.dll"));
+				FieldInfo[] language = typeof(LanguageEngine).GetFields(BindingFlags.Static | BindingFlags.NonPublic);
+				object[] before = language.Select(f => f.GetValue(null)).ToArray();
+				try
+				{
+					Player player = Menu("Walk");
+					Tap(player, "Language Settings");
+					LanguageSettingsInfoScreen screen = All<LanguageSettingsInfoScreen>(player).Single();
+					screen.SelectedIndex = screen.ItemList.IndexOf("fi");
+					BottomBar bar = All<BottomBar>(player).Single(b => b.Visible);
+					Rectangle ok = (Rectangle)Field(bar, "_OKButtonRect");
+					typeof(Control).GetMethod("OnMouseDown", Any).Invoke(bar, new object[] { new MouseEventArgs(MouseButtons.Left, 1, ok.X + 1, ok.Y + 1, 0) });
+					Assert.Equal(State.SettingsMenu, player.CurrentState);
+					Assert.Contains(Entries(player), e => e.Title == "Tietoja");
+					Assert.Equal("fi", player.settingsAndConf.DefaultCulture);
+				}
+				finally
+				{
+					for (int i = 0; i < language.Length; i++)
+						language[i].SetValue(null, before[i]);
+					Directory.Delete(folder, true);
+					Directory.Delete(satelliteFolder, true);
+				}
+			}
+
+			[Fact]
+			public void SensorSetupSetsTheStoredPortOfAnExtensionsSensorWhichTheNextLoadConnects()
+			{
+				// An extension module beside the player with a sensor on a serial port, and a mediascape that holds one.
+				string extensions = Directory.CreateDirectory(Path.Combine(Application.StartupPath, "Extensions")).FullName;
+				System.CodeDom.Compiler.CompilerParameters module = new System.CodeDom.Compiler.CompilerParameters(new[] { typeof(IComPort).Assembly.Location, "System.Xml.dll" }, Path.Combine(extensions, "Compass.dll"));
+				Assert.False(new Microsoft.CSharp.CSharpCodeProvider().CompileAssemblyFromSource(module, "using System.Xml.Serialization; public class Compass : GartaFen.Core.RenamableScriptObject, GartaFen.Core.Interfaces.ISensor, GartaFen.Core.Interfaces.IComPort { [XmlIgnore] public int Port { get; set; } [XmlIgnore] public bool Connected { get; set; } public void Connect() { Connected = true; } public void Disconnect() { Connected = false; } public void Dispose() { } }").Errors.HasErrors);
+				string walk = _p.Sample("Walk");
+				File.WriteAllText(walk, File.ReadAllText(walk).Replace("<SensorObjects> </SensorObjects>", "<SensorObjects><Compass Name=\"compass\" /></SensorObjects>"));
+				FieldInfo[] loaded = new[] { typeof(SystemLoader).GetField("_assemblies", Any), typeof(GartaFen.Core.XmlSerializer).GetField("_assemblies", Any), typeof(GartaFen.Core.XmlSerializer).GetField("_loadedTypes", Any) };
+				object[] before = loaded.Select(f => ((System.Collections.ArrayList)f.GetValue(null)).Clone()).ToArray();
+				try
+				{
+					Player player = Start(walk);
+					ContinueWithoutGps(player);
+					Assert.True(PumpUntil(() => player.CurrentState == State.Running));
+					IComPort compass = (IComPort)MediascapeManager.Mediascape.GetScriptObject("compass");
+					Assert.False(compass.Connected);
+					Key(player, Keys.F1);
+					Tap(player, "Sensor setup");
+					Tap(player, "Compass");
+					PortChooserControl chooser = player.Controls.OfType<PortChooserControl>().Single();
+					for (int i = 0; i < 20 && chooser.SelectedPort != 1; i++)
+						chooser.SoftDownPressed();
+					chooser.SoftOnePressed();
+					Assert.Equal(new[] { 1, 1 }, new[] { compass.Port, player.settingsAndConf.getStoredPort("Compass") });
+					Assert.True(compass.Connected);
+					Assert.Equal("Currently assigned to COM1", Entries(player).Single(e => e.Title == "Compass").Description);
+					// The next load of the mediascape connects its sensor at the stored port.
+					Key(player, Keys.Escape);
+					Tap(player, "Load mediascape");
+					Tap(player, "Walk", walk);
+					All<mediascapeDescInfoScreen>(player).Single().InfoScreen_KeyDown(null, new KeyEventArgs(Keys.Enter));
+					Assert.True(PumpUntil(() => player.CurrentState == State.Running && MediascapeManager.Mediascape.GetScriptObject("compass") != compass));
+					compass = (IComPort)MediascapeManager.Mediascape.GetScriptObject("compass");
+					Assert.True(compass.Connected && compass.Port == 1);
+				}
+				finally
+				{
+					for (int i = 0; i < loaded.Length; i++)
+						loaded[i].SetValue(null, before[i]);
+					Directory.Delete(extensions, true);
 				}
 			}
 

@@ -124,7 +124,7 @@ namespace mScapePlayer
                 foreach (FileInfo file in directory.GetFiles("*.resources.dll"))
                 {
                     // adding the folder name (culture)
-                    al.Add(directory.ToString());
+                    al.Add(directory.Name);
                 }
             }
 
