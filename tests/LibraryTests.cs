@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -311,13 +312,79 @@ namespace LibraryTests
 			File.Delete(Path.Combine(_library, "Walk.msl"));
 			Directory.Delete(Path.Combine(_library, "Walk_Content"), true);
 
+			Directory.CreateDirectory(Path.Combine(_device, ".registry", "HKEY_LOCAL_MACHINE", "Software", "Apps", "mscape-2.2.2"));
+			Directory.CreateDirectory(Path.Combine(_device, "Windows"));
+			File.WriteAllText(Path.Combine(_device, "Windows", "wceload.exe"), "");
 			string mlp = Path.Combine(Path.GetDirectoryName(typeof(LibraryTests).Assembly.Location), "..", "..", "..", "stubs", "Installers", "fr-FR.mlp");
 			Start(2, mlp);
-			Wait(() => File.Exists(Path.Combine(_dir, "cabs", "fr-FR.cab")));
+			Wait(() => _seen.Contains("Install Language Pack: fr-FR"));
+			Assert.True(File.Exists(Path.Combine(_dir, "cabs", "fr-FR.cab")));
 
 			_form.ProcessParameters(_form, new[] { msz });
 			Wait(() => Titles().Length == 3);
 			Assert.True(File.Exists(Path.Combine(_library, "Walk_Content", "sound.wav")));
+		}
+
+		[Fact]
+		public void EditsTestsAndCreatesNewThroughTheEditorAndTheTester()
+		{
+			// The form starts the programs beside it, here the test host's folder: there, scripts
+			// noting the name they were started by and the arguments stand in for them.
+			string[] programs = { Path.Combine(GartaFen.Core.Utils.FileUtils.ProgramDirectory, "mscape maker.exe"), Path.Combine(GartaFen.Core.Utils.FileUtils.ProgramDirectory, "mscape tester.exe") };
+			string started = Path.Combine(_dir, "started");
+			try
+			{
+				foreach (string program in programs)
+				{
+					File.WriteAllText(program, "#!/bin/sh\necho \"${0##*/} $*\" >> '" + started + "'\n");
+					Process.Start("chmod", "+x \"" + program + "\"").WaitForExit();
+				}
+				Start(3);
+				Click("Walk");
+				Field<ToolStripButton>(_form, "_uiEdit").PerformClick();
+				Field<ToolStripButton>(_form, "_uiTest").PerformClick();
+				Field<ToolStripMenuItem>(_form, "_uiMenuCreateNewMediascape").PerformClick();
+				Wait(() => File.Exists(started) && File.ReadAllLines(started).Length == 3);
+				string walk = Path.Combine(_library, "Walk.msl");
+				Assert.Equal(new[] { "mscape maker.exe ", "mscape maker.exe " + walk, "mscape tester.exe " + walk }, File.ReadAllLines(started).OrderBy(l => l));
+			}
+			finally
+			{
+				foreach (string program in programs)
+					File.Delete(program);
+			}
+		}
+
+		[Fact]
+		public void RefreshShowsAMediascapeAddedToTheLibrary()
+		{
+			Start(3);
+			Save(_library, "Lake");
+			Field<ToolStripMenuItem>(_form, "_menuRefresh").PerformClick();
+			Wait(() => Titles().Contains("Lake"));
+		}
+
+		[Fact]
+		public void ImportsTheOldLibrary()
+		{
+			string old = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "mscape");
+			bool existed = Directory.Exists(old);
+			Save(Path.Combine(old, "library"), "Lake");
+			try
+			{
+				Start(3);
+				Assert.True(Panel.ImportOldScapesButtonVisible);
+				Call(Field<LinkLabel>(Panel, "_uiImportOldScapesButton"), "OnClick", EventArgs.Empty);
+				Wait(() => Titles().Contains("Lake"));
+				Assert.False(Panel.ImportOldScapesButtonVisible);
+				Assert.True(File.Exists(Path.Combine(_library, "Lake_Content", "sound.wav")));
+				Assert.False(Directory.Exists(Path.Combine(old, "library")));
+			}
+			finally
+			{
+				if (!existed)
+					Directory.Delete(old, true);
+			}
 		}
 
 		[Fact]

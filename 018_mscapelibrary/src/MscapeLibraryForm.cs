@@ -130,10 +130,11 @@ namespace mscapelibrary
             this._loaded = true;
             if (this._args != null)
             {
-                // The command-line file is processed through a queued call, so its dialogs open
-                // after Load returns. By then _localHeaders, created below, exists for the refresh
-                // that ProcessParameters does.
-                this.BeginInvoke((MethodInvoker)delegate { this.ProcessParameters(this, this._args); });
+                // The command-line file is processed through a call queued on the device timer's
+                // first tick, so its dialogs open after Load returns and after the device was looked
+                // for (a language pack's install window needs it). By then _localHeaders, created
+                // below, exists for the refresh that ProcessParameters does.
+                this._rapiTimer.Tick += delegate { this.BeginInvoke((MethodInvoker)delegate { this.ProcessParameters(this, this._args); }); };
             }
 
             this._localHeaders = new LocalHeaders(this);
