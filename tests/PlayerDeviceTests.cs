@@ -106,8 +106,8 @@ namespace PlayerTests
 				Assert.True(PumpUntil(() => _p._messages.Count > 0));
 				Assert.Equal("Could not reconnect to the GPS.", _p._messages.Single());
 			}
-			[Fact]
-			public void DesignerToolsOpenTheDebugScreenWithTheMediascapesObjects()
+			/// <summary>Plays the Lamp with designer tools on and opens the debug screen by its button.</summary>
+			GartaFen.Player.DebugView DebugScreen()
 			{
 				string lamp = _p.Sample("Lamp");
 				File.WriteAllText(lamp, File.ReadAllText(lamp).Replace("<AllowDebugging>false", "<AllowDebugging>true"));
@@ -121,9 +121,102 @@ namespace PlayerTests
 				GUIForm gui = All<GUIForm>(player).Single();
 				Call(gui, "_debugButton_MouseUp", null, new MouseEventArgs(MouseButtons.Left, 1, 1, 1, 0));
 				Assert.Equal(State.InDebugScreen, player.CurrentState);
-				GartaFen.Player.DebugView view = All<GartaFen.Player.DebugView>(player).Single();
+				return All<GartaFen.Player.DebugView>(player).Single();
+			}
+
+			static TreeNode Node(TreeNodeCollection nodes, Func<TreeNode, bool> match)
+			{
+				return nodes.Cast<TreeNode>().Select(n => match(n) ? n : Node(n.Nodes, match)).FirstOrDefault(n => n != null);
+			}
+
+			/// <summary>Selects the object in the debug screen's tree and opens a dialog with its command, driving the dialog when it shows.</summary>
+			void OpenDialog<T>(GartaFen.Player.DebugView view, string objectName, string command, Action<T> drive) where T : Form
+			{
+				view.UiTree.SelectedNode = Node(view.UiTree.Nodes, n => (n.Tag as IScriptObject)?.Name == objectName);
+				System.Windows.Forms.Timer user = new System.Windows.Forms.Timer { Interval = 100 };
+				Exception failed = null;
+				user.Tick += delegate
+				{
+					T dialog = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible);
+					if (dialog != null)
+					{
+						user.Stop();
+						try
+						{
+							drive(dialog);
+						}
+						catch (Exception e)
+						{
+							failed = e;
+						}
+						dialog.Close();
+					}
+				};
+				user.Start();
+				Call(view, command, null, EventArgs.Empty);
+				user.Dispose();
+				if (failed != null)
+					throw failed;
+			}
+
+			[Fact]
+			public void DesignerToolsOpenTheDebugScreenWithTheMediascapesObjects()
+			{
+				GartaFen.Player.DebugView view = DebugScreen();
 				Assert.True(view.Visible);
 				Assert.NotEmpty(view.UiTree.Nodes);
+			}
+
+			[Fact]
+			public void DesignerToolsPropertyChangeIsSentAsAnUndoableEdit()
+			{
+				GartaFen.Player.DebugView view = DebugScreen();
+				GartaFen.Transactions.Transaction sent = null;
+				GartaFen.Transactions.Transaction.SendTransactionEventHandler keep = t => sent = t;
+				GartaFen.Transactions.Transaction.SendTransaction += keep;
+				try
+				{
+					OpenDialog<GartaFen.Player.PropertyGridForm>(view, "lit", "_uiProperties_Click", grid =>
+					{
+						Control value = All<Panel>(grid).Single(p => p.Controls.OfType<Label>().Any(l => l.Text == "Value"));
+						value.Controls.OfType<CheckBox>().Single().Checked = true;
+						Call(grid, "_uiOK_Click", null, EventArgs.Empty);
+					});
+				}
+				finally
+				{
+					GartaFen.Transactions.Transaction.SendTransaction -= keep;
+				}
+				GartaFen.State.TrueFalse lit = (GartaFen.State.TrueFalse)MediascapeManager.Mediascape.GetScriptObject("lit");
+				Assert.True(lit.Value);
+				sent.GetPropertyEdit("Value").Reverse();
+				Assert.False(lit.Value);
+			}
+
+			[Fact]
+			public void DesignerToolsListTheObjectsHandlersAndRunTheChosenOne()
+			{
+				GartaFen.Player.DebugView view = DebugScreen();
+				OpenDialog<GartaFen.Player.HandlersDialog>(view, "Buttons", "_uiRunHandler_Click", dialog =>
+				{
+					TreeView handlers = All<TreeView>(dialog).Single();
+					handlers.SelectedNode = Node(handlers.Nodes, n => n.Text == "OnCenter");
+					Call(dialog, "_uiInvoke_Click", null, EventArgs.Empty);
+				});
+				Assert.True(((GartaFen.Media.Image)MediascapeManager.Mediascape.GetScriptObject("on")).Visible);
+			}
+
+			[Fact]
+			public void DesignerToolsRunTheChosenActionOfAnObject()
+			{
+				GartaFen.Player.DebugView view = DebugScreen();
+				OpenDialog<GartaFen.Player.MethodsDialog>(view, "on", "_uiRunMethod_Click", dialog =>
+				{
+					TreeView actions = All<TreeView>(dialog).Single();
+					actions.SelectedNode = Node(actions.Nodes, n => n.Text == "Show");
+					Call(dialog, "_uiRun_Click", null, EventArgs.Empty);
+				});
+				Assert.True(((GartaFen.Media.Image)MediascapeManager.Mediascape.GetScriptObject("on")).Visible);
 			}
 
 			[Fact]

@@ -254,7 +254,9 @@ namespace mScapePlayer
         }
         public void ForceHide()
         {
-            Hide();
+            // Closed, which ends the splash thread's message loop: under Mono a second thread reading
+            // the X events takes those the player's thread waits for (a text box scrolling hangs).
+            Close();
             _dots = ".";
             _upDateTimer.Enabled = false;
             _closeTimer.Enabled = false;
