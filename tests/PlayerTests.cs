@@ -32,6 +32,9 @@ namespace PlayerTests
 		readonly List<string> _messages = new List<string>();
 		readonly Queue<string> _answers = new Queue<string>();
 		readonly System.Windows.Forms.Timer _popUps = new System.Windows.Forms.Timer { Interval = 100 };
+		// The manager's mode and audio are the whole process's: put back for the other test classes.
+		readonly FieldInfo[] _shared = { typeof(MediascapeManager).GetField("_mode", Any), typeof(MediascapeManager).GetField("_audio", Any) };
+		readonly object[] _before;
 
 		[DllImport("coredll")]
 		static extern void keybd_event(byte vk, byte scan, int flags, int extra);
@@ -47,6 +50,7 @@ namespace PlayerTests
 			typeof(SkinEngine).GetField("_skinAssembly", Any).SetValue(null, Assembly.LoadFrom(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "GartaFen.Skins.dll")));
 			_popUps.Tick += AnswerPopUp;
 			_popUps.Start();
+			_before = Array.ConvertAll(_shared, f => f.GetValue(null));
 		}
 
 		public void Dispose()
@@ -63,6 +67,8 @@ namespace PlayerTests
 				Registry.LocalMachine.DeleteSubKeyTree(key, false);
 			Directory.Delete(_docs, true);
 			File.Delete(_settings);
+			for (int i = 0; i < _shared.Length; i++)
+				_shared[i].SetValue(null, _before[i]);
 		}
 
 		/// <summary>Taps the pop-up's button whose text is the next answer, keeping its message.</summary>
@@ -116,6 +122,9 @@ namespace PlayerTests
 			Player player = new Player(file, false);
 			player.Show();
 			PumpUntil(() => player.CurrentState == State.FindingGPS, 3000);
+			// Not finalized later: a manager's or audio's finalizer closes the audio engine the other test classes share.
+			GC.SuppressFinalize(typeof(Player).GetField("_mediaScapeManager", Any).GetValue(player));
+			GC.SuppressFinalize(MediascapeManager.Audio);
 			return player;
 		}
 
