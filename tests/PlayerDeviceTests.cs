@@ -304,7 +304,7 @@ namespace PlayerTests
 				// An extension module beside the player with a sensor on a serial port, and a mediascape that holds one.
 				string extensions = Directory.CreateDirectory(Path.Combine(Application.StartupPath, "Extensions")).FullName;
 				System.CodeDom.Compiler.CompilerParameters module = new System.CodeDom.Compiler.CompilerParameters(new[] { typeof(IComPort).Assembly.Location, "System.Xml.dll" }, Path.Combine(extensions, "Compass.dll"));
-				Assert.False(new Microsoft.CSharp.CSharpCodeProvider().CompileAssemblyFromSource(module, "using System.Xml.Serialization; public class Compass : GartaFen.Core.RenamableScriptObject, GartaFen.Core.Interfaces.ISensor, GartaFen.Core.Interfaces.IComPort { [XmlIgnore] public int Port { get; set; } [XmlIgnore] public bool Connected { get; set; } public void Connect() { Connected = true; } public void Disconnect() { Connected = false; } public void Dispose() { } }").Errors.HasErrors);
+				Assert.False(new Microsoft.CSharp.CSharpCodeProvider().CompileAssemblyFromSource(module, "using System.Xml.Serialization; namespace Sensors { public class Compass : GartaFen.Core.RenamableScriptObject, GartaFen.Core.Interfaces.ISensor, GartaFen.Core.Interfaces.IComPort { [XmlIgnore] public int Port { get; set; } [XmlIgnore] public bool Connected { get; set; } public void Connect() { Connected = true; } public void Disconnect() { Connected = false; } public void Dispose() { } } }").Errors.HasErrors);
 				string walk = _p.Sample("Walk");
 				File.WriteAllText(walk, File.ReadAllText(walk).Replace("<SensorObjects> </SensorObjects>", "<SensorObjects><Compass Name=\"compass\" /></SensorObjects>"));
 				FieldInfo[] loaded = new[] { typeof(SystemLoader).GetField("_assemblies", Any), typeof(GartaFen.Core.XmlSerializer).GetField("_assemblies", Any), typeof(GartaFen.Core.XmlSerializer).GetField("_loadedTypes", Any) };
@@ -316,6 +316,7 @@ namespace PlayerTests
 					Assert.True(PumpUntil(() => player.CurrentState == State.Running));
 					IComPort compass = (IComPort)MediascapeManager.Mediascape.GetScriptObject("compass");
 					Assert.False(compass.Connected);
+					Assert.Empty(_p._messages);
 					Key(player, Keys.F1);
 					Tap(player, "Sensor setup");
 					Tap(player, "Compass");
