@@ -266,6 +266,13 @@ namespace EaselEditor
             _scriptObjectManagement = new ScriptObjectManagement(this);
             _scriptObjectManagement.Proxy = _configFiles.EditorState.Proxy;
             _viewableManager = new ViewableManager(this, _uiTabControl);
+            _uiScriptView.ItemDoubleClicked += delegate(IScriptObject ob)
+            {
+                if (ob is IViewable)
+                {
+                    _viewableManager.CreateForObject((IViewable)ob);
+                }
+            };
 
             // The transaction listener is a shared instance. It must have the undo system, form
             // and file manager set before any edit is sent, because each transaction is recorded
@@ -476,12 +483,54 @@ namespace EaselEditor
             IScriptCollection collection = GetSelectedScriptObject() as IScriptCollection;
             if (collection != null)
             {
-                ((ArrayList)collection.Items).Sort(new GartaFen.Editor.EditorUtils.ScriptObjectComparer());
+                Transaction transaction = new Transaction(string.Format("Sort '{0}'", collection.Name));
+                transaction.AddEdit(new SortEdit(this, collection));
+                transaction.Send();
             }
 
             // The tree is rebuilt even when the selection is not a collection; in that case null
             // is passed as the node to select.
             RebuildProjectTree(collection);
+        }
+
+        /// <summary>
+        /// Sorts a collection's children by name; undo puts back the order they had.
+        /// </summary>
+        private class SortEdit : BaseEdit
+        {
+            private readonly EaselEditorForm _form;
+            private readonly object[] _oldOrder;
+
+            public SortEdit(EaselEditorForm form, IScriptCollection collection)
+            {
+                _form = form;
+                Item = collection;
+                _oldOrder = collection.Items.ToArray();
+            }
+
+            public override void Execute()
+            {
+                ((IScriptCollection)Item).Items.Sort(new GartaFen.Editor.EditorUtils.ScriptObjectComparer());
+                _form.RebuildProjectTree(Item);
+            }
+
+            public override void Reverse()
+            {
+                ArrayList items = ((IScriptCollection)Item).Items;
+                for (int i = 0; i < _oldOrder.Length; i++)
+                    items[i] = _oldOrder[i];
+                _form.RebuildProjectTree(Item);
+            }
+
+            // The collection stays in the mediascape: nothing to dispose.
+            public override void Dispose()
+            {
+            }
+
+            public override string ToString()
+            {
+                return string.Format("Sorting {0}", Item.Name);
+            }
         }
 
         #region event handlers
@@ -1992,6 +2041,14 @@ namespace EaselEditor
         /// The config is held in a static field, so this returns the settings loaded by whichever
         /// form was built last.
         /// </summary>
+        /// <summary>
+        /// The one ScriptObjectManagement: each instance hooks the content deletion handlers.
+        /// </summary>
+        internal ScriptObjectManagement ScriptObjectManagement
+        {
+            get { return _scriptObjectManagement; }
+        }
+
         public static EditorConfigFiles ConfigFiles
         {
             get

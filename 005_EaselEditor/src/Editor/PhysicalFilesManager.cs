@@ -39,9 +39,7 @@ namespace EaselEditor.Editor
 				}
 				catch ( IOException e )
 				{
-					// The format uses {1}..{3} with three arguments, so the placeholder numbers do
-					// not line up with the values.
-					Tracer.Warning("AddFolder {1} failed. ({2}) {3}", f.Name, relativePath, e.Message );
+					Tracer.Warning("AddFolder {0} failed. ({1}) {2}", f.Name, relativePath, e.Message );
 					throw new IOException( string.Format("Couldn't create the new folder. {0}", relativePath) );
 				}
 			}
@@ -55,9 +53,6 @@ namespace EaselEditor.Editor
 		{
 			string folderPath = Folder.GetPathTo_Relative(f);
 			
-			// Deleting without recursion only removes an empty folder. A folder that still holds
-			// files makes Directory.Delete throw IOException, which is shown to the user and
-			// re-thrown.
 			MessageBoxQuestion.ButtonPressed result = MessageBoxQuestion.Show(string.Format("Are you sure you want to delete the folder {0}? All files in this folder will be permanently deleted.", folderPath), 
 				string.Format("Delete Files in {0}", Path.GetFileName( folderPath )), string.Format("Cancel"), _mainForm);
 
@@ -65,7 +60,7 @@ namespace EaselEditor.Editor
 			{
 				try
 				{
-					Directory.Delete(Folder.GetPathTo_Absolute(f));
+					Directory.Delete(Folder.GetPathTo_Absolute(f), true);
 				}
 				catch ( IOException e )
 				{

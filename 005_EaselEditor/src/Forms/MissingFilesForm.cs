@@ -375,8 +375,7 @@ namespace EaselEditor.Forms
 		{
 			if (_selectedObject != null && _selectedObject is IFileBased)
 			{
-				ScriptObjectManagement osm = new ScriptObjectManagement(this);
-				osm.ReplaceFile((IFileBased)_selectedObject);
+				((EaselEditorForm)Owner).ScriptObjectManagement.ReplaceFile((IFileBased)_selectedObject);
 				// Raised after the replacement so listeners can supply a new list.
 				Button_Refresh(_uiRefresh,e);
 			}

@@ -824,7 +824,7 @@ namespace EaselEditor.ScriptManagement
 				newName = NameUtils.GetUniqueName(newName, MediascapeManager.Mediascape);
 				NameUtils.RenameObject(ob, newName);
 			}
-			else if (!NameUtils.IsNameUnique(ob.Name, MediascapeManager.Mediascape))
+			else if (ScriptObjectUtils.FindScriptObject(ob.Name, MediascapeManager.Mediascape) != null)
 			{
 				MessageBoxEx.Show("Can't Add Object", 
                     string.Format("Cannot create two instances of the {0} object", ob.Name), 

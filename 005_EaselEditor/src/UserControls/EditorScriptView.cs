@@ -178,11 +178,9 @@ namespace EaselEditor.UserControls
 		/// <param name="index"></param>
 		private void Transaction_ItemRemoved(IScriptObject item, IScriptCollection parent, int index)
 		{
-			// The parent node is looked up by FindNode before the test, which checks the parent
-			// object rather than nodeP, so a missing parent node would throw.
 			TreeNode node = FindNode(item);
 			TreeNode nodeP = FindNode(parent);
-			if (node != null && parent != null)
+			if (node != null && nodeP != null)
 			{
 				nodeP.Nodes.Remove(node);
 			}

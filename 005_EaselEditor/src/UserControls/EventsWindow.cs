@@ -63,6 +63,18 @@ namespace EaselEditor.UserControls
 			_uiErrors.Dock = DockStyle.Bottom;
 			_uiErrors.ForeColor = Color.DarkRed;
 			_uiErrors.Height = 0;
+			// An object dragged from the tree onto the code starts the event wizard for the shown
+			// object, as a file dropped on a place region does.
+			_uiCode.AllowDrop = true;
+			_uiCode.DragEnter += delegate(object sender, DragEventArgs e) { e.Effect = e.Data.GetDataPresent(typeof(string)) ? DragDropEffects.Copy : DragDropEffects.None; };
+			_uiCode.DragDrop += delegate(object sender, DragEventArgs e)
+			{
+				IScriptObject dropped = MediascapeManager.Mediascape.GetScriptObject(e.Data.GetData(typeof(string)) as string);
+				if (dropped != null && _selectedObject != null)
+				{
+					EaselEvents.StartWizard(dropped, _selectedObject);
+				}
+			};
 			Controls.Add(_uiCode);
 			Controls.Add(_uiErrors);
 			Controls.Add(bar);
