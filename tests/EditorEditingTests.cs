@@ -1,0 +1,348 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using EaselEditor;
+using EaselEditor.UserControls;
+using GartaFen.Core;
+using GartaFen.Core.Interfaces;
+using GartaFen.EditorLib;
+using GartaFen.Media;
+using Xunit;
+
+namespace EditorTests
+{
+	/// <summary>The editor's editing jobs, on a copy of the emulator's sample mediascape (two images, a timer with an alarm).</summary>
+	public class EditorEditingTests
+	{
+		readonly string _dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "editing" + Guid.NewGuid().ToString("N"))).FullName;
+		readonly List<string> _seen = new List<string>();
+		readonly Queue<Func<Form, bool>> _replies = new Queue<Func<Form, bool>>();
+		EaselEditorForm _editor;
+
+		static readonly string Sample = Path.Combine(Path.GetDirectoryName(typeof(EditorEditingTests).Assembly.Location), "..", "..", "..", "006_EaselEmulator", "sample");
+
+		public EditorEditingTests()
+		{
+			foreach (string f in Directory.GetFiles(Sample))
+				File.Copy(f, Path.Combine(_dir, Path.GetFileName(f)), true);
+		}
+
+		string Msl { get { return Path.Combine(_dir, "Sample.msl"); } }
+
+		// Opens the copied sample in the real editor on an STA thread; the dialogs it raises are
+		// noted and answered from the queue.
+		void Edit(Action<EaselEditorForm> job)
+		{
+			// The editors of earlier tests are closed, but the wizard event still names them.
+			typeof(EaselEvents).GetField("OnStartWizard", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+			typeof(GartaFen.Transactions.Transaction).GetField("TransactionFailedEvent", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+			Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", _dir);
+			string settings = Path.Combine(_dir, "settings.xml");
+			File.WriteAllText(settings, "<EditorSettings><DefaultTemplatePathRelative>" + Path.Combine(Path.GetDirectoryName(typeof(EditorEditingTests).Assembly.Location), "templates", "New Script", "New Script.msl") + "</DefaultTemplatePathRelative><TemplateDirectoryRelative>" + Path.Combine(Path.GetDirectoryName(typeof(EditorEditingTests).Assembly.Location), "templates") + "</TemplateDirectoryRelative></EditorSettings>");
+			Exception failure = null;
+			System.Threading.Thread thread = new System.Threading.Thread(() =>
+			{
+				Timer timer = new Timer { Interval = 100 };
+				timer.Tick += delegate
+				{
+					foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f != _editor && f.Visible).ToList())
+					{
+						MessageBoxExInt box = f as MessageBoxExInt;
+						if (box != null && !_seen.Contains(box.Title + ": " + f.Text))
+							_seen.Add(box.Title + ": " + f.Text);
+						if (_replies.Count > 0 && _replies.Peek()(f))
+							_replies.Dequeue();
+					}
+				};
+				timer.Start();
+				try
+				{
+					_editor = new EaselEditorForm(new EaselEditorForm.StartupOptions { FileToLoad = Msl, SettingsFile = settings });
+					_editor.Show();
+					Application.DoEvents();
+					job(_editor);
+				}
+				catch (Exception e)
+				{
+					failure = e;
+				}
+				if (_editor != null && !_editor.IsDisposed)
+				{
+					Reply<MessageBoxQuestion>("Don't Save");
+					_editor.Close();
+				}
+				timer.Dispose();
+			});
+			thread.SetApartmentState(System.Threading.ApartmentState.STA);
+			thread.Start();
+			thread.Join();
+			if (failure != null)
+				throw new Exception(failure.Message, failure);
+		}
+
+		void Reply<T>(string button) where T : Form
+		{
+			_replies.Enqueue(f =>
+			{
+				if (!(f is T)) return false;
+				All(f).OfType<Button>().First(b => b.Text == button).PerformClick();
+				return true;
+			});
+		}
+
+		static IEnumerable<Control> All(Control c)
+		{
+			return c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(All(x)));
+		}
+
+		// Waits (pumping messages) until the condition holds.
+		static void Until(Func<bool> done)
+		{
+			for (int i = 0; i < 100 && !done(); i++)
+			{
+				Application.DoEvents();
+				System.Threading.Thread.Sleep(50);
+			}
+		}
+
+		T Field<T>(string name)
+		{
+			return (T)typeof(EaselEditorForm).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(_editor);
+		}
+
+		static object Call(object target, string method, params object[] args)
+		{
+			return target.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(target, args);
+		}
+
+		static IScriptObject Find(string name)
+		{
+			return MediascapeManager.Mediascape.GetScriptObject(name);
+		}
+
+		EditorScriptView Tree { get { return Field<EditorScriptView>("_uiScriptView"); } }
+
+		TreeNode Node(string name)
+		{
+			return Tree.Nodes.Cast<TreeNode>().SelectMany(Flatten).First(n => n.Text == name);
+		}
+
+		static IEnumerable<TreeNode> Flatten(TreeNode n)
+		{
+			return new[] { n }.Concat(n.Nodes.Cast<TreeNode>().SelectMany(Flatten));
+		}
+
+		// Clicks an item of the tree's context menu for the object.
+		void Menu(string objectName, string item)
+		{
+			Tree.SelectedNode = Node(objectName);
+			Field<EaselEditor.Editor.ContextMenuManager>("_contextMenuManager").GetContextMenuItemsForObject(Find(objectName))
+				.OfType<ToolStripMenuItem>().First(i => i.Text == item).PerformClick();
+			Application.DoEvents();
+		}
+
+		void Press(Keys keys)
+		{
+			Message m = new Message();
+			typeof(EaselEditorForm).GetMethod("ProcessCmdKey", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(_editor, new object[] { m, keys });
+			Application.DoEvents();
+		}
+
+		// Renames the object's node as the user does: edit its label, type, Enter.
+		void Rename(string name, string newName)
+		{
+			Tree.LabelEdit = true;
+			TreeNode node = Node(name);
+			node.BeginEdit();
+			Application.DoEvents();
+			All(Tree).OfType<TextBox>().First().Text = newName;
+			node.EndEdit(false);
+			Application.DoEvents();
+		}
+
+		void Add(string parent, Type type)
+		{
+			Field<EaselEditor.ScriptManagement.ScriptObjectManagement>("_scriptObjectManagement").AddNewItem((IScriptCollection)Find(parent), type);
+			Application.DoEvents();
+		}
+
+		[Fact]
+		public void TreeRenamesInPlaceAndMovesByDragging()
+		{
+			Edit(editor =>
+			{
+				Rename("red", "crimson");
+				Assert.NotNull(Find("crimson"));
+				Assert.Contains(Tree.Nodes.Cast<TreeNode>().SelectMany(Flatten), n => n.Text == "crimson");
+
+
+				Add("Images", typeof(ImageFolder));
+				TreeNode folder = Node("Folder01");
+				System.Drawing.Point p = Tree.PointToScreen(new System.Drawing.Point(folder.Bounds.X + 2, folder.Bounds.Y + 2));
+				Call(Tree, "Tree_DragDrop", Tree, new DragEventArgs(new DataObject(DataFormats.Text, "blue"), 0, p.X, p.Y, DragDropEffects.All, DragDropEffects.Move));
+				Assert.Same(Find("Folder01"), Find("blue").Parent);
+				Assert.Contains(Node("Folder01").Nodes.Cast<TreeNode>(), n => n.Text == "blue");
+			});
+		}
+
+		[Fact]
+		public void ContextMenuAddsOnceSortsUndoablyAndDeletesContent()
+		{
+			Edit(editor =>
+			{
+				Add("Tools", typeof(GartaFen.Tools.Timer));
+				Until(() => _seen.Count > 0);
+				Assert.Contains("Can't Add Object: Cannot create two instances of the Timer object", _seen);
+				Assert.Single(((IScriptCollection)Find("Tools")).Items.OfType<GartaFen.Tools.Timer>());
+
+				IScriptCollection images = (IScriptCollection)Find("Images");
+				Menu("Images", "Sort");
+				Assert.Equal(new[] { "blue", "red" }, images.Items.Cast<IScriptObject>().Select(o => o.Name));
+				Assert.True(MediascapeManager.Mediascape.IsModified);
+				Assert.Equal(new[] { "blue", "red" }, Node("Images").Nodes.Cast<TreeNode>().Select(n => n.Text));
+				Press(Keys.Control | Keys.Z);
+				Assert.Equal(new[] { "red", "blue" }, images.Items.Cast<IScriptObject>().Select(o => o.Name));
+
+				Reply<MessageBoxQuestion>("Delete File");
+				Menu("blue", "Delete");
+				Until(() => Find("blue") == null);
+				Assert.Null(Find("blue"));
+				Assert.False(File.Exists(Path.Combine(_dir, "blue.png")));
+			});
+		}
+
+		[Fact]
+		public void PropertyGridEditIsUndoneAndMarksModified()
+		{
+			Edit(editor =>
+			{
+				Tree.SelectedNode = Node("swap");
+				Application.DoEvents();
+				EditorPropertyGrid grid = All(editor).OfType<EditorPropertyGrid>().Single();
+				Assert.Same(Find("swap"), grid.SelectedObject);
+				GridItem root = grid.SelectedGridItem;
+				while (root.Parent != null) root = root.Parent;
+				GridItem repeat = Flatten(root).First(g => g.Label == "Repeat");
+				Assert.True(grid.SelectedGridItem != null);
+				repeat.PropertyDescriptor.SetValue(Find("swap"), true);
+				Call(grid, "OnPropertyValueChanged", new PropertyValueChangedEventArgs(repeat, false));
+				Assert.True(((GartaFen.Tools.Alarm)Find("swap")).Repeat);
+				Assert.True(MediascapeManager.Mediascape.IsModified);
+				Press(Keys.Control | Keys.Z);
+				Assert.False(((GartaFen.Tools.Alarm)Find("swap")).Repeat);
+			});
+		}
+
+		static IEnumerable<GridItem> Flatten(GridItem g)
+		{
+			return new[] { g }.Concat(g.GridItems.Cast<GridItem>().SelectMany(Flatten));
+		}
+
+		[Fact]
+		public void HandlerCodeIsSavedAndCheckSyntaxListsErrors()
+		{
+			Edit(editor =>
+			{
+				Tree.SelectedNode = Node("swap");
+				Application.DoEvents();
+				EventsWindow events = All(editor).OfType<EventsWindow>().Single();
+				TextBox code = All(events).OfType<TextBox>().Single();
+				Assert.Equal("OnRing", events.SelectedHandler.Name);
+				Assert.Contains("red.Show()", code.Text);
+
+				code.Text = "red.Show();";
+				Press(Keys.Control | Keys.S);
+				Until(() => !MediascapeManager.Mediascape.IsModified);
+				Assert.Contains("<Code>red.Show();</Code>", File.ReadAllText(Msl));
+
+				code.Text = "red.Show(;";
+				Press(Keys.F7);
+				Form errors = Application.OpenForms.Cast<Form>().First(f => f.Text == "Script Errors");
+				ListViewItem row = All(errors).OfType<ListView>().Single().Items[0];
+				Assert.Equal(new[] { "swap", "OnRing", "1" }, row.SubItems.Cast<ListViewItem.ListViewSubItem>().Take(3).Select(s => s.Text));
+				Assert.StartsWith("Line 1:", All(events).OfType<Label>().First(l => l.Text != "").Text);
+			});
+		}
+
+		[Fact]
+		public void ObjectDroppedOnHandlerCodeRunsEventWizard()
+		{
+			Edit(editor =>
+			{
+				Tree.SelectedNode = Node("swap");
+				Application.DoEvents();
+				TextBox code = All(All(editor).OfType<EventsWindow>().Single()).OfType<TextBox>().Single();
+				Call(code, "OnDragDrop", new DragEventArgs(new DataObject("red"), 0, 0, 0, DragDropEffects.All, DragDropEffects.Copy));
+				Until(() => Application.OpenForms.OfType<EaselEditor.Forms.EventWizardForm>().Any(f => f.Visible));
+				Assert.Equal("Event Wizard for swap", Application.OpenForms.OfType<EaselEditor.Forms.EventWizardForm>().Single().Text);
+			});
+		}
+
+		[Fact]
+		public void FindUsagesRowSelectsTheEvent()
+		{
+			Edit(editor =>
+			{
+				Tree.SelectedNode = Node("red");
+				Application.DoEvents();
+				Menu("blue", "Find Uses");
+				EaselEditor.Forms.FindUsagesForm find = Application.OpenForms.OfType<EaselEditor.Forms.FindUsagesForm>().Single();
+				ListView list = All(find).OfType<ListView>().Single();
+				Until(() => list.Items.Count > 0);
+				Assert.Equal("swap", list.Items[0].Text);
+				list.Items[0].Selected = true;
+				Application.DoEvents();
+				EventsWindow events = All(editor).OfType<EventsWindow>().Single();
+				Assert.Equal("OnRing", events.SelectedHandler.Name);
+				Assert.Same(Find("swap"), Tree.SelectedNode.Tag);
+			});
+		}
+
+		[Fact]
+		public void SearchBoxSelectsTheNamedObject()
+		{
+			Edit(editor =>
+			{
+				SearchScriptComboBox search = Field<SearchScriptComboBox>("_uiSearch");
+				search.Text = "blue";
+				Call(editor, "Button_GoSearch", search, EventArgs.Empty);
+				Assert.Same(Find("blue"), Tree.SelectedNode.Tag);
+				search.Text = "nothing";
+				Call(editor, "Button_GoSearch", search, EventArgs.Empty);
+				Assert.True(search.Error);
+			});
+		}
+
+		[Fact]
+		public void MissingFileListedOnLoad()
+		{
+			File.Delete(Path.Combine(_dir, "blue.png"));
+			Edit(editor =>
+			{
+				EaselEditor.Forms.MissingFilesForm missing = null;
+				Until(() => (missing = Application.OpenForms.OfType<EaselEditor.Forms.MissingFilesForm>().FirstOrDefault(f => f.Visible)) != null);
+				Assert.Equal(new IFileBased[] { (IFileBased)Find("blue") }, missing.MissingFiles);
+			});
+		}
+
+		[Fact]
+		public void FolderOnDiskFollowsAddRenameAndUndo()
+		{
+			Edit(editor =>
+			{
+				Add("Images", typeof(ImageFolder));
+				string folder = Path.Combine(_dir, "Folder01");
+				Assert.True(Directory.Exists(folder));
+				Rename("Folder01", "photos");
+				Assert.True(Directory.Exists(Path.Combine(_dir, "photos")));
+				Assert.False(Directory.Exists(folder));
+				Press(Keys.Control | Keys.Z);
+				Assert.True(Directory.Exists(folder));
+				Assert.False(Directory.Exists(Path.Combine(_dir, "photos")));
+			});
+		}
+	}
+}
