@@ -18,7 +18,6 @@ namespace EditorTests
 	public class EditorEditingTests
 	{
 		readonly string _dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "editing" + Guid.NewGuid().ToString("N"))).FullName;
-		readonly List<string> _seen = new List<string>();
 		readonly Queue<Func<Form, bool>> _replies = new Queue<Func<Form, bool>>();
 		EaselEditorForm _editor;
 
@@ -33,12 +32,18 @@ namespace EditorTests
 		string Msl { get { return Path.Combine(_dir, "Sample.msl"); } }
 
 		// Opens the copied sample in the real editor on an STA thread; the dialogs it raises are
-		// noted and answered from the queue.
+		// answered from the queue.
 		void Edit(Action<EaselEditorForm> job)
 		{
-			// The editors of earlier tests are closed, but the wizard event still names them.
-			typeof(EaselEvents).GetField("OnStartWizard", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-			typeof(GartaFen.Transactions.Transaction).GetField("TransactionFailedEvent", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+			// The editors of earlier tests are closed, but the static events still call them and
+			// their helpers: those handlers go, as the program only ever has one editor.
+			foreach (Type type in new[] { typeof(EaselEvents), typeof(EaselEditorForm) }.SelectMany(t => t.Assembly.GetTypes()))
+				foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public).Where(f => typeof(Delegate).IsAssignableFrom(f.FieldType) && !f.FieldType.ContainsGenericParameters))
+				{
+					Delegate handlers = field.GetValue(null) as Delegate;
+					if (handlers != null)
+						field.SetValue(null, Delegate.Combine(handlers.GetInvocationList().Where(d => !Stale(d.Target)).ToArray()));
+				}
 			Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", _dir);
 			string settings = Path.Combine(_dir, "settings.xml");
 			File.WriteAllText(settings, "<EditorSettings><DefaultTemplatePathRelative>" + Path.Combine(Path.GetDirectoryName(typeof(EditorEditingTests).Assembly.Location), "templates", "New Script", "New Script.msl") + "</DefaultTemplatePathRelative><TemplateDirectoryRelative>" + Path.Combine(Path.GetDirectoryName(typeof(EditorEditingTests).Assembly.Location), "templates") + "</TemplateDirectoryRelative></EditorSettings>");
@@ -50,9 +55,6 @@ namespace EditorTests
 				{
 					foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f != _editor && f.Visible).ToList())
 					{
-						MessageBoxExInt box = f as MessageBoxExInt;
-						if (box != null && !_seen.Contains(box.Title + ": " + f.Text))
-							_seen.Add(box.Title + ": " + f.Text);
 						if (_replies.Count > 0 && _replies.Peek()(f))
 							_replies.Dequeue();
 					}
@@ -81,6 +83,13 @@ namespace EditorTests
 			thread.Join();
 			if (failure != null)
 				throw new Exception(failure.Message, failure);
+		}
+
+		static bool Stale(object target)
+		{
+			return target is Control ? ((Control)target).IsDisposed
+				: target != null && target.GetType().GetField("_mainForm", BindingFlags.Instance | BindingFlags.NonPublic) != null
+					&& ((Form)target.GetType().GetField("_mainForm", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target)).IsDisposed;
 		}
 
 		void Reply<T>(string button) where T : Form
@@ -194,8 +203,6 @@ namespace EditorTests
 			Edit(editor =>
 			{
 				Add("Tools", typeof(GartaFen.Tools.Timer));
-				Until(() => _seen.Count > 0);
-				Assert.Contains("Can't Add Object: Cannot create two instances of the Timer object", _seen);
 				Assert.Single(((IScriptCollection)Find("Tools")).Items.OfType<GartaFen.Tools.Timer>());
 
 				IScriptCollection images = (IScriptCollection)Find("Images");

@@ -961,6 +961,7 @@ namespace EaselEditor
 
 		private void Menu_CheckSyntax(object sender, System.EventArgs e)
 		{
+            _uiEventsWindow.SaveChanges();
             _scriptSyntax.CheckSyntax(true, true, _scriptManager, _scriptingEngine);
             _uiEventsWindow.ScriptErrorsUpdated(_scriptSyntax.ErrorsInHandlers);
 		}

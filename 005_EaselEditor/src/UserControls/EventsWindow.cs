@@ -32,6 +32,8 @@ namespace EaselEditor.UserControls
 		private IScriptObject _selectedObject;
 		private ScriptMessage[] _errors = new ScriptMessage[0];
 		private bool _showing;
+		// The handler whose code the box holds (Mono's tabs may change selection unannounced).
+		private Handler _shownHandler;
 
 		public EventsWindow()
 		{
@@ -114,7 +116,7 @@ namespace EaselEditor.UserControls
 		/// </summary>
 		public void SaveChanges()
 		{
-			Handler handler = _showing ? null : SelectedHandler;
+			Handler handler = _showing ? null : _shownHandler;
 			string code = _uiCode.Text;
 			if (_selectedObject != null && handler != null && code.Replace("\r\n", "\n") != handler.Code.Replace("\r\n", "\n"))
 			{
@@ -130,6 +132,7 @@ namespace EaselEditor.UserControls
 			_showing = true;
 			_uiTabs.TabPages.Clear();
 			_uiCode.Text = "";
+			_shownHandler = null;
 			_showing = false;
 			ShowErrors();
 			if (DescriptionUpdated != null)
@@ -226,6 +229,7 @@ namespace EaselEditor.UserControls
 			Handler handler = SelectedHandler;
 			_showing = true;
 			_uiCode.Text = handler == null ? "" : handler.Code;
+			_shownHandler = handler;
 			_uiCode.Enabled = handler != null;
 			_showing = false;
 			ShowErrors();
