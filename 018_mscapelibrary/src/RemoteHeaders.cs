@@ -209,8 +209,7 @@ namespace mscapelibrary
                         }
                     }
 
-                    ScriptHeaderLoader reader = new ScriptHeaderLoader();
-                    ScriptHeader scriptHeader = reader.LoadHeader(localMslPath);
+                    ScriptHeader scriptHeader = LoadScriptHeader(localMslPath);
                     // A null header shows a warning and the script is not reported, but the scan
                     // goes on.
                     if (scriptHeader == null)
