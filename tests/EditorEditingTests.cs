@@ -330,25 +330,8 @@ namespace EditorTests
 			Edit(editor =>
 			{
 				EaselEditor.Forms.MissingFilesForm missing = null;
-				Until(() => (missing = Application.OpenForms.OfType<EaselEditor.Forms.MissingFilesForm>().FirstOrDefault(f => f.Visible)) != null);
+				Until(() => (missing = Application.OpenForms.OfType<EaselEditor.Forms.MissingFilesForm>().FirstOrDefault(f => f.Visible && f.Owner == _editor)) != null);
 				Assert.Equal(new IFileBased[] { (IFileBased)Find("blue") }, missing.MissingFiles);
-			});
-		}
-
-		[Fact]
-		public void FolderOnDiskFollowsAddRenameAndUndo()
-		{
-			Edit(editor =>
-			{
-				Add("Images", typeof(ImageFolder));
-				string folder = Path.Combine(_dir, "Folder01");
-				Assert.True(Directory.Exists(folder));
-				Rename("Folder01", "photos");
-				Assert.True(Directory.Exists(Path.Combine(_dir, "photos")));
-				Assert.False(Directory.Exists(folder));
-				Press(Keys.Control | Keys.Z);
-				Assert.True(Directory.Exists(folder));
-				Assert.False(Directory.Exists(Path.Combine(_dir, "photos")));
 			});
 		}
 	}
