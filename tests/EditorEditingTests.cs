@@ -25,8 +25,8 @@ namespace EditorTests
 
 		public EditorEditingTests()
 		{
-			foreach (string f in Directory.GetFiles(Sample))
-				File.Copy(f, Path.Combine(_dir, Path.GetFileName(f)), true);
+			foreach (string f in Directory.GetFiles(Sample, "*", SearchOption.AllDirectories))
+				File.Copy(f, Directory.CreateDirectory(Path.GetDirectoryName(f.Replace(Sample, _dir))).FullName + "/" + Path.GetFileName(f), true);
 		}
 
 		string Msl { get { return Path.Combine(_dir, "Sample.msl"); } }
@@ -35,15 +35,7 @@ namespace EditorTests
 		// answered from the queue.
 		void Edit(Action<EaselEditorForm> job)
 		{
-			// The editors of earlier tests are closed, but the static events still call them and
-			// their helpers: those handlers go, as the program only ever has one editor.
-			foreach (Type type in new[] { typeof(EaselEvents), typeof(EaselEditorForm) }.SelectMany(t => t.Assembly.GetTypes()))
-				foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public).Where(f => typeof(Delegate).IsAssignableFrom(f.FieldType) && !f.FieldType.ContainsGenericParameters))
-				{
-					Delegate handlers = field.GetValue(null) as Delegate;
-					if (handlers != null)
-						field.SetValue(null, Delegate.Combine(handlers.GetInvocationList().Where(d => !Stale(d.Target)).ToArray()));
-				}
+			Action putBack = EditorTests.KeepStatics();
 			Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", _dir);
 			string settings = Path.Combine(_dir, "settings.xml");
 			File.WriteAllText(settings, "<EditorSettings><DefaultTemplatePathRelative>" + Path.Combine(Path.GetDirectoryName(typeof(EditorEditingTests).Assembly.Location), "templates", "New Script", "New Script.msl") + "</DefaultTemplatePathRelative><TemplateDirectoryRelative>" + Path.Combine(Path.GetDirectoryName(typeof(EditorEditingTests).Assembly.Location), "templates") + "</TemplateDirectoryRelative></EditorSettings>");
@@ -77,19 +69,14 @@ namespace EditorTests
 					_editor.Close();
 				}
 				timer.Dispose();
+				EditorTests.Closed(_editor);
 			});
 			thread.SetApartmentState(System.Threading.ApartmentState.STA);
 			thread.Start();
 			thread.Join();
+			putBack();
 			if (failure != null)
 				throw new Exception(failure.Message, failure);
-		}
-
-		static bool Stale(object target)
-		{
-			return target is Control ? ((Control)target).IsDisposed
-				: target != null && target.GetType().GetField("_mainForm", BindingFlags.Instance | BindingFlags.NonPublic) != null
-					&& ((Form)target.GetType().GetField("_mainForm", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target)).IsDisposed;
 		}
 
 		void Reply<T>(string button) where T : Form
@@ -217,7 +204,7 @@ namespace EditorTests
 				Menu("blue", "Delete");
 				Until(() => Find("blue") == null);
 				Assert.Null(Find("blue"));
-				Assert.False(File.Exists(Path.Combine(_dir, "blue.png")));
+				Assert.False(File.Exists(Path.Combine(_dir, "Sample_Content", "blue.png")));
 			});
 		}
 
@@ -326,7 +313,7 @@ namespace EditorTests
 		[Fact]
 		public void MissingFileListedOnLoad()
 		{
-			File.Delete(Path.Combine(_dir, "blue.png"));
+			File.Delete(Path.Combine(_dir, "Sample_Content", "blue.png"));
 			Edit(editor =>
 			{
 				EaselEditor.Forms.MissingFilesForm missing = null;

@@ -51,7 +51,7 @@ namespace EditorTests
 
 		// The editor's handlers of the library's static events, the mediascape manager's state and
 		// main thread control are put back afterwards, as one editor runs in a process.
-		void Run(Action test)
+		internal static Action KeepStatics()
 		{
 			var statics = new[] { typeof(MediascapeManager).Assembly, typeof(EaselEditorForm).Assembly }.SelectMany(a => a.GetTypes())
 				.SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
@@ -60,6 +60,32 @@ namespace EditorTests
 			// The editor's undo system is the one that does the edits.
 			typeof(GartaFen.Transactions.Transaction).GetField("SendTransactionEvent", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 			Control mainThread = GartaFen.Core.Hardware.MainThreadControl.Instance.Control;
+			return () =>
+			{
+				foreach (var field in statics)
+					field.Key.SetValue(null, field.Value);
+				GartaFen.Core.Hardware.MainThreadControl.Instance.Control = mainThread;
+				typeof(EaselEditor.Editor.TransactionListener).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+			};
+		}
+
+		// Run on the editor's thread once its form is closed.
+		internal static void Closed(EaselEditorForm form)
+		{
+			// Its finalizer would dispose the audio of the mediascape manager that comes next.
+			if (form != null)
+			{
+				GC.SuppressFinalize(typeof(EaselEditorForm).GetField("_scriptManager", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form));
+				GC.SuppressFinalize(GartaFen.Core.MediascapeManager.Audio);
+			}
+			// The shared message box belongs to this thread's windows: the next test makes its own.
+			((Form)MessageBox.GetValue(null))?.Dispose();
+			MessageBox.SetValue(null, null);
+		}
+
+		void Run(Action test)
+		{
+			Action putBack = KeepStatics();
 			Exception failure = null;
 			System.Threading.Thread thread = new System.Threading.Thread(() =>
 			{
@@ -89,23 +115,12 @@ namespace EditorTests
 				}
 				timer.Dispose();
 				_answers.Clear();
-				// Its finalizer would dispose the audio of the mediascape manager that comes next.
-				if (_form != null)
-				{
-					GC.SuppressFinalize(typeof(EaselEditorForm).GetField("_scriptManager", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(_form));
-					GC.SuppressFinalize(GartaFen.Core.MediascapeManager.Audio);
-				}
-				// The shared message box belongs to this thread's windows: the next test makes its own.
-				((Form)MessageBox.GetValue(null))?.Dispose();
-				MessageBox.SetValue(null, null);
+				Closed(_form);
 			});
 			thread.SetApartmentState(System.Threading.ApartmentState.STA);
 			thread.Start();
 			thread.Join();
-			foreach (var field in statics)
-				field.Key.SetValue(null, field.Value);
-			GartaFen.Core.Hardware.MainThreadControl.Instance.Control = mainThread;
-			typeof(EaselEditor.Editor.TransactionListener).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+			putBack();
 			if (failure != null)
 				throw new Exception(failure.Message, failure);
 		}
