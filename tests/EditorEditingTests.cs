@@ -189,7 +189,7 @@ namespace EditorTests
 		{
 			Edit(editor =>
 			{
-				Add("Tools", typeof(GartaFen.Tools.Timer));
+				Menu("Tools", "Add Timer");
 				Assert.Single(((IScriptCollection)Find("Tools")).Items.OfType<GartaFen.Tools.Timer>());
 
 				IScriptCollection images = (IScriptCollection)Find("Images");
@@ -271,7 +271,16 @@ namespace EditorTests
 				TextBox code = All(All(editor).OfType<EventsWindow>().Single()).OfType<TextBox>().Single();
 				Call(code, "OnDragDrop", new DragEventArgs(new DataObject("red"), 0, 0, 0, DragDropEffects.All, DragDropEffects.Copy));
 				Until(() => Application.OpenForms.OfType<EaselEditor.Forms.EventWizardForm>().Any(f => f.Visible));
-				Assert.Equal("Event Wizard for swap", Application.OpenForms.OfType<EaselEditor.Forms.EventWizardForm>().Single().Text);
+				EaselEditor.Forms.EventWizardForm wizard = Application.OpenForms.OfType<EaselEditor.Forms.EventWizardForm>().Single();
+				Assert.Equal("Event Wizard for swap", wizard.Text);
+				ListBox methods = All(wizard).OfType<ListBox>().First(l => l.Visible);
+				methods.SelectedIndex = methods.Items.Cast<object>().Select(m => m.ToString()).ToList().IndexOf("Hide");
+				Gui.Wizard.Wizard pages = All(wizard).OfType<Gui.Wizard.Wizard>().Single();
+				pages.Next();
+				pages.Next();
+				Assert.EndsWith("\r\nred.Hide();", ((GartaFen.Tools.Alarm)Find("swap")).OnRing.Code);
+				Press(Keys.Control | Keys.Z);
+				Assert.DoesNotContain("Hide", ((GartaFen.Tools.Alarm)Find("swap")).OnRing.Code);
 			});
 		}
 
@@ -307,6 +316,23 @@ namespace EditorTests
 				search.Text = "nothing";
 				Call(editor, "Button_GoSearch", search, EventArgs.Empty);
 				Assert.True(search.Error);
+			});
+		}
+
+		[Fact]
+		public void FolderOnDiskFollowsAddRenameAndUndo()
+		{
+			Edit(editor =>
+			{
+				Add("Images", typeof(ImageFolder));
+				string folder = Path.Combine(_dir, "Sample_Content", "Folder01");
+				Assert.True(Directory.Exists(folder));
+				Rename("Folder01", "photos");
+				Assert.True(Directory.Exists(Path.Combine(_dir, "Sample_Content", "photos")));
+				Assert.False(Directory.Exists(folder));
+				Press(Keys.Control | Keys.Z);
+				Assert.True(Directory.Exists(folder));
+				Assert.False(Directory.Exists(Path.Combine(_dir, "Sample_Content", "photos")));
 			});
 		}
 

@@ -411,6 +411,58 @@ namespace EditorTests
 			Assert.StartsWith(_dir, ConfigFiles.WritableDirectory);
 		});
 
+		// The next "Add a Map" question is answered with the choice of that tag.
+		void AnswerMap(string choice)
+		{
+			_answers.Enqueue(f =>
+			{
+				if (!(f is ImportMapForm)) return false;
+				var tile = Descendants(f).OfType<EaselEditor.UserControls.ImportMapControl>().Single(c => (string)c.Tag == choice);
+				tile.GetType().GetMethod("TriggerClicked", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(tile, new object[] { tile, EventArgs.Empty });
+				return true;
+			});
+		}
+
+		[Fact]
+		public void AMapMadeFromAnImageIsImportedAsAPlaceWithItsTab() => Run(() =>
+		{
+			Start();
+			ContextMenu(MediascapeManager.Mediascape.GetScriptObject("Sensors"), "Add GPS");
+			IScriptCollection gps = (IScriptCollection)((IScriptCollection)MediascapeManager.Mediascape.GetScriptObject("Sensors")).Items[0];
+			AnswerMap("MscapeMapService");
+			ContextMenu(gps, "Import Map Files...");
+			Wait(() => _messages.Count > 0);
+			Assert.StartsWith("Cannot access map service", _messages.Single());
+
+			string image = Path.Combine(_dir, "harbour.png"), library = Path.Combine(_dir, "harbour.maplib");
+			using (Bitmap b = new Bitmap(200, 100))
+				b.Save(image);
+			AnswerMap("CreateMap");
+			_answers.Enqueue(f =>
+			{
+				if (!(f is MapAligner.CreateMaplibFileForEasel)) return false;
+				TextBox[] boxes = Descendants(f).OfType<TextBox>().ToArray();
+				boxes[0].Text = image;
+				boxes[1].Text = "-6";
+				boxes[2].Text = "50.2";
+				boxes[3].Text = "-5";
+				// Clicked after this tick, as the click opens the save dialog that the next answers fill.
+				f.BeginInvoke((Action)Descendants(f).OfType<Button>().First(b => b.Text == "Create...").PerformClick);
+				return true;
+			});
+			AnswerFile(library);
+			ContextMenu(gps, "Import Map Files...");
+			Assert.Equal("map harbour harbour.png NO_GRID -6 50.2 0.005", File.ReadAllText(library).Trim());
+			Assert.Empty(gps.Items);
+
+			AnswerMap("ExistingMap");
+			AnswerFile(library);
+			ContextMenu(gps, "Import Map Files...");
+			IScriptObject place = gps.Items.OfType<GartaFen.Location.Place>().Single();
+			TabControl tabs = (TabControl)typeof(EaselEditorForm).GetField("_uiTabControl", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(_form);
+			Assert.Same(place, tabs.SelectedTab.Tag);
+		});
+
 		[Fact]
 		public void AFileThatIsNotAMediascapeGivesTheEditorsError() => Run(() =>
 		{
