@@ -51,11 +51,9 @@ namespace Tests
 		// come up are answered in turn on a timer.
 		void Run(Action test)
 		{
-			// The editor's manager sets the process's toolkit mode, audio manager and main thread
-			// control: the other test classes' are put back afterwards, on their thread.
-			FieldInfo[] shared = { typeof(MediascapeManager).GetField("_mode", BindingFlags.NonPublic | BindingFlags.Static), typeof(MediascapeManager).GetField("_audio", BindingFlags.NonPublic | BindingFlags.Static) };
-			object[] sharedBefore = shared.Select(f => f.GetValue(null)).ToArray();
-			Control mainBefore = MainThreadControl.Instance.Control;
+			// The editor's manager sets the process's toolkit mode, audio manager, main thread control
+			// and handlers of the core's static events: the other test classes' are put back afterwards.
+			Action putBack = global::EditorTests.EditorTests.KeepStatics();
 			Exception failure = null;
 			Thread thread = new Thread(() =>
 			{
@@ -77,22 +75,13 @@ namespace Tests
 				}
 				Answer<MessageBoxQuestion>(f => Button(f, "Don't Save"));
 				_form?.Close();
-				Unhook(_form == null ? null : Field(_form, "_undoSystem"));
-				// Its manager's and audio manager's finalizers would close the audio engine that all share.
-				if (_form != null)
-				{
-					GC.SuppressFinalize(Field(_form, "_scriptManager"));
-					GC.SuppressFinalize(MediascapeManager.Audio);
-				}
+				global::EditorTests.EditorTests.Closed(_form);
 				timer.Dispose();
 			});
 			thread.SetApartmentState(ApartmentState.STA);
 			thread.Start();
 			thread.Join();
-			for (int i = 0; i < shared.Length; i++)
-				shared[i].SetValue(null, sharedBefore[i]);
-			if (mainBefore != null)
-				MainThreadControl.Instance.Control = mainBefore;
+			putBack();
 			if (failure != null)
 				throw new Exception(failure.Message, failure);
 		}
@@ -115,26 +104,9 @@ namespace Tests
 			return file;
 		}
 
-		static object Field(EaselEditorForm form, string name) => typeof(EaselEditorForm).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
-
-		// One editor runs per program: the handlers that an editor (and its undo system) leaves on the
-		// core's static events are taken off when it is closed (and any earlier editor's before one starts).
-		static void Unhook(object undoSystem = null)
-		{
-			foreach (Type type in new[] { typeof(EaselEvents), typeof(MediascapeManager), typeof(GartaFen.Transactions.Transaction), typeof(GartaFen.Transactions.AddRemoveEdit) })
-				foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.NonPublic).Where(f => typeof(Delegate).IsAssignableFrom(f.FieldType)))
-				{
-					Delegate handlers = (Delegate)field.GetValue(null);
-					foreach (Delegate h in handlers?.GetInvocationList() ?? new Delegate[0])
-						if (h.Target != null && (h.Target == undoSystem || h.Target.GetType().Assembly == typeof(EaselEditorForm).Assembly))
-							handlers = Delegate.Remove(handlers, h);
-					field.SetValue(null, handlers);
-				}
-		}
 
 		void Start(string file = "")
 		{
-			Unhook();
 			string settings = Path.Combine(_dir, "settings.xml");
 			File.WriteAllText(settings, "<EditorSettings><DefaultTemplatePathRelative>" + Path.Combine(Here, "templates", "New Script", "New Script.msl")
 				+ "</DefaultTemplatePathRelative><TemplateDirectoryRelative>" + Path.Combine(Here, "templates") + "</TemplateDirectoryRelative><EmulatorRelativePath>" + Path.Combine(Here, "EaselEmulator.exe") + "</EmulatorRelativePath></EditorSettings>");

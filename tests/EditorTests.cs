@@ -60,6 +60,9 @@ namespace EditorTests
 			// The editor's undo system is the one that does the edits.
 			typeof(GartaFen.Transactions.Transaction).GetField("SendTransactionEvent", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 			Control mainThread = GartaFen.Core.Hardware.MainThreadControl.Instance.Control;
+			// The icons go into the image list of the editor that starts, and its places get a place editor of their own.
+			typeof(ProjectIcons).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+			typeof(GartaFen.Location.Place).GetField("_viewControlDesktop", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 			return () =>
 			{
 				foreach (var field in statics)

@@ -262,8 +262,9 @@ namespace MediaLocationTests
 		[Fact]
 		public void PlaceEditorCreatesMovesAndChoosesPlaces()
 		{
-			// A fresh icon table: another test's window may have left its own (disposed) list in it.
+			// A fresh icon table and place editor: another test's window may have left its own (disposed) ones.
 			typeof(GartaFen.EditorLib.ProjectIcons).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+			typeof(Place).GetField("_viewControlDesktop", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 			GartaFen.EditorLib.ProjectIcons icons = GartaFen.EditorLib.ProjectIcons.Instance;
 			icons.ImageList = new ImageList();
 			icons.LoadScriptObjectIcons();
