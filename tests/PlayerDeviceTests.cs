@@ -1,10 +1,12 @@
 using System;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using GartaFen.Core;
+using GartaFen.Core.Interfaces;
 using GartaFen.Device;
 using Microsoft.Win32;
 using Microsoft.WindowsCE.Forms;
@@ -104,8 +106,8 @@ namespace PlayerTests
 				Assert.True(PumpUntil(() => _p._messages.Count > 0));
 				Assert.Equal("Could not reconnect to the GPS.", _p._messages.Single());
 			}
-			[Fact]
-			public void DesignerToolsOpenTheDebugScreenWithTheMediascapesObjects()
+			/// <summary>Plays the Lamp with designer tools on and opens the debug screen by its button.</summary>
+			GartaFen.Player.DebugView DebugScreen()
 			{
 				string lamp = _p.Sample("Lamp");
 				File.WriteAllText(lamp, File.ReadAllText(lamp).Replace("<AllowDebugging>false", "<AllowDebugging>true"));
@@ -119,9 +121,102 @@ namespace PlayerTests
 				GUIForm gui = All<GUIForm>(player).Single();
 				Call(gui, "_debugButton_MouseUp", null, new MouseEventArgs(MouseButtons.Left, 1, 1, 1, 0));
 				Assert.Equal(State.InDebugScreen, player.CurrentState);
-				GartaFen.Player.DebugView view = All<GartaFen.Player.DebugView>(player).Single();
+				return All<GartaFen.Player.DebugView>(player).Single();
+			}
+
+			static TreeNode Node(TreeNodeCollection nodes, Func<TreeNode, bool> match)
+			{
+				return nodes.Cast<TreeNode>().Select(n => match(n) ? n : Node(n.Nodes, match)).FirstOrDefault(n => n != null);
+			}
+
+			/// <summary>Selects the object in the debug screen's tree and opens a dialog with its command, driving the dialog when it shows.</summary>
+			void OpenDialog<T>(GartaFen.Player.DebugView view, string objectName, string command, Action<T> drive) where T : Form
+			{
+				view.UiTree.SelectedNode = Node(view.UiTree.Nodes, n => (n.Tag as IScriptObject)?.Name == objectName);
+				System.Windows.Forms.Timer user = new System.Windows.Forms.Timer { Interval = 100 };
+				Exception failed = null;
+				user.Tick += delegate
+				{
+					T dialog = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible);
+					if (dialog != null)
+					{
+						user.Stop();
+						try
+						{
+							drive(dialog);
+						}
+						catch (Exception e)
+						{
+							failed = e;
+						}
+						dialog.Close();
+					}
+				};
+				user.Start();
+				Call(view, command, null, EventArgs.Empty);
+				user.Dispose();
+				if (failed != null)
+					throw failed;
+			}
+
+			[Fact]
+			public void DesignerToolsOpenTheDebugScreenWithTheMediascapesObjects()
+			{
+				GartaFen.Player.DebugView view = DebugScreen();
 				Assert.True(view.Visible);
 				Assert.NotEmpty(view.UiTree.Nodes);
+			}
+
+			[Fact]
+			public void DesignerToolsPropertyChangeIsSentAsAnUndoableEdit()
+			{
+				GartaFen.Player.DebugView view = DebugScreen();
+				GartaFen.Transactions.Transaction sent = null;
+				GartaFen.Transactions.Transaction.SendTransactionEventHandler keep = t => sent = t;
+				GartaFen.Transactions.Transaction.SendTransaction += keep;
+				try
+				{
+					OpenDialog<GartaFen.Player.PropertyGridForm>(view, "lit", "_uiProperties_Click", grid =>
+					{
+						Control value = All<Panel>(grid).Single(p => p.Controls.OfType<Label>().Any(l => l.Text == "Value"));
+						value.Controls.OfType<CheckBox>().Single().Checked = true;
+						Call(grid, "_uiOK_Click", null, EventArgs.Empty);
+					});
+				}
+				finally
+				{
+					GartaFen.Transactions.Transaction.SendTransaction -= keep;
+				}
+				GartaFen.State.TrueFalse lit = (GartaFen.State.TrueFalse)MediascapeManager.Mediascape.GetScriptObject("lit");
+				Assert.True(lit.Value);
+				sent.GetPropertyEdit("Value").Reverse();
+				Assert.False(lit.Value);
+			}
+
+			[Fact]
+			public void DesignerToolsListTheObjectsHandlersAndRunTheChosenOne()
+			{
+				GartaFen.Player.DebugView view = DebugScreen();
+				OpenDialog<GartaFen.Player.HandlersDialog>(view, "Buttons", "_uiRunHandler_Click", dialog =>
+				{
+					TreeView handlers = All<TreeView>(dialog).Single();
+					handlers.SelectedNode = Node(handlers.Nodes, n => n.Text == "OnCenter");
+					Call(dialog, "_uiInvoke_Click", null, EventArgs.Empty);
+				});
+				Assert.True(((GartaFen.Media.Image)MediascapeManager.Mediascape.GetScriptObject("on")).Visible);
+			}
+
+			[Fact]
+			public void DesignerToolsRunTheChosenActionOfAnObject()
+			{
+				GartaFen.Player.DebugView view = DebugScreen();
+				OpenDialog<GartaFen.Player.MethodsDialog>(view, "on", "_uiRunMethod_Click", dialog =>
+				{
+					TreeView actions = All<TreeView>(dialog).Single();
+					actions.SelectedNode = Node(actions.Nodes, n => n.Text == "Show");
+					Call(dialog, "_uiRun_Click", null, EventArgs.Empty);
+				});
+				Assert.True(((GartaFen.Media.Image)MediascapeManager.Mediascape.GetScriptObject("on")).Visible);
 			}
 
 			[Fact]
@@ -162,6 +257,89 @@ namespace PlayerTests
 					Environment.SetEnvironmentVariable("IPAQ_MODEL", null);
 					Registry.LocalMachine.DeleteSubKeyTree(@"Drivers\BuiltIn\Serial", false);
 					Registry.LocalMachine.DeleteSubKeyTree(@"Software\FWUpdate", false);
+				}
+			}
+
+			[Fact]
+			public void ChosenLanguageShowsThePlayersTextFromItsCultureFolder()
+			{
+				// A culture folder as a language pack installs it: the player's strings in a satellite assembly. The player
+				// lists the folders of its program folder (the test host's); Mono looks for the satellite beside its assembly.
+				string folder = Directory.CreateDirectory(Path.Combine(Application.StartupPath, "fi")).FullName;
+				string satelliteFolder = Directory.CreateDirectory(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "fi")).FullName;
+				string strings = Path.Combine(_p._docs, "mScapePlayer.regions.region.fi.resources");
+				using (System.Resources.ResourceWriter writer = new System.Resources.ResourceWriter(strings))
+					writer.AddResource("About Player", "Tietoja");
+				System.CodeDom.Compiler.CompilerParameters satellite = new System.CodeDom.Compiler.CompilerParameters { OutputAssembly = Path.Combine(satelliteFolder, "mScapePlayer.resources.dll") };
+				satellite.EmbeddedResources.Add(strings);
+				Assert.False(new Microsoft.CSharp.CSharpCodeProvider().CompileAssemblyFromSource(satellite, "[assembly: System.Reflection.AssemblyCulture(\"fi\")]").Errors.HasErrors);
+				File.Copy(satellite.OutputAssembly, Path.Combine(folder, "mScapePlayer.resources.dll"));
+				FieldInfo[] language = typeof(LanguageEngine).GetFields(BindingFlags.Static | BindingFlags.NonPublic);
+				object[] before = language.Select(f => f.GetValue(null)).ToArray();
+				try
+				{
+					Player player = Menu("Walk");
+					Tap(player, "Language Settings");
+					LanguageSettingsInfoScreen screen = All<LanguageSettingsInfoScreen>(player).Single();
+					screen.SelectedIndex = screen.ItemList.IndexOf("fi");
+					BottomBar bar = All<BottomBar>(player).Single(b => b.Visible);
+					Rectangle ok = (Rectangle)Field(bar, "_OKButtonRect");
+					typeof(Control).GetMethod("OnMouseDown", Any).Invoke(bar, new object[] { new MouseEventArgs(MouseButtons.Left, 1, ok.X + 1, ok.Y + 1, 0) });
+					Assert.Equal(State.SettingsMenu, player.CurrentState);
+					Assert.Contains(Entries(player), e => e.Title == "Tietoja");
+					Assert.Equal("fi", player.settingsAndConf.DefaultCulture);
+				}
+				finally
+				{
+					for (int i = 0; i < language.Length; i++)
+						language[i].SetValue(null, before[i]);
+					Directory.Delete(folder, true);
+					Directory.Delete(satelliteFolder, true);
+				}
+			}
+
+			[Fact]
+			public void SensorSetupSetsTheStoredPortOfAnExtensionsSensorWhichTheNextLoadConnects()
+			{
+				// An extension module beside the player with a sensor on a serial port, and a mediascape that holds one.
+				string extensions = Directory.CreateDirectory(Path.Combine(Application.StartupPath, "Extensions")).FullName;
+				System.CodeDom.Compiler.CompilerParameters module = new System.CodeDom.Compiler.CompilerParameters(new[] { typeof(IComPort).Assembly.Location, "System.Xml.dll" }, Path.Combine(extensions, "Compass.dll"));
+				Assert.False(new Microsoft.CSharp.CSharpCodeProvider().CompileAssemblyFromSource(module, "using System.Xml.Serialization; public class Compass : GartaFen.Core.RenamableScriptObject, GartaFen.Core.Interfaces.ISensor, GartaFen.Core.Interfaces.IComPort { [XmlIgnore] public int Port { get; set; } [XmlIgnore] public bool Connected { get; set; } public void Connect() { Connected = true; } public void Disconnect() { Connected = false; } public void Dispose() { } }").Errors.HasErrors);
+				string walk = _p.Sample("Walk");
+				File.WriteAllText(walk, File.ReadAllText(walk).Replace("<SensorObjects> </SensorObjects>", "<SensorObjects><Compass Name=\"compass\" /></SensorObjects>"));
+				FieldInfo[] loaded = new[] { typeof(SystemLoader).GetField("_assemblies", Any), typeof(GartaFen.Core.XmlSerializer).GetField("_assemblies", Any), typeof(GartaFen.Core.XmlSerializer).GetField("_loadedTypes", Any) };
+				object[] before = loaded.Select(f => ((System.Collections.ArrayList)f.GetValue(null)).Clone()).ToArray();
+				try
+				{
+					Player player = Start(walk);
+					ContinueWithoutGps(player);
+					Assert.True(PumpUntil(() => player.CurrentState == State.Running));
+					IComPort compass = (IComPort)MediascapeManager.Mediascape.GetScriptObject("compass");
+					Assert.False(compass.Connected);
+					Key(player, Keys.F1);
+					Tap(player, "Sensor setup");
+					Tap(player, "Compass");
+					PortChooserControl chooser = player.Controls.OfType<PortChooserControl>().Single();
+					for (int i = 0; i < 20 && chooser.SelectedPort != 1; i++)
+						chooser.SoftDownPressed();
+					chooser.SoftOnePressed();
+					Assert.Equal(new[] { 1, 1 }, new[] { compass.Port, player.settingsAndConf.getStoredPort("Compass") });
+					Assert.True(compass.Connected);
+					Assert.Equal("Currently assigned to COM1", Entries(player).Single(e => e.Title == "Compass").Description);
+					// The next load of the mediascape connects its sensor at the stored port.
+					Key(player, Keys.Escape);
+					Tap(player, "Load mediascape");
+					Tap(player, "Walk", walk);
+					All<mediascapeDescInfoScreen>(player).Single().InfoScreen_KeyDown(null, new KeyEventArgs(Keys.Enter));
+					Assert.True(PumpUntil(() => player.CurrentState == State.Running && MediascapeManager.Mediascape.GetScriptObject("compass") != compass));
+					compass = (IComPort)MediascapeManager.Mediascape.GetScriptObject("compass");
+					Assert.True(compass.Connected && compass.Port == 1);
+				}
+				finally
+				{
+					for (int i = 0; i < loaded.Length; i++)
+						loaded[i].SetValue(null, before[i]);
+					Directory.Delete(extensions, true);
 				}
 			}
 
