@@ -51,7 +51,7 @@ namespace EditorTests
 
 		// The editor's handlers of the library's static events, the mediascape manager's state and
 		// main thread control are put back afterwards, as one editor runs in a process.
-		void Run(Action test)
+		internal static Action KeepStatics()
 		{
 			var statics = new[] { typeof(MediascapeManager).Assembly, typeof(EaselEditorForm).Assembly }.SelectMany(a => a.GetTypes())
 				.SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
@@ -60,6 +60,35 @@ namespace EditorTests
 			// The editor's undo system is the one that does the edits.
 			typeof(GartaFen.Transactions.Transaction).GetField("SendTransactionEvent", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 			Control mainThread = GartaFen.Core.Hardware.MainThreadControl.Instance.Control;
+			// The icons go into the image list of the editor that starts, and its places get a place editor of their own.
+			typeof(ProjectIcons).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+			typeof(GartaFen.Location.Place).GetField("_viewControlDesktop", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+			return () =>
+			{
+				foreach (var field in statics)
+					field.Key.SetValue(null, field.Value);
+				GartaFen.Core.Hardware.MainThreadControl.Instance.Control = mainThread;
+				typeof(EaselEditor.Editor.TransactionListener).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+			};
+		}
+
+		// Run on the editor's thread once its form is closed.
+		internal static void Closed(EaselEditorForm form)
+		{
+			// Its finalizer would dispose the audio of the mediascape manager that comes next.
+			if (form != null)
+			{
+				GC.SuppressFinalize(typeof(EaselEditorForm).GetField("_scriptManager", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form));
+				GC.SuppressFinalize(GartaFen.Core.MediascapeManager.Audio);
+			}
+			// The shared message box belongs to this thread's windows: the next test makes its own.
+			((Form)MessageBox.GetValue(null))?.Dispose();
+			MessageBox.SetValue(null, null);
+		}
+
+		void Run(Action test)
+		{
+			Action putBack = KeepStatics();
 			Exception failure = null;
 			System.Threading.Thread thread = new System.Threading.Thread(() =>
 			{
@@ -89,23 +118,12 @@ namespace EditorTests
 				}
 				timer.Dispose();
 				_answers.Clear();
-				// Its finalizer would dispose the audio of the mediascape manager that comes next.
-				if (_form != null)
-				{
-					GC.SuppressFinalize(typeof(EaselEditorForm).GetField("_scriptManager", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(_form));
-					GC.SuppressFinalize(GartaFen.Core.MediascapeManager.Audio);
-				}
-				// The shared message box belongs to this thread's windows: the next test makes its own.
-				((Form)MessageBox.GetValue(null))?.Dispose();
-				MessageBox.SetValue(null, null);
+				Closed(_form);
 			});
 			thread.SetApartmentState(System.Threading.ApartmentState.STA);
 			thread.Start();
 			thread.Join();
-			foreach (var field in statics)
-				field.Key.SetValue(null, field.Value);
-			GartaFen.Core.Hardware.MainThreadControl.Instance.Control = mainThread;
-			typeof(EaselEditor.Editor.TransactionListener).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+			putBack();
 			if (failure != null)
 				throw new Exception(failure.Message, failure);
 		}
@@ -394,6 +412,58 @@ namespace EditorTests
 			Assert.Empty(_answers);
 			Assert.Contains("<ScriptViewWidth>", File.ReadAllText(Path.Combine(ConfigFiles.WritableDirectory, "EditorState.xml")));
 			Assert.StartsWith(_dir, ConfigFiles.WritableDirectory);
+		});
+
+		// The next "Add a Map" question is answered with the choice of that tag.
+		void AnswerMap(string choice)
+		{
+			_answers.Enqueue(f =>
+			{
+				if (!(f is ImportMapForm)) return false;
+				var tile = Descendants(f).OfType<EaselEditor.UserControls.ImportMapControl>().Single(c => (string)c.Tag == choice);
+				tile.GetType().GetMethod("TriggerClicked", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(tile, new object[] { tile, EventArgs.Empty });
+				return true;
+			});
+		}
+
+		[Fact]
+		public void AMapMadeFromAnImageIsImportedAsAPlaceWithItsTab() => Run(() =>
+		{
+			Start();
+			ContextMenu(MediascapeManager.Mediascape.GetScriptObject("Sensors"), "Add GPS");
+			IScriptCollection gps = (IScriptCollection)((IScriptCollection)MediascapeManager.Mediascape.GetScriptObject("Sensors")).Items[0];
+			AnswerMap("MscapeMapService");
+			ContextMenu(gps, "Import Map Files...");
+			Wait(() => _messages.Count > 0);
+			Assert.StartsWith("Cannot access map service", _messages.Single());
+
+			string image = Path.Combine(_dir, "harbour.png"), library = Path.Combine(_dir, "harbour.maplib");
+			using (Bitmap b = new Bitmap(200, 100))
+				b.Save(image);
+			AnswerMap("CreateMap");
+			_answers.Enqueue(f =>
+			{
+				if (!(f is MapAligner.CreateMaplibFileForEasel)) return false;
+				TextBox[] boxes = Descendants(f).OfType<TextBox>().ToArray();
+				boxes[0].Text = image;
+				boxes[1].Text = "-6";
+				boxes[2].Text = "50.2";
+				boxes[3].Text = "-5";
+				// Clicked after this tick, as the click opens the save dialog that the next answers fill.
+				f.BeginInvoke((Action)Descendants(f).OfType<Button>().First(b => b.Text == "Create...").PerformClick);
+				return true;
+			});
+			AnswerFile(library);
+			ContextMenu(gps, "Import Map Files...");
+			Assert.Equal("map harbour harbour.png NO_GRID -6 50.2 0.005", File.ReadAllText(library).Trim());
+			Assert.Empty(gps.Items);
+
+			AnswerMap("ExistingMap");
+			AnswerFile(library);
+			ContextMenu(gps, "Import Map Files...");
+			IScriptObject place = gps.Items.OfType<GartaFen.Location.Place>().Single();
+			TabControl tabs = (TabControl)typeof(EaselEditorForm).GetField("_uiTabControl", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(_form);
+			Assert.Same(place, tabs.SelectedTab.Tag);
 		});
 
 		[Fact]

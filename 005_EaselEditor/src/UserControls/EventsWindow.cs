@@ -32,6 +32,8 @@ namespace EaselEditor.UserControls
 		private IScriptObject _selectedObject;
 		private ScriptMessage[] _errors = new ScriptMessage[0];
 		private bool _showing;
+		// The handler whose code the box holds (Mono's tabs may change selection unannounced).
+		private Handler _shownHandler;
 
 		public EventsWindow()
 		{
@@ -63,6 +65,18 @@ namespace EaselEditor.UserControls
 			_uiErrors.Dock = DockStyle.Bottom;
 			_uiErrors.ForeColor = Color.DarkRed;
 			_uiErrors.Height = 0;
+			// An object dragged from the tree onto the code starts the event wizard for the shown
+			// object, as a file dropped on a place region does.
+			_uiCode.AllowDrop = true;
+			_uiCode.DragEnter += delegate(object sender, DragEventArgs e) { e.Effect = e.Data.GetDataPresent(typeof(string)) ? DragDropEffects.Copy : DragDropEffects.None; };
+			_uiCode.DragDrop += delegate(object sender, DragEventArgs e)
+			{
+				IScriptObject dropped = MediascapeManager.Mediascape.GetScriptObject(e.Data.GetData(typeof(string)) as string);
+				if (dropped != null && _selectedObject != null)
+				{
+					EaselEvents.StartWizard(dropped, _selectedObject);
+				}
+			};
 			Controls.Add(_uiCode);
 			Controls.Add(_uiErrors);
 			Controls.Add(bar);
@@ -102,7 +116,7 @@ namespace EaselEditor.UserControls
 		/// </summary>
 		public void SaveChanges()
 		{
-			Handler handler = _showing ? null : SelectedHandler;
+			Handler handler = _showing ? null : _shownHandler;
 			string code = _uiCode.Text;
 			if (_selectedObject != null && handler != null && code.Replace("\r\n", "\n") != handler.Code.Replace("\r\n", "\n"))
 			{
@@ -118,6 +132,7 @@ namespace EaselEditor.UserControls
 			_showing = true;
 			_uiTabs.TabPages.Clear();
 			_uiCode.Text = "";
+			_shownHandler = null;
 			_showing = false;
 			ShowErrors();
 			if (DescriptionUpdated != null)
@@ -214,6 +229,7 @@ namespace EaselEditor.UserControls
 			Handler handler = SelectedHandler;
 			_showing = true;
 			_uiCode.Text = handler == null ? "" : handler.Code;
+			_shownHandler = handler;
 			_uiCode.Enabled = handler != null;
 			_showing = false;
 			ShowErrors();
