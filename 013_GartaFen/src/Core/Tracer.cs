@@ -639,6 +639,8 @@ namespace GartaFen.Core
 				return ;
 			}
 			
+			// One thread at a time: the player's threads trace at once, and the file's writer is shared.
+			lock(_traceMessageQueue.SyncRoot)
 			try
 			{
 				DateTime now = Tracer.HiResDateTime.Now;
