@@ -238,7 +238,11 @@ namespace EditorLibTests
 		[Fact]
 		public void FindUsagesRowsSortByLineNumberAsNumbers()
 		{
+			// The editor's manager mode is the whole process's: it is put back for the other test classes.
+			Action putBack = global::EditorTests.EditorTests.KeepStatics();
 			MediascapeManager manager = new MediascapeManager(new Control(), ToolkitMode.Editor, new PaxScriptingEngine());
+			GC.SuppressFinalize(manager);
+			GC.SuppressFinalize(MediascapeManager.Audio);
 			Mediascape scape = manager.CreateBlankScript(_dir);
 			GartaFen.Tools.Timer timer = new GartaFen.Tools.Timer();
 			GartaFen.Tools.Alarm alarm = new GartaFen.Tools.Alarm { Name = "ring" };
@@ -259,6 +263,7 @@ namespace EditorLibTests
 				Assert.Equal("10,2", lines());
 			}
 			manager.Unload();
+			putBack();
 		}
 	}
 }
