@@ -337,7 +337,7 @@ namespace EditorTests
 		}
 
 		[Fact]
-		public void MissingFileListedOnLoad()
+		public void MissingFileListedOnLoadIsReplaced()
 		{
 			File.Delete(Path.Combine(_dir, "Sample_Content", "blue.png"));
 			Edit(editor =>
@@ -345,6 +345,16 @@ namespace EditorTests
 				EaselEditor.Forms.MissingFilesForm missing = null;
 				Until(() => (missing = Application.OpenForms.OfType<EaselEditor.Forms.MissingFilesForm>().FirstOrDefault(f => f.Visible && f.Owner == _editor)) != null);
 				Assert.Equal(new IFileBased[] { (IFileBased)Find("blue") }, missing.MissingFiles);
+
+				string green = Path.Combine(_dir, "green.png");
+				using (System.Drawing.Bitmap b = new System.Drawing.Bitmap(4, 4))
+					b.Save(green);
+				All(missing).OfType<ListView>().Single().Items[0].Selected = true;
+				EditorTests.AnswerFile(_replies, green);
+				Call(missing, "Link_ReplaceMissingFile", null, null);
+				Assert.Equal("green.png", ((IFileBased)Find("blue")).Datafile.Name);
+				Assert.True(File.Exists(Path.Combine(_dir, "Sample_Content", "green.png")));
+				Assert.Empty(missing.MissingFiles);
 			});
 		}
 	}

@@ -195,6 +195,11 @@ namespace EditorTests
 		// caught up with the name) its Open or Save button.
 		void AnswerFile(string path)
 		{
+			AnswerFile(_answers, path);
+		}
+
+		internal static void AnswerFile(Queue<Func<Form, bool>> _answers, string path)
+		{
 			_answers.Enqueue(f =>
 			{
 				if (!f.GetType().FullName.Contains("DialogForm")) return false;
