@@ -136,6 +136,11 @@ namespace LibraryTests
 					_seen.Add(string.Join(" ", Field<TreeView>(f, "_uiErrorsView").Nodes.Cast<TreeNode>().Select(n => n.Text)));
 					f.Close();
 				}
+				else if (f is ActiveSyncInstallForm)
+				{
+					_seen.Add(f.Controls.OfType<Label>().Single().Text);
+					f.Close();
+				}
 				else if (f is LanguageForm)
 				{
 					LanguageTable table = f.Controls.OfType<LanguageTable>().Single();
@@ -384,6 +389,23 @@ namespace LibraryTests
 			{
 				if (!existed)
 					Directory.Delete(old, true);
+			}
+		}
+
+		[Fact]
+		public void WithoutTheSyncSoftwareItsHelpShows()
+		{
+			Environment.SetEnvironmentVariable("RAPI_ACTIVESYNC", "none");
+			try
+			{
+				Start(3);
+				Wait(() => Panel.InstallActiveSyncButtonVisible);
+				Call(Field<LinkLabel>(Panel, "_uiMoreInfo"), "OnClick", EventArgs.Empty);
+				Assert.Contains(_seen, s => s.Contains("synchronisation software: ActiveSync"));
+			}
+			finally
+			{
+				Environment.SetEnvironmentVariable("RAPI_ACTIVESYNC", null);
 			}
 		}
 

@@ -59,6 +59,13 @@ namespace OpenNETCF.Desktop.Communication
         private bool _connected;
         private Timer _watch;
 
+        /// <summary>Without the synchronisation software (RAPI_ACTIVESYNC=none) its Remote API library can't be loaded.</summary>
+        public RAPI()
+        {
+            if (Environment.GetEnvironmentVariable("RAPI_ACTIVESYNC") == "none")
+                throw new DllNotFoundException("rapi.dll");
+        }
+
         public bool Connected
         {
             get { return _connected && Device.Present; }
