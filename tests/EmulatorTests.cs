@@ -23,6 +23,8 @@ namespace EmulatorTests
 			string file = Path.Combine(_dir, "walk.msl");
 			File.WriteAllText(file, "<Mediascape><Header><Title>Walk</Title><ScreenOrientation>Landscape</ScreenOrientation></Header><Items><Tools><Items><Timer><TimerObjects>"
 				+ "<Alarm Name=\"swap\" Period=\"1\"><OnRing><Code>swap.Period = swap.Period + 4;</Code></OnRing></Alarm></TimerObjects></Timer></Items></Tools></Items></Mediascape>");
+			// The emulator's manager sets the process's mode, audio and static handlers: they are put back for the other test classes.
+			Action putBack = global::EditorTests.EditorTests.KeepStatics();
 			EaselEmulatorForm form = new EaselEmulatorForm(new EaselEmulatorForm.StartupOptions { FileToLoad = file });
 			form.Show();
 
@@ -32,6 +34,10 @@ namespace EmulatorTests
 			Assert.StartsWith("walk - mscape tester", form.Text);
 
 			form.Close();
+			// Its finalizers would close the audio engine that all share.
+			GC.SuppressFinalize(typeof(EaselEmulatorForm).GetField("_scriptManager", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(form));
+			GC.SuppressFinalize(MediascapeManager.Audio);
+			putBack();
 			string state = File.ReadAllText(Path.Combine(ConfigFiles.WritableDirectory, "EmulatorState.xml"));
 			Assert.Contains("<ScreenWidth>320</ScreenWidth>", state);
 			Assert.StartsWith(_dir, ConfigFiles.WritableDirectory);
