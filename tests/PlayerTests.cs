@@ -56,6 +56,10 @@ namespace PlayerTests
 		public void Dispose()
 		{
 			_popUps.Stop();
+			object last = typeof(Player).GetField("_self", Any).GetValue(null);
+			if (last != null)
+				GC.SuppressFinalize(typeof(Player).GetField("_mediaScapeManager", Any).GetValue(last) ?? this);
+			GC.SuppressFinalize(MediascapeManager.Audio ?? (object)this);
 			foreach (Form form in Application.OpenForms.Cast<Form>().OfType<Player>().ToArray())
 				form.Close();
 			foreach (Type t in new[] { typeof(MediascapeManager), typeof(PlayerObjectAccess), typeof(EaselEvents), typeof(MenuBarInfoLoadmScape), typeof(mediascapeDescInfoScreen), typeof(MenuBarChangePortSettings) })
