@@ -46,6 +46,8 @@ namespace GartaFenCoreTests
 		static GartaFenCoreTests()
 		{
 			XmlSerializer.AddAssemblyTypes(typeof(TestItem).Assembly);
+			// Once another manager replaces it, its audio manager's finalizer would close the audio engine that all share.
+			GC.SuppressFinalize(MediascapeManager.Audio);
 		}
 
 		/// <summary>A saved mediascape with a section holding two items, the first with handler code.</summary>

@@ -26,6 +26,12 @@ namespace MediaLocationTests
 		readonly List<string> _fired = new List<string>();
 		readonly Mediascape _scape;
 
+		static MediaLocationTests()
+		{
+			// Once another manager replaces it, its audio manager's finalizer would close the audio engine that all share.
+			GC.SuppressFinalize(MediascapeManager.Audio);
+		}
+
 		public MediaLocationTests()
 		{
 			_scape = Manager.CreateBlankScript(_dir);
