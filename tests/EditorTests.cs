@@ -63,6 +63,8 @@ namespace EditorTests
 			// The icons go into the image list of the editor that starts, and its places get a place editor of their own.
 			typeof(ProjectIcons).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 			typeof(GartaFen.Location.Place).GetField("_viewControlDesktop", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+			// Handlers run in the one manager that the editor or emulator makes, as in its own process.
+			typeof(Handler).GetField("Invoked", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 			return () =>
 			{
 				foreach (var field in statics)

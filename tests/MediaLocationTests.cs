@@ -21,16 +21,12 @@ namespace MediaLocationTests
 	/// </summary>
 	public class MediaLocationTests : IDisposable
 	{
-		static readonly MediascapeManager Manager = new MediascapeManager(new Control(), ToolkitMode.Emulator, new PaxScriptingEngine());
+		// The core tests' manager: a second one would run every handler in its own engine as well.
+		static readonly MediascapeManager Manager = (MediascapeManager)typeof(GartaFenCoreTests.GartaFenCoreTests)
+			.GetField("Manager", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
 		readonly string _dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "media" + Guid.NewGuid().ToString("N"))).FullName;
 		readonly List<string> _fired = new List<string>();
 		readonly Mediascape _scape;
-
-		static MediaLocationTests()
-		{
-			// Once another manager replaces it, its audio manager's finalizer would close the audio engine that all share.
-			GC.SuppressFinalize(MediascapeManager.Audio);
-		}
 
 		public MediaLocationTests()
 		{

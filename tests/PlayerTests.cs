@@ -32,8 +32,8 @@ namespace PlayerTests
 		readonly List<string> _messages = new List<string>();
 		readonly Queue<string> _answers = new Queue<string>();
 		readonly System.Windows.Forms.Timer _popUps = new System.Windows.Forms.Timer { Interval = 100 };
-		// The manager's mode and audio are the whole process's: put back for the other test classes.
-		readonly FieldInfo[] _shared = { typeof(MediascapeManager).GetField("_mode", Any), typeof(MediascapeManager).GetField("_audio", Any) };
+		// The manager's mode and audio, and the managers that run handlers, are the whole process's: put back for the other test classes.
+		readonly FieldInfo[] _shared = { typeof(MediascapeManager).GetField("_mode", Any), typeof(MediascapeManager).GetField("_audio", Any), typeof(Handler).GetField("Invoked", Any) };
 		readonly object[] _before;
 
 		[DllImport("coredll")]
@@ -51,6 +51,8 @@ namespace PlayerTests
 			_popUps.Tick += AnswerPopUp;
 			_popUps.Start();
 			_before = Array.ConvertAll(_shared, f => f.GetValue(null));
+			// Handlers run in the player's own manager alone, as in its own process.
+			_shared[2].SetValue(null, null);
 		}
 
 		public void Dispose()
