@@ -471,6 +471,13 @@ namespace EditorTests
 			IScriptObject place = gps.Items.OfType<GartaFen.Location.Place>().Single();
 			TabControl tabs = (TabControl)typeof(EaselEditorForm).GetField("_uiTabControl", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(_form);
 			Assert.Same(place, tabs.SelectedTab.Tag);
+
+			// With its tab closed, a double-click on the place in the tree opens it again.
+			tabs.TabPages.Remove(tabs.SelectedTab);
+			EaselEvents.SelectScriptObjects(place);
+			var tree = Descendants(_form).OfType<EaselEditor.UserControls.EditorScriptView>().Single();
+			tree.GetType().GetMethod("Tree_DoubleClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(tree, new object[] { tree, EventArgs.Empty });
+			Assert.Same(place, tabs.SelectedTab.Tag);
 		});
 
 		[Fact]
