@@ -53,6 +53,12 @@ namespace EditorTests
 		// main thread control are put back afterwards, as one editor runs in a process.
 		internal static Action KeepStatics()
 		{
+			// The heartbeat is the process's: its clock and its handlers of the manager's events are made
+			// here on the test's thread, before the statics are kept, and not on the editor's, which ends.
+			System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(GartaFen.Core.Hardware.Heartbeat).TypeHandle);
+			// So is Windows Forms: it starts on the test's thread, as on the program's main thread.
+			using (Control first = new Control())
+				first.CreateControl();
 			var statics = new[] { typeof(MediascapeManager).Assembly, typeof(EaselEditorForm).Assembly }.SelectMany(a => a.GetTypes())
 				.SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
 				.Where(f => (typeof(Delegate).IsAssignableFrom(f.FieldType) || f.DeclaringType == typeof(MediascapeManager)) && !f.IsLiteral && !f.IsInitOnly && !f.DeclaringType.ContainsGenericParameters)
