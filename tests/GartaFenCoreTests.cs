@@ -39,7 +39,7 @@ namespace GartaFenCoreTests
 	public class GartaFenCoreTests
 	{
 		static readonly PaxScriptingEngine Engine = new PaxScriptingEngine();
-		static readonly MediascapeManager Manager = new MediascapeManager(new Control(), ToolkitMode.Emulator, Engine);
+		internal static readonly MediascapeManager Manager = new MediascapeManager(new Control(), ToolkitMode.Emulator, Engine);
 		static readonly UndoSystem Undo = new UndoSystem();
 		readonly string _dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "core" + Guid.NewGuid().ToString("N"))).FullName;
 

@@ -22,8 +22,7 @@ namespace MediaLocationTests
 	public class MediaLocationTests : IDisposable
 	{
 		// The core tests' manager: a second one would run every handler in its own engine as well.
-		static readonly MediascapeManager Manager = (MediascapeManager)typeof(GartaFenCoreTests.GartaFenCoreTests)
-			.GetField("Manager", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+		static readonly MediascapeManager Manager = GartaFenCoreTests.GartaFenCoreTests.Manager;
 		readonly string _dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "media" + Guid.NewGuid().ToString("N"))).FullName;
 		readonly List<string> _fired = new List<string>();
 		readonly Mediascape _scape;

@@ -21,8 +21,7 @@ namespace NetStateTests
 	/// </summary>
 	public class NetStateTests
 	{
-		static readonly MediascapeManager Manager = (MediascapeManager)typeof(GartaFenCoreTests.GartaFenCoreTests)
-			.GetField("Manager", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+		static readonly MediascapeManager Manager = GartaFenCoreTests.GartaFenCoreTests.Manager;
 		readonly string _dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "net" + Guid.NewGuid().ToString("N"))).FullName;
 
 		public NetStateTests()
