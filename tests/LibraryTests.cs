@@ -83,8 +83,9 @@ namespace LibraryTests
 						key.SetValue(value.Key, value.Value);
 		}
 
-		/// <summary>A mediascape as the editor saves it: its content in the folder "name_Content".</summary>
-		static void Save(string folder, string name)
+		/// <summary>A mediascape as the editor saves it: its content in the folder "name_Content"; without
+		/// content, as CreateBlankScript leaves it: an empty ContentFolder.</summary>
+		static void Save(string folder, string name, bool content = true)
 		{
 			// The manager's mode and audio are the whole process's: they are put back for the other test classes.
 			FieldInfo[] shared = { typeof(MediascapeManager).GetField("_mode", BindingFlags.NonPublic | BindingFlags.Static), typeof(MediascapeManager).GetField("_audio", BindingFlags.NonPublic | BindingFlags.Static) };
@@ -95,9 +96,12 @@ namespace LibraryTests
 			Mediascape scape = manager.CreateBlankScript(folder);
 			scape.Header.Title = name;
 			scape.Header.Description = "About " + name;
-			scape.Header.ContentFolder = name + "_Content";
-			Directory.CreateDirectory(Path.Combine(folder, scape.Header.ContentFolder));
-			File.WriteAllBytes(Path.Combine(folder, scape.Header.ContentFolder, "sound.wav"), new byte[2000]);
+			if (content)
+			{
+				scape.Header.ContentFolder = name + "_Content";
+				Directory.CreateDirectory(Path.Combine(folder, scape.Header.ContentFolder));
+				File.WriteAllBytes(Path.Combine(folder, scape.Header.ContentFolder, "sound.wav"), new byte[2000]);
+			}
 			scape.Save(Path.Combine(folder, name + ".msl"));
 			for (int i = 0; i < shared.Length; i++)
 				shared[i].SetValue(null, before[i]);
@@ -293,6 +297,31 @@ namespace LibraryTests
 			CopyTo(_library);
 			Wait(() => File.Exists(Path.Combine(_library, "Tour.msl")));
 			Assert.True(File.Exists(Path.Combine(_library, "Tour_Content", "sound.wav")));
+		}
+
+		[Fact]
+		public void AMediascapeWithoutAContentFolderIsDeletedAlone()
+		{
+			Save(_library, "Plain", false);
+			Start(4);
+			Click("Plain");
+			Field<ToolStripButton>(Table, "_uiDelete").PerformClick();
+			Wait(() => string.Join(",", Titles()) == "Museum,Park,Walk");
+			Assert.False(File.Exists(Path.Combine(_library, "Plain.msl")));
+			Assert.True(File.Exists(Path.Combine(_library, "Walk_Content", "sound.wav")));
+		}
+
+		[Fact]
+		public void AMediascapeWithoutAContentFolderIsCopiedAlone()
+		{
+			Save(_library, "Plain", false);
+			Directory.CreateDirectory(_drive);
+			Start(4);
+			Wait(() => Libraries().Contains(_drive));
+			Click("Plain");
+			CopyTo(_drive);
+			Wait(() => File.Exists(Path.Combine(_drive, "Plain.msl")));
+			Assert.Equal(new[] { "Plain.msl" }, Directory.GetFileSystemEntries(_drive).Select(Path.GetFileName));
 		}
 
 		[Fact]

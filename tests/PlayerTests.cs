@@ -118,8 +118,8 @@ namespace PlayerTests
 		{
 			string from = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../019_mScapePlayer/sample", name);
 			string dir = Directory.CreateDirectory(Path.Combine(_docs, name)).FullName;
-			foreach (string file in Directory.GetFiles(from))
-				File.Copy(file, Path.Combine(dir, Path.GetFileName(file)));
+			foreach (string file in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
+				File.Copy(file, Directory.CreateDirectory(Path.GetDirectoryName(dir + file.Substring(from.Length))).FullName + "/" + Path.GetFileName(file));
 			return Path.Combine(dir, name + ".msl");
 		}
 

@@ -28,8 +28,9 @@ namespace mscapelibrary
             using (TemporaryFolder stage = new TemporaryFolder(Path.Combine(FileUtils.TemporaryFolder, "Export")))
             {
                 File.Copy(_mslPath, Path.Combine(stage.FolderPath, Path.GetFileName(_mslPath)));
-                string content = Path.Combine(stage.FolderPath, Path.GetFileName(_contentFolder));
-                foreach (string file in FileUtils.GetFilesRecursiveRelative(_contentFolder))
+                // A mediascape without a content folder (null) is its .msl alone.
+                string content = _contentFolder == null ? null : Path.Combine(stage.FolderPath, Path.GetFileName(_contentFolder));
+                foreach (string file in _contentFolder == null ? new string[0] : FileUtils.GetFilesRecursiveRelative(_contentFolder))
                 {
                     Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(content, file)));
                     File.Copy(Path.Combine(_contentFolder, file), Path.Combine(content, file));

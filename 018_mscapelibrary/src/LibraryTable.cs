@@ -422,7 +422,7 @@ namespace mscapelibrary
                                     string contentFolder = Path.Combine(Path.GetDirectoryName(path), info.Header.ContentFolder);
                                     // This directory walk runs inside the posted delegate, so it
                                     // executes on the UI thread.
-                                    long size = DirectorySize(new DirectoryInfo(contentFolder));
+                                    long size = string.IsNullOrEmpty(info.Header.ContentFolder) ? 0 : DirectorySize(new DirectoryInfo(contentFolder));
                                     row.Cells[3].Data = SizeToString(size);
                                 }
                             }

@@ -32,7 +32,12 @@ namespace mscapelibrary
 				string[] files;
 				// Local and remote listings both return paths relative to backingCF, which lets
 				// the loop below rebuild source and destination the same way.
-				if (scape.IsLocal)
+				// An empty ContentFolder names no folder: the mscape file alone is copied
+				if (string.IsNullOrEmpty(scape.Header.ContentFolder))
+				{
+					files = new string[0];
+				}
+				else if (scape.IsLocal)
 				{
 					// get the full list of all files in the content folder and add them to the project
 					files = FileUtils.GetFilesRecursiveRelative(backingCF);

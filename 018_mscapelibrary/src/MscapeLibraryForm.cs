@@ -970,7 +970,9 @@ namespace mscapelibrary
                         mscapelibrary.Forms.MessageBox.Show(Properties.Strings.DeleteMslFileFailed + ex.Message);
                     }
 
-                    // Delete the associated content folders
+                    // Delete the associated content folders; an empty ContentFolder names none.
+                    if (string.IsNullOrEmpty(mscape.Value.Header.ContentFolder))
+                        continue;
                     string directoryName = Path.Combine(Path.GetDirectoryName(mslFileName), mscape.Value.Header.ContentFolder);
 
                     try
@@ -1199,7 +1201,8 @@ namespace mscapelibrary
                 {
                     // Prep the paths for ExportForm
                     string src = this._selectedMscapeInfo.LocalPath;
-                    string content = Path.Combine(Path.GetDirectoryName(this._selectedMscapeInfo.LocalPath),
+                    string content = string.IsNullOrEmpty(this._selectedMscapeInfo.Header.ContentFolder) ? null :
+                                     Path.Combine(Path.GetDirectoryName(this._selectedMscapeInfo.LocalPath),
                                                   this._selectedMscapeInfo.Header.ContentFolder);
                     string dest = this._saveFileDialog.FileName;
 
