@@ -208,25 +208,52 @@ namespace EditorTests
 			});
 		}
 
+		// Types the value into the property grid's row for the label and presses Enter, as the user does.
+		GridItem TypeInGrid(string objectName, string label, string value)
+		{
+			Tree.SelectedNode = Node(objectName);
+			Application.DoEvents();
+			EditorPropertyGrid grid = All(_editor).OfType<EditorPropertyGrid>().Single();
+			grid.SelectedGridItem = Row(grid, label);
+			Application.DoEvents();
+			TextBox box = All(grid).OfType<TextBox>().Single(t => t.Visible);
+			box.Text = value;
+			Message enter = Message.Create(box.Handle, 0x100, (IntPtr)Keys.Enter, IntPtr.Zero);
+			box.PreProcessMessage(ref enter);
+			Application.DoEvents();
+			return Row(grid, label);
+		}
+
+		static GridItem Row(PropertyGrid grid, string label)
+		{
+			GridItem root = grid.SelectedGridItem;
+			while (root.Parent != null) root = root.Parent;
+			return Flatten(root).First(g => g.Label == label);
+		}
+
 		[Fact]
 		public void PropertyGridEditIsUndoneAndMarksModified()
 		{
 			Edit(editor =>
 			{
-				Tree.SelectedNode = Node("swap");
-				Application.DoEvents();
-				EditorPropertyGrid grid = All(editor).OfType<EditorPropertyGrid>().Single();
-				Assert.Same(Find("swap"), grid.SelectedObject);
-				GridItem root = grid.SelectedGridItem;
-				while (root.Parent != null) root = root.Parent;
-				GridItem repeat = Flatten(root).First(g => g.Label == "Repeat");
-				Assert.True(grid.SelectedGridItem != null);
-				repeat.PropertyDescriptor.SetValue(Find("swap"), true);
-				Call(grid, "OnPropertyValueChanged", new PropertyValueChangedEventArgs(repeat, false));
-				Assert.True(((GartaFen.Tools.Alarm)Find("swap")).Repeat);
+				TypeInGrid("swap", "Period", "5");
+				Assert.Equal(7d, TypeInGrid("swap", "Period", "7").Value);
 				Assert.True(MediascapeManager.Mediascape.IsModified);
 				Press(Keys.Control | Keys.Z);
-				Assert.False(((GartaFen.Tools.Alarm)Find("swap")).Repeat);
+				Assert.Equal(5d, Row(All(editor).OfType<EditorPropertyGrid>().Single(), "Period").Value);
+				Press(Keys.Control | Keys.S);
+				Until(() => !MediascapeManager.Mediascape.IsModified);
+				Assert.Contains("Period=\"5\"", File.ReadAllText(Msl));
+			});
+		}
+
+		[Fact]
+		public void DuplicateNameTypedInPropertyGridIsMadeUnique()
+		{
+			Edit(editor =>
+			{
+				TypeInGrid("blue", "Name", "red");
+				Assert.Equal(new[] { "red", "red1" }, ((IScriptCollection)Find("Images")).Items.Cast<IScriptObject>().Select(o => o.Name));
 			});
 		}
 

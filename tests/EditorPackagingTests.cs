@@ -220,7 +220,10 @@ namespace Tests
 		{
 			string file = Mediascape();
 			Start(file);
+			// With an emulator already running on the machine the editor asks first: another one is opened.
+			Answer<MessageBoxQuestion>(f => All(f).OfType<Button>().FirstOrDefault(b => b.Text == "Continue"));
 			Click("Run", "Run on Computer");
+			_answers.Clear();
 			string copy = Path.Combine(Path.GetDirectoryName(file), "~Walk.msl");
 			string pid = null;
 			Until(() => (pid = Directory.GetDirectories("/proc").Select(Path.GetFileName).FirstOrDefault(p => Cmdline(p).Contains(copy))) != null);
