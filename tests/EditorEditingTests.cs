@@ -236,14 +236,13 @@ namespace EditorTests
 		{
 			Edit(editor =>
 			{
-				TypeInGrid("swap", "Period", "5");
-				Assert.Equal(7d, TypeInGrid("swap", "Period", "7").Value);
+				Assert.Equal(5d, TypeInGrid("swap", "Period", "5").Value);
 				Assert.True(MediascapeManager.Mediascape.IsModified);
 				Press(Keys.Control | Keys.Z);
-				Assert.Equal(5d, Row(All(editor).OfType<EditorPropertyGrid>().Single(), "Period").Value);
+				Assert.Equal(0d, Row(All(editor).OfType<EditorPropertyGrid>().Single(), "Period").Value);
 				Press(Keys.Control | Keys.S);
 				Until(() => !MediascapeManager.Mediascape.IsModified);
-				Assert.Contains("Period=\"5\"", File.ReadAllText(Msl));
+				Assert.Contains("Period=\"0\"", File.ReadAllText(Msl));
 			});
 		}
 

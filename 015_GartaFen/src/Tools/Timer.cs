@@ -145,6 +145,11 @@ namespace GartaFen.Tools
 				{
 					_timer.Interval = (int)Math.Round(value) * 1000; 
 				}
+				else if (value == 0)
+				{
+					// A new alarm's interval, read as Period 0: an undone edit puts it back.
+					_timer.Interval = 10;
+				}
 			}
 		}
 	 
