@@ -168,6 +168,33 @@ namespace PlayerTests
 			}
 
 			[Fact]
+			public void DebugScreensMenuInThePlayersWindowListsTheViewsOptionsAndBackReturns()
+			{
+				Player player = (Player)DebugScreen().TopLevelControl;
+				MenuItem tools = player.Menu.MenuItems.Cast<MenuItem>().Single(i => i.Text == "Tools");
+				Assert.Equal(new[] { "Debug", "-", "Full Screen Trace" }, tools.MenuItems.Cast<MenuItem>().Select(i => i.Text));
+				player.Menu.MenuItems.Cast<MenuItem>().Single(i => i.Text == "Back").PerformClick();
+				Assert.Equal(State.Running, player.CurrentState);
+			}
+
+			[Fact]
+			public void ArrowKeysInTheWindowRunTheMediascapesButtonHandlers()
+			{
+				string lamp = _p.Sample("Lamp");
+				File.WriteAllText(lamp, File.ReadAllText(lamp).Replace("</OnCenter>", "</OnCenter><OnUp><Code>on.Show();</Code></OnUp><OnDown><Code>off.Show();</Code></OnDown><OnLeft><Code>on.Show();</Code></OnLeft><OnRight><Code>off.Show();</Code></OnRight>"));
+				Player player = Start(lamp);
+				ContinueWithoutGps(player);
+				Assert.True(PumpUntil(() => player.CurrentState == State.Running));
+				player.LockAllButtons = true;
+				GartaFen.Media.Image on = (GartaFen.Media.Image)MediascapeManager.Mediascape.GetScriptObject("on");
+				foreach (Keys key in new[] { Keys.Up, Keys.Down, Keys.Left, Keys.Right })
+				{
+					Press(All<GUIForm>(player).Single(), key);
+					Assert.True(PumpUntil(() => on.Visible == (key == Keys.Up || key == Keys.Left), 3000), key.ToString());
+				}
+			}
+
+			[Fact]
 			public void DesignerToolsPropertyChangeIsSentAsAnUndoableEdit()
 			{
 				GartaFen.Player.DebugView view = DebugScreen();

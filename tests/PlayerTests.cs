@@ -147,6 +147,14 @@ namespace PlayerTests
 			Application.DoEvents();
 		}
 
+		/// <summary>A key pressed in the window on the focused control: the message loop's own pre-processing of its key down.</summary>
+		static void Press(Control focused, Keys key)
+		{
+			Message down = Message.Create(focused.Handle, 0x100, (IntPtr)key, IntPtr.Zero);
+			focused.PreProcessControlMessage(ref down);
+			Application.DoEvents();
+		}
+
 		static IEnumerable<MenuBarInfo> Entries(Player player)
 		{
 			return ((ArrayList)typeof(MenuPanelMiddle).GetField("_menuEntries", Any).GetValue(All<MenuPanelMiddle>(player).Single())).Cast<MenuBarInfo>();
@@ -232,6 +240,17 @@ namespace PlayerTests
 			Assert.True(((GartaFen.State.TrueFalse)MediascapeManager.Mediascape.GetScriptObject("lit")).Value);
 			Key(player, Keys.F1);
 			Assert.Equal(State.SettingsMenu, player.CurrentState);
+		}
+
+		[Fact]
+		public void EscapeInTheSettingsMenuGoesBack()
+		{
+			Player player = Start(Sample("Walk"));
+			ContinueWithoutGps(player);
+			Assert.True(PumpUntil(() => player.CurrentState == State.Running));
+			Key(player, Keys.F1);
+			Press(All<MenuSystem>(player).Single(), Keys.Escape);
+			Assert.Equal(State.Running, player.CurrentState);
 		}
 
 		[Fact]

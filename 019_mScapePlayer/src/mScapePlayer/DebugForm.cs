@@ -150,6 +150,8 @@ namespace mScapePlayer
                 Menu = _backUpMenu;
             }
             base.Show();
+            // The desktop activates no child form: the first view and its options are shown here.
+            OnActivated(EventArgs.Empty);
         }
 
         public void Hide()

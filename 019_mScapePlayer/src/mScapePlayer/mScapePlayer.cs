@@ -1272,6 +1272,9 @@ namespace mScapePlayer
 			// the task bar and orientation.
 			DontHideTaskBar();
 			_debugForm.Show();
+			// The desktop draws no child form's menu (the device puts it in the soft-key bar): the
+			// player's window shows it while the debug screen is up.
+			this.Menu = _debugForm.Menu;
 			_debugForm.BringToFront();
 			_debugForm.Focus();
 			Cursor.Current = Cursors.Default;
@@ -1562,6 +1565,21 @@ namespace mScapePlayer
 
         public event KeyEventHandler SoftTwoPressed;
         #endregion
+
+		/// <summary>
+		/// The device hands the arrows and Back (Escape) to the form's KeyDown (this form's handler
+		/// and the key locker's) as key presses; the desktop takes them as dialog keys first. An
+		/// open menu takes them before.
+		/// </summary>
+		protected override bool ProcessCmdKey(ref System.Windows.Forms.Message msg, Keys keyData)
+		{
+			if (base.ProcessCmdKey(ref msg, keyData))
+				return true;
+			KeyEventArgs e = new KeyEventArgs(keyData);
+			if (keyData == Keys.Escape || (keyData >= Keys.Left && keyData <= Keys.Down))
+				OnKeyDown(e);
+			return e.Handled;
+		}
 
         /// <summary>
         /// Back pops a layer only while more than Running and EmptyState are on the stack, and does
