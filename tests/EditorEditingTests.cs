@@ -165,6 +165,17 @@ namespace EditorTests
 			Application.DoEvents();
 		}
 
+		// Drags the object's node with the mouse, as the user does (xdotool), onto the point of the target.
+		void Drag(string name, Control target, System.Drawing.Point at)
+		{
+			System.Drawing.Rectangle node = Node(name).Bounds;
+			System.Drawing.Point from = Tree.PointToScreen(new System.Drawing.Point(node.X + 2, node.Y + node.Height / 2)), to = target.PointToScreen(at);
+			// The first move stays on the node: Mono's tree drags the node under the pointer.
+			using (System.Diagnostics.Process xdotool = System.Diagnostics.Process.Start("xdotool", string.Format(
+				"mousemove {0} {1} mousedown 1 sleep 0.3 mousemove {2} {1} sleep 0.3 mousemove {3} {4} sleep 0.3 mousemove {5} {4} sleep 0.3 mouseup 1", from.X, from.Y, from.X + 6, to.X, to.Y, to.X + 1)))
+				Until(() => xdotool.HasExited);
+		}
+
 		[Fact]
 		public void TreeRenamesInPlaceAndMovesByDragging()
 		{
@@ -176,11 +187,14 @@ namespace EditorTests
 
 
 				Add("Images", typeof(ImageFolder));
-				TreeNode folder = Node("Folder01");
-				System.Drawing.Point p = Tree.PointToScreen(new System.Drawing.Point(folder.Bounds.X + 2, folder.Bounds.Y + 2));
-				Call(Tree, "Tree_DragDrop", Tree, new DragEventArgs(new DataObject(DataFormats.Text, "blue"), 0, p.X, p.Y, DragDropEffects.All, DragDropEffects.Move));
+				System.Drawing.Rectangle folder = Node("Folder01").Bounds;
+				Drag("blue", Tree, new System.Drawing.Point(folder.X + 8, folder.Y + folder.Height / 2));
+				Until(() => Find("blue").Parent == Find("Folder01"));
 				Assert.Same(Find("Folder01"), Find("blue").Parent);
 				Assert.Contains(Node("Folder01").Nodes.Cast<TreeNode>(), n => n.Text == "blue");
+				Assert.True(File.Exists(Path.Combine(_dir, "Sample_Content", "Folder01", "blue.png")));
+				Press(Keys.Control | Keys.Z);
+				Assert.True(File.Exists(Path.Combine(_dir, "Sample_Content", "blue.png")));
 			});
 		}
 
@@ -252,12 +266,12 @@ namespace EditorTests
 				Until(() => !MediascapeManager.Mediascape.IsModified);
 				Assert.Contains("<Code>red.Show();</Code>", File.ReadAllText(Msl));
 
-				code.Text = "red.Show(;";
+				code.Text = "red.Show();\nred.Show(;";
 				Press(Keys.F7);
 				Form errors = Application.OpenForms.Cast<Form>().First(f => f.Text == "Script Errors");
 				ListViewItem row = All(errors).OfType<ListView>().Single().Items[0];
-				Assert.Equal(new[] { "swap", "OnRing", "1" }, row.SubItems.Cast<ListViewItem.ListViewSubItem>().Take(3).Select(s => s.Text));
-				Assert.StartsWith("Line 1:", All(events).OfType<Label>().First(l => l.Text != "").Text);
+				Assert.Equal(new[] { "swap", "OnRing", "2" }, row.SubItems.Cast<ListViewItem.ListViewSubItem>().Take(3).Select(s => s.Text));
+				Assert.StartsWith("Line 2:", All(events).OfType<Label>().First(l => l.Text != "").Text);
 			});
 		}
 
@@ -269,7 +283,7 @@ namespace EditorTests
 				Tree.SelectedNode = Node("swap");
 				Application.DoEvents();
 				TextBox code = All(All(editor).OfType<EventsWindow>().Single()).OfType<TextBox>().Single();
-				Call(code, "OnDragDrop", new DragEventArgs(new DataObject("red"), 0, 0, 0, DragDropEffects.All, DragDropEffects.Copy));
+				Drag("red", code, new System.Drawing.Point(code.Width / 2, code.Height / 2));
 				Until(() => Application.OpenForms.OfType<EaselEditor.Forms.EventWizardForm>().Any(f => f.Visible));
 				EaselEditor.Forms.EventWizardForm wizard = Application.OpenForms.OfType<EaselEditor.Forms.EventWizardForm>().Single();
 				Assert.Equal("Event Wizard for swap", wizard.Text);
@@ -333,6 +347,10 @@ namespace EditorTests
 				Press(Keys.Control | Keys.Z);
 				Assert.True(Directory.Exists(folder));
 				Assert.False(Directory.Exists(Path.Combine(_dir, "Sample_Content", "photos")));
+
+				Directory.CreateDirectory(Path.Combine(_dir, "Sample_Content", "photos"));
+				Rename("Folder01", "photos");
+				Assert.Equal("Folder01", Tree.FindNode(Find("Folder01")).Text);
 			});
 		}
 

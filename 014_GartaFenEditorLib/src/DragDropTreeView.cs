@@ -82,7 +82,8 @@ namespace GartaFen.EditorLib
 			_imageListDrag.StartDragWithText(node.ImageIndex, name, Font);
 			try
 			{
-				DoDragDrop(name, DragDropEffects.Move);
+				// Copy too: the handler code box takes an object dropped on it as a copy.
+				DoDragDrop(name, DragDropEffects.Move | DragDropEffects.Copy);
 			}
 			finally
 			{

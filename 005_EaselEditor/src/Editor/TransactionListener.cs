@@ -10,9 +10,10 @@ namespace EaselEditor.Editor
 {
 	/// <summary>
 	/// The disk side of the edits: a folder added to the script gets its directory in the content
-	/// folder, and renaming or moving a folder renames or moves its directory. Undo and redo go
-	/// through the same edits, so they reverse the disk too (removing a folder deletes its
-	/// directory in ScriptObjectManagement). A disk failure cancels the edit.
+	/// folder, renaming or moving a folder renames or moves its directory, and moving a file-based
+	/// object moves its file. Undo and redo go through the same edits, so they reverse the disk too
+	/// (removing a folder deletes its directory in ScriptObjectManagement). A disk failure cancels
+	/// the edit.
 	/// </summary>
 	public class TransactionListener
 	{
@@ -78,8 +79,9 @@ namespace EaselEditor.Editor
 					}
 					catch (IOException e)
 					{
-						// The name was already set: put it back before the edit is cancelled.
+						// The name was already set: put it back (on the tree too) before the edit is cancelled.
 						NameUtils.RenameObject(folder, oldName);
+						EaselEvents.RefreshScriptObject(folder);
 						throw new TransactionCancelledException(e.Message);
 					}
 				}
@@ -98,6 +100,16 @@ namespace EaselEditor.Editor
 					OnDisk(delegate { Files.MoveFolder(newPath, oldPath, folder); });
 				}
 			}
+			IFileBased fileBased = item as IFileBased;
+			if (fileBased != null && fileBased.Datafile != null && MediascapeManager.Mediascape != null)
+			{
+				string oldFile = fileBased.Datafile.GetAbsolutePath(item);
+				string newFile = Path.Combine(Folder.GetPathTo_Absolute(newParent), fileBased.Datafile.Name);
+				if (File.Exists(oldFile))
+				{
+					OnDisk(delegate { Files.MoveFile(oldFile, newFile); });
+				}
+			}
 		}
 
 		private static void OnDisk(MethodInvoker action)
@@ -107,6 +119,10 @@ namespace EaselEditor.Editor
 				action();
 			}
 			catch (IOException e)
+			{
+				throw new TransactionCancelledException(e.Message);
+			}
+			catch (PhysicalFilesManager.UserCancelledException e)
 			{
 				throw new TransactionCancelledException(e.Message);
 			}

@@ -65,13 +65,14 @@ namespace EaselEditor.UserControls
 		}
 
 		/// <summary>
-		/// Script object was refreshed.
+		/// Script object was refreshed: its node shows its name (a refused rename put the old one back).
 		/// </summary>
 		private void Transaction_RefreshObject(IScriptObject ob)
 		{
 			TreeNode node = FindNode(ob);
 			if (node != null)
 			{
+				node.Text = ob.Name;
 				UpdateDisabledStatus(ob, node);
 			}
 		}

@@ -354,8 +354,9 @@ namespace GartaFen.Core
 			{	
 				// split the code up into lines.
 				string code = _scriptEngine.Module_List[_scriptModule].Text;
-				// Line positions follow the layout written by AddCodeForHandler.
-				string[] lines = SplitByString(code, "\r\n");
+				// Line positions follow the layout written by AddCodeForHandler; the handler code in it
+				// may end its lines with "\n" alone (as the code box and a loaded .msl do).
+				string[] lines = SplitByString(code.Replace("\r\n", "\n"), "\n");
 
 				// find the line that starts the method definition that contains the curLine.
 				string curLine = sm.ErrorCodeLine;
