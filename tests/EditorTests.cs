@@ -468,15 +468,18 @@ namespace EditorTests
 			});
 			AnswerFile(library);
 			ContextMenu(gps, "Import Map Files...");
-			Assert.Equal("map harbour harbour.png NO_GRID -6 50.2 0.005", File.ReadAllText(library).Trim());
+			Assert.True(File.Exists(library));
 			Assert.Empty(gps.Items);
+			// The library holds its image: the map shows with the image gone.
+			File.Delete(image);
 
 			AnswerMap("ExistingMap");
 			AnswerFile(library);
 			ContextMenu(gps, "Import Map Files...");
-			IScriptObject place = gps.Items.OfType<GartaFen.Location.Place>().Single();
-			TabControl tabs = (TabControl)typeof(EaselEditorForm).GetField("_uiTabControl", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(_form);
+			var place = gps.Items.OfType<GartaFen.Location.Place>().Single();
+			TabControl tabs = Tabs();
 			Assert.Same(place, tabs.SelectedTab.Tag);
+			Assert.Same(place.MapLib, Descendants(tabs.SelectedTab).OfType<GpsViewNET.Map>().Single());
 
 			// With its tab closed, a double-click on the place in the tree opens it again.
 			tabs.TabPages.Remove(tabs.SelectedTab);
@@ -484,6 +487,36 @@ namespace EditorTests
 			var tree = Descendants(_form).OfType<EaselEditor.UserControls.EditorScriptView>().Single();
 			tree.GetType().GetMethod("Tree_DoubleClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(tree, new object[] { tree, EventArgs.Empty });
 			Assert.Same(place, tabs.SelectedTab.Tag);
+		});
+
+		TabControl Tabs() => (TabControl)typeof(EaselEditorForm).GetField("_uiTabControl", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(_form);
+
+		[Fact]
+		public void TwoPlacesShareOneTabThatShowsThePlaceSelectedInTheTree() => Run(() =>
+		{
+			Start();
+			ContextMenu(MediascapeManager.Mediascape.GetScriptObject("Sensors"), "Add GPS");
+			IScriptCollection gps = (IScriptCollection)((IScriptCollection)MediascapeManager.Mediascape.GetScriptObject("Sensors")).Items[0];
+			string libraries = string.Join(" ", new[] { "harbour", "bay" }.Select(name =>
+			{
+				string image = Path.Combine(_dir, name + ".png"), library = Path.Combine(_dir, name + ".maplib");
+				using (Bitmap b = new Bitmap(200, 100))
+					b.Save(image);
+				File.WriteAllText(library, "map " + name + " " + image + " NO_GRID -6 50.2 0.005");
+				return "\"" + library + "\"";
+			}));
+			AnswerMap("ExistingMap");
+			AnswerFile(libraries);
+			ContextMenu(gps, "Import Map Files...");
+			var tree = Descendants(_form).OfType<EaselEditor.UserControls.EditorScriptView>().Single();
+			Assert.Equal(2, gps.Items.Count);
+			foreach (GartaFen.Location.Place place in gps.Items)
+			{
+				tree.SelectedNode = tree.FindNode(place);
+				Application.DoEvents();
+				Assert.Same(place.MapLib, Descendants(Tabs().SelectedTab).OfType<GpsViewNET.Map>().Single());
+			}
+			Assert.Single(Tabs().TabPages);
 		});
 
 		[Fact]

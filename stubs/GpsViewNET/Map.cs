@@ -1,9 +1,11 @@
 // Stand-in for GpsViewNET's Map control: draws the active map image of its library at a centre
 // position and zoom, with the drawing objects placed on it, converts between map pixels and
 // positions, and reads its map library files. File format (plain text, one entry a line, '#'
-// starts a comment; image paths are relative to the file):
+// starts a comment):
 //   map  <name> <image> <grid: GpsToolsNET.Grid name> <x of left edge> <y of top edge> <units a pixel>
 //   icon <name> <image>
+// <image> is the image file's bytes kept inside the library, "base64:" and their Base64, or an
+// image file's path relative to the library (the icons of PlaceIcons.maplib).
 // x and y are easting and northing, or longitude and latitude for NO_GRID. The first map is the
 // active one ("_active").
 using System;
@@ -87,7 +89,9 @@ namespace GpsViewNET
 				string[] f = line.Trim().Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
 				if (f.Length == 0 || f[0].StartsWith("#"))
 					continue;
-				System.Drawing.Image image = System.Drawing.Image.FromFile(Path.Combine(folder, f[2]));
+				System.Drawing.Image image = f[2].StartsWith("base64:")
+					? System.Drawing.Image.FromStream(new MemoryStream(Convert.FromBase64String(f[2].Substring(7))))
+					: System.Drawing.Image.FromFile(Path.Combine(folder, f[2]));
 				if (f[0] == "icon")
 					_lib.Icons[f[1]] = image;
 				else if (f[0] == "map")

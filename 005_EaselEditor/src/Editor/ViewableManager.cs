@@ -11,8 +11,9 @@ namespace EaselEditor.Editor
 {
 	/// <summary>
 	/// The view tabs: each viewable object of the mediascape (a Place, for instance) shows its
-	/// EditorControl in a tab of its own. Tabs follow objects added and removed by edits, and
-	/// selecting a viewable object brings its tab to the front.
+	/// EditorControl in a tab. A control shared by several objects (all Places share one, which
+	/// chooses the place it shows) is tabbed once. Tabs follow objects added and removed by edits,
+	/// and selecting a viewable object brings its tab to the front.
 	/// </summary>
 	public class ViewableManager
 	{
@@ -33,7 +34,8 @@ namespace EaselEditor.Editor
 			AddRemoveEdit.RemovedItem += delegate(IScriptObject item, IScriptCollection parent, int index)
 			{
 				TabPage page = FindTab(item);
-				if (page != null)
+				// The shared tab goes with the last object of its type.
+				if (page != null && GartaFen.ScriptUtils.ScriptObjectUtils.FindScriptObjectsOfType(item.GetType(), MediascapeManager.Mediascape, false).Length == 0)
 				{
 					page.Controls.Clear();
 					_tabControl.TabPages.Remove(page);
@@ -60,7 +62,7 @@ namespace EaselEditor.Editor
 				return;
 			}
 			control.Dock = DockStyle.Fill;
-			TabPageEX page = new TabPageEX(viewable.Name);
+			TabPageEX page = new TabPageEX(TypeUtils.MakeFriendlyName(viewable.GetType().Name));
 			page.Tag = viewable;
 			page.BackColor = System.Drawing.SystemColors.Control;
 			page.ImageIndex = ProjectIcons.Instance.GetImageIndexForType(viewable.GetType());
@@ -84,9 +86,10 @@ namespace EaselEditor.Editor
 
 		private TabPage FindTab(IScriptObject ob)
 		{
+			IViewable viewable = ob as IViewable;
 			foreach (TabPage page in _tabControl.TabPages)
 			{
-				if (page.Tag == ob)
+				if (viewable != null && page.Controls.Contains(viewable.EditorControl))
 				{
 					return page;
 				}

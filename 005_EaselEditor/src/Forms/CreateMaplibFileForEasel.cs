@@ -10,8 +10,7 @@ namespace MapAligner
 	/// <summary>
 	/// Makes a map library (.maplib, the GpsViewNET map control's file) from an image of an area:
 	/// the image with the longitude of its left and right edges and the latitude of its top edge.
-	/// The image is put beside the library file, spaces in its name made underscores (the
-	/// file's entries are separated by spaces).
+	/// The image is kept inside the library file, so the library alone is the map.
 	/// </summary>
 	public class CreateMaplibFileForEasel : Form
 	{
@@ -84,13 +83,9 @@ namespace MapAligner
 				int width;
 				using (Image image = Image.FromFile(_uiImage.Text))
 					width = image.Width;
-				string imageName = Path.GetFileName(_uiImage.Text).Replace(' ', '_');
-				string besideLibrary = Path.Combine(Path.GetDirectoryName(save.FileName), imageName);
-				if (Path.GetFullPath(besideLibrary) != Path.GetFullPath(_uiImage.Text))
-					File.Copy(_uiImage.Text, besideLibrary, true);
 				string name = Path.GetFileNameWithoutExtension(save.FileName).Replace(' ', '_');
-				File.WriteAllText(save.FileName, string.Format(CultureInfo.InvariantCulture, "map {0} {1} NO_GRID {2} {3} {4}\r\n",
-					name, imageName, west, north, (east - west) / width));
+				File.WriteAllText(save.FileName, string.Format(CultureInfo.InvariantCulture, "map {0} base64:{1} NO_GRID {2} {3} {4}\r\n",
+					name, Convert.ToBase64String(File.ReadAllBytes(_uiImage.Text)), west, north, (east - west) / width));
 				DialogResult = DialogResult.OK;
 			}
 			catch (Exception e)

@@ -1700,6 +1700,11 @@ namespace GartaFen.Location.Controls
 			{
 				EditPoints_End();
 			}
+			// A place selected (in the tree) is the one shown.
+			if (objects.Length == 1 && objects[0] is Place)
+			{
+				Place_SetActive((Place)objects[0]);
+			}
 			// The editor gets the selection before the redraw so selection rectangles are drawn
 			// with it.
 			_placeObjectEditor.SelectionChanged(_activePlace, objects);
