@@ -29,11 +29,14 @@ namespace mscapelibrary
             {
                 File.Copy(_mslPath, Path.Combine(stage.FolderPath, Path.GetFileName(_mslPath)));
                 // A mediascape without a content folder (null) is its .msl alone.
-                string content = _contentFolder == null ? null : Path.Combine(stage.FolderPath, Path.GetFileName(_contentFolder));
-                foreach (string file in _contentFolder == null ? new string[0] : FileUtils.GetFilesRecursiveRelative(_contentFolder))
+                if (_contentFolder != null)
                 {
-                    Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(content, file)));
-                    File.Copy(Path.Combine(_contentFolder, file), Path.Combine(content, file));
+                    string content = Path.Combine(stage.FolderPath, Path.GetFileName(_contentFolder));
+                    foreach (string file in FileUtils.GetFilesRecursiveRelative(_contentFolder))
+                    {
+                        Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(content, file)));
+                        File.Copy(Path.Combine(_contentFolder, file), Path.Combine(content, file));
+                    }
                 }
                 FolderZipper zipper = new FolderZipper();
                 zipper.FileProcessed += delegate(object sender, System.EventArgs e) { SetStatus(((ScanEventArgs)e).Name); };
