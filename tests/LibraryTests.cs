@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -29,6 +30,9 @@ namespace LibraryTests
 		readonly Dictionary<string, object> _before = new Dictionary<string, object>();
 		readonly List<string> _seen = new List<string>();
 		bool _answerYes = true;
+		// Set, a message box is answered with a click on the screen, once each: Yes, or Close.
+		readonly HashSet<Form> _clicked = new HashSet<Form>();
+		bool _byClick;
 		MscapeLibraryForm _form;
 		System.Windows.Forms.Timer _answer;
 
@@ -127,6 +131,12 @@ namespace LibraryTests
 					continue;
 				if (f is mscapelibrary.Forms.MessageBox box)
 				{
+					if (_byClick)
+					{
+						if (_clicked.Add(box))
+							ClickOnScreen(box);
+						continue;
+					}
 					_seen.Add(box.Title + "|" + box.MessageText);
 					box.DialogResult = box.YesNo && _answerYes ? DialogResult.Yes : DialogResult.No;
 				}
@@ -153,6 +163,57 @@ namespace LibraryTests
 					Field<ToolStripButton>(table, "_uibtn_langtable").PerformClick();
 				}
 			}
+		}
+
+		/// <summary>
+		/// Notes whether the screen shows each of the box's links whole, as the link draws itself,
+		/// then clicks the first (Yes, or Close) where its text shows.
+		/// </summary>
+		void ClickOnScreen(mscapelibrary.Forms.MessageBox box)
+		{
+			box.Refresh();
+			Application.DoEvents();
+			Rectangle first = Rectangle.Empty;
+			foreach (string name in box.YesNo ? new[] { "_uiYes", "_uiNo" } : new[] { "_uiClose" })
+			{
+				LinkLabel link = Field<LinkLabel>(box, name);
+				Rectangle area = link.RectangleToScreen(link.ClientRectangle), drawn, shown;
+				using (Bitmap own = new Bitmap(area.Width, area.Height))
+				using (Bitmap screen = new Bitmap(area.Width, area.Height))
+				{
+					link.DrawToBitmap(own, link.ClientRectangle);
+					using (Graphics g = Graphics.FromImage(screen))
+						g.CopyFromScreen(area.Location, Point.Empty, area.Size);
+					drawn = Ink(own);
+					shown = Ink(screen);
+				}
+				_seen.Add(link.Text + (drawn.IsEmpty || drawn.Size != shown.Size ? " not shown whole" : " shown"));
+				if (first.IsEmpty)
+					first = new Rectangle(area.X + shown.X, area.Y + shown.Y, shown.Width, shown.Height);
+			}
+			if (first.IsEmpty)
+				box.DialogResult = DialogResult.No;
+			else
+				Process.Start("xdotool", string.Format("mousemove {0} {1} click 1", first.X + first.Width / 2, first.Y + first.Height / 2)).WaitForExit();
+		}
+
+		/// <summary>The bounds of the link-blue pixels of a picture.</summary>
+		static Rectangle Ink(Bitmap picture)
+		{
+			int left = int.MaxValue, top = int.MaxValue, right = -1, bottom = -1;
+			for (int x = 0; x < picture.Width; x++)
+				for (int y = 0; y < picture.Height; y++)
+				{
+					Color c = picture.GetPixel(x, y);
+					if (c.A > 0 && c.B - Math.Max(c.R, c.G) > 60)
+					{
+						left = Math.Min(left, x);
+						top = Math.Min(top, y);
+						right = Math.Max(right, x);
+						bottom = Math.Max(bottom, y);
+					}
+				}
+			return right < 0 ? Rectangle.Empty : Rectangle.FromLTRB(left, top, right + 1, bottom + 1);
 		}
 
 		void Wait(Func<bool> done, int seconds = 30)
@@ -275,6 +336,18 @@ namespace LibraryTests
 			Wait(() => Titles().Length == 0);
 			Assert.Empty(Directory.GetFileSystemEntries(Path.Combine(_device, "My Documents")));
 			Assert.Contains("Deleting a mediascape|Are you sure you want to delete?", _seen);
+		}
+
+		[Fact]
+		public void TheDeleteQuestionShowsYesAndNoAndAClickOnYesDeletes()
+		{
+			Start(3);
+			Click("Walk");
+			_byClick = true;
+			Field<ToolStripButton>(Table, "_uiDelete").PerformClick();
+			Wait(() => string.Join(",", Titles()) == "Museum,Park" && _seen.Contains("Close shown"));
+			Assert.Equal(new[] { "Yes shown", "No shown", "Close shown" }, _seen.Skip(1));
+			Assert.False(File.Exists(Path.Combine(_library, "Walk.msl")));
 		}
 
 		[Fact]

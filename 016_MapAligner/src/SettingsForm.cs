@@ -115,7 +115,7 @@ namespace MapAligner
 				| AnchorStyles.Right)));
 			this._UIAdvancedButton.Location = new System.Drawing.Point(3, 166);
 			this._UIAdvancedButton.Name = "_UIAdvancedButton";
-			this._UIAdvancedButton.Size = new System.Drawing.Size(237, 20);
+			this._UIAdvancedButton.Size = new System.Drawing.Size(237, 22);
 			this._UIAdvancedButton.TabIndex = 6;
 			this._UIAdvancedButton.Text = "Set Advanced Grid options";
 			this._UIAdvancedButton.Click += new EventHandler(AdvancedOption_click);
@@ -157,7 +157,7 @@ namespace MapAligner
 			this._UINext.Anchor = ((AnchorStyles)((AnchorStyles.Bottom | AnchorStyles.Right)));
 			this._UINext.Location = new System.Drawing.Point(171, 271);
 			this._UINext.Name = "_UINext";
-			this._UINext.Size = new System.Drawing.Size(64, 20);
+			this._UINext.Size = new System.Drawing.Size(64, 22);
 			this._UINext.TabIndex = 2;
 			this._UINext.Text = "Next";
 			this._UINext.Click += new EventHandler(_UINext_Click);

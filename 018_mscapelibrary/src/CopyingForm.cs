@@ -67,7 +67,7 @@ namespace mscapelibrary
       this._uiProgress = new System.Windows.Forms.ProgressBar();
       this._uiStatusText = new System.Windows.Forms.Label();
       this._uiStatusText2 = new System.Windows.Forms.Label();
-      this._uiCancel = new System.Windows.Forms.LinkLabel();
+      this._uiCancel = new GartaFen.EditorLib.Controls.AlignedLinkLabel();
       this._uiFileProgress = new System.Windows.Forms.ProgressBar();
       this._uiClose = new System.Windows.Forms.Button();
       ((System.ComponentModel.ISupportInitialize)(this._uiPicture)).BeginInit();
@@ -201,7 +201,7 @@ namespace mscapelibrary
     private System.Windows.Forms.ProgressBar _uiProgress;
     private System.Windows.Forms.Label _uiStatusText;
     private System.Windows.Forms.Label _uiStatusText2;
-    private System.Windows.Forms.LinkLabel _uiCancel;
+    private GartaFen.EditorLib.Controls.AlignedLinkLabel _uiCancel;
     private System.Windows.Forms.ImageList _imageList;
     private System.Windows.Forms.ProgressBar _uiFileProgress;
     private System.Windows.Forms.Button _uiClose;

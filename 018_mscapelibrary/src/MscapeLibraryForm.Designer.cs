@@ -22,7 +22,7 @@ namespace mscapelibrary
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(MscapeLibraryForm));
             this.panel1 = new System.Windows.Forms.Panel();
             this._uiGetMediascapes = new System.Windows.Forms.Label();
-            this._uiMscapersDotCom = new System.Windows.Forms.LinkLabel();
+            this._uiMscapersDotCom = new GartaFen.EditorLib.Controls.AlignedLinkLabel();
             this._uiDescriptionToolbar = new System.Windows.Forms.ToolStrip();
             this.toolStripSeparator2 = new System.Windows.Forms.ToolStripSeparator();
             this._uiExport = new System.Windows.Forms.ToolStripButton();
@@ -511,7 +511,7 @@ namespace mscapelibrary
         private System.Windows.Forms.ToolStripMenuItem _uiMenuInstallPlayer;
         private System.Windows.Forms.Panel panel1;
         private System.Windows.Forms.Label _uiGetMediascapes;
-        private System.Windows.Forms.LinkLabel _uiMscapersDotCom;
+        private GartaFen.EditorLib.Controls.AlignedLinkLabel _uiMscapersDotCom;
         private System.Windows.Forms.ToolStripMenuItem _uiMenuGettingStarted;
         private System.Windows.Forms.ToolStripMenuItem _uiMenuHelpContent;
         private System.Windows.Forms.ToolStripMenuItem _uiMenuAbout;

@@ -1080,7 +1080,7 @@ namespace PVHardwareMonitor {
 			// 
 			this.button4.Location = new System.Drawing.Point(77, 1);
 			this.button4.Name = "button4";
-			this.button4.Size = new System.Drawing.Size(72, 20);
+			this.button4.Size = new System.Drawing.Size(72, 22);
 			this.button4.TabIndex = 2;
 			this.button4.Text = "&Clear Log";
 			this.button4.Click += new System.EventHandler(this.button4_Click);
@@ -1089,7 +1089,7 @@ namespace PVHardwareMonitor {
 			// 
 			this.button3.Location = new System.Drawing.Point(3, 1);
 			this.button3.Name = "button3";
-			this.button3.Size = new System.Drawing.Size(72, 20);
+			this.button3.Size = new System.Drawing.Size(72, 22);
 			this.button3.TabIndex = 1;
 			this.button3.Text = "&Export Log";
 			this.button3.Click += new System.EventHandler(this.button3_Click);
@@ -1172,7 +1172,7 @@ namespace PVHardwareMonitor {
 			// 
 			this.button5.Location = new System.Drawing.Point(151, 1);
 			this.button5.Name = "button5";
-			this.button5.Size = new System.Drawing.Size(72, 20);
+			this.button5.Size = new System.Drawing.Size(72, 22);
 			this.button5.TabIndex = 3;
 			this.button5.Text = "&Details";
 			this.button5.Click += new System.EventHandler(this.button5_Click);

@@ -28,12 +28,12 @@ namespace EaselEditor.Forms
 		private System.Windows.Forms.ColumnHeader _headerObjectType;
 		private CodeVendor.Controls.Grouper grouper1;
 		private System.Windows.Forms.Label label1;
-		private System.Windows.Forms.LinkLabel _helpPublish;
+		private GartaFen.EditorLib.Controls.AlignedLinkLabel _helpPublish;
 		private System.Windows.Forms.ImageList _imageList;
 		private System.Windows.Forms.ToolTip _toolTip;
-		private System.Windows.Forms.LinkLabel _uiChooseNewFile;
+		private GartaFen.EditorLib.Controls.AlignedLinkLabel _uiChooseNewFile;
 		private IScriptObject _selectedObject;
-		private System.Windows.Forms.LinkLabel _uiRefresh;
+		private GartaFen.EditorLib.Controls.AlignedLinkLabel _uiRefresh;
 	
 		/// <summary>
 		/// Starts as an empty array, so the getter never returns null before the first assignment.
@@ -149,9 +149,9 @@ namespace EaselEditor.Forms
 			this._headerObjectType = new System.Windows.Forms.ColumnHeader();
 			this._headerLocation = new System.Windows.Forms.ColumnHeader();
 			this.grouper1 = new CodeVendor.Controls.Grouper();
-			this._uiRefresh = new System.Windows.Forms.LinkLabel();
-			this._uiChooseNewFile = new System.Windows.Forms.LinkLabel();
-			this._helpPublish = new System.Windows.Forms.LinkLabel();
+			this._uiRefresh = new GartaFen.EditorLib.Controls.AlignedLinkLabel();
+			this._uiChooseNewFile = new GartaFen.EditorLib.Controls.AlignedLinkLabel();
+			this._helpPublish = new GartaFen.EditorLib.Controls.AlignedLinkLabel();
 			this.label1 = new System.Windows.Forms.Label();
 			this._toolTip = new System.Windows.Forms.ToolTip(this.components);
 			this.grouper1.SuspendLayout();

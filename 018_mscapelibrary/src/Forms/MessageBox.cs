@@ -75,11 +75,11 @@ namespace mscapelibrary.Forms
       this._uiTitle = new GartaFen.EditorLib.Controls.VerticalResizeLabel();
       this._uiText = new GartaFen.EditorLib.Controls.VerticalResizeLabel();
       this._uiIcon = new System.Windows.Forms.PictureBox();
-      this._uiClose = new System.Windows.Forms.LinkLabel();
+      this._uiClose = new GartaFen.EditorLib.Controls.AlignedLinkLabel();
       this._uiLeftPanel = new System.Windows.Forms.Panel();
       this._uiYesNoPanel = new System.Windows.Forms.Panel();
-      this._uiNo = new System.Windows.Forms.LinkLabel();
-      this._uiYes = new System.Windows.Forms.LinkLabel();
+      this._uiNo = new GartaFen.EditorLib.Controls.AlignedLinkLabel();
+      this._uiYes = new GartaFen.EditorLib.Controls.AlignedLinkLabel();
       ((System.ComponentModel.ISupportInitialize)(this._uiIcon)).BeginInit();
       this._uiLeftPanel.SuspendLayout();
       this._uiYesNoPanel.SuspendLayout();
@@ -195,7 +195,7 @@ namespace mscapelibrary.Forms
       this.Controls.Add(this._uiText);
       this.Controls.Add(this._uiTitle);
       this.Controls.Add(this._uiLeftPanel);
-      this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedToolWindow;
+      this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.None;
       this.Name = "MessageBox";
       this.Padding = new System.Windows.Forms.Padding(10);
       this.ShowIcon = false;
@@ -210,11 +210,11 @@ namespace mscapelibrary.Forms
     private GartaFen.EditorLib.Controls.VerticalResizeLabel _uiTitle;
     private GartaFen.EditorLib.Controls.VerticalResizeLabel _uiText;
     private System.Windows.Forms.PictureBox _uiIcon;
-    private System.Windows.Forms.LinkLabel _uiClose;
+    private GartaFen.EditorLib.Controls.AlignedLinkLabel _uiClose;
     private System.Windows.Forms.Panel _uiLeftPanel;
     private System.Windows.Forms.Panel _uiYesNoPanel;
-    private System.Windows.Forms.LinkLabel _uiNo;
-    private System.Windows.Forms.LinkLabel _uiYes;
+    private GartaFen.EditorLib.Controls.AlignedLinkLabel _uiNo;
+    private GartaFen.EditorLib.Controls.AlignedLinkLabel _uiYes;
 
     #endregion
    

@@ -51,17 +51,17 @@ namespace mscapelibrary.User_Controls
         /// properties.
         /// </summary>
         private GartaFen.EditorLib.ColorToolbar.GradientPanelXP _uiPanelPlayerNotInstalled;
-        private LinkLabel _uiInstallPlayer;
+        private GartaFen.EditorLib.Controls.AlignedLinkLabel _uiInstallPlayer;
         private Label _uiLabelPlayerNotInstalled;
         private GartaFen.EditorLib.ColorToolbar.GradientPanelXP _uiPanelSyncSoftware;
-        private LinkLabel _uiMoreInfo;
+        private GartaFen.EditorLib.Controls.AlignedLinkLabel _uiMoreInfo;
         private Label _uiLabelSyncSoftwareNotFound;
         private GartaFen.EditorLib.ColorToolbar.GradientPanelXP _uiPanelPlayerOutOfDate;
         private Label _uiPlayerOutOfDateText;
-        private LinkLabel _uiPlayerUpdateButton;
+        private GartaFen.EditorLib.Controls.AlignedLinkLabel _uiPlayerUpdateButton;
         private GartaFen.EditorLib.ColorToolbar.GradientPanelXP _uiPanelImportOldScapes;
         private Label _uiImportOldScapesText;
-        private LinkLabel _uiImportOldScapesButton;
+        private GartaFen.EditorLib.Controls.AlignedLinkLabel _uiImportOldScapesButton;
         private Font _smallFont;
 
         #endregion
@@ -191,19 +191,19 @@ namespace mscapelibrary.User_Controls
             this._uiLibrary = new System.Windows.Forms.RadioButton();
             this._uiPanelImportOldScapes = new GartaFen.EditorLib.ColorToolbar.GradientPanelXP();
             this._uiImportOldScapesText = new System.Windows.Forms.Label();
-            this._uiImportOldScapesButton = new System.Windows.Forms.LinkLabel();
+            this._uiImportOldScapesButton = new GartaFen.EditorLib.Controls.AlignedLinkLabel();
             this._uiDevice = new System.Windows.Forms.Button();
             this._uiNotConnected = new System.Windows.Forms.Button();
             this._uiFocusButton = new System.Windows.Forms.Button();
             this._uiPanelPlayerNotInstalled = new GartaFen.EditorLib.ColorToolbar.GradientPanelXP();
             this._uiLabelPlayerNotInstalled = new System.Windows.Forms.Label();
-            this._uiInstallPlayer = new System.Windows.Forms.LinkLabel();
+            this._uiInstallPlayer = new GartaFen.EditorLib.Controls.AlignedLinkLabel();
             this._uiPanelSyncSoftware = new GartaFen.EditorLib.ColorToolbar.GradientPanelXP();
             this._uiLabelSyncSoftwareNotFound = new System.Windows.Forms.Label();
-            this._uiMoreInfo = new System.Windows.Forms.LinkLabel();
+            this._uiMoreInfo = new GartaFen.EditorLib.Controls.AlignedLinkLabel();
             this._uiPanelPlayerOutOfDate = new GartaFen.EditorLib.ColorToolbar.GradientPanelXP();
             this._uiPlayerOutOfDateText = new System.Windows.Forms.Label();
-            this._uiPlayerUpdateButton = new System.Windows.Forms.LinkLabel();
+            this._uiPlayerUpdateButton = new GartaFen.EditorLib.Controls.AlignedLinkLabel();
             this._toolTip = new System.Windows.Forms.ToolTip(this.components);
             System.Windows.Forms.PictureBox pictureBox1 = new System.Windows.Forms.PictureBox();
             System.Windows.Forms.PictureBox pictureBox2 = new System.Windows.Forms.PictureBox();

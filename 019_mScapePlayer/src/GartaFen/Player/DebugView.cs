@@ -113,6 +113,8 @@ namespace GartaFen.Player
 			/// _uiOutput
 			/// 
 			this._uiOutput.Font = new Font("Microsoft Sans Serif", (float)7, FontStyle.Regular);
+			// The buttons, one line high (a sixteenth of the screen), take the trace box's font, whose line fits.
+			this._uiInvokeHandler.Font = this._UIRunMethod.Font = this._uiProperties.Font = this._uiOutput.Font;
 			this._uiOutput.Location = new System.Drawing.Point(0, 176);
 			this._uiOutput.Multiline = true;
 			this._uiOutput.Size = new System.Drawing.Size(240, 96);

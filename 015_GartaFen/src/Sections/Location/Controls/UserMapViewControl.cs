@@ -267,7 +267,7 @@ namespace GartaFen.Sections.Location.Controls
 
                 _uiHome = new Button();
                 _uiHome.Text = "Home";
-                _uiHome.Size = new System.Drawing.Size(40, 20);
+                _uiHome.Size = new System.Drawing.Size(48, 22);
                 _uiHome.Location = new Point(0, 20);
                 _uiHome.Click += Button_Home;
 
@@ -280,7 +280,7 @@ namespace GartaFen.Sections.Location.Controls
                 // Placed right of the zoom-out box, i.e. x = 40; ShowZoomControls moves it to 0
                 // when the zoom controls are hidden.
                 _uiEventButton.Location = new Point(_uiZoomOut.Right, 0);
-                _uiEventButton.Height = 20;
+                _uiEventButton.Height = 22;
 
                 Assembly _assembly = Assembly.GetExecutingAssembly();
                 try {
