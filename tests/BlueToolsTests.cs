@@ -44,7 +44,12 @@ public class BlueToolsRadio : IDisposable
 	}
 }
 
-public class BlueToolsTests : IClassFixture<BlueToolsRadio>
+// One radio for every class that uses it: disposing the Manager ends the stack for the process.
+[CollectionDefinition("BlueTools radio")]
+public class BlueToolsRadioCollection : ICollectionFixture<BlueToolsRadio> { }
+
+[Collection("BlueTools radio")]
+public class BlueToolsTests
 {
 	readonly BlueToolsRadio radio;
 	public BlueToolsTests(BlueToolsRadio radio) { this.radio = radio; }

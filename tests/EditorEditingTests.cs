@@ -222,6 +222,25 @@ namespace EditorTests
 			});
 		}
 
+		[Fact]
+		public void SectionsOfferSlideshowButtonsNetConnectionAndDictionaryThatSaveAndReload()
+		{
+			Edit(editor =>
+			{
+				Menu("Media", "Add Slideshow");
+				Menu("Tools", "Add Buttons");
+				Menu("Tools", "Add Net Connection");
+				Menu("State", "Add Dictionary");
+				Menu(((IScriptCollection)Find("Media")).Items.OfType<GartaFen.Media.Slideshow>().Single().Name, "Configure Slideshow");
+				Assert.Single(Application.OpenForms.OfType<GartaFen.Media.SlideshowForm>()).Close();
+				Press(Keys.Control | Keys.S);
+				Until(() => !MediascapeManager.Mediascape.IsModified);
+			});
+			Mediascape saved = (Mediascape)Persistence.Load(Msl, typeof(Mediascape));
+			Func<Type, bool> holds = type => saved.Items.Cast<IScriptCollection>().Any(section => section.Items.Cast<object>().Any(type.IsInstanceOfType));
+			Assert.True(holds(typeof(GartaFen.Media.Slideshow)) && holds(typeof(GartaFen.Device.Buttons)) && holds(typeof(GartaFen.Device.NetConnection)) && holds(typeof(GartaFen.Library.Dictionary)));
+		}
+
 		// Types the value into the property grid's row for the label and presses Enter, as the user does.
 		GridItem TypeInGrid(string objectName, string label, string value)
 		{

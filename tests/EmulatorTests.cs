@@ -16,13 +16,13 @@ namespace EmulatorTests
 		readonly string _dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "emul" + Guid.NewGuid().ToString("N"))).FullName;
 
 		[Fact]
-		public void LoadsAMediascapeRunsATestEventAndSavesTheStateOnClosing()
+		public void LoadsAMediascapeRunsATestEventTellsTheDeviceItsScreenAndSavesTheStateOnClosing()
 		{
 			// The state goes to this test's own folder, not the machine's.
 			Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", _dir);
 			string file = Path.Combine(_dir, "walk.msl");
 			File.WriteAllText(file, "<Mediascape><Header><Title>Walk</Title><ScreenOrientation>Landscape</ScreenOrientation></Header><Items><Tools><Items><Timer><TimerObjects>"
-				+ "<Alarm Name=\"swap\" Period=\"1\"><OnRing><Code>swap.Period = swap.Period + 4;</Code></OnRing></Alarm></TimerObjects></Timer></Items></Tools></Items></Mediascape>");
+				+ "<Alarm Name=\"swap\" Period=\"1\"><OnRing><Code>swap.Period = swap.Period + 4;</Code></OnRing></Alarm></TimerObjects></Timer><Device /></Items></Tools></Items></Mediascape>");
 			// The emulator's manager sets the process's mode, audio and static handlers: they are put back for the other test classes.
 			Action putBack = global::EditorTests.EditorTests.KeepStatics();
 			EaselEmulatorForm form = new EaselEmulatorForm(new EaselEmulatorForm.StartupOptions { FileToLoad = file });
@@ -32,6 +32,28 @@ namespace EmulatorTests
 			EmulatorUtils.RunHandler(swap.OnRing, swap, "Test 'OnRing' event");
 			Assert.Equal(5, swap.Period);
 			Assert.StartsWith("walk - mscape tester", form.Text);
+			Device device = (Device)MediascapeManager.Mediascape.GetScriptObject("Device");
+			Assert.Equal("320x240", device.ScreenWidth + "x" + device.ScreenHeight);
+
+			// The user picks 240 X 320 in the screen size window and closes it.
+			System.Windows.Forms.Timer answer = new System.Windows.Forms.Timer { Interval = 200 };
+			answer.Tick += delegate
+			{
+				foreach (Form open in Application.OpenForms)
+					if (open is UserInterfaceSelectSizeForm && open.Visible)
+					{
+						answer.Stop();
+						((RadioButton)open.Controls.Find("_UIScreenSize240X320", true)[0]).PerformClick();
+						open.Close();
+						return;
+					}
+			};
+			answer.Start();
+			foreach (ToolStripMenuItem item in ((MenuStrip)form.Controls.Find("menuStrip1", true)[0]).Items)
+				foreach (ToolStripItem sub in item.DropDownItems)
+					if (sub.Text == "Set Device &Screen Size")
+						sub.PerformClick();
+			Assert.Equal("240x320", device.ScreenWidth + "x" + device.ScreenHeight);
 
 			form.Close();
 			// Its finalizers would close the audio engine that all share.
@@ -39,7 +61,7 @@ namespace EmulatorTests
 			GC.SuppressFinalize(MediascapeManager.Audio);
 			putBack();
 			string state = File.ReadAllText(Path.Combine(ConfigFiles.WritableDirectory, "EmulatorState.xml"));
-			Assert.Contains("<ScreenWidth>320</ScreenWidth>", state);
+			Assert.Contains("<ScreenWidth>240</ScreenWidth>", state);
 			Assert.StartsWith(_dir, ConfigFiles.WritableDirectory);
 		}
 

@@ -247,6 +247,46 @@ namespace MediaLocationTests
 			});
 		}
 
+		[Fact]
+		public void OnLoadedShowsTheMapAndPlaysAVideoInThePlayersView()
+		{
+			Place place = NewPlace(new GPS());
+			string file = Path.Combine(_dir, "scape.msl");
+			MediascapeManager.ScriptFilename = file;
+			place.Datafile = "m.maplib";
+			Section<GartaFen.Tools.Tools>().Items.Add(new MapDisplayer { PlaceName = "place", EventButtonText = "Go" });
+			GartaFen.Media.Flash.Videos videos = new GartaFen.Media.Flash.Videos();
+			Section<Media>().Items.Add(videos);
+			videos.Items.Add(new GartaFen.Media.Flash.Video { Name = "clip", Datafile = "clip.flv" });
+			_scape.OnLoaded.Code = "clip.Play(); MapDisplayer.Show();";
+			_scape.Save(file);
+
+			string error = null;
+			EaselEvents.FatalErrorEventHandler onError = (title, message) => error = message;
+			using (Form form = new Form { ClientSize = new Size(240, 320) })
+			{
+				GUIView view = new GUIView { Dock = DockStyle.Fill };
+				form.Controls.Add(view);
+				form.Show();
+				// As the player's ScriptManager_ScriptLoaded hands the loaded screens to its view.
+				MediascapeManager.MediascapeEventHandler join = scape => view.AddGUIDisplayers(Manager.UserInterfaceObjects);
+				MediascapeManager.Loaded += join;
+				EaselEvents.FatalError += onError;
+				try { Manager.Load(file, false); }
+				finally
+				{
+					MediascapeManager.Loaded -= join;
+					EaselEvents.FatalError -= onError;
+				}
+				Assert.Null(error);
+				Control map = ((MapDisplayer)MediascapeManager.Mediascape.GetScriptObject("MapDisplayer")).UserInterface;
+				Control clip = ((GartaFen.Media.Flash.Videos)MediascapeManager.Mediascape.GetScriptObject(videos.Name)).UserInterface;
+				Assert.Same(view, map.Parent);
+				Assert.Same(view, clip.Parent);
+				Assert.True(map.Visible);
+			}
+		}
+
 		/// <summary>
 		/// Runs a job with the editor's one undo system hearing the transactions; undo systems of
 		/// earlier tests are set aside meanwhile.

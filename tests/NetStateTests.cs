@@ -19,12 +19,14 @@ namespace NetStateTests
 	/// 015's jobs in a mediascape loaded by the core tests' MediascapeManager (the manager and the
 	/// handlers use static events, so the process has one), with its handlers' code compiled and run.
 	/// </summary>
+	[Collection("BlueTools radio")]
 	public class NetStateTests
 	{
 		static readonly MediascapeManager Manager = GartaFenCoreTests.GartaFenCoreTests.Manager;
 		readonly string _dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "net" + Guid.NewGuid().ToString("N"))).FullName;
 
-		public NetStateTests()
+		// The radio's settings file names the Bluetooth devices in range.
+		public NetStateTests(global::Tests.BlueToolsRadio radio)
 		{
 			Control main = new Control();
 			main.CreateControl();
@@ -172,6 +174,33 @@ namespace NetStateTests
 			PumpUntil(() => Get<Text>("seen").Value.Length > 10, 5);
 			Assert.Equal("+lab+hall2-0A:0B:0C:0D:0E:0F1", Get<Text>("seen").Value);
 			wifi.Dispose();
+		}
+
+		[Fact]
+		public void ABluetoothDeviceThatLeavesIsLostAndFoundAgain()
+		{
+			string config = Environment.GetEnvironmentVariable("BLUETOOLS_CONFIG"), both = File.ReadAllText(config);
+			Text seen = new Text { Name = "seen" };
+			GartaFen.Bluetooth.BluetoothDevices built = new GartaFen.Bluetooth.BluetoothDevices();
+			built.OnDeviceLost.Code = "seen.Value += \"-\" + ID;";
+			GartaFen.Bluetooth.BluetoothDevice phone = new GartaFen.Bluetooth.BluetoothDevice { Name = "phone", ID = "Phone" };
+			phone.OnEncountered.Code = "seen.Value += \"+phone\";";
+			phone.OnLost.Code = "seen.Value += \"-phone\";";
+			built.Items.Add(phone);
+			Load(new object[] { seen }, built);
+			built.Dispose();
+			GartaFen.Bluetooth.BluetoothDevices devices = Get<GartaFen.Bluetooth.BluetoothDevices>(built.Name);
+			devices.StartBTDiscovery();
+			Assert.Equal("+phone", Get<Text>("seen").Value);
+
+			// The next discoveries, as the 30-second timer makes them.
+			File.WriteAllText(config, both.Substring(0, both.IndexOf("device 00:1B")));
+			devices.StartBTDiscovery();
+			Assert.Equal("+phone-Phone-phone", Get<Text>("seen").Value);
+			File.WriteAllText(config, both);
+			devices.StartBTDiscovery();
+			Assert.Equal("+phone-Phone-phone+phone", Get<Text>("seen").Value);
+			devices.Dispose();
 		}
 
 		[Fact]

@@ -581,16 +581,17 @@ namespace EaselEmulator
 				case Mediascape.ScreenOrientations.Portrait:
 					_uiUserInterface.Size = new Size(240, 320);
 					_uiUserInterfaceCollapsablePanel.Width = 240;
-					return;
+					break;
 				case Mediascape.ScreenOrientations.Landscape:
 					_uiUserInterface.Size = new Size(320, 240);
 					_uiUserInterfaceCollapsablePanel.Width = 320;
-					return;
+					break;
 				case Mediascape.ScreenOrientations.Square:
 					_uiUserInterface.Size = new Size(240, 240);
 					_uiUserInterfaceCollapsablePanel.Width = 240;
-					return;
+					break;
 			}
+			EaselEvents.NewDeviceResolution(_uiUserInterface.Width, _uiUserInterface.Height);
 
 		}
 
@@ -815,6 +816,7 @@ namespace EaselEmulator
 			_uiUserInterfaceCollapsablePanel.Width = x;
 			// Placed 20 pixels down, below the panel's 20-pixel header and the filler label.
 			_uiUserInterface.Location = new Point(0, 20);
+			EaselEvents.NewDeviceResolution(x, y);
 		}
 
 

@@ -90,7 +90,7 @@ namespace AxShockwaveFlashObjects
 
 		protected override void OnPaint(PaintEventArgs e)
 		{
-			e.Graphics.DrawString(System.IO.Path.GetFileName(_movie), Font, Brushes.Black, 2, 2);
+			e.Graphics.DrawString(System.IO.Path.GetFileName(_movie), Font, BackColor.GetBrightness() < 0.5f ? Brushes.White : Brushes.Black, 2, 2);
 			base.OnPaint(e);
 		}
 	}

@@ -67,6 +67,12 @@ namespace GartaFen.Core
 				OnStartWizard(mediaItem, item);
 		}
 
+		public static void NewDeviceResolution(int width, int height)
+		{
+			if (OnNewDeviceResolution != null)
+				OnNewDeviceResolution(width, height);
+		}
+
 		/// <summary>
 		/// Closes the trace and log files as the application ends.
 		/// </summary>

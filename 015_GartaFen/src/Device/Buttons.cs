@@ -19,7 +19,7 @@ namespace GartaFen.Device
 		),
     ProjectIcon("buttons.gif","buttons32.gif")
     ]
-	public class Buttons : BaseScriptObject, IGadget, INeedsDisposing
+	public class Buttons : BaseScriptObject, IGadget, INeedsDisposing, ITools
 	{
         private Handler _onUp;
         private Handler _onDown;

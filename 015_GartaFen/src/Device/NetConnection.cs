@@ -21,7 +21,7 @@ namespace GartaFen.Device
     [Description("Allows the author to find out if the device has a network connection " +
                 "and if it can reach a certian internet address.")]
     [ProjectIcon("wiFi.gif")]
-    public class NetConnection : BaseScriptObject, INeedsDisposing, INeedsAdditionalTypes
+    public class NetConnection : BaseScriptObject, INeedsDisposing, INeedsAdditionalTypes, ITools
     {
         private Handler _gotConnectionToDest;
         private Handler _lostConnectionToDest;

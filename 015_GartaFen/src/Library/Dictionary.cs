@@ -1,12 +1,13 @@
 using System.ComponentModel;
 using GartaFen.Core;
 using GartaFen.Attributes.Type;
+using GartaFen.State;
 
 namespace GartaFen.Library
 {
 	[Description("A list of named variables of type 'string', e.g. text")]
 	[ProjectIcon("note.gif")]
-		public class Dictionary : GenericNamedList
+		public class Dictionary : GenericNamedList, IState
 	{
 		/// <summary>
 		/// Adds a text entry to the Dictionary

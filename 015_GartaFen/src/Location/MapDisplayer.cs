@@ -16,7 +16,7 @@ namespace GartaFen.Location
 	/// Script object that allows the map attached to a place to be shown to the user
 	/// </summary>
 	[Description("Script object that allows the map attached to a place to be shown to the user"), ProjectIconAttribute("mapdisplayer.gif", "mapdisplayer32.gif")]
-	public class MapDisplayer : BaseScriptObject, ITools
+	public class MapDisplayer : BaseScriptObject, ITools, IUserInterface
 	{
 		private UserMapViewControl	_userMapViewControl;
 		private string				_currentPlaceName = "(none)";

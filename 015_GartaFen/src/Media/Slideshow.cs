@@ -19,7 +19,7 @@ namespace GartaFen.Media{using System;
 	/// </summary>
 	[ProjectIcon("slideshow.gif","slideshow32.gif")]
 	[Description("Allows you to show images (and other visual objects) at particular times while playing an audio soundtrack")]
-	public class Slideshow: RenamableScriptObject, ISequenceable,IPlaylistItem,INeedsDisposing,IEditorCommands
+	public class Slideshow: RenamableScriptObject, ISequenceable,IPlaylistItem,INeedsDisposing,IEditorCommands,IMedia
 	{
 		private string _audioName="";
 		private Audio _audio;

@@ -1182,6 +1182,7 @@ namespace mScapePlayer
 			}
 
 			_guiForm.LoadNewDisplays(_mediaScapeManager.UserInterfaceObjects);
+			EaselEvents.NewDeviceResolution(Screen.PrimaryScreen.Bounds.Width, Screen.PrimaryScreen.Bounds.Height);
 
 			Application.DoEvents();
 

@@ -1,6 +1,7 @@
 /* Stand-in for the native BlueTools.dll Bluetooth stack and its radio, which 007 (Privitix.BlueTools)
    calls. One local radio; the remote devices and their services are the ones the settings file names
-   (env BLUETOOLS_CONFIG, else BlueTools.cfg in the working folder), read again at each discovery:
+   (env BLUETOOLS_CONFIG, else BlueTools.cfg in the working folder), read again at each discovery,
+   which finds only the devices that the file names then:
      device  ADDRESS CLASS PIN NAME      (CLASS as 0x..., PIN "-" for none)
      service CHANNEL UUID16 PORT NAME    (a service of the device above)
      listen  PORT                        (a local service on channel N listens on PORT+N)
@@ -36,7 +37,7 @@ typedef struct { Obj o; int type, size; int64_t i; uint8_t guid[16]; wchar16 *st
 typedef struct { Obj o; int id; DataElement *value; } Attribute;
 typedef struct { Obj o; List *attrs; } Record;
 typedef struct { Obj o; int fd, last; } Provider;
-typedef struct { Obj o; wchar16 *name; Address *addr; int cls, remote, bonded; char pin[32]; List *services; } Device;
+typedef struct { Obj o; wchar16 *name; Address *addr; int cls, remote, bonded, named; char pin[32]; List *services; } Device;
 typedef struct { Obj o; wchar16 *name; Address *addr; int remote, channel, port, timeout, listenfd;
 	Device *device; Record *record; Provider *provider; } Service;
 typedef struct { Obj o; Service *service; Device *remote; Provider *provider; } Session;
@@ -379,13 +380,14 @@ static void load_settings(void)
 	Device *d = NULL;
 	Service *s;
 	uint64_t bits;
-	int scn, cls, channel, uuid, port;
-	if (!f) return;
+	int scn, cls, channel, uuid, port, i;
 	pthread_mutex_lock(&lock);
-	while (fgets(line, sizeof line, f)) {
+	for (i = 0; i < known->n; i++) ((Device *)known->v[i])->named = 0;
+	while (f && fgets(line, sizeof line, f)) {
 		line[strcspn(line, "\r\n")] = 0;
 		if (sscanf(line, "device %31s %i %31s %255[^\n]", word, &cls, pin, text) == 4 && parse_address(word, &bits, &scn)) {
 			if (!(d = find_device(bits))) list_add(known, d = device_new(bits, cls, text, 1));
+			d->named = 1;
 			snprintf(d->pin, sizeof d->pin, "%s", strcmp(pin, "-") ? pin : "");
 		} else if (d && sscanf(line, "service %i %i %i %255[^\n]", &channel, &uuid, &port, text) == 4) {
 			if (!(s = find_service(d, channel))) {
@@ -403,7 +405,7 @@ static void load_settings(void)
 			sscanf(line, "listen %i", &listenBase);
 	}
 	pthread_mutex_unlock(&lock);
-	fclose(f);
+	if (f) fclose(f);
 }
 
 /* Devices and services both begin with Obj, name and address. */
@@ -459,7 +461,7 @@ static List *discover(Network *n, int cls, int gps)
 			&& (d->cls & cls & ~0x1FFF) == (cls & ~0x1FFF) && !gps;
 		/* a GPS receiver offers the serial port profile */
 		for (j = 0; gps && j < d->services->n; j++) match = match || record_holds(((Service *)d->services->v[j])->record, serialPort);
-		if (!match) continue;
+		if (!match || !d->named) continue;
 		list_add(found, d);
 		if (list_index(n->devices, d) < 0) list_add(n->devices, d);
 	}
@@ -482,7 +484,7 @@ void *Network_ConnectDevice(Network *n, Address *a, const wchar16 *name)
 {
 	Device *d;
 	discover(n, 0, 0);
-	if (!(d = find_device(a->bits))) return fail(n, NotDiscovered, "No such device in range");
+	if (!(d = find_device(a->bits)) || !d->named) return fail(n, NotDiscovered, "No such device in range");
 	if (list_index(n->devices, d) < 0) list_add(n->devices, d);
 	return d;
 }

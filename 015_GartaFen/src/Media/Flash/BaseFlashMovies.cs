@@ -20,7 +20,7 @@ namespace GartaFen.Media.Flash
 	/// Media collection that plays movies in one player shared by every instance through
 	/// FlashObject, tracking which movie object currently owns it.
 	/// </summary>
-	public abstract class BaseFlashMovies : BaseScriptCollection, IGroupCollection, IMedia
+	public abstract class BaseFlashMovies : BaseScriptCollection, IGroupCollection, IMedia, IUserInterface
 	{
 		
 		// DISPOSE

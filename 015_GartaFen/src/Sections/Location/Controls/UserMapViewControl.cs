@@ -269,6 +269,8 @@ namespace GartaFen.Sections.Location.Controls
                 _uiHome.Text = "Home";
                 _uiHome.Size = new System.Drawing.Size(48, 22);
                 _uiHome.Location = new Point(0, 20);
+                _uiHome.ForeColor = Color.Black;
+                _uiHome.BackColor = Color.FromArgb(165, 167, 165);
                 _uiHome.Click += Button_Home;
 
                 _uiEventButton = new Button();
