@@ -135,7 +135,7 @@ namespace AxSHDocVw
 
 		protected override void OnPaint(PaintEventArgs e)
 		{
-			e.Graphics.DrawString(_url, Font, System.Drawing.Brushes.Black, 2, 2);
+			e.Graphics.DrawString(_url, Font, BackColor.GetBrightness() < 0.5f ? System.Drawing.Brushes.White : System.Drawing.Brushes.Black, 2, 2);
 			base.OnPaint(e);
 		}
 
