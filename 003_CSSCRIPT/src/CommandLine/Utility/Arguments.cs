@@ -26,6 +26,11 @@ namespace CommandLine.Utility
             foreach (string arg in Args)
             {
                 parts = splitter.Split(arg, 3);
+                // After a switch, an argument that does not start with a switch prefix is its value.
+                if (parameter != null && parts[0].Length > 0)
+                {
+                    parts = new string[] { arg };
+                }
                 switch (parts.Length)
                 {
                     case 1:
