@@ -514,7 +514,8 @@ namespace EaselEditor.Forms
                         }
 
                         // Store the match, if there is one.
-                        Match match = _regex.Match( prop.GetValue(item, null).ToString() );
+                        if ( propValue == null ) continue;
+                        Match match = _regex.Match( propValue.ToString() );
                         if ( match.Success )
                         {
                             object[] attrib = prop.GetCustomAttributes( typeof(ScriptObjectReference), false );
@@ -567,7 +568,8 @@ namespace EaselEditor.Forms
                 else
                 {
                     // Store the value, if found.
-                    Match match = _regex.Match( prop.GetValue(ob, null).ToString() );
+                    if ( propValue == null ) continue;
+                    Match match = _regex.Match( propValue.ToString() );
                     if ( match.Success )
                     {
                         Usage use = new Usage(ob, prop.Name, 0, "--");
