@@ -97,6 +97,11 @@ namespace EaselEditor.Forms
 		{
 			if( disposing )
 			{
+				if (_syncer != null)
+				{
+					_syncer.Message -=new BaseScriptCopier.MessageEventHandler(DoMessage);
+					_syncer.Finished -=new BaseScriptCopier.ResultEventHandler(Syncer_Finished);
+				}
 				if(components != null)
 				{
 					components.Dispose();
