@@ -55,6 +55,11 @@ namespace EaselEmulator
         private System.Collections.ArrayList _results = new System.Collections.ArrayList();
 
         /// <summary>
+        /// Positions of the parameters that could not be added to the grid, in ascending order
+        /// </summary>
+        private System.Collections.ArrayList _skipped = new System.Collections.ArrayList();
+
+        /// <summary>
         /// Create the form, sets the title and the parameters
         /// </summary>
         /// <param name="parameters">a list of the parameters</param>
@@ -96,8 +101,8 @@ namespace EaselEmulator
             get
             {
                 // Empty until OK is clicked. Holds one entry per property that made it into the
-                // grid, in grid order. A parameter that failed to be added in Load is absent, so
-                // later values shift down by one.
+                // grid, in grid order. A parameter that failed to be added in Load gets a null
+                // entry at its own position.
                 return (object[])_results.ToArray(typeof(object));
             }
         }
@@ -115,6 +120,7 @@ namespace EaselEmulator
         private void ParametersForm_Load(object sender, System.EventArgs e)
         {
             object val;
+            int index = 0;
             // Each parameter starts at its type's default value, e.g. 0 for int or false for bool.
             foreach (GartaFen.Core.Handler.Parameter p in _parameters)
             {
@@ -136,7 +142,9 @@ namespace EaselEmulator
                 {
                     // The failing parameter is logged and skipped; the loop goes on with the rest.
                     Tracer.Error("Can't add property {0}", p.Name);
+                    _skipped.Add(index);
                 }
+                index++;
             }
 
             // use the properties of this custom class as the ones in the grid
@@ -155,6 +163,8 @@ namespace EaselEmulator
             // in an object array
             foreach (CustomProperty prop in _customClass.Items)
                 _results.Add(prop.Value);
+            foreach (int i in _skipped)
+                _results.Insert(i, null);
 
             // Set before Close so the caller of ShowDialog receives OK and knows Results is
             // filled.
