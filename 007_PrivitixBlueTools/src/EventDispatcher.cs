@@ -51,6 +51,11 @@ namespace Privitix.BlueTools
         /// </summary>
         AutoResetEvent m_thread_ready_ev = new AutoResetEvent(false);
 
+        /// <summary>
+        /// Set when Dispose begins, so the thread stops waiting for the UI thread.
+        /// </summary>
+        ManualResetEvent m_dispose_ev = new ManualResetEvent(false);
+
         public EventDispatcher(IntPtr nativeEventDispatcher)
         {
             this.nativeEventDispatcher = nativeEventDispatcher;
@@ -84,6 +89,7 @@ namespace Privitix.BlueTools
             if (!m_disposed)
             {
                 m_disposed = true;
+                m_dispose_ev.Set();
                 // Releasing the sink wakes WaitForEvent so the loop sees m_disposed. The wait then
                 // lets the thread exit before the native dispatcher it reads from is destroyed.
                 eventSink.ReleaseEvent();
@@ -103,13 +109,13 @@ namespace Privitix.BlueTools
 			set
 			{
 				Control prev = invoker;
-				invoker = value;
 				// The queue is created only when the first control is assigned, so later
 				// reassignment keeps pending events.
 				if (prev == null)
 				{
 					eventQueue = new ArrayList();
 				}
+				invoker = value;
 			}
 		}
 		
@@ -136,9 +142,10 @@ namespace Privitix.BlueTools
             		        {
 								try
 								{
-									// Invoke blocks this thread until DispatchAsync on the UI
-									// thread has drained the whole queue.
-									invoker.Invoke(new EventHandler(DispatchAsync));
+									// This thread waits until DispatchAsync on the UI
+									// thread has drained the whole queue, or Dispose begins.
+									IAsyncResult ar = invoker.BeginInvoke(new EventHandler(DispatchAsync));
+									WaitHandle.WaitAny(new WaitHandle[] { ar.AsyncWaitHandle, m_dispose_ev });
 								}
 								catch (Exception) { } // if the object is disposed, will throw an exception
 							}
