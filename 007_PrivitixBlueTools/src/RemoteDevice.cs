@@ -15,7 +15,27 @@ namespace Privitix.BlueTools
         /// </summary>
         internal RemoteDevice(System.IntPtr nativeRemoteDevice): base(nativeRemoteDevice)
         {
-            Manager.InternalGetManager().EventDispatcher.OnNativeEvent += new NativeEventDelegate(EventDispatcher_OnNativeEvent);
+            nativeEventHandler = new NativeEventDelegate(new WeakNativeEventHandler(this).Handle);
+            Manager.InternalGetManager().EventDispatcher.OnNativeEvent += nativeEventHandler;
+        }
+
+        private NativeEventDelegate nativeEventHandler;
+
+        private sealed class WeakNativeEventHandler
+        {
+            private readonly WeakReference device;
+
+            public WeakNativeEventHandler(RemoteDevice device)
+            {
+                this.device = new WeakReference(device);
+            }
+
+            public void Handle(Event bluetoothEvent)
+            {
+                RemoteDevice target = device.Target as RemoteDevice;
+                if (target != null)
+                    target.EventDispatcher_OnNativeEvent(bluetoothEvent);
+            }
         }
 
         /// <summary>
@@ -23,9 +43,8 @@ namespace Privitix.BlueTools
         /// </summary>
         ~RemoteDevice()
         {
-            // Delegate removal matches on target and method, so this fresh delegate removes the
-            // one added in the constructor.
-            Manager.InternalGetManager().EventDispatcher.OnNativeEvent -= new NativeEventDelegate(EventDispatcher_OnNativeEvent);
+            // Removes the delegate added in the constructor.
+            Manager.InternalGetManager().EventDispatcher.OnNativeEvent -= nativeEventHandler;
         } 
         
         /// <summary>
