@@ -202,10 +202,9 @@ namespace Privitix.BlueTools {
 
 		public override int ReadByte() {
 			byte[] data = new byte[1];
-			// A zero-byte read is taken to mean the peer closed the stream, so it throws instead
-			// of returning -1.
+			// A zero-byte read is taken to mean the peer closed the stream, so -1 is returned.
 			if(Read(data, 0, 1) == 0)
-				throw new ObjectDisposedException("Stream closed by peer");
+				return -1;
 			return data[0];
 		}
 
