@@ -73,7 +73,7 @@ namespace GPSPortSettings
             RegistryKey multiplex = Registry.LocalMachine.OpenSubKey(@"System\CurrentControlSet\GPS Intermediate Driver\Multiplexer",true);
             // Programs open this virtual port; index below must carry the same number.
             multiplex.SetValue("DriverInterface", "COM" + this.Programport.ToString() + ":");
-            RegistryKey activedevice = multiplex.OpenSubKey("ActiveDevice",true);
+            RegistryKey activedevice = multiplex.CreateSubKey("ActiveDevice");
             activedevice.SetValue("prefix", "COM");
             activedevice.SetValue("index", this.Programport);
             activedevice.Close();
