@@ -15,8 +15,7 @@ namespace GpsShapeNET
             gtDBChunk result = new gtDBChunk(m_iRecordSize,m_iChunkSize) ;
             int temp = m_iRecordSize * m_iChunkSize ;
             
-            // The copy is made in 4-byte words, so the loop copies ceil(size/4) ints; e.g. 10
-            // bytes copy 3 words, touching 2 bytes past the stated size on both buffers.
+            // The copy is made byte by byte, so it stays within the stated size of both buffers.
             byte* pChunk = (byte*)Module.@new((uint)temp) ;
             int* temp1 = (int *)m_pChunk ;
             int* temp2 = (int *)pChunk ;
@@ -25,16 +24,14 @@ namespace GpsShapeNET
             {
                 // Copies the whole capacity including unused records, so the free slots are
                 // reproduced too.
-                temp4 = (uint)( (temp - 1 >>2 ) + 1 ) ;
+                temp4 = 0 ;
                 do   
                 {
-                    *temp2 = *temp1 ;
-                    temp2 ++ ;
-                    temp1 ++ ;
+                    ((byte*)temp2)[temp4] = ((byte*)temp1)[temp4] ;
 
                     
-                    temp4 -- ;
-                }while( temp4 > 0 ) ;
+                    temp4 ++ ;
+                }while( temp4 < (uint)temp ) ;
             }
 
             result.m_set_chunk( pChunk ) ;
@@ -76,12 +73,12 @@ namespace GpsShapeNET
             
             int temp ;
             int* temp1 ;
-            void* temp_obj = Module.@new((uint)m_iRecordSize) ;
+            void* temp_obj = Module.@new((uint)( ( ( m_iRecordSize + 3 ) >> 2 ) << 2 )) ;
 
             temp1 = (int *)temp_obj ;
             temp = 0 ;
-            // The zeroed record is written in 4-byte steps, so it rounds up the same way as the
-            // copy.
+            // The zeroed record is written in 4-byte steps, so the allocation is rounded up to
+            // whole words.
             if( 0 < m_iRecordSize ) 
             {
                 do {
@@ -123,9 +120,8 @@ namespace GpsShapeNET
                 temp = 0 ;
                 if( 0 < m_iRecordSize ) do
                 {
-                    *temp2 = 0 ;
-                    temp2 ++ ;
-                    temp = temp + 4;
+                    ((byte*)temp2)[temp] = 0 ;
+                    temp ++ ;
                 }while( temp < m_iRecordSize ) ;
                 
                 m_iUsedRecords -- ;
