@@ -105,6 +105,8 @@ namespace GpsShapeNET
             
             
             m_iTotalUsedRecord = 0 ;
+            m_set_active_chunk(0,null,0) ;
+            m_iLastIndex = 0 ;
         }
      
         public void InsertRecord(int index)
@@ -170,7 +172,7 @@ namespace GpsShapeNET
             // index 25 at record 5 of a chunk with 10 used gives the range 20..29.
             iTotalUsedRecordOld = m_iLastIndex - m_iActiveRecordIndex ;
             iTotalUsedRecordNew = m_iLastIndex + ( 
-                m_pActiveChunk.GetUsedCount() - m_iActiveRecordIndex ) - 1;
+                ( m_pActiveChunk != null ? m_pActiveChunk.GetUsedCount() : 0 ) - m_iActiveRecordIndex ) - 1;
             
             if ( 
                 ( index >= iTotalUsedRecordOld ) && 
@@ -232,7 +234,7 @@ namespace GpsShapeNET
                     int ret_count_2 = temp.GetUsedCount() ;
                     iTotalUsedRecordNew = ret_count_2 + iTotalUsedRecordNew + 1 ;
                     
-                    if( index <= iTotalUsedRecordNew ) 
+                    if( index < iTotalUsedRecordNew ) 
                     {
                         m_iActiveRecordIndex = 
                             ret_count_2 - iTotalUsedRecordNew + index ;
@@ -357,9 +359,9 @@ namespace GpsShapeNET
                 // full one.
                 m_pChunkList.Insert(temp,chunkindex+2) ;
                 
-                // Inserting at a multiple of the full chunk's capacity goes into the new, empty
+                // Inserting at the end of the full chunk goes into the new, empty
                 // chunk instead of splitting.
-                if( recordindex % pDBChunk.GetTotalCount() == 0  ) 
+                if( recordindex == pDBChunk.GetTotalCount() ) 
                 {
                    temp.InsertRecord(0,data) ;
                    m_set_active_chunk(chunkindex+1,temp,0) ;
