@@ -1349,9 +1349,9 @@ namespace GpsShapeNET
                         newState2 = oldState2;
                     }
 
-                    // When both segments end at the same x on one line, the side not yet known is
+                    // When both segments end at the same point on one line, the side not yet known is
                     // set opposite to the side already recorded.
-                    if (x2p1 == x2p2)
+                    if ((x2p1 == x2p2) && (y2p1 == y2p2))
                     {
                         if (oldState1 == 0)
                         {
