@@ -38,11 +38,14 @@ namespace GpsToolsNET
 		{
 			int new_cnt;
 			
-			// Close runs only on the call that takes the count to exactly zero; further releases
-			// go negative and never close again.
+			// Close runs, and the error text is freed, only on the call that takes the count to
+			// exactly zero; further releases go negative and never close again.
 			new_cnt = gtInterlocked.Decrement(ref this.m_refcnt);
 			if (new_cnt == 0)
+			{
 				Close();
+				m_clear_err0();
+			}
 		
 			return new_cnt;
 		}
