@@ -160,7 +160,7 @@ namespace GpsToolsNET
             if (m_err_num != 0)
                 m_clear_err0();
 
-            short i;
+            int i;
             bool sentence_written = false;
 
             for (i = 0; i < len; i++)
