@@ -521,10 +521,14 @@ private unsafe int m_read_sentence(  )
 			}
 			else if(m_port <= 0 || m_baud_rate == 0)
 			{
-				if (m_serial_ex != null)
+				EnterLock();
+				gtSerialEx serial = m_serial_ex;
+				m_serial_ex = null;
+				ExitLock();
+
+				if (serial != null)
 				{
-					if ( 0 == m_serial_ex.ReleaseObject() ) m_serial_ex.__dtor();
-					m_serial_ex = null;
+					if ( 0 == serial.ReleaseObject() ) serial.__dtor();
 				}
 
 				all = false;
