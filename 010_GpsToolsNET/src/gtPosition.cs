@@ -612,6 +612,7 @@ namespace GpsToolsNET
 				else if (m_pDatumCalc.gridInx == pos.GetGrid ())
 				{
 					zone = pos.GetZoneStr ();
+					m_recalc_grid ();
 					// A null zone string counts as zone 0.
 					int zoneInt = zone != null ? zone.ToInt () : 0; // no zone if m_gridInx == NO_GRID
 					if (m_pDatumCalc.zoneNum == zoneInt)
