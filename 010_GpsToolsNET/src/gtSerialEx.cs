@@ -522,8 +522,8 @@ public void SetReadEnabled( bool v )
 
 
 /// <summary>
-/// Queued objects are dropped first, then the driver buffers are purged; mask 4 clears the receive
-/// side and 8 the transmit side.
+/// Queued objects are dropped first, then the driver buffers are purged; mask 8 clears the receive
+/// side and 4 the transmit side.
 /// </summary>
 public void Purge( bool purge_read, bool purge_write )
 {
@@ -546,8 +546,8 @@ public void Purge( bool purge_read, bool purge_write )
 
 		Module.PurgeComm(
 	                   m_port_handle, 
-	           (purge_read ? 4 : 0) |
-	           (purge_write ? 8 : 0)
+	           (purge_read ? 8 : 0) |
+	           (purge_write ? 4 : 0)
 	                            	);
 	}
 }

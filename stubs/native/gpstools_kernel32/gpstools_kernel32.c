@@ -62,8 +62,8 @@ int SetCommTimeouts(int h, COMMTIMEOUTS *t) { timeouts[FD(h)] = *t; return 1; }
 
 int PurgeComm(int h, int flags)
 {
-	if (flags & 4) tcflush(FD(h), TCIFLUSH);
-	if (flags & 8) tcflush(FD(h), TCOFLUSH);
+	if (flags & 8) tcflush(FD(h), TCIFLUSH);
+	if (flags & 4) tcflush(FD(h), TCOFLUSH);
 	return 1;
 }
 
