@@ -64,8 +64,11 @@ namespace GartaFen.Basic.Media.Controls.HotspotEditor
                 _image = image;
 
                 FileStream stream = new FileStream(_image.Datafile.GetAbsolutePath(_image), FileMode.Open, FileAccess.Read);
-                System.Drawing.Image img = System.Drawing.Image.FromStream(stream);
+                MemoryStream imageStream = new MemoryStream();
+                stream.CopyTo(imageStream);
                 stream.Close();
+                imageStream.Position = 0;
+                System.Drawing.Image img = System.Drawing.Image.FromStream(imageStream);
 
                 // Set the background image
                 _uiShapeControl.BackgroundImage = img;
