@@ -30,7 +30,7 @@ namespace GartaFen.Basic
 
         public bool IsEmpty() {
 
-            return List.Count > 0;
+            return List.Count == 0;
         }
 
         /// <summary>
@@ -199,6 +199,7 @@ namespace GartaFen.Basic
             switch (be.op) {
                 case "U":
                     be.objRef.CopyFrom(be.oldE);
+                    be.objRef.undoElement = be.objRef.Copy();
                     break;
                 case "I":
                     List.Remove(be.objRef);
@@ -216,6 +217,7 @@ namespace GartaFen.Basic
             switch (be.op) {
                 case "U":
                     be.objRef.CopyFrom(be.newE);
+                    be.objRef.undoElement = be.objRef.Copy();
                     break;
                 case "I":
                     List.Add(be.objRef);
