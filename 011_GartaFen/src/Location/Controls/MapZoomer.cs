@@ -198,7 +198,10 @@ namespace GartaFen.Location.Controls
                 _map.Zoom = 1;
                 
                 //get the size of the map @ 1 zoom
-                Point size = _map.ActiveMapData("_active").Size;
+                MapData activeMapData = _map.ActiveMapData("_active");
+                if (activeMapData == null)
+                    return;
+                Point size = activeMapData.Size;
                 //center the map on the middle of the map
                 _map.Position = _map.Point2Position(new Point(size.X / 2, size.Y / 2));
                 
