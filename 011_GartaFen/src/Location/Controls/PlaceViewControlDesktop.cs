@@ -385,8 +385,7 @@ namespace GartaFen.Location.Controls
 				{
 					Map map = (Map)_activeMapControl;
 					// Each handler is removed before it is added so a map shown again is not
-					// subscribed twice. The drag handlers get no such removal, so each activation
-					// of the same map adds them again.
+					// subscribed twice.
 					map.OnMouseDown -= new OnMouseDown(Map_OnMouseDown);
 					map.OnMouseDown += new OnMouseDown(Map_OnMouseDown);
 					map.OnMouseUp -= new OnMouseUp(Map_OnMouseUp);
@@ -395,7 +394,9 @@ namespace GartaFen.Location.Controls
 					map.OnMouseMove += new OnMouseMove(Map_OnMouseMove);
 					map.OnObjectDown -= new OnObjectDown(Map_OnObjectDown);
 					map.OnObjectDown += new OnObjectDown(Map_OnObjectDown);
+					map.DragOver -= new DragEventHandler(Map_DragOver);
 					map.DragOver += new DragEventHandler(Map_DragOver);
+					map.DragDrop -= new DragEventHandler(Map_DragDrop);
 					map.DragDrop += new DragEventHandler(Map_DragDrop);
 					map.AllowDrop = true;
 				}
@@ -624,7 +625,7 @@ namespace GartaFen.Location.Controls
 					}
 				}
 				// use existing group if the new object is going to be in one
-				if (_selectedItem is PlaceObject && _selectedItem.Parent is MapGroup)
+				if (_selectedItem is PlaceObject && _selectedItem.Parent is MapGroup && ((PlaceObject)_selectedItem).Place == _activePlace)
 				{
 					parent = _selectedItem.Parent;
 				}
