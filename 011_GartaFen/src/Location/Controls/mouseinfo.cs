@@ -49,6 +49,7 @@ namespace GartaFen.Location.Controls {
             set { 
                 _startPoint = value;
                 _lastPoint = value;
+                _currentPoint = value;
             }
         }
 
@@ -74,6 +75,7 @@ namespace GartaFen.Location.Controls {
             set { 
                 _startCoord = value;
                 _lastCoord = value;
+                _currentCoord = value;
             }
         }
 
