@@ -32,7 +32,7 @@ namespace GartaFen.Location
 		double _latitude = 0.0;
 		double _longitude = 0.0;
 		int _angle = 0;
-		int _lastAngleEvent = 0;
+		int _lastAngleEvent = -1;
 		int _lastAngle = 0;
 		int _lastButOneAngle = 0;
 		Handler _onNewAngle;
@@ -714,6 +714,7 @@ namespace GartaFen.Location
 			Direction tempDir;
 			tempDir = OrientationUtils.angleToDirection(newAngle);
 			_angle = newAngle;
+			_lastAngleEvent = newAngle;
 			_direction = tempDir;
 			
 			// our event
