@@ -250,7 +250,11 @@ namespace GartaFen.Location
             get
             {
                 // Reads the displayed text rather than Value, so it reflects what the user typed.
-                return System.Int32.Parse(_UISpeed.Text);
+                // Falls back to Value when the text is empty or not a whole number.
+                int speed;
+                if (System.Int32.TryParse(_UISpeed.Text, out speed))
+                    return speed;
+                return (int)_UISpeed.Value;
             }
             set
             {
