@@ -234,8 +234,8 @@ namespace GartaFen.Location
                     Point origPoint = allpoints[i];
                     // Scales each point about the corner of the box, e.g. for a width going from
                     // 50 to 100, a point 20 pixels from the left edge ends up 40 pixels from it.
-                    allpoints[i] = new Point((int)((double)polyNewWidth / polyOriginalWidth * (origPoint.X - polyOriginalX) + polyNewX),
-                        (int)((double)polyNewHeight / (double)polyOriginalHeight * (origPoint.Y - polyOriginalY) + polyNewY));
+                    allpoints[i] = new Point((int)((polyOriginalWidth == 0 ? 0 : (double)polyNewWidth / polyOriginalWidth) * (origPoint.X - polyOriginalX) + polyNewX),
+                        (int)((polyOriginalHeight == 0 ? 0 : (double)polyNewHeight / (double)polyOriginalHeight) * (origPoint.Y - polyOriginalY) + polyNewY));
                 }
 
                 for (int i = 0; i < polyReg.Points.Count; i++)
