@@ -464,15 +464,19 @@ namespace GartaFen.Location {
 
       if ( _audio != null ) {
         if ( Fade ) {
-          // Resume only has effect together with Fade; without fading the audio is always stopped,
-          // never paused.
+          // With Resume the audio is paused so it can continue where it left off; otherwise it is
+          // stopped.
           if ( Resume ) {
             _audio.FadeOutAndPause();
           } else {
             _audio.FadeOutAndStop();
           }
         } else {
-          _audio.Stop();
+          if ( Resume ) {
+            _audio.Pause();
+          } else {
+            _audio.Stop();
+          }
         }
       }
     }
