@@ -475,6 +475,8 @@ namespace GartaFen.Media
                     // Play(true) sets the state to Playing. The queued fade thread then switches
                     // the state to FadingIn and ramps the volume up from 0.
                     Play(true);
+                    if (_state != AudioState.Playing)
+                        break;
                     // start the fade thread going
                     ThreadPool.QueueUserWorkItem(new WaitCallback(Thread_FadeFunction), true);
                     break;
@@ -545,8 +547,8 @@ namespace GartaFen.Media
                     if (_state == AudioState.FadingIn)
                     {
                         Tracer.Debug("Asking fade thread to switch to fade out");
-                        // _fadeOutPause is not set on this path, so the fade out ends in Pause or
-                        // Stop depending on its last value.
+                        // The pause flag is set here too, so the fade out ends in Pause.
+                        _fadeOutPause = true;
                         _fadeOutNow = true;
                     }
                     else
@@ -646,6 +648,12 @@ namespace GartaFen.Media
                 // Each step blocks a thread-pool thread. A whole fade holds that thread for about
                 // FadeDuration seconds.
                 Thread.Sleep(_fadeStep);
+            }
+
+            if (_stopFadeThread)
+            {
+                Tracer.Debug("Fading in stopped.");
+                return false;
             }
 
             // Sets the target volume exactly, because the loop stops one step short of it and
