@@ -475,6 +475,8 @@ namespace GartaFen.Media {
                     {
                         Tracer.Debug("AudioEngine:Stop: Can't close stream");
                     }
+                    audio.AudioRecord.stream = IntPtr.Zero;
+                    audio.AudioRecord.channel = -1;
 
                     Tracer.Debug("AudioEngine:Stop: Stopped '{0}'", audio.Name);
 
