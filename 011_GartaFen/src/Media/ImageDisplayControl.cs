@@ -244,12 +244,10 @@ namespace GartaFen.Media
             }
 
             // If there is a hotspot selected then draw it
-            //   do this after the fact by creating a temp graphics context
-            Graphics gButton = this.CreateGraphics();
+            //   do this after the image so it is drawn on top in the same graphics context
             Pen pen = new Pen( Color.Blue );
-            gButton.DrawRectangle( pen , _selectedHotSpot );
+            g.DrawRectangle( pen , _selectedHotSpot );
             pen.Dispose();
-            gButton.Dispose();
 
             base.OnPaint(e);
         }
@@ -273,9 +271,9 @@ namespace GartaFen.Media
                     _drawBuffer = null;
                 }
                 // Both buffers are recreated at the new size. A bitmap of zero width or height
-                // raises ArgumentException, so this assumes a non-empty client size.
-                _screenBuffer = new Bitmap(Width, Height);
-                _drawBuffer = new Bitmap(Width, Height);
+                // raises ArgumentException, so each side is kept at least one pixel.
+                _screenBuffer = new Bitmap(Math.Max(1, Width), Math.Max(1, Height));
+                _drawBuffer = new Bitmap(Math.Max(1, Width), Math.Max(1, Height));
             }
             _errorLabel.Size = Size;
 
@@ -396,6 +394,10 @@ namespace GartaFen.Media
                             CurrentImage = bmp;
                             ScaleToBuffer();
                         }
+                        else if (bmp != null)
+                        {
+                            bmp.Dispose();
+                        }
                     }
 
                     // Set the surface image name, so the draw functions know what image they are on
@@ -407,8 +409,8 @@ namespace GartaFen.Media
                     //if some other thread sets the NextFile while we are winding down we need to 
                     //keep running
                 }
-                // If an exception leaves the loop, this line is skipped and ThreadRunning stays
-                // true, so no later DisplayImage queues another loader.
+                // If an exception leaves the loop, this line is skipped and the catch below
+                // clears ThreadRunning instead.
                 ThreadRunning = false;
             }
             catch (Exception )
@@ -416,6 +418,7 @@ namespace GartaFen.Media
                 // Any failure in the loop, including an Invoke on a disposed control, ends up
                 // here.
                 Core.Tracer.Error("Thread tries to access owner object after it has been disposed");
+                ThreadRunning = false;
             }
         }
 
@@ -681,6 +684,7 @@ namespace GartaFen.Media
                     {
                         return;
                     }
+                    gB.Clear(Color.Black);
                     //don't scale anything, don't stretch, just center it if it's not center already
                     if (_currentImage.Width != width || _currentImage.Height != height)
                     {
@@ -697,7 +701,7 @@ namespace GartaFen.Media
                 }
 
                 // Draws the whole source into the drawn rectangle, which scales it. The stale
-                // pixels outside are cleared only on the fit path.
+                // pixels outside are cleared above on both paths.
                 gB.DrawImage(_currentImage, _drawnImageRect, _fullImageRect, GraphicsUnit.Pixel);
             }
             //done scaling the buffer, swap it
