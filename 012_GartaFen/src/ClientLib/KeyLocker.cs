@@ -108,10 +108,9 @@ namespace GartaFen.ClientLib
             try
             {
 		
-                // Clearing listen and then joining waits for at most one 50 ms poll. If the join
-                // runs on the UI thread while the listener is inside _parent.Invoke, both threads
-                // wait on each other.
-                GX.CloseInput();
+                // Clearing listen and then joining waits for at most one 50 ms poll. The join pumps
+                // messages so a listener inside _parent.Invoke can finish when this runs on the UI
+                // thread; GX input is closed afterwards so a late key event cannot reopen it.
                 if (_parent != null)
                 {
                     Key -= new ForInvoke(Send_KeyEvent);
@@ -119,10 +118,14 @@ namespace GartaFen.ClientLib
                     this.listen = false;
                     if (this.th != null)
                     {
-                        this.th.Join();
+                        while (!this.th.Join(50))
+                        {
+                            Application.DoEvents();
+                        }
                     }
                 }
                 this.th = null;
+                GX.CloseInput();
  
             }
             catch (Exception ex)
@@ -272,8 +275,8 @@ namespace GartaFen.ClientLib
                 
                 if (f1keystate != 0)
                 {
-                    // Invoke blocks until the UI thread has run Key, so the UI thread must not
-                    // block on this thread.
+                    // Invoke blocks until the UI thread has run Key; Unlock pumps messages while
+                    // it waits for this thread, so the two cannot deadlock.
                     _parent.Invoke(Key, new object[] { Keys.F1 });                                        
                     f1keystate = 0;
                 }
