@@ -61,8 +61,8 @@ namespace GartaFen.Device
             _vibrateMutex.WaitOne();
             _nled = new NLED_SETTINGS_INFO();
             _vibrateLength = time;
-            // LED 1 is always used here; VibrateMotorLEDNumber is not read by this method.
-            _nled.LedNum = 1;
+            // The LED set through VibrateMotorLEDNumber is used here.
+            _nled.LedNum = (UInt32)_vibrateMotorLEDNumber;
             _nled.TotalCycleTime = 1000;
             _nled.OnTime = 500;
             _nled.OffTime = 500;
