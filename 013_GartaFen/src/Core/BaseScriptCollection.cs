@@ -26,6 +26,8 @@ namespace GartaFen.Core
 			get{return _items;}
 			set
 			{
+				if(object.ReferenceEquals(_items, value))
+					return;
 				if(_items != null)
 				{
 					// Clearing before unsubscribing raises Removed for the old items, which resets
