@@ -418,8 +418,9 @@ namespace GartaFen.Core
 			}
 			foreach(Token var in t.Tokens)
 			{
-				this._expressions.Add (t);
+				this.AddVariable(var);
 			}
+			this._expressions.Add (t);
 		}
 
 		private bool IsCharInString(int i)
