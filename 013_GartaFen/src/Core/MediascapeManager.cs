@@ -28,6 +28,7 @@ namespace GartaFen.Core
 		private ArrayList _viewableObjects = new ArrayList();
 		private ArrayList _userInterfaceObjects = new ArrayList();
 		private XmlSerializer _xmlSerializer = new XmlSerializer(typeof(Mediascape));
+		private AudioManager _ownAudio;
 
 		#region Constructor
 
@@ -59,16 +60,17 @@ namespace GartaFen.Core
 			// Static field: a second manager replaces the instance without disposing the first
 			// one.
 			_audio = new AudioManager();
+			_ownAudio = _audio;
 		}
 
 		/// <summary>
-		/// The finalizer disposes the shared static audio manager, even though another manager may
-		/// still be using it.
+		/// The finalizer disposes the audio manager this instance created, unless it is still the
+		/// shared static one.
 		/// </summary>
 		~MediascapeManager()
 		{
-			if(_audio != null)
-				_audio.Dispose();
+			if(_ownAudio != null && _ownAudio != _audio)
+				_ownAudio.Dispose();
 		}
 
 		#endregion
