@@ -109,11 +109,11 @@ namespace GartaFen.Core
 
 			//		greater than or equal
 			Collection.Add(">=",					new Operator(">=",				4, @".>=.",						new BinaryFormat(GreaterThanOrEqualsFormatString)));
-			// Unlike gt, lt and le, this pattern accepts any character on each side.
-			Collection.Add("ge",					new Operator("ge",				4, @".ge.",						new BinaryFormat(GreaterThanOrEqualsFormatString)));
-			// Both this and "&gt;" share the pattern ".&gt;.", so the pattern alone cannot tell
-			// them apart.
-			Collection.Add("&gt;=",					new Operator("&gt;=",			4, @".&gt;.",					new BinaryFormat(GreaterThanOrEqualsFormatString)));
+			// Like gt, lt and le, this pattern requires whitespace or a bracket on each side.
+			Collection.Add("ge",					new Operator("ge",				4, @"[\s)]ge[\s(]",				new BinaryFormat(GreaterThanOrEqualsFormatString)));
+			// This pattern includes the trailing "=", so it is distinct from the "&gt;" pattern
+			// ".&gt;.".
+			Collection.Add("&gt;=",					new Operator("&gt;=",			4, @".&gt;=.",					new BinaryFormat(GreaterThanOrEqualsFormatString)));
 
 			//		less than
 			Collection.Add("<",						new Operator("<",				4, @".<.",						new BinaryFormat(LessThanFormatString)));
@@ -123,9 +123,9 @@ namespace GartaFen.Core
 			//		less than or equals
 			Collection.Add("<=",					new Operator("<=",				4, @".<=.",						new BinaryFormat(LessThanOrEqualsFormatString)));
 			Collection.Add("le",					new Operator("le",				4, @"[\s)]le[\s(]",				new BinaryFormat(LessThanOrEqualsFormatString)));
-			// The Name is "&lt;" while the key is "&lt;=", and the pattern matches plain less-than
-			// text; Add(o) would file an operator under its Name rather than this key.
-			Collection.Add("&lt;=",					new Operator("&lt;",			4, @".&lt;.",					new BinaryFormat(LessThanOrEqualsFormatString)));
+			// The Name matches the key "&lt;=", and the pattern requires the trailing "=";
+			// Add(o) would file an operator under its Name.
+			Collection.Add("&lt;=",					new Operator("&lt;=",			4, @".&lt;=.",					new BinaryFormat(LessThanOrEqualsFormatString)));
 
 			//		equality
 			Collection.Add("=",						new Operator("=",				4, @".=.",						new BinaryFormat(EqualityFormatString)));
