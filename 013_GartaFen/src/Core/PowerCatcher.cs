@@ -69,6 +69,7 @@ namespace GartaFen.Core
 
         private static readonly uint EVENT_PULSE = 0x00000001;
         private static readonly uint EVENT_RESET = 0x00000002;
+        private static readonly uint EVENT_SET = 0x00000003;
 
         private bool _disposed = false;
         private AutoResetEvent _threadClosed = new AutoResetEvent(false);
@@ -149,7 +150,7 @@ namespace GartaFen.Core
         }
         public void Start()
         {
-            // Resets the quit event before the thread starts so that an earlier pulse cannot end
+            // Resets the quit event before the thread starts so that an earlier Stop cannot end
             // the loop at once.
             EventModify(_handles[1], EVENT_RESET);
             t.Start();
@@ -160,11 +161,13 @@ namespace GartaFen.Core
         /// </summary>
         public void Stop()
         {
-            // done is set before the pulse so the thread sees it as soon as the wait returns.
+            // done is set before the event so the thread sees it as soon as the wait returns.
             // WaitOne then blocks until DoWork signals _threadClosed, so Stop must not be called
             // from the worker thread itself.
+            if (done)
+                return;
             done = true;
-            EventModify(_handles[1], EVENT_PULSE);
+            EventModify(_handles[1], EVENT_SET);
             this._threadClosed.WaitOne();
         }
         #endregion
