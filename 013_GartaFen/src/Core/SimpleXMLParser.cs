@@ -51,8 +51,10 @@ namespace GartaFen.Core
 			_xmlReader.XmlResolver = null;
 			_stack		 = new Stack();
 
-			while(_xmlReader.Read())
+			bool consumed = false;
+			while(consumed ? _xmlReader.ReadState == ReadState.Interactive : _xmlReader.Read())
 			{
+				consumed = false;
 				string tagName = _xmlReader.Name;
 
 				switch(_xmlReader.NodeType)
@@ -67,6 +69,8 @@ namespace GartaFen.Core
 							{
 								parent					= (string)_stack.Peek();
 							}
+							int line					= _xmlReader.LineNumber;
+							int pos						= _xmlReader.LinePosition;
 
 							// The handler runs while the reader sits on the start tag. A cancel
 							// closes the file and returns before the tag is pushed.
@@ -75,6 +79,12 @@ namespace GartaFen.Core
 							{
 								_xmlReader.Close();
 								return;
+							}
+							// If the handler read the element, the reader already sits on the next node.
+							consumed = _xmlReader.NodeType != XmlNodeType.Element || _xmlReader.LineNumber != line || _xmlReader.LinePosition != pos;
+							if (consumed)
+							{
+								break;
 							}
 						}
 					
