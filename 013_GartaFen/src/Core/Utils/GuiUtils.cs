@@ -51,7 +51,11 @@ namespace GartaFen.Core.Utils
   
 				// A missing resource yields a null stream, which makes this constructor throw and
 				// the method return null.
-				Bitmap bitmap = new Bitmap(bitmapStream);
+				Bitmap bitmap;
+				using (Bitmap loaded = new Bitmap(bitmapStream))
+				{
+					bitmap = new Bitmap(loaded);
+				}
 				bitmapStream.Close();
 				return bitmap;
                 
