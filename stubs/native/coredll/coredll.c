@@ -1,7 +1,7 @@
 /* Stand-in for coredll.dll of Windows CE, the calls GartaFen's core makes: events (create,
    set/reset/pulse, wait for one or several), power notification message queues (the PC posts
    no power message: a SIGUSR1 to the process stands for the device coming back on, and each
-   queue then gets the suspend transition it would read on waking), LocalAlloc, and hotkeys (registered
+   queue then gets the suspend transition it would read on waking), LocalAlloc and LocalFree, and hotkeys (registered
    per window and id; a key the device's buttons send through keybd_event reaches the window
    that registered it as WM_HOTKEY), and the player's calls (shell windows, platform type, key
    state, wave volume) below. Built into libcoredll.so. */
@@ -175,6 +175,12 @@ int ReadMsgQueue(object *queue, void *buffer, unsigned int size, unsigned int *r
 void *LocalAlloc(int flags, int size)
 {
 	return (flags & LMEM_ZEROINIT) ? calloc(1, size) : malloc(size);
+}
+
+void *LocalFree(void *mem)
+{
+	free(mem);
+	return NULL;
 }
 
 #define HOTKEYS 64

@@ -17,11 +17,15 @@ namespace GartaFen.Core.Utils
         #region Fields
         private bool _disposed = false;
         private IntPtr _audio = IntPtr.Zero;
+        private IntPtr _data = IntPtr.Zero;
         #endregion //Fields
         #region Public Methods
 
         [DllImport("coredll")]
         private static extern IntPtr LocalAlloc(int flags, int size);
+
+        [DllImport("coredll")]
+        private static extern IntPtr LocalFree(IntPtr mem);
 
         [DllImport("fmod.dll", EntryPoint = "FSOUND_Stream_Open", SetLastError = true, CharSet = System.Runtime.InteropServices.CharSet.Unicode)]
         public static extern IntPtr Open(IntPtr data, int mode, int offset, int length);
@@ -71,10 +75,14 @@ namespace GartaFen.Core.Utils
                 {
                     FMOD_ERRORS err = (FMOD_ERRORS)Information.FSOUND_GetError();
                     Tracer.Debug("Audios: Can't open the stream. FMOD Error:{0}",err);
+                    LocalFree(d);
                     toReturn = false;
                 }
                 else
+                {
+                    _data = d;
                     toReturn = true;
+                }
             }
             return toReturn;
         }
@@ -147,6 +155,11 @@ namespace GartaFen.Core.Utils
                     Tracer.Debug("StreamedAudioEngine:Stop: Can't close stream");
                 }
                 Audio = IntPtr.Zero;
+                if (_data != IntPtr.Zero)
+                {
+                    LocalFree(_data);
+                    _data = IntPtr.Zero;
+                }
             }
 
         }
