@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 
 namespace GartaFen.Core.Utils
 {
@@ -9,14 +10,13 @@ namespace GartaFen.Core.Utils
 	{
 
 		/// <summary>
-		/// the number of ticks since the last time-wraparound issue occurred which is  the time the system has been alive.
+		/// Milliseconds from the 64-bit high-resolution counter; only the difference between two readings means anything.
 		/// This is greatly faster than (new System.DateTime()).Ticks 
 		/// </summary>
 		static public long TicksForComparison			
 		{ 
-			// Environment.TickCount is a signed int that wraps after about 24.9 days, so this
-			// value can turn negative or jump backwards.
-			get { return System.Environment.TickCount; } 
+			// Milliseconds taken from the 64-bit high-resolution counter, which does not wrap in practice.
+			get { long ticks = Stopwatch.GetTimestamp(); return ticks / Stopwatch.Frequency * 1000 + ticks % Stopwatch.Frequency * 1000 / Stopwatch.Frequency; } 
 		}
 
 	}
