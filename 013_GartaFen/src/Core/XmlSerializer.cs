@@ -153,7 +153,7 @@ namespace GartaFen.Core
 			//Deal withs types that don't have attributes themselves
 			if(type.IsValueType || type.IsEnum || o is string)
 			{
-				if(o is string || type.IsEnum || type.IsPrimitive || type == typeof(decimal))
+				if(o is string || type.IsEnum || type.IsPrimitive || type == typeof(decimal) || o is DateTime || o is Guid || o is TimeSpan)
 				{
 					SerializeText(w, xmlName, o);
 				}
@@ -299,14 +299,14 @@ namespace GartaFen.Core
 				}
 				if(prop.CanRead)
 				{
-					if(prop.GetGetMethod().IsStatic)
+					if(prop.GetGetMethod(true).IsStatic)
 					{
 						continue;
 					}
 				}
 				if(prop.CanWrite)
 				{
-					if(prop.GetSetMethod().IsStatic)
+					if(prop.GetSetMethod(true).IsStatic)
 					{
 						continue;
 					}
@@ -482,7 +482,7 @@ namespace GartaFen.Core
 			else
 			{	
 				//All the rest, a value type or a standard object
-				if(type.IsValueType)
+				if(type.IsValueType && (type.IsPrimitive || type.IsEnum || type == typeof(decimal) || type == typeof(DateTime) || type == typeof(Guid) || type == typeof(TimeSpan)))
 				{
 					o = DeserializeValueType(reader, type);
 				}
@@ -617,6 +617,10 @@ namespace GartaFen.Core
 								AddError(reader.LineNumber, "XmlSerializer: Setting property '{0}' on object of type '{1}' caused an exception. {2}", 
 									XmlError.ErrorTypes.Warning, elemProp.Name, type.FullName, e.InnerException.Message);
 							}
+						}
+						else
+						{
+							AbortCurrentTag(reader);
 						}
 					}
 					else
@@ -804,6 +808,11 @@ namespace GartaFen.Core
 						{
 							type = GetApplicationType(r.Name);
 						}
+						if(type == null)
+						{
+							AddError(r.LineNumber, "Cannot load type '{0}'", XmlError.ErrorTypes.Critical, r.Name);
+							AbortCurrentTag(r);
+						}
 						object ob = this.DeserializeType(r, type);
 						if(i == 0)
 						{
@@ -814,7 +823,10 @@ namespace GartaFen.Core
 							entry.Value = ob;
 						}
 					}
-					hashTable.Add(entry.Key, entry.Value);
+					if(entry.Key != null)
+					{
+						hashTable.Add(entry.Key, entry.Value);
+					}
 				}
 			}
 			return hashTable;
@@ -840,11 +852,11 @@ namespace GartaFen.Core
 					}
 					return color;
 				}
-				else if(typeof(IConvertible).IsAssignableFrom(type))
+				else if(typeof(IConvertible).IsAssignableFrom(type) || type == typeof(Guid) || type == typeof(TimeSpan))
 				{
 					if(type.IsEnum)
 					{
-						ob = type.GetField(s, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public).GetValue(null);
+						ob = Enum.Parse(type, s);
 						return ob;
 					}
 					else
@@ -885,6 +897,10 @@ namespace GartaFen.Core
 				//Fall through
 			}
 			catch(InvalidCastException)
+			{
+				//Fall through
+			}
+			catch(ArgumentException)
 			{
 				//Fall through
 			}
@@ -947,6 +963,17 @@ namespace GartaFen.Core
 				}
 			}
 
+			if(subClass == null)
+			{
+				foreach(Assembly a in AppDomain.CurrentDomain.GetAssemblies())
+				{
+					subClass = a.GetType(typename);
+					if(subClass != null)
+					{
+						break;
+					}
+				}
+			}
 			return subClass;
 		}
 
