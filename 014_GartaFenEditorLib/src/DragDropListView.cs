@@ -75,6 +75,8 @@ namespace GartaFen.EditorLib
                 _dragStart = true;
                 _dragStartPosition = new Point(e.X, e.Y);
 
+                _dragStartObject = null;
+                _dragStartObjectIcon = -1;
                 ListViewItem item = GetItemAt(e.X, e.Y);
                 if (item != null)
                 {
