@@ -218,7 +218,8 @@ namespace GartaFen.EditorLib.FileManagement
 
 		private void Thread_Sync(object state)
 		{
-			Thread.CurrentThread.Name = "Copying" ;
+			if ( Thread.CurrentThread.Name == null )
+				Thread.CurrentThread.Name = "Copying" ;
 			this._hasErrors = false ;
 
 			try
