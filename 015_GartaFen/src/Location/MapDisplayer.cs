@@ -79,10 +79,11 @@ namespace GartaFen.Location
 				_userMapViewControl = new UserMapViewControl();
 				_userMapViewControl.EventButton_Clicked += new EventHandler(EventButton_Clicked);
 				_userMapViewControl.EventButtonText = _eventButtonText;
-				// The control takes the current button text and zoom-control setting when it is
-				// created, because the setters only forward values to a control that already
+				// The control takes the current button text, zoom-control and follow settings when
+				// it is created, because the setters only forward values to a control that already
 				// exists.
 				_userMapViewControl.ShowZoomControls = UserControls;
+				_userMapViewControl.Follow = _follow;
 			}
 		}
 		#endregion
