@@ -227,13 +227,14 @@ namespace GartaFen.Media.Flash
 		{
 			// A path differing from the last one loaded is treated as a new movie; the same path
 			// resumes playback instead of reloading.
-			if(_movie != moviePath)//new file
+			if(_movie != moviePath || FlashObject.owner != this)//new file
 			{
 				// The previous owner is stopped before the switch so it does not keep thinking it
 				// is playing.
 				if(MovieObject!=null) MovieObject.Stop();
 
 				_movie = moviePath;
+				FlashObject.owner = this;
 
 				_flashPanel.Visible = true;
 				if(_flash!=null)
@@ -255,7 +256,15 @@ namespace GartaFen.Media.Flash
 				// are ignored from here on.
 				MovieObject = movie;
 
-				if(this.FlashActiveX!=null) FlashActiveX.ScaleMode = (int)_scaleMode;
+				if(this.FlashActiveX!=null)
+				{
+					try
+					{
+						FlashActiveX.ScaleMode = (int)_scaleMode;
+					}
+					catch(AxHost.InvalidActiveXStateException){}
+					catch(Exception oo) {Tracer.Error("Can't set scale mode of flash movie: {0}",oo.Message);}
+				}
 
 				if(Activate!=null)
 				{
@@ -310,6 +319,7 @@ namespace GartaFen.Media.Flash
 		private abstract class FlashObject
 		{
 			public static AxShockwaveFlash flash;
+			public static BaseFlashMovies owner;
 			
 			public static AxShockwaveFlash GetInstance()
 			{
