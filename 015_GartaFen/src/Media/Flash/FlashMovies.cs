@@ -179,6 +179,7 @@ namespace GartaFen.Media.Flash
                 // A one-shot Windows Forms timer fires on the UI thread, so the queue is drained
                 // on the same thread that calls RunFunction; with _startDelay at 1000 the queue is
                 // flushed about one second after loading completes.
+                AxShockwaveFlashObjects.AxShockwaveFlash player = _flash;
                 Timer t = new Timer();
                 t.Interval = this._startDelay;
                 t.Tick += delegate(object a, EventArgs c) {
@@ -186,6 +187,11 @@ namespace GartaFen.Media.Flash
                     // once.
                     t.Enabled = false;
                     t.Dispose();
+                    // A timer started for a player that has since been replaced or removed does nothing.
+                    if (player == null || player != _flash)
+                    {
+                        return;
+                    }
                     if (_commandQueue.Count > 0)
                     {
                         // Any command queued because we were not ready yet will be sent now!
