@@ -101,8 +101,9 @@ namespace GartaFen.Media.Flash
 
 		private void StopTimer()
 		{
-			// Assumes Play ran first; before that the timer is null.
-			this._timer.Enabled = false;
+			// Before Play has run the timer is null, and there is nothing to stop.
+			if ( this._timer != null )
+				this._timer.Enabled = false;
 		}
 
 		private void Timer_Tick( object sender, EventArgs e )
@@ -115,8 +116,8 @@ namespace GartaFen.Media.Flash
 				if ( !isPlaying )
 				{
 					this.FlashActiveX.Rewind();
-					// Keeps firing on every tick while stopped, until Pause or Dispose disables
-					// the timer.
+					// Fires once; the timer stops here and a handler that plays again restarts it.
+					this.StopTimer();
 					this._currentFlashMovie.InvokeOnFinished();
 				}
 			}
