@@ -77,6 +77,8 @@ namespace GartaFen.Media{using System;
 				_timer.Dispose();
 				_timer = null;
 
+				Audio = null;
+
 				MediascapeManager.Loaded -= new MediascapeManager.MediascapeEventHandler(MediascapeManager_ScriptLoaded);
 
 				AddRemoveEdit.RemovingItem -= new GartaFen.Transactions.AddRemoveEdit.AddRemoveEventHandler(AddRemoveEdit_RemovingItem);
@@ -176,6 +178,12 @@ namespace GartaFen.Media{using System;
 				_lastTimeCheck = Environment.TickCount;
 			}
 
+			// Only a video that Pause paused goes on; one that had finished is not played again.
+			if(_paused && null!=_currentvisualObject && null!=_currentvisualObject.Video && _currentvisualObject.Video.Paused)
+			{
+				_currentvisualObject.Video.Play();
+			}
+
 			_playing=true;
 			_paused=false;
 
@@ -192,9 +200,9 @@ namespace GartaFen.Media{using System;
 					_endTimer.Tick += new EventHandler(EndTimer_Tick);
 				}
 
-				// EndTime 10 gives 10000 ms. Timer.Interval rejects zero or less, so EndTime must
-				// round to at least 1.
-				_endTimer.Interval = (int)_endTime*1000;
+				// The part of EndTime not yet played is used: EndTime 10 after 4000 ms gives 6000 ms.
+				// Timer.Interval rejects zero or less, so at least 1 ms is used.
+				_endTimer.Interval = (int)Math.Max(1,(long)_endTime*1000-ElapsedTimeInMilliSec);
 
 				_endTimer.Enabled=true;
 			}
@@ -272,6 +280,16 @@ namespace GartaFen.Media{using System;
 			if(null!=Audio)
 			{
 				Audio.Pause();
+			}
+
+			if(null!=_endTimer)
+			{
+				_endTimer.Enabled=false;
+			}
+
+			if(null!=_currentvisualObject)
+			{
+				_currentvisualObject.pause();
 			}
 
 		}
@@ -448,6 +466,7 @@ namespace GartaFen.Media{using System;
 			_playing=false;
 			_played=true;
 			_elapsedTimeInMilliSec=0;
+			_nextvisualObject=null;
 
 			if(Finished != null)
 			{
@@ -587,6 +606,15 @@ namespace GartaFen.Media{using System;
 				{
 					throw new TransactionCancelledException(string.Format("Object {0} is being used in slideshow {1} and so is not being deleted.",item.Name,Name));
 				}
+
+				for(int i=_visualObjects.Count-1;i>=0;i--)
+				{
+					VisualObject s=(VisualObject)_visualObjects[i];
+					if(s.Image==item || s.Video==item)
+					{
+						_visualObjects.RemoveAt(i);
+					}
+				}
 			}
 
 		}
@@ -714,6 +742,7 @@ namespace GartaFen.Media{using System;
 
 			// An Image takes precedence over an ISequenceable.
 			_image = o as Image;
+			_video=null;
 			if(null!=_image)
 			{
 				return;
