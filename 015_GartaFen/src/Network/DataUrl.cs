@@ -64,9 +64,9 @@ namespace GartaFen.Network
 
             foreach(DictionaryEntry de in _uData)
             {
-                // Each key becomes an element name, so a key that is not a valid XML name makes
-                // CreateElement throw.
-                node = _xData.CreateElement(de.Key.ToString());
+                // Each key becomes an element name, encoded so that a key that is not a valid XML
+                // name still gives a valid element.
+                node = _xData.CreateElement(XmlConvert.EncodeLocalName(de.Key.ToString()));
                 node.AppendChild(_xData.CreateTextNode(de.Value.ToString()));
                 outerNode.AppendChild(node);
             }
