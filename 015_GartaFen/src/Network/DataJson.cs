@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Xml;
 using System.Collections;
 using System.Collections.Generic;
@@ -88,7 +89,8 @@ namespace GartaFen.Network
 					else
 					{
 						XmlNode json = _xData.CreateElement(jObj.Key.ToString());
-						XmlNode text = _xData.CreateTextNode(jObj.Value.ToString());
+						// Numbers are written in the invariant form that DownloadResult parses.
+						XmlNode text = _xData.CreateTextNode(jObj.Value.IsDouble ? ((double)jObj.Value).ToString(CultureInfo.InvariantCulture) : jObj.Value.ToString());
 						json.AppendChild(text);
 						currentParent.AppendChild(json);
 					}
@@ -167,7 +169,7 @@ namespace GartaFen.Network
 					}
 					else
 					{
-						MatchVariables(jObj.Key, jObj.Value.ToString(), items, false);
+						MatchVariables(jObj.Key, jObj.Value.IsDouble ? ((double)jObj.Value).ToString(CultureInfo.InvariantCulture) : jObj.Value.ToString(), items, false);
 					}
 				}
 				else

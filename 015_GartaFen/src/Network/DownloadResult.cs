@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 
 using GartaFen.Core;
@@ -30,12 +31,12 @@ namespace GartaFen.Network
         [System.ComponentModel.Description("Returns the first value with the given name and converts it to a number. Returns zero if no matching value can be found or the value is not a number.")]
         public double FindNumberNamed(string name)
         {
-            // Double.Parse uses the current culture, so a decimal point may not parse on some
-            // locales and then yields 0.
+            // Double.Parse uses the invariant culture, so a decimal point parses the same on
+            // every locale.
             double num = 0;
             try
             {
-                num = Double.Parse(FindTextNamed(name));
+                num = Double.Parse(FindTextNamed(name), CultureInfo.InvariantCulture);
             }
             catch (Exception)
             {
@@ -122,7 +123,7 @@ namespace GartaFen.Network
             double num = 0;
             try
             {
-                num = Double.Parse(FindTextByPath(path));
+                num = Double.Parse(FindTextByPath(path), CultureInfo.InvariantCulture);
             }
             catch (Exception)
             {
@@ -192,7 +193,7 @@ namespace GartaFen.Network
                         double d = 0;
                         // A value that fails to parse stores 0 or false instead of leaving the old
                         // value.
-                        try { d = double.Parse(value); }
+                        try { d = double.Parse(value, CultureInfo.InvariantCulture); }
                         catch (Exception) { }
                         ((Number)ss).Value = d;
                         break;
@@ -412,17 +413,19 @@ namespace GartaFen.Network
 
         public override bool ConvertDataTo(StateGroup group)
         {
+            if (_sResponse != "" && this._xData.DocumentElement == null) return false;
             NotifyArrayList items = new NotifyArrayList();
             items.Add(group);
 
             SloppyParseXml(this._xData.ChildNodes, items);
 
-            // Always true; missing matches are ignored, not reported.
+            // Missing matches are ignored, not reported.
             return true;
         }
 
         public override bool ConvertDataTo(StateList list)
         {
+            if (_sResponse != "" && this._xData.DocumentElement == null) return false;
             NotifyArrayList items = new NotifyArrayList();
             items.Add(list);
 
