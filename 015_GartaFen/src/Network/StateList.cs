@@ -356,16 +356,19 @@ namespace GartaFen.Network
 
 					if (!zeroNewList)
 					{
+						int savedIndex = sl.Index;
 						for (int i=0; i<sl.Length; i++)
 						{
 							toIndex.Add();
-							// Moving the source index loads entry i into sl.Items, so the source
-							// list ends on its last entry after the copy.
+							// Moving the source index loads entry i into sl.Items; the source
+							// list is put back on its original entry after the copy.
 							sl.Index = i;
 
 							// recursivly copy the Items over to the new StateList
 							deepCopyItems(sl.Items, toIndex.Items, createMissing, zeroNewList);
 						}
+						if (sl.Length > 0)
+							sl.Index = savedIndex;
 					}
 				}
 
