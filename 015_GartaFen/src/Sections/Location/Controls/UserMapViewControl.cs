@@ -345,6 +345,10 @@ namespace GartaFen.Sections.Location.Controls
                 _disposed = true;
                 _placeObjectEditor.Dispose();
                 _mapControl.OnMouseDown -= Map_OnMouseDown;
+                foreach (Pin p in _pins) {
+                    p.ShowOnMapDisplayerChanged -= Pin_StatusChanged;
+                }
+                _pins.Clear();
                 EventButton_Clicked = null;
                 EaselEvents.OnRefreshObject -= EaselEvents_OnRefreshObject;
                 if (components != null)
