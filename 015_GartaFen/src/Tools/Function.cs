@@ -142,8 +142,8 @@ namespace GartaFen.Tools
         }
 
         /// <summary>
-        /// Only IndexOutOfRange and InvalidCast are caught here, so other failures reach the
-        /// script.
+        /// Every failure, a null entry included, is logged and turned into 0 so script code can
+        /// keep running.
         /// </summary>
         [Description("Returns the floating-point number (C# type double) at the given index. If anything goes wrong, 0 will be returned")]
         public double GetNumberAt(int index)
@@ -202,6 +202,11 @@ namespace GartaFen.Tools
                     Tracer.Error("Can't get the number at {0}. " + ex.Message);
                     return 0;
                 }
+            }
+            catch (Exception ex)
+            {
+                Tracer.Error("Can't get the number at {0}. " + ex.Message);
+                return 0;
             }
         }
 
