@@ -70,6 +70,12 @@ namespace GartaFen.Tools
                 // would throw if still reached; the flag above makes a second Dispose a no-op.
                 _logList = null;
                 _logListSerializableForm = null;
+
+                if (_logStream != null)
+                {
+                    _logStream.Close();
+                    _logStream = null;
+                }
             }
         }
 
