@@ -143,7 +143,7 @@ namespace GartaFen.Tools
 			{ 
 				if (value > 0)
 				{
-					_timer.Interval = (int)Math.Round(value) * 1000; 
+					_timer.Interval = Math.Max(1, (int)Math.Round(value)) * 1000; 
 				}
 				else if (value == 0)
 				{
