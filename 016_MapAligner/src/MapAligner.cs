@@ -932,7 +932,15 @@ namespace MapAligner
 
 			//save our settings out.
 			XmlSerializer ser = new XmlSerializer(typeof(MapAlignmentDataFile));
-			ser.Serialize(saveFile, _settingsToSave);
+			try
+			{
+				ser.Serialize(saveFile, _settingsToSave);
+			}
+			catch(Exception ex)
+			{
+				MessageBox.Show(string.Format("Your data could not be saved to \"{0}\".\r\n{1}", saveFile, ex.Message), "Unable to save data.", MessageBoxButtons.OK, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
+				return;
+			}
 			foreach (XmlSerializer.XmlError err in ser.Errors)
 			{
 				MessageBox.Show(err.Message);
