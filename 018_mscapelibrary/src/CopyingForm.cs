@@ -325,9 +325,19 @@ namespace mscapelibrary
       }
       catch( Exception ex )
       {
-        // The exception is traced and not rethrown, because an unhandled exception on a
-        // thread-pool thread ends the process.
+        // The exception is traced and listed in the form, not rethrown, because an unhandled
+        // exception on a thread-pool thread ends the process.
         Tracer.Error( String.Format( "CopyingForm.Thread_CopyFiles exited with {0}. {1}", ex.GetType().Name, ex.Message ) );
+        BeginInvoke( new MethodInvoker(
+          delegate
+          {
+            MessageReceived( ex.Message, BaseScriptCopier.MessageType.Error );
+            _uiStatusText.Text = Strings.CopyErrors;
+            _uiPicture.Image = Resources.busyStopped;
+            _uiClose.Visible = true;
+            _uiCancel.Visible = false;
+          }
+        ) );
       }
     }
 
