@@ -262,7 +262,10 @@ namespace mscapelibrary
 	            if (File.Exists(thumbPath))
 	            {
 	                fs = new FileStream(thumbPath, FileMode.Open);
-	                icon = Image.FromStream(fs);
+	                using (var loaded = Image.FromStream(fs))
+	                {
+	                    icon = new Bitmap(loaded);
+	                }
 	            }
 	        }
 	        catch (Exception)
@@ -391,7 +394,14 @@ namespace mscapelibrary
                 };
                 // BeginInvoke posts the queued work to the UI thread without making this worker
                 // wait for it.
-                BeginInvoke(methodInvoker);
+                try
+                {
+                    BeginInvoke(methodInvoker);
+                }
+                catch (InvalidOperationException ex)
+                {
+                    Tracer.Error(string.Format("LibraryTable.Thread_RedrawLibrary could not post completion. {0}", ex.Message));
+                }
             }
         }
 
