@@ -106,7 +106,8 @@ namespace mscapelibrary
 
         private void Thread_UpdateLocalHeaders(object state)
         {
-            Thread.CurrentThread.Name = "Updating Local Headers";
+            if (Thread.CurrentThread.Name == null)
+                Thread.CurrentThread.Name = "Updating Local Headers";
 
             _running = true;
             try
@@ -187,7 +188,7 @@ namespace mscapelibrary
                     new object[] { headers } 
                 );
             }
-            catch (IOException ex) { MscapeMessageBox.Show(ex.Message, Strings.ErrorCannotReadMediascapesFromDrive); }
+            catch (Exception ex) { MscapeMessageBox.Show(ex.Message, Strings.ErrorCannotReadMediascapesFromDrive); }
             finally
             {
                 // Cleared before the queued actions run, so a queued Update sees no running scan
@@ -217,6 +218,7 @@ namespace mscapelibrary
             if (!_running)
             {
                 _stopThread = false;
+                _running = true;
                 ThreadPool.QueueUserWorkItem(Thread_UpdateLocalHeaders);
             }
             else
@@ -225,6 +227,8 @@ namespace mscapelibrary
                 _actionList.Add(
                     delegate (object x)
                     {
+                        _running = true;
+                        _stopThread = false;
                         ThreadPool.QueueUserWorkItem(Thread_UpdateLocalHeaders);
                     }, null);
             }
