@@ -118,7 +118,10 @@ namespace mscapelibrary
             {
                 _running = true;
                 
-                Thread.CurrentThread.Name = "Updating Remote Headers";
+                if (Thread.CurrentThread.Name == null)
+                {
+                    Thread.CurrentThread.Name = "Updating Remote Headers";
+                }
 
                 Tracer.Information("RemoteHeaders.Thread_UpdateLocalHeaders. Clearing list.. (start)");
 
@@ -341,6 +344,8 @@ namespace mscapelibrary
                                     new MethodInvoker(
                                         delegate
                                         {
+                                            // Cleared on the UI thread just before the queued actions run.
+                                            _running = false;
                                             _actionList.Execute();
                                             Tracer.Information("RemoteHeaders.Thread_UpdateLocalHeaders. Finished (end aync)");
                                             if (Finished != null)
@@ -350,9 +355,6 @@ namespace mscapelibrary
                                         })
                                  );
 
-                // Cleared on the pool thread, possibly before the queued actions run on the UI
-                // thread.
-                _running = false;
             }
         }
 
@@ -361,7 +363,7 @@ namespace mscapelibrary
             if (!_running)
             {
                 // Reset only when no scan is running; queued updates run through UpdateAction,
-                // which leaves the flag as the folder change or stop request set it.
+                // which resets the flag when the new scan starts.
                 _stopThread = false;
                 UpdateAction(null);
             }
@@ -374,6 +376,8 @@ namespace mscapelibrary
 
         private void UpdateAction(object state)
         {
+            _running = true;
+            _stopThread = false;
             ThreadPool.QueueUserWorkItem(Thread_UpdateRemoteHeaders);
         }
 
