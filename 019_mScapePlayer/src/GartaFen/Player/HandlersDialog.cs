@@ -145,9 +145,10 @@ namespace GartaFen.Player
             {
                 if (property.PropertyType == typeof(Handler))
                 {
-                    // A null Handler value would throw here on hand.Name and abort the rest of the
-                    // list.
+                    // A null Handler value is skipped so the rest of the list is still shown.
                     Handler hand = (Handler)property.GetValue(_scriptObject, null);
+                    if (hand == null)
+                        continue;
                     TreeNode node = new TreeNode(hand.Name);
                     node.Tag = hand;
                     _uiTree.Nodes.Add(node);
