@@ -195,17 +195,21 @@ namespace GartaFen.Player
                         FieldInfo[] fieldInfos = TypeUtils.GetEnums(prop.PropertyType);
                         ComboBox comboBox = new ComboBox();
                         int index = 0;
-                        int foundIndex = 0;
+                        int foundIndex = -1;
                         foreach (FieldInfo fieldInfo in fieldInfos)
                         {
                             comboBox.Items.Add(fieldInfo.Name);
-                            // Values are matched by name; if none match, or the value is a
-                            // combination of flags, the first entry is selected.
+                            // Values are matched by name; if none match, as for a
+                            // combination of flags, the current value is added as its own entry.
                             if (fieldInfo.Name == value.ToString())
                             {
                                 foundIndex = index;
                             }
                             index++;
+                        }
+                        if (foundIndex < 0)
+                        {
+                            foundIndex = comboBox.Items.Add(value.ToString());
                         }
                         // DropDownList keeps the user to the listed names, so Enum.Parse on OK
                         // gets a valid name.
