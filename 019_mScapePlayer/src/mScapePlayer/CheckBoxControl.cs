@@ -139,6 +139,7 @@ namespace mScapePlayer
 		public void OnPaint(Bitmap fullScreen)
 		{
 			SolidBrush bgBrush = new SolidBrush(BackColour);
+			ImageAttributes imageAttr = new ImageAttributes();
 			
 			Graphics offScreen =  Graphics.FromImage(fullScreen);
 
@@ -155,22 +156,28 @@ namespace mScapePlayer
 			Pen goodDash = new Pen(Color.Black);
 			if (_checked)
 			{
-				TextG.DrawImage(CheckedImage, _checkBoxRect, 0, 0, CheckedImage.Width, CheckedImage.Height, GraphicsUnit.Pixel, new ImageAttributes());
+				TextG.DrawImage(CheckedImage, _checkBoxRect, 0, 0, CheckedImage.Width, CheckedImage.Height, GraphicsUnit.Pixel, imageAttr);
 			}
 			else
 			{
-				TextG.DrawImage(UnCheckedImage, _checkBoxRect, 0, 0, UnCheckedImage.Width, UnCheckedImage.Height, GraphicsUnit.Pixel, new ImageAttributes());
+				TextG.DrawImage(UnCheckedImage, _checkBoxRect, 0, 0, UnCheckedImage.Width, UnCheckedImage.Height, GraphicsUnit.Pixel, imageAttr);
 			}
 
 
 			if (_focused){
+				goodDash.Dispose();
 				goodDash = new Pen(Color.Black, 1);
 				goodDash.DashStyle = System.Drawing.Drawing2D.DashStyle.Dash;
 				// The dashed frame goes straight onto the screen and sits just outside
 				// ControlRect, so the buffer drawn after it does not cover it.
 				offScreen.DrawRectangle (goodDash, ControlRect.X-1, ControlRect.Y-1, ControlRect.Width+1, ControlRect.Height+1);
 			}
-			offScreen.DrawImage(_offScreen, ControlRect, 0, 0, Width, Height, GraphicsUnit.Pixel, new ImageAttributes());
+			offScreen.DrawImage(_offScreen, ControlRect, 0, 0, Width, Height, GraphicsUnit.Pixel, imageAttr);
+			imageAttr.Dispose();
+			goodDash.Dispose();
+			TextG.Dispose();
+			offScreen.Dispose();
+			bgBrush.Dispose();
 		}
 
 		public void OnMouseUp(System.Windows.Forms.MouseEventArgs e)
