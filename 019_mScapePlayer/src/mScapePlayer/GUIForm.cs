@@ -315,9 +315,9 @@ namespace mScapePlayer
             {
                 // Keeps both buttons along the bottom edge after a resize. The debug button uses
                 // the menu button's height here, not its own.
-                _menuButton.Location = new Point(0, this.Height - _menuButton.Height);
+                _menuButton.Location = new Point(0, ClientSize.Height - _menuButton.Height);
                 if (null != _debugButton)
-                    _debugButton.Location = new Point(_menuButton.Width, this.Height - _menuButton.Height);
+                    _debugButton.Location = new Point(_menuButton.Width, ClientSize.Height - _menuButton.Height);
             }
             base.OnResize(e);
         }
