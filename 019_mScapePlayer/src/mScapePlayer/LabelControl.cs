@@ -170,6 +170,7 @@ namespace mScapePlayer
 					offsetV += txtHeight;
 
 				}
+				TextG.Dispose();
 			}
 			else
 			{
@@ -187,6 +188,7 @@ namespace mScapePlayer
 				// pixels.
 				offScreen.DrawRectangle (goodDash, this._thisRect.X-1, this._thisRect.Y-1, this._thisRect.Width+1, this._thisRect.Height+1);
 			}
+			offScreen.Dispose();
 		}
 
 		public void Control_KeyDown(object sender, System.Windows.Forms.KeyEventArgs e)
