@@ -77,13 +77,18 @@ namespace mScapePlayer
                 //
                 //Scroll the list if the selrected item is (almost) off the top or bottom
                 //                           
-                if ((value >= _langInfos.Count) || ((_langInfos.Count - value <= _topLang) && ((_langInfos.Count - value) >= 0)))
+                if (value >= _topLang + _langInfos.Count)
                 {
                     // Scrolling so the selection lands on the last visible row. For example, with
                     // 6 rows and value 8, _topLang becomes 3 and rows show items 3 to 8.
                     _topLang = value - _langInfos.Count + 1;
                     if (_topLang < 0)
                         _topLang = 0;
+                    updatedAll = true;
+                }
+                else if (value < _topLang)
+                {
+                    _topLang = value;
                     updatedAll = true;
                 }
 
