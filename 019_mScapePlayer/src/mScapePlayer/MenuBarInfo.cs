@@ -295,9 +295,9 @@ namespace mScapePlayer
 			// built from this row's title and text.
 			if(tapZone == NiceBarTapZone.RightButton )
 			{
-				// There is no null check here, so tapping the play button with no subscriber
-				// throws.
-				DownloadEvent(this);
+				// With no subscriber, tapping the play button does nothing.
+				if (DownloadEvent != null)
+					DownloadEvent(this);
 			}
 			else
 			{
