@@ -73,7 +73,7 @@ namespace mScapePlayer
             MenuBarInfo foundBarInfo = null;
             foreach ( MenuBarInfo barInfo in _menuEntries)
             {
-                if (barInfo.Tag.ToString() == tag)
+                if (barInfo.Tag != null && barInfo.Tag.ToString() == tag)
                 {
                     foundBarInfo = barInfo;
                     break;
