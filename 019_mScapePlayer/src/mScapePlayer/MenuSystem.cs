@@ -776,12 +776,15 @@ namespace mScapePlayer
         }
 
         /// <summary>
-        /// This assumes GpsCore is not null, unlike ShowMainMenu, which checks it first.
+        /// Like ShowMainMenu, this checks that GpsCore is not null first.
         /// </summary>
         public void HideMainMenu()
         {
-            mScapePlayer.ThePlayer.GpsCore.OnStateChanged -= new EventHandler(GpsCore_OnStateChanged);
-            mScapePlayer.ThePlayer.GpsCore.OnNumberOfSatellitesChanged -= new EventHandler(GpsCore_OnNumberOfSatellitesChanged);
+            if (mScapePlayer.ThePlayer.GpsCore != null)
+            {
+                mScapePlayer.ThePlayer.GpsCore.OnStateChanged -= new EventHandler(GpsCore_OnStateChanged);
+                mScapePlayer.ThePlayer.GpsCore.OnNumberOfSatellitesChanged -= new EventHandler(GpsCore_OnNumberOfSatellitesChanged);
+            }
 
             _selectedMainMenu = _middlePanel.SelectedEntry;
         }
@@ -1029,6 +1032,9 @@ namespace mScapePlayer
             {
                 if (t.Name == "GPS")
                 {
+                    // Without a GPS core there is no GPS port to change, so no row is shown.
+                    if (mScapePlayer.ThePlayer.GpsCore == null)
+                        continue;
                     MenuBarChangePortSettings gpsPort = new MenuBarChangePortSettings(t.Name, mScapePlayer.ThePlayer.GpsCore.Port);
                     _middlePanel.AddMenuBarInfo(gpsPort);
                 }
