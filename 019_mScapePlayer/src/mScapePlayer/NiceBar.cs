@@ -287,6 +287,7 @@ namespace mScapePlayer
 			Bitmap background = null;
 			Bitmap rightDetail = null;
 			Bitmap leftDetail = null;
+			Bitmap enlarged = null;
 
 			switch (_barStateGraphical)
 			{
@@ -340,9 +341,11 @@ namespace mScapePlayer
 					// paint.
 					if (leftDetail.Height < this.Height / 2)
 					{
-						Bitmap enlarged = new Bitmap(leftDetail.Width * 2, leftDetail.Height * 2);
-						Graphics enlargedG = Graphics.FromImage(enlarged);
-						enlargedG.DrawImage(leftDetail, new Rectangle(0, 0, enlarged.Width, enlarged.Height), new Rectangle(0, 0, leftDetail.Width, leftDetail.Height), GraphicsUnit.Pixel);
+						enlarged = new Bitmap(leftDetail.Width * 2, leftDetail.Height * 2);
+						using (Graphics enlargedG = Graphics.FromImage(enlarged))
+						{
+							enlargedG.DrawImage(leftDetail, new Rectangle(0, 0, enlarged.Width, enlarged.Height), new Rectangle(0, 0, leftDetail.Width, leftDetail.Height), GraphicsUnit.Pixel);
+						}
 						leftDetail = enlarged;
 					}
 					// Centres the image vertically; a taller image gets a negative top.
@@ -426,6 +429,10 @@ namespace mScapePlayer
 						g.DrawString(_title, SkinEngine.BoldFont, textBrush, textRect, _stringFormatTitle);
 					}
 				}
+			}
+			if (enlarged != null)
+			{
+				enlarged.Dispose();
 			}
 			base.OnPaint(e);
 		}
