@@ -590,6 +590,12 @@ namespace mScapePlayer
 				_popUpResult = PopUpResult.Button2;
 				this.Close();
 			}
+			_button1Down = false;
+			_button1LooksDown = false;
+			_button2Down = false;
+			_button2LooksDown = false;
+			Invalidate(_button1Rect);
+			Invalidate(_button2Rect);
 
 			base.OnMouseUp (e);
 		}
