@@ -181,6 +181,12 @@ namespace mScapePlayer
                 this._portsList[i] = tempPorts[i - 1];
             }
             this._bottomBar.TopLine = "";
+            foreach (PortListInfo pli in this._portInfos)
+            {
+                pli.Port = -1;
+            }
+            this.SelectedPortNumber = Math.Min(this._selectedPort, this._portsList.Length - 1);
+            this.Invalidate(this._listRect);
 
             
         }
@@ -383,11 +389,15 @@ namespace mScapePlayer
                 // rows show entries 3 to 7 with 7 on the last row.
                 if ((value >= this._portInfos.Count) || (((this._portInfos.Count - value) <= this._topPort) && ((this._portInfos.Count - value) >= 0)))
                 {
-                    this._topPort = value - this._portInfos.Count + 1;
+                    this._topPort = Math.Max(0, value - this._portInfos.Count + 1);
                     changed = true;
                 }
                 else
                 {
+                    if (this._topPort != 0)
+                    {
+                        changed = true;
+                    }
                     this._topPort = 0;
                 }
                 
