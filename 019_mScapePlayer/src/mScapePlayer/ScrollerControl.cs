@@ -172,7 +172,7 @@ namespace mScapePlayer
             // height. A taller control placed higher up is not counted.
             foreach (ICustomControl c in ControlCollections)
             {
-                if (c.Location.Y > LargestCeilingYLocation)
+                if (c.Location.Y > LargestCeilingYLocation || (c.Location.Y == LargestCeilingYLocation && c.Height > LastCeilingYHeight))
                 {
                     LargestCeilingYLocation = c.Location.Y;
                     LastCeilingYHeight = c.Height;
@@ -296,6 +296,10 @@ namespace mScapePlayer
                 }
             }
             
+                if (this.ScreenScrollerDiff == 0)
+                {
+                    return true;
+                }
                 ICustomControl firstc = this.ControlCollections[0] as ICustomControl;
 
                 if (c.Location.Y < 0)
@@ -346,7 +350,7 @@ namespace mScapePlayer
 
         public void ScrollerControl_KeyDown(object sender, KeyEventArgs e)
         {
-            ControlOnFocus.Control_KeyDown(sender, e);
+            if (ControlOnFocus != null) ControlOnFocus.Control_KeyDown(sender, e);
         }
 
         public void Onfocus_Update(object sender, EventArgs e)
@@ -367,6 +371,7 @@ namespace mScapePlayer
                 FullScreen = new System.Drawing.Bitmap(this.Width, this.Height);
             } Brush b = new SolidBrush(this.BackColor);
             Pen p = new Pen(Color.Black);           
+            ImageAttributes ia = new ImageAttributes();
            
             Graphics FullScreenG = Graphics.FromImage(FullScreen);
             // The whole content is composed off-screen and then blitted in one step. Together with
@@ -399,23 +404,28 @@ namespace mScapePlayer
                 // Draw slider background
                 
                 SliderBufferG.DrawImage(sliderBack, _sliderBackRect, 0, 0, _sliderBackRect.Width, _sliderBackRect.Height
-                                        , GraphicsUnit.Pixel, new ImageAttributes());
+                                        , GraphicsUnit.Pixel, ia);
                 SliderBufferG.DrawRectangle(p, _sliderBackRect);
                 // Draw slide
                 Rectangle nR = new Rectangle(0, this._MainRectangle.Top + this._sliderRect.Y, this._sliderRect.Width, this._sliderRect.Height);
                 
                 SliderBufferG.DrawImage(slider, nR, 0, 0, nR.Width, nR.Height
-                                          , GraphicsUnit.Pixel, new ImageAttributes());               
+                                          , GraphicsUnit.Pixel, ia);               
                 
                 SliderBufferG.DrawRectangle(p, nR);
+                SliderBufferG.Dispose();
 
                 g.DrawImage(SliderBuffer, this._SliderBufferRect, 0, 0, this._SliderBufferRect.Width, this._SliderBufferRect.Height
-                                          , GraphicsUnit.Pixel, new ImageAttributes());
+                                          , GraphicsUnit.Pixel, ia);
 
                 
             }
             g.DrawImage(FullScreen, this._MainRectangle, 0, 0, _MainRectangle.Width, this._MainRectangle.Height                           
-                         , GraphicsUnit.Pixel, new ImageAttributes());
+                         , GraphicsUnit.Pixel, ia);
+            FullScreenG.Dispose();
+            b.Dispose();
+            p.Dispose();
+            ia.Dispose();
             base.OnPaint(e);
 
         }
@@ -435,7 +445,7 @@ namespace mScapePlayer
                 this.updateControls = false;                
                 // Mouse X is shifted into the slider column's local coordinates before the hit
                 // test.
-                if (this._sliderBackRect.Contains(e.X - _MainRectangle.Right, e.Y))
+                if (this._sliderBackRect.Contains(e.X - _MainRectangle.Right, e.Y) && this._MainRectangle.Height > 2 * _border)
                 {
                     // Maps the tap position onto 0..100 within the track, minus the half-slider
                     // margins at both ends.
@@ -472,7 +482,7 @@ namespace mScapePlayer
           
             if (this._scrollable)
             {
-                if (this._sliderBackRect.Contains(e.X - _MainRectangle.Right, e.Y))
+                if (this._sliderBackRect.Contains(e.X - _MainRectangle.Right, e.Y) && this._MainRectangle.Height > 2 * _border)
                 {
                     int newValue = (int)(100f * ((float)(e.Y - _MainRectangle.Top) - (float)this._border) / ((float)(this._MainRectangle.Height) - (float)(2 * _border)));
                     if (Math.Abs(newValue - this._preVScrollVal) > 5)
