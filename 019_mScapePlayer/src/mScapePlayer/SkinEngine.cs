@@ -1233,10 +1233,11 @@ namespace mScapePlayer
                         {
                             lnBreak = ret.Length;
                             // The over-long word is cut into pieces, each trimmed one character at
-                            // a time until it fits, and each piece becomes its own line.
+                            // a time until it fits or is one character long, and each piece
+                            // becomes its own line.
                             while (lnBreak > 0)
                             {
-                                while (g.MeasureString(ret.Substring(0,lnBreak), font).Width > width)
+                                while (lnBreak > 1 && g.MeasureString(ret.Substring(0,lnBreak), font).Width > width)
                                 {
                                     lnBreak--;
                                 }
