@@ -220,6 +220,8 @@ namespace mScapePlayer
 				gfx.DrawRectangle(myPen, ControlRect.X-1, ControlRect.Y-1, ControlRect.Width+1, ControlRect.Height+1);
 			}
 			gfx.DrawImage(_offScreen,ControlRect, 0+0, 0+0, Width, Height, System.Drawing.GraphicsUnit.Pixel, new ImageAttributes() );
+			g.Dispose();
+			gfx.Dispose();
 		}
 
 		public void OnMouseDown(MouseEventArgs e)
