@@ -338,6 +338,8 @@ namespace mScapePlayer
         private static Color _forColor = Color.Black;
         private static bool _fullScreen = false;
         private static int _timeout = 5000;
+        private static readonly object _startLock = new object();
+        private static AutoResetEvent _started = new AutoResetEvent(false);
 
         public static void ShowSplash(bool fullscreen, Color Back, Color For, int timeout, string text)
         {
@@ -351,14 +353,18 @@ namespace mScapePlayer
             mScapePlayer.DontHideTaskBar();
             // The values are stored first so the new thread or the queued ActivateAsync reads them
             // from the static fields.
-            if (_splash == null)
+            lock (_startLock)
             {
-                Thread tempThread = new Thread(new ThreadStart(startSplash));
-                tempThread.Start();
-            }
-            else
-            {
-                _splash.BeginInvoke(new EventHandler(ActivateAsync));
+                if (_splash == null)
+                {
+                    Thread tempThread = new Thread(new ThreadStart(startSplash));
+                    tempThread.Start();
+                    _started.WaitOne();
+                }
+                else
+                {
+                    _splash.BeginInvoke(new EventHandler(ActivateAsync));
+                }
             }
         }
         private static void startSplash()
@@ -371,6 +377,7 @@ namespace mScapePlayer
             // Runs on the splash thread before the message loop starts, so the form is set up
             // before it is first shown.
             ActivateAsync(null, EventArgs.Empty);
+            _started.Set();
             Application.Run(_splash);
         }
 
