@@ -56,5 +56,11 @@ namespace IXSANO
             m_dialog.Dispose();
         }
 
+        protected override void Dispose(bool disposing) {
+            if (disposing)
+                m_dialog.Dispose();
+            base.Dispose(disposing);
+        }
+
     }
 }
