@@ -47,9 +47,8 @@ namespace GartaFen.Basic
             {
                 _image = image;
 
-                FileStream file = new FileStream(_image.Datafile.GetAbsolutePath(_image), FileMode.Open, FileAccess.Read);
-                System.Drawing.Image imageBackground = System.Drawing.Image.FromStream(file);
-                file.Close();
+                // A copy of the bytes, as GDI+ reads the stream for as long as the image lives.
+                System.Drawing.Image imageBackground = System.Drawing.Image.FromStream(new MemoryStream(File.ReadAllBytes(_image.Datafile.GetAbsolutePath(_image))));
                 _uiShapeControl.BackgroundImage = imageBackground; 
                 // The window fits the image but is capped at 640 wide and 480 high, plus the
                 // toolbar's height. For example, an 800x300 image with a 25-pixel toolbar gives a

@@ -30,8 +30,8 @@ namespace GartaFen.Media.Controls
                 _image = value;
                 string file = _image.Datafile.GetAbsolutePath(_image);
                 Text = Path.GetFileName(file);
-                using (FileStream stream = new FileStream(file, FileMode.Open, FileAccess.Read))
-                    _uiPicture.Image = System.Drawing.Image.FromStream(stream);
+                // A copy of the bytes, as GDI+ reads the stream for as long as the image lives.
+                _uiPicture.Image = System.Drawing.Image.FromStream(new MemoryStream(File.ReadAllBytes(file)));
             }
         }
     }
