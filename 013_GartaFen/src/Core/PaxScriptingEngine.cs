@@ -116,7 +116,8 @@ namespace GartaFen.Core
 				if (info.PropertyType == typeof(Handler))
 				{
 					Handler h = (Handler)info.GetValue(ob, null);
-					AddCodeForHandler(ob, h);
+					if (h != null)
+						AddCodeForHandler(ob, h);
 				}
 			}
 		}
