@@ -100,12 +100,13 @@ namespace Tests
         [Fact]
         public void ArgumentsParsesEachForm()
         {
-            var a = new Arguments(new[] { "/file=a.cs", "-silent", "--logfile", "'my log'", "/params:x=y", "/file=b.cs", "/warnings" });
+            var a = new Arguments(new[] { "/file=a.cs", "-silent", "--logfile", "'my log'", "/params:x=y", "/file=b.cs", "/warnings", "-dir", @"C:\scripts" });
             Assert.Equal("a.cs", a["FILE"]);
             Assert.Equal("true", a["silent"]);
             Assert.Equal("my log", a["logfile"]);
             Assert.Equal("x=y", a["params"]);
             Assert.Equal("true", a["warnings"]);
+            Assert.Equal(@"C:\scripts", a["dir"]);
             Assert.Null(a["help"]);
         }
     }

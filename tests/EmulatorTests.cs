@@ -82,7 +82,7 @@ namespace EmulatorTests
 		[Fact]
 		public void TheParametersFormHandsTheGridsValuesToTheAction()
 		{
-			ParametersForm form = new ParametersForm(new[] { new Handler.Parameter("count", typeof(int), "How many"), new Handler.Parameter("name", typeof(string), "") }, "Run");
+			ParametersForm form = new ParametersForm(new[] { new Handler.Parameter("address", typeof(Uri), "No row: Uri has no parameterless constructor"), new Handler.Parameter("count", typeof(int), "How many"), new Handler.Parameter("name", typeof(string), "") }, "Run");
 			form.Show();
 			PropertyGrid grid = null;
 			foreach (Control c in form.Controls)
@@ -90,7 +90,7 @@ namespace EmulatorTests
 					grid = (PropertyGrid)c;
 			System.ComponentModel.TypeDescriptor.GetProperties(grid.SelectedObject)["count"].SetValue(grid.SelectedObject, 7);
 			((Button)form.AcceptButton).PerformClick();
-			Assert.Equal(new object[] { 7, "" }, form.Results);
+			Assert.Equal(new object[] { null, 7, "" }, form.Results);
 			Assert.Equal(DialogResult.OK, form.DialogResult);
 		}
 	}

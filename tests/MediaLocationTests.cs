@@ -145,6 +145,12 @@ namespace MediaLocationTests
 			Assert.False(sound.Playing);
 			Assert.Equal(2, speaker.DistanceFromCenter, 3);
 			Assert.Equal(new[] { "speaker.OnInRange", "speaker.OnOutOfRange" }, _fired.FindAll(s => s.StartsWith("speaker.")));
+
+			// With Resume, leaving the range pauses the audio, also without Fade.
+			speaker.Resume = true;
+			Move(gps, 55, -5.5);
+			Move(gps, 55, -3);
+			Assert.True(sound.Paused);
 		}
 
 		[Fact]

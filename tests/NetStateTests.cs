@@ -148,6 +148,8 @@ namespace NetStateTests
 			PumpUntil(() => false, 1.2);
 			Assert.Equal(1, Get<Number>("rings").Value);
 			Assert.False(Get<Alarm>("alarm").Running);
+			// A period under half a second still rings after a whole second.
+			Assert.Equal(1, new Alarm { Period = 0.3 }.Period);
 		}
 
 		[Fact]
@@ -275,13 +277,14 @@ namespace NetStateTests
 			HttpListener site = new HttpListener();
 			site.Prefixes.Add("http://127.0.0.1:" + port + "/");
 			site.Start();
-			site.BeginGetContext(ar => {
+			Action<string, string> serve = (type, reply) => site.BeginGetContext(ar => {
 				HttpListenerContext c = site.EndGetContext(ar);
-				byte[] body = Encoding.UTF8.GetBytes("{\"result\": {\"score\": 7, \"name\": \"Ann\"}}");
-				c.Response.ContentType = "application/json";
+				byte[] body = Encoding.UTF8.GetBytes(reply);
+				c.Response.ContentType = type;
 				c.Response.OutputStream.Write(body, 0, body.Length);
 				c.Response.Close();
 			}, null);
+			serve("application/json", "{\"result\": {\"score\": 7.5, \"name\": \"Ann\"}}");
 			StateGroup result = new StateGroup { Name = "result" };
 			result.Items.Add(new Number { Name = "score" });
 			result.Items.Add(new Text { Name = "name" });
@@ -292,12 +295,27 @@ namespace NetStateTests
 			http.Items.Add(req);
 			Load(new object[] { result, new Text { Name = "failure" } }, http);
 
-			Get<HttpRequester>("req").Get("http://127.0.0.1:" + port + "/score");
-			PumpUntil(() => !Get<HttpRequester>("req").RequestPending, 10);
+			// Downloaded numbers have a decimal point, also where the machine's own numbers have a comma.
+			System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+			System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+			try
+			{
+				Get<HttpRequester>("req").Get("http://127.0.0.1:" + port + "/score");
+				PumpUntil(() => !Get<HttpRequester>("req").RequestPending, 10);
+				Assert.True(Get<HttpRequester>("req").LastRequestSucceeded);
+				Assert.Equal(7.5, Get<Number>("score").Value);
+				Assert.Equal("Ann", Get<Text>("name").Value);
+
+				serve("application/xml", "<result><score>2.5</score></result>");
+				Get<HttpRequester>("req").Get("http://127.0.0.1:" + port + "/score");
+				PumpUntil(() => !Get<HttpRequester>("req").RequestPending, 10);
+				Assert.Equal(2.5, Get<Number>("score").Value);
+			}
+			finally
+			{
+				System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+			}
 			site.Stop();
-			Assert.True(Get<HttpRequester>("req").LastRequestSucceeded);
-			Assert.Equal(7, Get<Number>("score").Value);
-			Assert.Equal("Ann", Get<Text>("name").Value);
 
 			Get<HttpRequester>("req").Get("http://127.0.0.1:" + FreePort() + "/score");
 			PumpUntil(() => !Get<HttpRequester>("req").RequestPending, 10);

@@ -272,5 +272,12 @@ namespace PlayerTests
 			Assert.Equal("Are you sure you want to exit?", _messages.Last());
 			Assert.False(new SettingsAndConfigEngine().PreventSuspend);
 		}
+
+		[Fact]
+		public void ALabelNarrowerThanALetterPaintsALetterALine()
+		{
+			LabelControl label = new LabelControl { Text = "Hello", Width = 2, Height = 40, Font = new Font(FontFamily.GenericSansSerif, 10) };
+			Assert.True(System.Threading.Tasks.Task.Run(() => label.OnPaint(new Bitmap(240, 320))).Wait(5000));
+		}
 	}
 }
