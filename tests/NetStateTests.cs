@@ -261,6 +261,9 @@ namespace NetStateTests
 			server.OnPost.Code = "srv.Reply(\"score \" + IncomingData.FindTextNamed(\"score\"));";
 			http.Items.Add(server);
 			Load(new object[0], http);
+			// The server starts listening on its own thread: the first request waits for it.
+			MiniServ mini = (MiniServ)typeof(HTTP).GetField("miniServer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(MediascapeManager.Mediascape.GetScriptObjectsOfType(typeof(HTTP).ToString())[0]);
+			PumpUntil(() => mini.Running, 5);
 			string url = "http://127.0.0.1:" + http.Port + "/mediascape/srv";
 
 			Assert.Equal("hello Ann Lee from 127.0.0.1", Pumped(() => new WebClient().DownloadString(url + "?name=Ann%20Lee")));
