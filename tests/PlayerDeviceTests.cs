@@ -20,7 +20,7 @@ namespace PlayerTests
 	public partial class PlayerTests
 	{
 		/// <summary>
-		/// The player's device jobs (issue 26), started and driven as PlayerTests does: its
+		/// The player's device jobs, started and driven as PlayerTests does: its
 		/// settings menu entries tapped, its screens' own handlers called as their controls do.
 		/// </summary>
 		public class PlayerDeviceTests : IDisposable
