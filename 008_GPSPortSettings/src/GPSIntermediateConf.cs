@@ -57,18 +57,18 @@ namespace GPSPortSettings
             RegistryKey gkey = Registry.LocalMachine.OpenSubKey(@"System\CurrentControlSet\GPS Intermediate Driver",true);
             // Turns on the shared driver before pointing it at the device set up below.
             gkey.SetValue("IsEnabled", 1);
-            RegistryKey Dri = gkey.OpenSubKey("Drivers", true);
-            Dri.SetValue("CurrentDriver", "Control Panel Configured Device");
+            RegistryKey driversKey = gkey.OpenSubKey("Drivers", true);
+            driversKey.SetValue("CurrentDriver", "Control Panel Configured Device");
             //add new configuration subKey.
-            Dri.CreateSubKey("Control Panel Configured Device");
-            Dri.Close();
+            driversKey.CreateSubKey("Control Panel Configured Device");
+            driversKey.Close();
             gkey.Close();
             //Hardwar port configist
-            RegistryKey CDevKey = Registry.LocalMachine.OpenSubKey(@"System\CurrentControlSet\GPS Intermediate Driver\Drivers\Control Panel Configured Device",true);
-            CDevKey.SetValue("InterfaceType", "COMM");
+            RegistryKey deviceKey = Registry.LocalMachine.OpenSubKey(@"System\CurrentControlSet\GPS Intermediate Driver\Drivers\Control Panel Configured Device",true);
+            deviceKey.SetValue("InterfaceType", "COMM");
             // Written back in the same "COMn:" form the constructor parses.
-            CDevKey.SetValue("Commport", "COM" + this.Hardwareport.ToString() + ":");
-            CDevKey.SetValue("Baud", this.BaudRate);
+            deviceKey.SetValue("Commport", "COM" + this.Hardwareport.ToString() + ":");
+            deviceKey.SetValue("Baud", this.BaudRate);
             //program port configist.
             RegistryKey multiplex = Registry.LocalMachine.OpenSubKey(@"System\CurrentControlSet\GPS Intermediate Driver\Multiplexer",true);
             // Programs open this virtual port; index below must carry the same number.
@@ -78,7 +78,7 @@ namespace GPSPortSettings
             activedevice.SetValue("index", this.Programport);
             activedevice.Close();
             multiplex.Close();
-            CDevKey.Close();
+            deviceKey.Close();
         }
         
     }

@@ -897,10 +897,10 @@ namespace mscapelibrary
                     {
                         lock (_rapiLock)
                         {
-                            var besc = MscapeRapi.GetStorageCardBytesFree(libraryPath, this._rapi);
+                            var bytesFree = MscapeRapi.GetStorageCardBytesFree(libraryPath, this._rapi);
                             // Bytes are converted to whole megabytes, so 5,368,709,120 bytes
                             // becomes 5120. -1 tells the table that free space is unknown.
-                            this._uiLibraryTable.MBFreeSpace = (int)(besc / (1024 * 1024));
+                            this._uiLibraryTable.MBFreeSpace = (int)(bytesFree / (1024 * 1024));
                         }
                     }         
                 }
@@ -913,8 +913,8 @@ namespace mscapelibrary
             {
                 try
                 {
-                    string driveLilker = Path.GetPathRoot(libraryPath);
-                    DriveInfo info = new DriveInfo(driveLilker);
+                    string driveRoot = Path.GetPathRoot(libraryPath);
+                    DriveInfo info = new DriveInfo(driveRoot);
 
                     // The free space is that of the drive holding the library. For example,
                     // "C:\Lib\x" is measured on "C:\".

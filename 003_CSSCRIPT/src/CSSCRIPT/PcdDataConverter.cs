@@ -13,11 +13,11 @@ namespace CSSCRIPT
         /// </summary>
         public string UpdateXmlStringItem(string sText, int uiId, int uiSize, string sFromText, string sToText)
         {
-            string Entermyngen = "<pcditem id=" + '"' + uiId.ToString() + '"' + " size=" + '"' + uiSize.ToString() + '"' + ">" + sFromText + "</pcditem>";
+            string fromElement = "<pcditem id=" + '"' + uiId.ToString() + '"' + " size=" + '"' + uiSize.ToString() + '"' + ">" + sFromText + "</pcditem>";
 
-            string Exitmyngen = "<pcditem id=" + '"' + uiId.ToString() + '"' + " size=" + '"' + uiSize.ToString() + '"' + ">" + sToText + "</pcditem>";
+            string toElement = "<pcditem id=" + '"' + uiId.ToString() + '"' + " size=" + '"' + uiSize.ToString() + '"' + ">" + sToText + "</pcditem>";
 
-            return sText.Replace(Entermyngen, Exitmyngen);
+            return sText.Replace(fromElement, toElement);
         }
 
 

@@ -142,9 +142,9 @@ namespace GartaFen.Location
             {
                 Point mapPoint = map.Position2Point(c);
 
-                Point oo = map.Position2Point(map.Position);
-                int offsetX = oo.X - map.Width / 2;
-                int offsetY = oo.Y - map.Height / 2;
+                Point centerPoint = map.Position2Point(map.Position);
+                int offsetX = centerPoint.X - map.Width / 2;
+                int offsetY = centerPoint.Y - map.Height / 2;
 
                 return new Point(mapPoint.X - offsetX, mapPoint.Y - offsetY);
             }
@@ -160,9 +160,9 @@ namespace GartaFen.Location
         /// </summary>
         public static Position PointOnControlToPosition(Point mapPoint, Map map)
         {
-            Point oo = map.Position2Point(map.Position);
-            int offsetX = oo.X - map.Width / 2;
-            int offsetY = oo.Y - map.Height / 2;
+            Point centerPoint = map.Position2Point(map.Position);
+            int offsetX = centerPoint.X - map.Width / 2;
+            int offsetY = centerPoint.Y - map.Height / 2;
             return map.Point2Position(new Point(mapPoint.X + offsetX, mapPoint.Y + offsetY));
         }
         #endregion

@@ -172,13 +172,13 @@ namespace GartaFen.Device
         public bool UnbindHardwareButton(int KeyCode)
         {
             // Returns false, without a native call, for a key this instance did not bind.
-            int butbynd = mWnd.associated_buttons.BinarySearch(0, mWnd.associated_buttons.Count, KeyCode, null);
-            if (butbynd < 0)
+            int boundIndex = mWnd.associated_buttons.BinarySearch(0, mWnd.associated_buttons.Count, KeyCode, null);
+            if (boundIndex < 0)
                 return false;
             bool ret = SHSetAppKeyWndAssoc(byte.Parse(KeyCode.ToString()), IntPtr.Zero);
             if (ret)
             {                              
-                mWnd.associated_buttons.RemoveAt(butbynd);
+                mWnd.associated_buttons.RemoveAt(boundIndex);
                 mWnd.associated_buttons.Sort();
             }
             return ret;
@@ -206,14 +206,14 @@ namespace GartaFen.Device
         // Parametro en KeyCode: Virtual Key Code de Windows a liberar.
         public bool UnregisterHardwareButton(int KeyCode)
         {
-            int butreg = mWnd.registered_buttons.BinarySearch(0, mWnd.registered_buttons.Count, KeyCode, null);
-            if (butreg < 0)
+            int registeredIndex = mWnd.registered_buttons.BinarySearch(0, mWnd.registered_buttons.Count, KeyCode, null);
+            if (registeredIndex < 0)
                 return false;
 
             bool ret = UnregisterHotKey(mWnd.Hwnd, KeyCode);
             // RemoveAt keeps the remaining items sorted, so no re-sort is needed.
             if (ret)
-                mWnd.registered_buttons.RemoveAt(butreg);
+                mWnd.registered_buttons.RemoveAt(registeredIndex);
 
             return ret;
         }

@@ -58,10 +58,10 @@ namespace TextEditor
                 case AutoListInsertModes.Replace:
                     // Spans from the start column of the word under the caret up to the caret on
                     // the same line; text after the caret is kept.
-                    TextRange strandre1 = new TextRange(this.Caret.CurrentWord.Column, this.Caret.Position.Y, this.Caret.Position.X, this.Caret.Position.Y);
+                    TextRange typedWordRange = new TextRange(this.Caret.CurrentWord.Column, this.Caret.Position.Y, this.Caret.Position.X, this.Caret.Position.Y);
                     // The deletion must come before the base insert, which adds the entry at the
                     // caret.
-                    this.Document.DeleteRange(strandre1, true);
+                    this.Document.DeleteRange(typedWordRange, true);
                     base.AutoListInsertSelectedText();
                     break;
             }

@@ -168,7 +168,7 @@ namespace GartaFen.Media.Flash
 						_flash.ScaleMode = ((int)value);
 					}
 					catch(AxHost.InvalidActiveXStateException){}
-					catch(Exception oo) {Tracer.Error("Can't set scale mode of flash movie: {0}",oo.Message);}
+					catch(Exception ex) {Tracer.Error("Can't set scale mode of flash movie: {0}",ex.Message);}
 				}
 			}
 		}
@@ -263,7 +263,7 @@ namespace GartaFen.Media.Flash
 						FlashActiveX.ScaleMode = (int)_scaleMode;
 					}
 					catch(AxHost.InvalidActiveXStateException){}
-					catch(Exception oo) {Tracer.Error("Can't set scale mode of flash movie: {0}",oo.Message);}
+					catch(Exception ex) {Tracer.Error("Can't set scale mode of flash movie: {0}",ex.Message);}
 				}
 
 				if(Activate!=null)

@@ -142,9 +142,9 @@ namespace GartaFen.Media.Flash
 						_flash.ScaleMode = ((int)value);
 					}
 					catch(AxHost.InvalidActiveXStateException){}
-					catch(Exception oo) 
+					catch(Exception ex) 
 					{
-						Tracer.Error("Can't set scale mode of flash movie: {0}",oo.Message);
+						Tracer.Error("Can't set scale mode of flash movie: {0}",ex.Message);
 					}
 				}
 			}
