@@ -313,7 +313,7 @@ namespace EaselEditor
 			if(ob is IFileBased)
 			{
 				IFileBased temp = (IFileBased)ob;
-				RequiredFile rf = ((IFileBased)temp).Datafile;
+				RequiredFile rf = temp.Datafile;
 
 				string absPath = rf.GetAbsolutePath(temp);
 				

@@ -44,13 +44,11 @@ namespace CSSCRIPT
         {
 
             Int64 IntVar = System.BitConverter.ToUInt32(System.Net.IPAddress.Parse(sText).GetAddressBytes(), 0);
-            string sVar = String.Format("{0:X" + (iSize * 2) + "}", IntVar);
-            return sVar;
+            return String.Format("{0:X" + (iSize * 2) + "}", IntVar);
         }
         public string ToPCDString(byte bVal)
         {
-            string sText = String.Format("{0:X2}", bVal);
-            return sText;
+            return String.Format("{0:X2}", bVal);
         }
 
         /// <summary>

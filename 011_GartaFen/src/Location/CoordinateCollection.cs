@@ -13,7 +13,7 @@ namespace GartaFen.Location
         public Coordinate this[int index]
         {
             get { return (Coordinate)List[index]; }
-            set { List[index] = (Coordinate)value; }
+            set { List[index] = value; }
         }
 
         public int Add(Coordinate value)

@@ -348,7 +348,7 @@ namespace GartaFen.Location {
       // fails the distance check below, so only points within the circle count as in range.
         double squared_X = System.Math.Abs(_x - point.X) * System.Math.Abs(_x - point.X);
         double squared_Y = System.Math.Abs(_y - point.Y) * System.Math.Abs(_y - point.Y);
-        _distanceFromCenter = (double)System.Math.Sqrt(squared_X + squared_Y);        
+        _distanceFromCenter = System.Math.Sqrt(squared_X + squared_Y);        
 
       if (System.Math.Abs(point.X - _x) <= _range && System.Math.Abs(point.Y - _y) <= _range)
       {

@@ -39,8 +39,8 @@ namespace GartaFen.Core
 				_items = value;
 				if(_items != null)
 				{
-					((NotifyArrayList)_items).Added += new NotifyArrayList.ArrayListEventHandler(Items_Added);
-					((NotifyArrayList)_items).Removed += new NotifyArrayList.ArrayListEventHandler(Items_Removed);
+					_items.Added += new NotifyArrayList.ArrayListEventHandler(Items_Added);
+					_items.Removed += new NotifyArrayList.ArrayListEventHandler(Items_Removed);
 					// Items already in the new list are adopted too. An item already owned by
 					// another parent throws and leaves the assignment half done.
 					Items_Added(_items, (object[])_items.ToArray(typeof(object)));

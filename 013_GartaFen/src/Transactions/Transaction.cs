@@ -64,8 +64,7 @@ namespace GartaFen.Transactions
             {
                 if (b is PropertyEdit && ((PropertyEdit)b).PropertyName == propertyName)
                 {
-                    PropertyEdit n = (PropertyEdit)b;
-                    return n;
+                    return (PropertyEdit)b;
                 }
             }
             return null;

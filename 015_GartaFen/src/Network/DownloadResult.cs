@@ -238,7 +238,7 @@ namespace GartaFen.Network
                         // Setting Index before each walk leaves the list pointing at its last row
                         // afterwards.
                         sl.Index = i;
-                        statesscripted.AddRange(findAllObjects(((StateList)sl).Items));
+                        statesscripted.AddRange(findAllObjects(sl.Items));
                     }
                 }
             }

@@ -426,7 +426,7 @@ namespace mScapePlayer
                 {
                     // The default culture is saved in settings before Setup runs. If Setup throws
                     // ArgumentException, the saved setting is not rolled back.
-                    _settings.DefaultCulture = (string)language;
+                    _settings.DefaultCulture = language;
                     GartaFen.Core.LanguageEngine.Setup(language, Assembly.GetExecutingAssembly(), "regions.region");
                 }
                 catch (ArgumentException)

@@ -241,7 +241,7 @@ namespace GartaFen.Location.Controls
                 double zoom = ZoomValue;
                 try
                 {
-                    _map.Zoom = (double)zoom;
+                    _map.Zoom = zoom;
                 }
                 catch (Exception)
                 {
