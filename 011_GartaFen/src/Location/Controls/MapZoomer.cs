@@ -347,7 +347,7 @@ namespace GartaFen.Location.Controls
                         // a margin. Results of 10 or more keep the previous zoom.
                         double dZoomTo = xzoom < yzoom ? xzoom : yzoom;
 
-                        if ((dZoomTo / 1.30) < 10)
+                        if ((dZoomTo / 1.30) < _maxZoom)
                         {
                             this.ZoomTo(newpos, (dZoomTo / 1.3));
                         }
