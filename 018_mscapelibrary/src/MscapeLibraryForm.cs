@@ -168,7 +168,7 @@ namespace mscapelibrary
             this._rapiTimer.Enabled = true;
 
             // Show the first time form after the form is loaded
-            // Bug 2146: Make sure the owner of the FTF is this
+            // Make sure the owner of the FTF is this
             this.BeginInvoke((MethodInvoker)delegate
             {
                 if (Properties.Settings.Default.ShowFirstTimeForm)

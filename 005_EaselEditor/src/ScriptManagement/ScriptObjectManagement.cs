@@ -154,13 +154,13 @@ namespace EaselEditor.ScriptManagement
 				// file even when the object is deleted.
 				if (fileBased.GetType().Name == "Place")
 				{
-					//BUG 110 - the Place object's file can also be an HTML file, or simply some content with no physical file, so we don't want to delete it
+					// The Place object's file can also be an HTML file, or simply some content with no physical file, so we don't want to delete it
 					return;
 				}
 
 				if (System.IO.File.Exists(file))
 				{
-					//BUG 110 - we try catch the delete here so we can give a more descriptive message (otherwise the user gets circular exceptions, leading to a lot of progress dialogs)
+					// We try catch the delete here so we can give a more descriptive message (otherwise the user gets circular exceptions, leading to a lot of progress dialogs)
 					try
 					{
 						System.IO.File.Delete(file);
@@ -675,7 +675,6 @@ namespace EaselEditor.ScriptManagement
 				System.IO.Path.GetFileName(filename));
 
 
-			//BUG 655
 			if(ob is IReplaceEvents)
 				((IReplaceEvents)ob).OnReplacingFile();
 
@@ -757,7 +756,6 @@ namespace EaselEditor.ScriptManagement
 				transaction.AddEdit(new PropertyEdit(ob, "Datafile", newDatafile));
 				transaction.Send();
 				
-				//BUG 655
 				if(ob is IReplaceEvents)
 					((IReplaceEvents)ob).OnReplacedFile();
 			}
