@@ -142,10 +142,10 @@ namespace GartaFen.EditorLib {
         return;
       }
       if(root is IScriptCollection) {
-        IScriptCollection roc = (IScriptCollection)root;
-        if(roc.Items != null) {
+        IScriptCollection collection = (IScriptCollection)root;
+        if(collection.Items != null) {
           // Items must be an ArrayList, or this cast throws.
-          foreach (IScriptObject ob in (ArrayList)roc.Items) {
+          foreach (IScriptObject ob in (ArrayList)collection.Items) {
             TreeNode n = new TreeNode(ob.Name);
             n.Tag = ob;
             SetIconForProjectNode(n);

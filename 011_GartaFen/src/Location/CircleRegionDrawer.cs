@@ -134,15 +134,15 @@ namespace GartaFen.Location
         public override PlaceObject Create(Type type, Coordinate centerCoord, Map map)
         {
             double RadiusInMapDist = LocationUtils.PixelsToMapGridDistance(_defaultRegionSizePixels, map);
-            BaseRegion se = (BaseRegion)Activator.CreateInstance(type);
-            se.Color = System.Drawing.SystemColors.Control;
+            BaseRegion region = (BaseRegion)Activator.CreateInstance(type);
+            region.Color = System.Drawing.SystemColors.Control;
 
-            CircleRegion r = (CircleRegion)se;
+            CircleRegion r = (CircleRegion)region;
             r.X = centerCoord.X;
             r.Y = centerCoord.Y;
             r.Radius = RadiusInMapDist;
 
-            return se;
+            return region;
         }
 
         /// <summary>

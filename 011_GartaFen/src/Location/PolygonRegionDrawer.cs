@@ -256,11 +256,11 @@ namespace GartaFen.Location
         public override PlaceObject Create(Type type, Coordinate centerPosition, Map map)
         {
             double RadiusInMapDist = LocationUtils.PixelsToMapGridDistance(_defaultRegionSizePixels, map);
-            BaseRegion bes = (BaseRegion)Activator.CreateInstance(type);
-            bes.Color = System.Drawing.Color.DarkOliveGreen;
+            BaseRegion region = (BaseRegion)Activator.CreateInstance(type);
+            region.Color = System.Drawing.Color.DarkOliveGreen;
 
             Coordinate coord_center = new Coordinate(centerPosition.X, centerPosition.Y);
-            PolygonRegion pr = (PolygonRegion)bes;
+            PolygonRegion pr = (PolygonRegion)region;
             CoordinateCollection points = new CoordinateCollection();
 
             Point p_center = map.Position2Point(LocationUtils.CoordinateToPosition(centerPosition, map));
@@ -279,7 +279,7 @@ namespace GartaFen.Location
                 points.Add(LocationUtils.PositionToCoordinate(map.Point2Position(p)));
             }
             pr.Points = points;
-            return bes;
+            return region;
         }
 
         /// <summary>

@@ -35,25 +35,25 @@ namespace GartaFen.Tools
 
             foreach (MethodInfo method in methods)
             {
-                EventOrAction tempa = new EventOrAction(method, instance);
+                EventOrAction action = new EventOrAction(method, instance);
                 // Items whose key was saved earlier as chosen are marked again, restoring the
                 // previous selection.
-                if (_parent.CheckedList.ContainsKey(tempa.hashKey))
+                if (_parent.CheckedList.ContainsKey(action.hashKey))
                 {
-                    tempa.Checked = true;
+                    action.Checked = true;
                 }
-                _eventsAndActions.Add(tempa);
+                _eventsAndActions.Add(action);
             }
 
             // Events are appended after all actions, so the list holds actions first, then events.
             foreach (Handler eh in events)
             {
-                EventOrAction tempe = new EventOrAction(eh, instance);
-                if (_parent.CheckedList.ContainsKey(tempe.hashKey))
+                EventOrAction eventItem = new EventOrAction(eh, instance);
+                if (_parent.CheckedList.ContainsKey(eventItem.hashKey))
                 {
-                    tempe.Checked = true;
+                    eventItem.Checked = true;
                 }
-                _eventsAndActions.Add(tempe);
+                _eventsAndActions.Add(eventItem);
             }
         }
 
