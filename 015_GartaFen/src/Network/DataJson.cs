@@ -45,6 +45,14 @@ namespace GartaFen.Network
 			}
 		}
 
+		/// <summary>
+		/// A value's text; numbers in the invariant form that DownloadResult parses.
+		/// </summary>
+		private static string ValueText(JsonData value)
+		{
+			return value.IsDouble ? ((double)value).ToString(CultureInfo.InvariantCulture) : value.ToString();
+		}
+
 		private void convertJsonToXml(JsonData jData, XmlNode currentParent)
 		{
 			foreach (object obj in jData)
@@ -89,8 +97,7 @@ namespace GartaFen.Network
 					else
 					{
 						XmlNode json = _xData.CreateElement(jObj.Key.ToString());
-						// Numbers are written in the invariant form that DownloadResult parses.
-						XmlNode text = _xData.CreateTextNode(jObj.Value.IsDouble ? ((double)jObj.Value).ToString(CultureInfo.InvariantCulture) : jObj.Value.ToString());
+						XmlNode text = _xData.CreateTextNode(ValueText(jObj.Value));
 						json.AppendChild(text);
 						currentParent.AppendChild(json);
 					}
@@ -169,7 +176,7 @@ namespace GartaFen.Network
 					}
 					else
 					{
-						MatchVariables(jObj.Key, jObj.Value.IsDouble ? ((double)jObj.Value).ToString(CultureInfo.InvariantCulture) : jObj.Value.ToString(), items, false);
+						MatchVariables(jObj.Key, ValueText(jObj.Value), items, false);
 					}
 				}
 				else
