@@ -330,11 +330,12 @@ namespace ToolBoxLib
         [DllImport("PVToolbox.Dll")]
         private static extern int SetCpuLoadCallback(cpuLoad_MeasurementDelegate del);
         public delegate void cpuLoad_MeasurementDelegate(int cpuLoad);
-        /// <summary>
-        /// Holding the combined delegate in a field keeps it reachable while native code may still
-        /// call it.
-        /// </summary>
         private cpuLoad_MeasurementDelegate this_cpuLoad_MeasurementDelegate;
+        /// <summary>
+        /// The delegate last passed to native code; holding it keeps it reachable while native code
+        /// may still call it, also after handlers are added or removed.
+        /// </summary>
+        private cpuLoad_MeasurementDelegate nativeCallback;
         public event cpuLoad_MeasurementDelegate Measurement
         {
             add { this_cpuLoad_MeasurementDelegate +=  value; } 
@@ -348,7 +349,8 @@ namespace ToolBoxLib
         public void Start()
         {
             try {
-                SetCpuLoadCallback(this_cpuLoad_MeasurementDelegate);
+                nativeCallback = this_cpuLoad_MeasurementDelegate;
+                SetCpuLoadCallback(nativeCallback);
             } catch (MissingMethodException ex) {
                 Console.WriteLine("Unable to call the SetCpuLoadCallback method: {0}",ex.Message);
             }
