@@ -377,6 +377,16 @@ namespace EditorTests
 				Click("File", "Open From Library");
 				Assert.Equal(inLibrary, MediascapeManager.ScriptFilename);
 				Assert.Empty(_messages);
+
+				// An older-format file that the user does not convert is not opened.
+				File.Copy(file, Path.Combine(_dir, "library", "Old.esl"));
+				AnswerFile(Path.Combine(_dir, "library", "Old.esl"));
+				Answer<MessageBoxQuestion>("Cancel");
+				Click("File", "Open");
+				AnswerFile("Old.esl");
+				Answer<MessageBoxQuestion>("Cancel");
+				Click("File", "Open From Library");
+				Assert.Equal(inLibrary, MediascapeManager.ScriptFilename);
 			});
 		}
 

@@ -129,13 +129,16 @@ namespace EaselEditor.Editor
                             return true;
                         }
                     }
+                    else
+                    {
+                        return false;
+                    }
                 }
 
                 //If we are reloading easel 1.0 script in Easel 2 the file extension will have been changed to .msl
                 if (!LoadProject(ofd.FileName, false))
                 {
-                    // If the user declines conversion, the .esl file itself is passed to
-                    // LoadProject, and a failure there also falls back to the default template.
+                    // A failure here falls back to the default template.
                     LoadTemplate(_defaultTemplate);
                 }
                 else
@@ -181,6 +184,10 @@ namespace EaselEditor.Editor
                             LoadTemplate(_defaultTemplate);
                             return true;
                         }
+                    }
+                    else
+                    {
+                        return false;
                     }
                 }
 
