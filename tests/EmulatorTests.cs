@@ -66,7 +66,7 @@ namespace EmulatorTests
 		}
 
 		[Fact]
-		public void ScreenSize640x480IsTheLandscapePresetNotFullScreen()
+		public void ScreenSizeTakesItsPresetOrTheCustomBoxes()
 		{
 			UserInterfaceSelectSizeForm sizes = new UserInterfaceSelectSizeForm();
 			string raised = "";
@@ -76,6 +76,10 @@ namespace EmulatorTests
 			sizes.SetScreenSize(new System.Drawing.Size(640, 480));
 			Assert.EndsWith("640x480 ", raised);
 			Assert.False(fullScreen);
+			// A size no preset has goes to the custom boxes, and each one is reported.
+			sizes.SetScreenSize(new System.Drawing.Size(300, 200));
+			sizes.SetScreenSize(new System.Drawing.Size(310, 210));
+			Assert.EndsWith("300x200 310x210 ", raised);
 			sizes.Dispose();
 		}
 

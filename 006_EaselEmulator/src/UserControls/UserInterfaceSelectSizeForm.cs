@@ -590,12 +590,14 @@ namespace EaselEmulator.UserControls
             }
             if (!found)
             {
-                // Checking custom first raises the event from what the boxes hold at this moment.
-                // Writing the text below raises nothing by itself. If custom was already checked,
-                // no event fires.
-                _UIScreenSizeCustom.Checked = true;
+                // The boxes are written first, so the event reports the new size. Writing the text
+                // raises nothing by itself, so with custom already checked the size is sent here.
                 _UICustomX.Text = size.Width.ToString();
                 _UICustomY.Text = size.Height.ToString();
+                if (_UIScreenSizeCustom.Checked)
+                    ChangeSizeToCustomIfSelected();
+                else
+                    _UIScreenSizeCustom.Checked = true;
             }
             
         }

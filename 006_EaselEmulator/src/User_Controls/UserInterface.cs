@@ -38,11 +38,11 @@ namespace EaselEmulator.User_Controls
 		/// </summary>
 		protected override void Dispose( bool disposing )
 		{
-			// Displayers are cleared on every Dispose call, including finalizer calls where
-			// disposing is false.
-			this.ClearGUIDisplayers();
+			// The displayers are controls, so they are cleared only on an explicit Dispose, not
+			// from the finalizer.
 			if( disposing )
 			{
+				this.ClearGUIDisplayers();
 				if(components != null)
 				{
 					components.Dispose();
