@@ -76,9 +76,15 @@ namespace Tests
             Assert.Equal(-3.1, move.MagneticVariation, 6);
             Assert.Equal("Invalid argument", Assert.Throws<Exception>(() => move.Speed(9)).Message);
 
-            var vtg = new gtMovement(Parse(Nmea("GPVTG,054.7,T,034.4,M,005.5,N,010.2,K"))[0]);
+            var vtgSentence = Parse(Nmea("GPVTG,054.7,T,034.4,M,005.5,N,010.2,K"))[0];
+            var vtg = new gtMovement(vtgSentence);
             Assert.True(vtg.GetValid());
             Assert.Equal(5.5, vtg.GetGroundSpeed(0), 6);
+            // Given again the sentence that only it still holds, a VTG keeps it whole.
+            var held = new gtNmeaVTG(vtgSentence);
+            Assert.Equal(1, vtgSentence.ReleaseObject());
+            held.SetSentence(vtgSentence);
+            Assert.True(held.GetValid());
         }
 
         [Fact]
@@ -101,6 +107,18 @@ namespace Tests
 
             var q = new Quality(new gtQuality(s[1]));
             Assert.Equal(new[] { 2.5, 1.3, 2.1 }, new[] { q.PDOP, q.HDOP, q.VDOP });
+        }
+
+        [Fact]
+        public unsafe void RegistryKeyDeletesASubkeyTree()
+        {
+            using (var root = Microsoft.Win32.Registry.CurrentUser.CreateSubKey("GpsToolsTests"))
+            {
+                root.CreateSubKey(@"tree\leaf").Close();
+                fixed (byte* name = Encoding.ASCII.GetBytes("tree\0"))
+                    new gtRegKey(root).DeleteSubKeyTree((sbyte*)name);
+                Assert.Null(root.OpenSubKey("tree"));
+            }
         }
 
         [Fact]

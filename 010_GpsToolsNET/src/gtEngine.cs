@@ -823,8 +823,8 @@ namespace GpsToolsNET
 								}
 								m_last_satellites = sats;
 								
-								ExitLock();
 								m_satellites_event.Set();
+								ExitLock();
 							}
 							else
 							{
@@ -962,8 +962,8 @@ namespace GpsToolsNET
 								}
 								m_last_gpsfix = fix;
 								
-								ExitLock();
 								m_gps_fix_event.Set();
+								ExitLock();
 							}
 							else
 							{
@@ -1090,8 +1090,8 @@ namespace GpsToolsNET
 								}
 								m_last_movement = mv;
 								
-								ExitLock();
 								m_movement_event.Set();
+								ExitLock();
 							}
 							else
 							{
@@ -1173,8 +1173,8 @@ namespace GpsToolsNET
 							}
 							m_last_quality = qual;
 							
-							ExitLock();
 							m_quality_event.Set();
+							ExitLock();
 						}
 						else
 						{

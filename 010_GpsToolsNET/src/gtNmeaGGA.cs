@@ -109,10 +109,10 @@ namespace GpsToolsNET
 		{
 			if (sentence!=null&&sentence.GetCmd()==3/*E_NMEA_CMD_GGA*/)
 			{
+				sentence.AddReference();
 				// Clears the old state first so fields missing from this sentence read as zero or
 				// false rather than stale values.
 				this.Close();
-				sentence.AddReference();
 				if (this.m_sentence!=null) { if (this.m_sentence.ReleaseObject()==0) { this.m_sentence.__dtor(); } this.m_sentence = null; }
 				this.m_sentence = sentence;
 				gtString str = this.m_sentence.GetField(6/*FIELD_GGA_TYPE_OF_FIX*/);

@@ -71,9 +71,9 @@ namespace GpsToolsNET
 			// Only GLL sentences are decoded; others and null leave the state unchanged.
 			if (sentence!=null&&sentence.GetCmd()==2/*E_NMEA_CMD_GLL*/)
 			{
+				sentence.AddReference();
 				// Resets first so absent fields do not carry over from the previous sentence.
 				this.Close();
-				sentence.AddReference();
 				if (this.m_sentence!=null) { if (this.m_sentence.ReleaseObject()==0) { this.m_sentence.__dtor(); } this.m_sentence = null; }
 				this.m_sentence = sentence;
 				gtString str = this.m_sentence.GetField(6/*FIELD_GLL_STATUS*/);

@@ -126,9 +126,9 @@ namespace GpsToolsNET
 		{
 			if (sentence!=null&&sentence.GetCmd()==1/*E_NMEA_CMD_RMC*/)
 			{
+				sentence.AddReference();
 				// Resets first so missing fields read as zero rather than stale values.
 				this.Close();
-				sentence.AddReference();
 				if (this.m_sentence!=null) { if (this.m_sentence.ReleaseObject()==0) { this.m_sentence.__dtor(); } this.m_sentence = null; }
 				this.m_sentence = sentence;
 				gtString field_rmc_status = this.m_sentence.GetField(2/*FIELD_RMC_STATUS*/);

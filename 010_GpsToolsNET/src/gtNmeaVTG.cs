@@ -97,12 +97,12 @@ namespace GpsToolsNET
 			// leaves the current state unchanged.
 			if (sentence != null && sentence.GetCmd () == 6)		// VTG
 			{
+				// The new sentence is referenced before Close releases the old one, so passing the
+				// same sentence again cannot free it.
+				sentence.AddReference ();
 				// Resets all fields first, so values missing from the new sentence read as zero or
 				// false.
 				Close ();
-				// The new sentence is referenced before the old one is released, so passing the
-				// same sentence again cannot free it.
-				sentence.AddReference ();
 				if (m_sentence != null)
 				{
 					if (m_sentence.ReleaseObject () == 0)

@@ -58,6 +58,20 @@ namespace GpsToolsNET
             }
         }
 
+        public void DeleteSubKeyTree(gtString key_name)
+        {
+            if (m_err_num != 0)
+                m_clear_err0();
+            try
+            {
+                m_hkey.DeleteSubKeyTree(key_name.TString());
+            }
+            catch (System.Exception e)
+            {
+                m_set_err(GTERR_INVALID_ARGUMENT, e.Message);
+            }
+        }
+
         public void DeleteValue(gtString value_name)
         {
             if (m_err_num != 0)

@@ -69,9 +69,7 @@ namespace GpsToolsNET
         {
             gtString str = new gtString(key_name);
 
-            // Calls DeleteSubKey, not a tree delete, so a key with subkeys is handled as
-            // DeleteSubKey handles it.
-            DeleteSubKey(str);
+            DeleteSubKeyTree(str);
 
             if (str != null && str.ReleaseObject() == 0)
                 str.__dtor();
