@@ -218,6 +218,13 @@ namespace MediaLocationTests
 				Assert.Equal("shown", images.CurrentImageName);
 				Mouse(images.UserInterface, "OnMouseDown", 45, 35);
 				Mouse(images.UserInterface, "OnMouseDown", 150, 80);
+				// Hiding the top image brings back the one under it without activating the player.
+				int activated = 0;
+				images.Activate += delegate { activated++; };
+				shown.Hide();
+				WaitFor(() => loads == 3);
+				Assert.Equal("missing", images.CurrentImageName);
+				Assert.Equal(0, activated);
 			}
 			Assert.Equal(new[] { "Images.OnImageTapped", "hot.OnTapped", "Images.OnImageTapped" },
 				_fired.FindAll(f => f.Contains("Tapped")));

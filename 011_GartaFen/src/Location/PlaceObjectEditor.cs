@@ -218,10 +218,10 @@ namespace GartaFen.Location
         }
 
 
-        /// Registers <code>placeObjectEditor</code> to be used when editing objects of <code>placeObjectType</code>
-		public static void RegisterPlaceObjectDrawer(Type placeObjectType, PlaceObjectEditor placeObjectEditor)
+        /// Registers <code>placeObjectDrawer</code> to be used when editing objects of <code>placeObjectType</code>
+		public static void RegisterPlaceObjectDrawer(Type placeObjectType, BasePlaceObjectDrawer placeObjectDrawer)
 		{
-			_placeObjectTypeToDrawer[placeObjectType] = placeObjectEditor;
+			_placeObjectTypeToDrawer[placeObjectType] = placeObjectDrawer;
 		}
 
 

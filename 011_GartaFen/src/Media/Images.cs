@@ -132,8 +132,9 @@ namespace GartaFen.Media
 				toShow.VisibilityStatusChanged(true);
 			
 				// Show runs before the hotspot reset, so Activate handlers still see the image's
-				// previous hotspot index.
-				Show();
+				// previous hotspot index. An image flagged DontShow comes back without Activate.
+				if (!toShow.DontShow)
+					Show();
 				toShow.CurrentHotspotIndex = -1;
 			}
 			else
