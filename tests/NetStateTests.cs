@@ -282,6 +282,7 @@ namespace NetStateTests
 			site.Start();
 			Action<string, string> serve = (type, reply) => site.BeginGetContext(ar => {
 				HttpListenerContext c = site.EndGetContext(ar);
+				if (type == null) c.Response.StatusCode = 500;
 				byte[] body = Encoding.UTF8.GetBytes(reply);
 				c.Response.ContentType = type;
 				c.Response.OutputStream.Write(body, 0, body.Length);
@@ -293,10 +294,12 @@ namespace NetStateTests
 			result.Items.Add(new Text { Name = "name" });
 			HTTP http = new HTTP();
 			HttpRequester req = new HttpRequester { Name = "req" };
-			req.reply.Code = "IncomingData.ConvertDataTo(result);";
+			StateList rows = new StateList { Name = "rows" };
+			rows.Items.Add(new Number { Name = "n" });
+			req.reply.Code = "IncomingData.ConvertDataTo(result); IncomingData.ConvertDataTo(rows);";
 			req.replyFailed.Code = "failure.Value = Reason;";
 			http.Items.Add(req);
-			Load(new object[] { result, new Text { Name = "failure" } }, http);
+			Load(new object[] { result, rows, new Text { Name = "failure" } }, http);
 
 			// Downloaded numbers have a decimal point, also where the machine's own numbers have a comma.
 			System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
@@ -318,6 +321,21 @@ namespace NetStateTests
 			{
 				System.Threading.Thread.CurrentThread.CurrentCulture = culture;
 			}
+			// A list is emptied before each reply fills it.
+			for (int i = 0; i < 2; i++)
+			{
+				serve("application/xml", "<data><rows><n>1</n></rows><rows><n>2</n></rows></data>");
+				Get<HttpRequester>("req").Get("http://127.0.0.1:" + port + "/rows");
+				PumpUntil(() => !Get<HttpRequester>("req").RequestPending, 10);
+			}
+			Assert.Equal(2, Get<StateList>("rows").Length);
+			// A post that the server answers with an error is reported as failed.
+			serve(null, "");
+			Get<HttpRequester>("req").PostText("http://127.0.0.1:" + port + "/score", "score=1");
+			PumpUntil(() => !Get<HttpRequester>("req").RequestPending, 10);
+			Assert.False(Get<HttpRequester>("req").LastRequestSucceeded);
+			Assert.NotEqual("", Get<Text>("failure").Value);
+			Get<Text>("failure").Value = "";
 			site.Stop();
 
 			Get<HttpRequester>("req").Get("http://127.0.0.1:" + FreePort() + "/score");

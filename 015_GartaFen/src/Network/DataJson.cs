@@ -209,6 +209,7 @@ namespace GartaFen.Network
 
 		public override bool ConvertDataTo(StateList list)
 		{
+			list.Clear();
 			NotifyArrayList tempColl = new NotifyArrayList();
 			tempColl.Add(list);
 			SloppyParseJson(_jData, tempColl);

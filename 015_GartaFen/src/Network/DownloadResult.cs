@@ -426,6 +426,7 @@ namespace GartaFen.Network
         public override bool ConvertDataTo(StateList list)
         {
             if (_sResponse != "" && this._xData.DocumentElement == null) return false;
+            list.Clear();
             NotifyArrayList items = new NotifyArrayList();
             items.Add(list);
 

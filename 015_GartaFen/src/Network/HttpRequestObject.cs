@@ -134,6 +134,7 @@ namespace GartaFen.Network
                 catch (Exception ex)
                 {
                     Tracer.Error("failed to write post data to: {0}  because {1}.", myRequestObject._url, ex.ToString());
+                    myRequestObject.Finished(false, ex.Message);
                 }
 
             }
@@ -150,6 +151,7 @@ namespace GartaFen.Network
                 catch (Exception ex)
                 {
                     Tracer.Error("Failed to syncronously write post data because: " + ex);
+                    myRequestObject.Finished(false, ex.Message);
                 }
             }
         }

@@ -305,9 +305,9 @@ namespace GartaFen.Core.Utils
                 socketList.Add(s);
                 while (true)
                 {
-                    // The timeout is in microseconds, so this waits 0.1 ms; Select removes the
+                    // The timeout is in microseconds, so this waits 100 ms; Select removes the
                     // socket from the list when it is not readable, which ends the read.
-                    Socket.Select(socketList, null, null, 100);
+                    Socket.Select(socketList, null, null, 100000);
                     if (socketList.Count != 1)
                         break;
                     chunk = s.Receive(buffer, read, buffer.Length - read, SocketFlags.Partial);
