@@ -207,6 +207,16 @@ namespace PlayerTests
 			Assert.True(PumpUntil(() => player.CurrentState == State.LoadingMenu));
 			Assert.Equal(new[] { "Failed to detect a GPS device on COM14." }, _messages);
 			Assert.True(player.settingsAndConf.GpsPort <= 0);
+
+			// At the next start the stored port is tried first; without GPS the load menu follows.
+			player.settingsAndConf.GpsPort = 14;
+			player.settingsAndConf.saveSettings();
+			player.Close();
+			typeof(SettingsManager).GetField("_settingsAndConf", Any).SetValue(null, null);
+			_answers.Enqueue("Continue without GPS");
+			Player next = Start("");
+			Assert.True(PumpUntil(() => next.CurrentState == State.LoadingMenu));
+			Assert.Equal(2, _messages.Count);
 		}
 
 		[Fact]

@@ -621,7 +621,8 @@ namespace mScapePlayer
 		/// <summary>
 		/// Returns false only when Connect throws. A connection that fails later is reported
 		/// through OnConnectionAttemptFailed. The state is popped only if a connection already
-		/// exists.
+		/// exists and FindingGPS is still on top: a connection made at once pops it in
+		/// _GPS_OnStateChanged.
 		/// </summary>
 		public bool TryToConnectToGps(int port)
 		{
@@ -638,7 +639,8 @@ namespace mScapePlayer
 				return false;
 			}
 
-			if( _GPS.State != GpsState.NotConnected )
+			if( _GPS.State != GpsState.NotConnected &&
+				CurrentState == PlayerStateEnum.FindingGPS )
 				PopLastState();
 
 			return true;
@@ -759,10 +761,15 @@ namespace mScapePlayer
 			this.ShowGpsChooser();
 		}
 
+		/// <summary>
+		/// The state is on the stack before its entry step runs, so a step that pops (FindingGPS
+		/// connecting at once, or going on without GPS) pops this state.
+		/// </summary>
 		public void PushNewState(PlayerStateEnum newState)
 		{
-			ChangePlayerState(this.CurrentState, newState);
+			PlayerStateEnum oldState = this.CurrentState;
 			_stateStack.Push(newState);
+			ChangePlayerState(oldState, newState);
 		}
 
 		/// <summary>
