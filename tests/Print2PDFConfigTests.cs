@@ -123,10 +123,14 @@ namespace Tests
         }
 
         [Fact]
-        public void EmptyFileNameIsRefusedAndAnExistingFileIsAccepted()
+        public void EmptyFolderOrFileNameIsRefusedAndAnExistingFileIsAccepted()
         {
             using (var form = Open())
             {
+                Get<TextBox>(form, "tbPdfFolder").Text = "";
+                Assert.Equal("Print2PDF Config", Save(form));
+                Assert.True(form.Visible);
+
                 Get<TextBox>(form, "tbPdfFolder").Text = dir;
                 Get<TextBox>(form, "tbPdfFile").Text = "";
                 Assert.Equal("Print2PDF Config", Save(form));

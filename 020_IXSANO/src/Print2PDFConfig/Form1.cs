@@ -194,13 +194,13 @@ namespace Print2PDFConfig
 			if (-1 != tbPdfFolder.Text.IndexOfAny(Path.GetInvalidPathChars())) {
 				MessageBox.Show("Invalid Folder name", "Print2PDF Config");
 			} else {
-				// get canonical path
-				tbPdfFolder.Text = Path.GetFullPath(tbPdfFolder.Text);
-				tbPdfFolder.Refresh();
-
-				// check to see if this folder exists.  If it doesn't
-				// create the path, however, create the full path
 				try {
+					// get canonical path; an empty name throws here and is reported below
+					tbPdfFolder.Text = Path.GetFullPath(tbPdfFolder.Text);
+					tbPdfFolder.Refresh();
+
+					// check to see if this folder exists.  If it doesn't
+					// create the path, however, create the full path
 					if (!Directory.Exists(tbPdfFolder.Text)) {
 						// Creates every missing parent folder too.
 						Directory.CreateDirectory(tbPdfFolder.Text);
