@@ -261,8 +261,8 @@ namespace Sysmon.Native
                                 break;
                             }
                             Trace.WriteLine("SYSMONNATIVE: Killing Sysmon.Native...");
-                            // Starts a child with Command=Stop, which stops every other copy of
-                            // this exe but not this one.
+                            // Starts a child with Command=Stop, which stops every copy of this exe
+                            // except the child, this process included.
                             KillSysmonNative();
                             Trace.WriteLine("SYSMONNATIVE: retrying connection to SysmonAppService...");
                             continue;
