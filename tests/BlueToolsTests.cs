@@ -68,6 +68,20 @@ public class BlueToolsTests
 		radio.Network.DiscoverDevicesAsync();
 		Assert.True(done.WaitOne(5000));
 		Assert.Equal(2, found.Length);
+
+		// A network dropped after its discovery, as BluetoothDevices drops each one, is let go.
+		WeakReference dropped = DiscoveredWith();
+		GC.Collect();
+		GC.WaitForPendingFinalizers();
+		Assert.False(dropped.IsAlive);
+	}
+
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+	static WeakReference DiscoveredWith()
+	{
+		Network network = Manager.GetManager().Networks[0];
+		network.DiscoverDevices();
+		return new WeakReference(network);
 	}
 
 	[Fact]

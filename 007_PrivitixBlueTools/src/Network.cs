@@ -57,13 +57,22 @@ namespace Privitix.BlueTools
 		public event BlueToolsEventHandler DeviceLost;
 		public event BlueToolsEventHandler Error;
 
+		private NativeEventDelegate nativeEventHandler;
+
 		/// <summary>
 		/// Subscribes to the shared native event dispatcher; events are filtered by source handle,
-		/// so several Network instances can share one dispatcher.
+		/// so several Network instances can share one dispatcher. The dispatcher holds this network
+		/// only weakly, so a dropped network is still finalized.
 		/// </summary>
 		internal Network (IntPtr nativeNetwork) {
 			this.nativeNetwork = nativeNetwork;
-			Manager.InternalGetManager().EventDispatcher.OnNativeEvent += new NativeEventDelegate(EventDispatcher_OnNativeEvent);
+			WeakReference network = new WeakReference(this);
+			nativeEventHandler = delegate(Event bluetoothEvent) {
+				Network target = network.Target as Network;
+				if (target != null)
+					target.EventDispatcher_OnNativeEvent(bluetoothEvent);
+			};
+			Manager.InternalGetManager().EventDispatcher.OnNativeEvent += nativeEventHandler;
 		}
 
 		/// <summary>
@@ -71,6 +80,7 @@ namespace Privitix.BlueTools
 		/// call.
 		/// </summary>
 		~Network() {
+			Manager.InternalGetManager().EventDispatcher.OnNativeEvent -= nativeEventHandler;
 			Network_Destroy(nativeNetwork);
 		}
 
