@@ -429,6 +429,18 @@ namespace EditorTests
 			Answer<MessageBoxQuestion>("Cancel");
 			_form.Close();
 			Assert.False(_form.IsDisposed);
+			// Save, then Cancel in the Save As dialog: nothing is saved, so the window stays.
+			Answer<MessageBoxQuestion>("Save");
+			AnswerDescription("Castle");
+			_answers.Enqueue(f =>
+			{
+				if (!f.GetType().FullName.Contains("DialogForm")) return false;
+				f.Controls.OfType<Button>().First(b => b.Text == "Cancel").PerformClick();
+				return true;
+			});
+			_form.Close();
+			Assert.False(_form.IsDisposed);
+			Assert.Empty(_answers);
 			Answer<MessageBoxQuestion>("Don't Save");
 			_form.Close();
 			Assert.True(_form.IsDisposed);

@@ -80,6 +80,23 @@ namespace EmulatorTests
 			sizes.SetScreenSize(new System.Drawing.Size(300, 200));
 			sizes.SetScreenSize(new System.Drawing.Size(310, 210));
 			Assert.EndsWith("300x200 310x210 ", raised);
+
+			// Digits past an int's range, then leaving the box, bring a message and the fallback size.
+			sizes.Show();
+			sizes.Activate();
+			Control customX = sizes.Controls.Find("_UICustomX", true)[0];
+			customX.Focus();
+			customX.Text = "99999999999";
+			int shown = 0;
+			System.Windows.Forms.Timer closer = new System.Windows.Forms.Timer { Interval = 50 };
+			closer.Tick += (s, e) => { foreach (Form f in Application.OpenForms) if (f.Visible && f.GetType().DeclaringType == typeof(MessageBox)) { shown++; f.Close(); break; } };
+			closer.Start();
+			sizes.Controls.Find("_UICustomY", true)[0].Focus();
+			for (DateTime end = DateTime.Now.AddSeconds(5); shown == 0 && DateTime.Now < end; )
+				Application.DoEvents();
+			closer.Dispose();
+			Assert.EndsWith("310x210 240x320 ", raised);
+			Assert.Equal(1, shown);
 			sizes.Dispose();
 		}
 

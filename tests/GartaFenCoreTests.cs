@@ -194,6 +194,13 @@ namespace GartaFenCoreTests
 		}
 
 		[Fact]
+		public void AFunctionLosesOnlyTheBracketsAroundItsWholeArgument()
+		{
+			Assert.Equal("(new Random()).Next(a + b + 1)", OperatorLibrary.Get("rand").ToString("(a + b)"));
+			Assert.Equal("(new Random()).Next((a) + (b) + 1)", OperatorLibrary.Get("rand").ToString("(a) + (b)"));
+		}
+
+		[Fact]
 		public void PersistenceLoadsAnMScapeManifest()
 		{
 			string file = Path.Combine(_dir, "MScapeInstallers.xml");

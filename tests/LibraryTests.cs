@@ -529,6 +529,8 @@ namespace LibraryTests
 			Assert.Contains(@"\Storage Card3", Libraries());
 			Directory.Move(Path.Combine(_dir, "later"), device);
 			Wait(() => string.Join(",", Libraries()) == _library);
+			// The device's poll ends with it.
+			Assert.False((bool)typeof(MscapeLibraryForm).GetField("_isDeviceConnected", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(_form));
 		}
 
 		[Fact]

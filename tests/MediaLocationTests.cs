@@ -267,7 +267,7 @@ namespace MediaLocationTests
 			string file = Path.Combine(_dir, "scape.msl");
 			MediascapeManager.ScriptFilename = file;
 			place.Datafile = "m.maplib";
-			Section<GartaFen.Tools.Tools>().Items.Add(new MapDisplayer { PlaceName = "place", EventButtonText = "Go" });
+			Section<GartaFen.Tools.Tools>().Items.Add(new MapDisplayer { PlaceName = "place", EventButtonText = "Go", Zoom = 3 });
 			GartaFen.Media.Flash.Videos videos = new GartaFen.Media.Flash.Videos();
 			Section<Media>().Items.Add(videos);
 			videos.Items.Add(new GartaFen.Media.Flash.Video { Name = "clip", Datafile = "clip.flv" });
@@ -297,6 +297,7 @@ namespace MediaLocationTests
 				Assert.Same(view, map.Parent);
 				Assert.Same(view, clip.Parent);
 				Assert.True(map.Visible);
+				Assert.Equal(3, ((MapDisplayer)MediascapeManager.Mediascape.GetScriptObject("MapDisplayer")).Zoom);
 			}
 		}
 

@@ -268,9 +268,55 @@ namespace NetStateTests
 
 			Assert.Equal("hello Ann Lee from 127.0.0.1", Pumped(() => new WebClient().DownloadString(url + "?name=Ann%20Lee")));
 			Assert.Equal("score 5", Pumped(() => { WebClient c = new WebClient(); c.Headers[HttpRequestHeader.ContentType] = "application/x-www-form-urlencoded"; return c.UploadString(url, "score=5"); }));
+			// Each pair is decoded once it is split off: an encoded '&' or '=' stays in its value, a '+' is a space.
+			Assert.Equal("score 5&x=1 6", Pumped(() => { WebClient c = new WebClient(); c.Headers[HttpRequestHeader.ContentType] = "application/x-www-form-urlencoded"; return c.UploadString(url, "score=5%26x%3D1+6&y=2"); }));
+			Assert.Equal("hello A&B from 127.0.0.1", Pumped(() => new WebClient().DownloadString(url + "?name=A%26B")));
+			// A request that fills the server's buffer exactly is answered.
+			string head = "GET /mediascape/srv?name=";
+			string tail = " HTTP/1.0\r\nHost: 127.0.0.1\r\n\r\n";
+			string pad = new string('a', 1024 - head.Length - tail.Length);
+			Assert.EndsWith("hello " + pad + " from 127.0.0.1", Pumped(() =>
+			{
+				using (TcpClient raw = new TcpClient("127.0.0.1", http.Port))
+				{
+					raw.ReceiveTimeout = 5000;
+					byte[] request = Encoding.ASCII.GetBytes(head + pad + tail);
+					raw.GetStream().Write(request, 0, request.Length);
+					return new StreamReader(raw.GetStream()).ReadToEnd();
+				}
+			}));
 			WebException missing = Assert.Throws<WebException>(() => Pumped(() => new WebClient().DownloadString(url + "x")));
 			Assert.Equal(HttpStatusCode.NotFound, ((HttpWebResponse)missing.Response).StatusCode);
 			Manager.Unload();
+		}
+
+		[Fact]
+		public void NetConnectionChecksItsDestinationWithoutHoldingTheWindow()
+		{
+			// A destination that takes the connection and never answers.
+			TcpListener silent = new TcpListener(IPAddress.Loopback, 0);
+			silent.Start();
+			DateTime start = DateTime.Now;
+			GartaFen.Device.NetConnection built;
+			Load(new object[0], built = new GartaFen.Device.NetConnection { Destination = "http://127.0.0.1:" + ((IPEndPoint)silent.LocalEndpoint).Port + "/", Timeout = 5 });
+			Assert.True(DateTime.Now - start < TimeSpan.FromSeconds(4));
+
+			int port = FreePort();
+			HttpListener site = new HttpListener();
+			site.Prefixes.Add("http://127.0.0.1:" + port + "/");
+			site.Start();
+			site.BeginGetContext(ar => site.EndGetContext(ar).Response.Close(), null);
+			GartaFen.Device.NetConnection net = (GartaFen.Device.NetConnection)MediascapeManager.Mediascape.GetScriptObjectsOfType(typeof(GartaFen.Device.NetConnection).ToString())[0];
+			net.Enabled = false;
+			net.Destination = "http://127.0.0.1:" + port + "/";
+			net.Enabled = true;
+			PumpUntil(() => net.ConnectedToDestination, 10);
+			Assert.True(net.ConnectedToDestination);
+			built.Dispose();
+			// The next mediascape loads without the unloaded connection hearing it.
+			Load(new object[0]);
+			site.Stop();
+			silent.Stop();
 		}
 
 		[Fact]
@@ -316,6 +362,13 @@ namespace NetStateTests
 				Get<HttpRequester>("req").Get("http://127.0.0.1:" + port + "/score");
 				PumpUntil(() => !Get<HttpRequester>("req").RequestPending, 10);
 				Assert.Equal(2.5, Get<Number>("score").Value);
+
+				// A character whose bytes arrive in two reads is read whole.
+				string name = string.Concat(System.Linq.Enumerable.Repeat("\u00e9\u20ac", 2000));
+				serve("application/json", "{\"result\": {\"score\": 1, \"name\": \"" + name + "\"}}");
+				Get<HttpRequester>("req").Get("http://127.0.0.1:" + port + "/score");
+				PumpUntil(() => !Get<HttpRequester>("req").RequestPending, 10);
+				Assert.Equal(name, Get<Text>("name").Value);
 			}
 			finally
 			{

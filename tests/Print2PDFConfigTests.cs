@@ -142,6 +142,14 @@ namespace Tests
                 Assert.Null(Save(form));
                 Assert.Equal(Path.Combine(dir, "old.pdf"), Saved("PDF File Name"));
             }
+            // A key that can't be opened for writing is reported, and the form stays.
+            using (var form = Open())
+            {
+                Registry.LocalMachine.DeleteSubKeyTree(Key, false);
+                Get<TextBox>(form, "tbPdfFile").Text = "out.pdf";
+                Assert.Equal("Print2PDF Config", Save(form));
+                Assert.True(form.Visible);
+            }
         }
 
         [Fact]

@@ -152,12 +152,11 @@ namespace GpsToolsNET
 
         public void SetString(gtString v)
         {
-            this.Close();
-            m_type = GT_VAR_STRING;
-
-            // The new reference is taken before anything is released, so passing the string
+            // The new reference is taken before Close releases anything, so passing the string
             // already held does not free it early.
             if (v != null) v.AddReference();
+            this.Close();
+            m_type = GT_VAR_STRING;
 
             if (m_string != null)
             {
@@ -188,10 +187,10 @@ namespace GpsToolsNET
 
         public void SetDataObject(gtDataObject v)
         {
+            // Referenced before Close, as in SetString.
+            if (v != null) v.AddReference();
             this.Close();
             m_type = GT_VAR_DATA;
-
-            if (v != null) v.AddReference();
 
             if (m_data != null)
             {

@@ -667,6 +667,8 @@ namespace mscapelibrary
         /// </summary>
         private void DeviceDisconnected()
         {
+            // Ends the poll thread; the next DeviceConnected starts a new one.
+            this._isDeviceConnected = false;
             this._uiDevicesPanel.DeviceDisconnected();
             try
             {

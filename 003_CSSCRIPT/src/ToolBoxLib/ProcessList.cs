@@ -282,9 +282,9 @@ namespace ToolBoxLib
         }
 
         /// <summary>
-        /// Opens the System log, writes one event and closes it again. ReportEventW is called even
-        /// when the open returned a zero handle; the result is then whatever the native call
-        /// reports.
+        /// Registers an event source for the System log, writes one event and deregisters it
+        /// again. ReportEventW is called even when the registration returned a zero handle; the
+        /// result is then whatever the native call reports.
         /// </summary>
         public bool ReportEvent(
             ushort type,              // Type of event
@@ -300,9 +300,9 @@ namespace ToolBoxLib
             bool bRes = false;
             UIntPtr hEventLog = (UIntPtr)0;
             try {
-                hEventLog =  OpenEventLogW(null, "System");
+                hEventLog =  RegisterEventSourceW(null, "System");
             } catch (MissingMethodException ex) {
-                Console.WriteLine("Unable to call the OpenEventLogW method: {0}",ex.Message);
+                Console.WriteLine("Unable to call the RegisterEventSourceW method: {0}",ex.Message);
             }
             try {
                 bRes = ReportEventW(hEventLog, type, category, eventID, pSID, numStrings, dataSize, lpStrings, pdata);
@@ -311,9 +311,9 @@ namespace ToolBoxLib
             }
             if (((UIntPtr)0) != hEventLog) {
                 try {
-                    CloseEventLog(hEventLog);
+                    DeregisterEventSource(hEventLog);
                 } catch (MissingMethodException ex) {
-                    Console.WriteLine("Unable to call the CloseEventLog method: {0}",ex.Message);
+                    Console.WriteLine("Unable to call the DeregisterEventSource method: {0}",ex.Message);
                 }
             }
             return bRes;

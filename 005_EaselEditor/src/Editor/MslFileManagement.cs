@@ -489,8 +489,8 @@ namespace EaselEditor.Editor
         }
 
         /// <summary>
-        /// Returns false only when the user cancels the save prompt. Choosing Save always continues
-        /// with the unload, even if that save is itself cancelled.
+        /// Returns false when the user cancels the save prompt, or chooses Save and the script is
+        /// not saved (the Save As dialog was cancelled).
         /// </summary>
         public bool Unload()
         {
@@ -504,6 +504,8 @@ namespace EaselEditor.Editor
                     {
                         case MessageBoxQuestion.ButtonPressed.Button1:
                             SaveProject();
+                            if (MediascapeManager.Mediascape.IsModified)
+                                return false;
                             break;
                         case MessageBoxQuestion.ButtonPressed.Button3:
                             return false;

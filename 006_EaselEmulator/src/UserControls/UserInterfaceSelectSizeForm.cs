@@ -493,7 +493,7 @@ namespace EaselEmulator.UserControls
                 x = int.Parse(_UICustomX.Text);
                 y = int.Parse(_UICustomY.Text);
             }
-            catch (FormatException)
+            catch (Exception)
             {
                 MessageBox.Show("Please choose valid sizes for the custom screen size");
             }
@@ -507,7 +507,8 @@ namespace EaselEmulator.UserControls
         private void Custom_KeyPress(object sender, KeyPressEventArgs e)
         {
             // Backspace and other control keys must pass so the boxes stay editable. Pasted text
-            // bypasses this filter, which is why parsing still catches FormatException.
+            // bypasses this filter, and a long run of digits overflows an int, which is why parsing
+            // still catches a bad number.
             if (!char.IsNumber(e.KeyChar) && !char.IsControl(e.KeyChar))
                 e.Handled=true;
         }

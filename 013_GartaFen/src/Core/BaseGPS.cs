@@ -235,6 +235,14 @@ namespace GartaFen.Core
             }
 
             _enabled = false;
+            // The baud-rate timer stops too, so no later tick reopens the port; Connect makes a
+            // new one.
+            if (_timeoutTimer != null)
+            {
+                _timeoutTimer.Enabled = false;
+                _timeoutTimer.Dispose();
+                _timeoutTimer = null;
+            }
             SetState(GpsState.NotConnected);
             _gps.PortEnabled = false;
             Tracer.VerboseDebug("Disconnected GPS from port: " + _port);

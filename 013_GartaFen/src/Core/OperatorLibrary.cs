@@ -276,11 +276,16 @@ namespace GartaFen.Core
 		//
 		static private string StripBrackets(string a)
 		{
-			// Only a single outer pair is removed, and only when the text both begins and ends
-			// with a bracket. "(a)+(b)" loses its first and last characters, giving "a)+(b".
+			// Only a single outer pair is removed, and only when the first bracket closes at the
+			// last character: "(a+b)" gives "a+b", while "(a)+(b)" stays as it is.
 			if (a != null && a.StartsWith("(") && a.EndsWith(")"))
 			{
-				a = a.Substring(1, a.Length - 2);
+				int depth = 0, i = 0;
+				for (; i < a.Length; i++)
+					if (a[i] == '(') depth++;
+					else if (a[i] == ')' && --depth == 0) break;
+				if (i == a.Length - 1)
+					a = a.Substring(1, a.Length - 2);
 			}
 			return a;
 		}

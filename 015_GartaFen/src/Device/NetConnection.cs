@@ -127,8 +127,9 @@ namespace GartaFen.Device
                 // if we are not in the player, start or stop the timer
                 if (_started && (MediascapeManager.EaselMode != ToolkitMode.Client))
                 {
-                    // if turning it on, then do the test right away
-                    if (value && !_timer.Enabled) PingTest(this);
+                    // if turning it on, then do the test right away, on a pool thread as the
+                    // timer's tests are, so a slow destination does not block the UI thread
+                    if (value && !_timer.Enabled) ThreadPool.QueueUserWorkItem(PingTest);
                     _timer.Enabled = value;
                 }
             }
@@ -176,6 +177,8 @@ namespace GartaFen.Device
         [Browsable(false)]
         public void Dispose()
         {
+            // A disposed connection no longer hears later loads, whose Enabled would find no timer.
+            MediascapeManager.Loaded -= MediascapeManager_Loaded;
             if (_timer != null)
             {
                 _timer.Dispose();

@@ -79,11 +79,12 @@ namespace GartaFen.Location
 				_userMapViewControl = new UserMapViewControl();
 				_userMapViewControl.EventButton_Clicked += new EventHandler(EventButton_Clicked);
 				_userMapViewControl.EventButtonText = _eventButtonText;
-				// The control takes the current button text, zoom-control and follow settings when
-				// it is created, because the setters only forward values to a control that already
-				// exists.
+				// The control takes the current button text, zoom-control, follow and zoom settings
+				// when it is created, because the setters only forward values to a control that
+				// already exists.
 				_userMapViewControl.ShowZoomControls = UserControls;
 				_userMapViewControl.Follow = _follow;
+				_userMapViewControl.Zoom = _zoom;
 			}
 		}
 		#endregion

@@ -363,8 +363,8 @@ namespace GartaFen.Network
 
           break;
         case ReceiveFormat.FormData:
-          // Form data is unescaped once here before being parsed.
-          result = new DataUrl(Uri.UnescapeDataString(content));
+          // Form data is unescaped pair by pair as it is parsed.
+          result = new DataUrl(content);
           break;
         case ReceiveFormat.xml:
           result = new DataXml(content);
@@ -466,7 +466,8 @@ namespace GartaFen.Network
         string tmp = argument.Substring(index);
         index = tmp.IndexOf(' ');
         if (index > -1 && index < tmp.Length)
-          args[1] = Uri.UnescapeDataString(tmp.Substring(0, index));
+          // The query stays as it was sent: its arguments are decoded once they are split.
+          args[1] = tmp.Substring(0, index);
         else
           args[1] = "";
       }

@@ -34,6 +34,7 @@ namespace GartaFen.Network
         public BinaryWriter binaryWriter;
         public HttpWebRequest request;
         public StringBuilder requestData;
+        private Decoder textDecoder = Encoding.UTF8.GetDecoder();
         public HttpWebResponse response;
         public Stream streamResponse;
         public Stream streamToPost;
@@ -336,6 +337,11 @@ namespace GartaFen.Network
                     myRequestObject.Finished(false, webEx.Message);
                 }
             }
+            catch (IOException ioEx)
+            {
+                Tracer.Error("Error in HttpRequesterObject: " + ioEx.Message + " " + ioEx.InnerException);
+                myRequestObject.Finished(false, ioEx.Message);
+            }
         }
 
         /// <summary>
@@ -368,9 +374,10 @@ namespace GartaFen.Network
                     switch (myRequestObject.incomingStyle)
                     {
                         case incomingDataStyleEnum.text:
-                            // Each 1024-byte chunk is decoded on its own, so a multi-byte UTF-8
-                            // character split across two chunks decodes as replacement characters.
-                            myRequestObject.requestData.Append(System.Text.Encoding.UTF8.GetString(myRequestObject.BufferRead, 0, read));
+                            // The decoder keeps the first bytes of a UTF-8 character that is split
+                            // across two chunks until the rest arrives.
+                            char[] chars = new char[Encoding.UTF8.GetMaxCharCount(BUFFER_SIZE)];
+                            myRequestObject.requestData.Append(chars, 0, myRequestObject.textDecoder.GetChars(myRequestObject.BufferRead, 0, read, chars, 0));
                             return responseStream.Read(myRequestObject.BufferRead, 0, BUFFER_SIZE);
                         case incomingDataStyleEnum.file:
                             try
@@ -384,10 +391,10 @@ namespace GartaFen.Network
                                     {
                                         Directory.CreateDirectory(downloadDirectory);
                                     }
-                                    // The saved name is the prefix plus the last URL segment, so
-                                    // two downloads of the same name overwrite each other through
-                                    // FileMode.Create.
-                                    myRequestObject.filename = Path.Combine(downloadDirectory, DownloadPrefix + Path.GetFileName(myRequestObject._url));
+                                    // The saved name is the prefix plus the last segment of the
+                                    // URL's path, without its query, so two downloads of the same
+                                    // name overwrite each other through FileMode.Create.
+                                    myRequestObject.filename = Path.Combine(downloadDirectory, DownloadPrefix + Path.GetFileName(new Uri(myRequestObject._url).LocalPath));
                                     myRequestObject.fileToWrite = new System.IO.FileStream(myRequestObject.filename, System.IO.FileMode.Create);
                                     myRequestObject.binaryWriter = new System.IO.BinaryWriter(myRequestObject.fileToWrite);
                                 }

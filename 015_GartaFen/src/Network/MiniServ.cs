@@ -142,10 +142,11 @@ namespace GartaFen.Network
 						wantToReceiveMore = true;
 					}
 
-					// Keep reading only if we've filled the buffer.
+					// Keep reading if we've filled the buffer, unless the header has ended and a
+					// GET or a Content-Length already says the request is complete.
 					checkSocket.Add(thisCon.socket);
 					System.Net.Sockets.Socket.Select(checkSocket, null, null, 50);
-					if (readThisTime == initialLength)
+					if (readThisTime == initialLength && !(thisCon.readEndOfHeader && (thisCon.command.StartsWith("GET") || thisCon.parameters.ContainsKey("Content-Length"))))
 					{
 						wantToReceiveMore = true;
 					}

@@ -251,8 +251,17 @@ namespace Print2PDFConfig
 			{
 				// folder looks okay, let's save them
 				RegistryKey regkey;
-				// Opened writable, so this needs write access to the machine hive.
-				regkey = Registry.LocalMachine.OpenSubKey(@"Printers\Fenlevio Automation Print2PDF", true);
+				// Opened writable, so this needs write access to the machine hive; without it, or
+				// without the key, the user is told and nothing is saved.
+				try {
+					regkey = Registry.LocalMachine.OpenSubKey(@"Printers\Fenlevio Automation Print2PDF", true);
+				} catch (Exception) {
+					regkey = null;
+				}
+				if (regkey == null) {
+					MessageBox.Show("Unable to save the settings", "Print2PDF Config");
+					return;
+				}
 
 				// save these
 				regkey.SetValue("Create Unique Output Files", uniqueFiles, RegistryValueKind.DWord);

@@ -1,6 +1,7 @@
 /* Plain stand-in for the parts of the PanelView device's coredll.dll that ToolBoxLib calls: the
    System event log (kept as <evt .../> lines in the file that PV_EVENTLOG names, default
-   eventlog.xml in the current folder), OutputDebugString (to stderr), GlobalMemoryStatus (this
+   eventlog.xml in the current folder; as on the device, an event is reported only through a
+   handle from RegisterEventSourceW), OutputDebugString (to stderr), GlobalMemoryStatus (this
    machine's /proc/meminfo), GetSystemPowerStatusEx2 (no backup battery here: its state is
    unknown), and the service calls that start and stop the TestMon service. The TestMon stand-in
    answers telnet commands on localhost port 23 with the "TestMon>" prompt; it has no Tux engine,
@@ -19,7 +20,7 @@
 
 #define TESTMON_PORT 23
 
-typedef struct { long offset; } event_log;
+typedef struct { long offset; int source; } event_log;
 
 static const char *log_path(void)
 {
@@ -33,6 +34,16 @@ uintptr_t OpenEventLogW(const char *server, const char *source)
 }
 
 int CloseEventLog(uintptr_t h) { free((void *)h); return 1; }
+
+uintptr_t RegisterEventSourceW(const char *server, const char *source)
+{
+    event_log *log = calloc(1, sizeof(event_log));
+    if (log) log->source = 1;
+    return (uintptr_t)log;
+}
+
+int DeregisterEventSource(uintptr_t h) { free((void *)h); return 1; }
+
 int LockEventLog(uintptr_t h) { return h != 0; }
 int UnLockEventLog(uintptr_t h) { return h != 0; }
 
@@ -88,7 +99,7 @@ int ReportEventW(uintptr_t h, unsigned short type, unsigned short category, unsi
                        type == 8 ? "Audit Success" : type == 16 ? "Audit Failure" : "Success";
     char d[16], t[16];
     time_t now = time(NULL);
-    FILE *f = h ? fopen(log_path(), "a") : NULL;
+    FILE *f = h && ((event_log *)h)->source ? fopen(log_path(), "a") : NULL;
     if (!f) return 0;
     strftime(d, sizeof d, "%m/%d/%Y", localtime(&now));
     strftime(t, sizeof t, "%H:%M:%S", localtime(&now));

@@ -229,8 +229,9 @@ namespace GartaFen.Core.Utils
 				if (nameValue.Length == 2)
 				{
 					// Hashtable.Add throws on a repeated name, so a string like "a=1&a=2" fails
-					// rather than keeping either value.
-					resultTable.Add(nameValue[0], nameValue[1]);
+					// rather than keeping either value. Name and value are decoded only now that
+					// they are split off, so an encoded '&' or '=' stays in them and '+' is a space.
+					resultTable.Add(System.Net.WebUtility.UrlDecode(nameValue[0]), System.Net.WebUtility.UrlDecode(nameValue[1]));
 				}
 			}
 			return resultTable;
