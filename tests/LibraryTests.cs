@@ -332,7 +332,15 @@ namespace LibraryTests
 			Wait(() => Libraries().Contains(@"\My Documents"));
 			Browse(@"\My Documents", LibraryTypes.RemoteFolder, "Tour");
 			Click("Tour");
+			// While the poll thread has its turn on the connection, the delete waits for it.
+			bool keptWhileHeld = false;
+			var held = new ManualResetEventSlim();
+			var poll = new Thread(() => { lock (MscapeLibraryForm.RapiLock) { held.Set(); Thread.Sleep(1500); keptWhileHeld = File.Exists(Path.Combine(_device, "My Documents", "Tour.msl")); } });
+			poll.Start();
+			held.Wait();
 			Field<ToolStripButton>(Table, "_uiDelete").PerformClick();
+			poll.Join();
+			Assert.True(keptWhileHeld);
 			Wait(() => Titles().Length == 0);
 			Assert.Empty(Directory.GetFileSystemEntries(Path.Combine(_device, "My Documents")));
 			Assert.Contains("Deleting a mediascape|Are you sure you want to delete?", _seen);

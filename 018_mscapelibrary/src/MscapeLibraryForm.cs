@@ -959,9 +959,13 @@ namespace mscapelibrary
                         else    // Device library
                         {
                             mslFileName = mscape.Value.RemotePath;
-                            if (this._rapi != null && this._rapi.DeviceFileExists(mslFileName))
+                            // Under the shared lock, so the poll thread doesn't use the connection meanwhile.
+                            lock (_rapiLock)
                             {
-                                this._rapi.DeleteDeviceFile(mslFileName);
+                                if (this._rapi != null && this._rapi.DeviceFileExists(mslFileName))
+                                {
+                                    this._rapi.DeleteDeviceFile(mslFileName);
+                                }
                             }
                         }
                     }
@@ -988,9 +992,12 @@ namespace mscapelibrary
                         }
                         else    // Device library
                         {
-                            if (this._rapi != null && this._rapi.DeviceFileExists(directoryName))
+                            lock (_rapiLock)
                             {
-                                this._rapi.RemoveDeviceDirectory(directoryName, true);
+                                if (this._rapi != null && this._rapi.DeviceFileExists(directoryName))
+                                {
+                                    this._rapi.RemoveDeviceDirectory(directoryName, true);
+                                }
                             }
                         }
                     }
